@@ -1,0 +1,12 @@
+namespace Accelerator
+{
+
+    public enum AccProductId
+    {
+        dynamicsnav,
+        dynamicsax,
+        axapta,
+        financials,        
+        businessone,
+    }
+}

@@ -1,0 +1,8 @@
+namespace CabinetFile
+{
+    public enum SetupIterateCabinetAction : uint
+    {
+        Iterate = 0,
+        Extract = 1
+    }
+}

@@ -1,0 +1,13 @@
+namespace Accelerator
+{
+
+
+public enum ConvertIdentifierRule
+{
+    DontConvert,
+    ConvertAll,
+    ConvertTableKeepColumn
+}
+
+
+}

@@ -1,0 +1,12 @@
+namespace Accelerator.Core.ExtensionModel
+{
+public enum DataSourceTableMappingType
+{
+	None,
+	OneCompany,
+	ColumnWithCompanyName,
+	AllCompanies
+}
+
+
+}

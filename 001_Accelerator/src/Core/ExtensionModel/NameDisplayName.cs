@@ -1,0 +1,8 @@
+namespace Accelerator.Core.ExtensionModel
+{
+    public class NameDisplayName
+    {
+        public string Name { get; set; }
+        public string DisplayName { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Accelerator.Core.GenericDimensions
+{
+    public enum AXDimensionType
+    {
+        Custom,
+        Existing
+    }
+}

@@ -1,0 +1,7 @@
+namespace Accelerator.Core.SSIS.Model
+{
+    public enum PreTransferTaskType
+    {
+        SQL
+    };
+}

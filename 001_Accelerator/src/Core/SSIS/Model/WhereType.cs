@@ -1,0 +1,16 @@
+using System;
+
+namespace Accelerator.Core.SSIS.Model
+{
+
+
+    [Serializable()]
+    public enum WhereType
+    {
+        Parameterized,
+        Set,
+        FixedValue,
+        Hardcoded,
+        Max
+    };
+}

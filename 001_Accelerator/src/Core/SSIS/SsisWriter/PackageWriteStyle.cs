@@ -1,0 +1,10 @@
+namespace Accelerator.Core.SSIS.SsisWriter
+{
+
+
+    public enum PackageWriteStyle
+    {
+        NotSerialized,
+        Serialized
+    }
+}

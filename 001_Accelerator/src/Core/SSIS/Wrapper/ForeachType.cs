@@ -1,0 +1,8 @@
+namespace Accelerator.Core.SSIS.Wrapper
+{
+    public enum ForeachType
+    {
+        Item, ADO
+    }
+
+}

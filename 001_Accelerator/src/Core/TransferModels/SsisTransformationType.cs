@@ -1,0 +1,9 @@
+namespace Accelerator.Core.TransferModels
+{
+
+    public enum SsisTransformationType
+    {
+        OneTransferForAllCompanies,
+        OneTransferForEachCompany
+    }
+}

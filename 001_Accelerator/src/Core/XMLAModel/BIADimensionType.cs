@@ -1,0 +1,10 @@
+namespace Accelerator.Core.XMLAModel
+{
+public enum BIADimensionType
+{
+    Time,
+    Regular
+}
+
+
+}

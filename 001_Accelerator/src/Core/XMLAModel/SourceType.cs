@@ -1,0 +1,11 @@
+namespace Accelerator.Core.XMLAModel
+{
+public enum SourceType
+{
+    None,
+    TableBinding,
+    QueryBinding
+}
+
+
+}

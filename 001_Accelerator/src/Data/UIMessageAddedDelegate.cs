@@ -1,0 +1,6 @@
+namespace Accelerator.Data
+{
+
+
+    public delegate void UIMessageAddedDelegate(string message);
+}

@@ -1,0 +1,16 @@
+#region Using Directives
+
+
+#endregion
+
+namespace Accelerator.Drivers
+{
+public enum ErpDatabasePlatform
+{
+    SqlServer,
+    Oracle,
+    Cside
+}
+
+
+}

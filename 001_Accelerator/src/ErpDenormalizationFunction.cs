@@ -1,0 +1,16 @@
+namespace Accelerator
+{
+
+public enum ErpDenormalizationFunction
+{
+    None,
+    FirstMatch,
+    Sum,
+    Average,
+    Count,
+    Min,
+    Max,
+    DistinctCount
+}
+
+}

@@ -1,0 +1,13 @@
+namespace Accelerator
+{
+
+public enum ErpDenormalizationOperator
+{
+    Equals,
+    GreaterThan,
+    GreaterThanOrEqual,
+    SmallerThan,
+    SmallerThanOrEqual
+}
+
+}

@@ -1,0 +1,9 @@
+namespace Accelerator
+{
+
+	public interface ICheckable
+	{
+        void Check(bool checkValue);
+	}
+
+}

@@ -1,0 +1,8 @@
+namespace ObjectSerializer
+{
+	public enum SerializedFormat
+	{
+		Binary,
+		Document
+	}
+}

@@ -1,0 +1,6 @@
+namespace Accelerator.Pages.PageControls
+{
+
+
+    public delegate void DatabaseSelectedDelegate(string databaseName);
+}
