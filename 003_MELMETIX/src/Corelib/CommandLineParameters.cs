@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Security.Cryptography;
-using Microsoft.AnalysisServices;
 
 
 namespace MELMETIX.Corelib
