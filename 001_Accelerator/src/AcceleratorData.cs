@@ -11,9 +11,6 @@ using Accelerator.Core.InstallationActions;
 using Accelerator.ERP_Database;
 using Accelerator.Core.SSIS;
 using Accelerator.Core.SSIS.Wrapper;
-using Accelerator.Exceptions;
-using Accelerator.Core.SSAS;
-using Accelerator.Core.SSDE;
 #if (SQL2005)
 using MELMETIX.MelmetixDBLib;
 #endif

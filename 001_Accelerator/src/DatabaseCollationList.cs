@@ -240,7 +240,7 @@ namespace Accelerator
 			
 			if (name.ToUpper().StartsWith("SQL"))
 			{
-				Type = CollationType._SQL;
+				Type = CollationType.SQL;
 			}
 			else
 			{
@@ -256,7 +256,7 @@ namespace Accelerator
 			
 			if (name.ToUpper().StartsWith("SQL"))
 			{
-				Type = CollationType._SQL;
+				Type = CollationType.SQL;
 			}
 			else
 			{

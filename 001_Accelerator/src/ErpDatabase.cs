@@ -10,7 +10,6 @@
  */
 namespace Accelerator
 {
-    using Accelerator.Database;
     using Accelerator.ERP_Database;
     using Accelerator.Utilities;
     using Microsoft.SqlServer.Dts.Runtime.Wrapper;
@@ -857,7 +856,7 @@ namespace Accelerator
             return driver.ExecuteSchemaQuery(collectionName);
         }
 
-        public virtual DataTable ExecuteSchemaQuery(string collectionName, string[] restrictionValues)
+        public virtual DataTable ExecuteSchemaQuery(string collectionName, params string[] restrictionValues)
         {
             // Restriction values filter the collection by position, in the order that collection
             // defines.

@@ -15,7 +15,9 @@ namespace Accelerator
 		Excel,
 		DB2,
 		D365FOCloud,
-		D365BCCloud
+		D365BCCloud,
+		DSV,
+		ExcelDatasourceODBC
 	}
 
 }

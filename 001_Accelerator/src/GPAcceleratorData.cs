@@ -10,9 +10,6 @@ using Accelerator.Core.InstallationActions;
 using Accelerator.ERP_Database;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 using Accelerator.Core.SSIS;
-using Accelerator.Exceptions;
-using Accelerator.Core.SSAS;
-using Accelerator.Core.SSDE;
 #if (SQL2005)
 using MELMETIX.MelmetixDBLib;
 #endif

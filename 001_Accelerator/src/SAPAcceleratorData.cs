@@ -8,8 +8,6 @@ using Microsoft.SqlServer.Dts.Runtime;
 using Accelerator.ERP_Database;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 using Accelerator.Core.SSIS.Wrapper;
-using Accelerator.Core.SSAS;
-using Accelerator.Core.SSDE;
 using Accelerator.Registry;
 
 

@@ -8,6 +8,7 @@ using System.IO;
 
 namespace Accelerator.Drivers
 {
+    using Registry = Microsoft.Win32.Registry;
     public class ErpNavisionNativeDriver : ErpDriver
     {
         public int DSNId;

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Accelerator.Connections;
 using Accelerator.Pages;
 using Accelerator.Structure;
 using Accelerator.Utilities;

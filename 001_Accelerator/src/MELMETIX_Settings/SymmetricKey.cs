@@ -71,5 +71,38 @@ namespace Accelerator.MELMETIX_Settings
             return Convert.ToBase64String(
                 EncryptData(Encoding.UTF8.GetBytes(clearText ?? string.Empty)));
         }
+
+        /// <summary>
+        /// Reverses <see cref="EncryptData" />: reads the initialization vector in front of the ciphertext.
+        /// </summary>
+        /// <param name="data">the initialization vector followed by the ciphertext</param>
+        /// <returns>the decrypted data</returns>
+        public byte[] DecryptData(byte[] data)
+        {
+            byte[] iv = new byte[_ivSize];
+            Array.Copy(data, iv, _ivSize);
+            _aes.IV = iv;
+            using (var m = new MemoryStream())
+            {
+                using (var stream = new CryptoStream(
+                    m, _aes.CreateDecryptor(), CryptoStreamMode.Write))
+                {
+                    stream.Write(data, _ivSize, data.Length - _ivSize);
+                    stream.FlushFinalBlock();
+
+                    return m.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reverses <see cref="EncryptStringBase64" />.
+        /// </summary>
+        /// <param name="cipherText">the Base-64 encoded ciphertext</param>
+        /// <returns>the clear text</returns>
+        public string DecryptStringBase64(string cipherText)
+        {
+            return Encoding.UTF8.GetString(DecryptData(Convert.FromBase64String(cipherText)));
+        }
     }
 }

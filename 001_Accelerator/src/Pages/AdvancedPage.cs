@@ -58,6 +58,8 @@ namespace Accelerator.Pages
 
         public override bool Show()
         {
+            form.Paint += Paint;
+            form.rightBox.Click += NextClick;
             form.leftBox.BringToFront();
             form.leftBox.Show();
             form.rightBox.BringToFront();
@@ -71,6 +73,8 @@ namespace Accelerator.Pages
 
         public override bool Hide()
         {
+            form.Paint -= Paint;
+            form.rightBox.Click -= NextClick;
             form.leftBox.Hide();
             form.rightBox.Hide();
             form.homeBox.Hide();

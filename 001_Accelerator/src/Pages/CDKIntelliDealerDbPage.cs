@@ -199,7 +199,7 @@ namespace Accelerator.Pages
                     foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
                     {
                         lstCompanies.Items.Add(company, true);
-                        company.TenantName = ((ERP_Database.Specific.ErpSqlServerDatabase)company.ErpDatabase).DatabaseName;
+                        company.TenantName = ((ErpSqlServerDatabase)company.ErpDatabase).DatabaseName;
                     }
                 }
                 else
@@ -224,7 +224,7 @@ namespace Accelerator.Pages
 
                 try
                 {
-                    ERP_Database.Specific.ErpDB2Database check = new ERP_Database.Specific.ErpDB2Database(cbxDSN.Text, txtUserName.Text, txtPassword.Text, lblSchema.Text);
+                    ErpDB2Database check = new ErpDB2Database(cbxDSN.Text, txtUserName.Text, txtPassword.Text, lblSchema.Text);
 
                     if (check == null) throw new Exception("A Database object could not be made");
 

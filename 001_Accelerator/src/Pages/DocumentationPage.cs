@@ -1,6 +1,5 @@
 using System.IO;
 using System.Windows.Forms;
-using Accelerator.DataModel.XmlDalc;
 using Accelerator.Registry;
 using MELMETIX.SSIS.CustomTasks.CoreDynamics365BC;
 using MELMETIX.SSIS.CustomTasks.CoreDynamics365FO;

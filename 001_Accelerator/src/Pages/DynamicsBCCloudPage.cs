@@ -8,8 +8,6 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using Accelerator.ERP_Database.Specific;
-using Accelerator.Enums;
-using Targitinc.NAVConnect;
 using System.Xml.Linq;
 
 namespace Accelerator.Pages

@@ -8,7 +8,6 @@ using Accelerator.Drivers;
 using Accelerator.Registry;
 using System.IO;
 using Microsoft.Win32;
-using MELMETIX.Sales.CMB.Simulator.Utility;
 
 #endregion Using Directives
 

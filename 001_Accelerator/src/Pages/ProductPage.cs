@@ -1,5 +1,4 @@
 using Accelerator;
-using Accelerator.Connections;
 using Accelerator.GraphFlow;
 using Accelerator.Registry;
 using System;

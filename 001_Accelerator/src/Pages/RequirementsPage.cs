@@ -13,7 +13,6 @@ using System.Threading;
 using System.Diagnostics;
 using System.Data.OleDb;
 
-using MELMETIX.CommonLibrary;
 using MELMETIX.Corelib;
 
 using Accelerator.Pages.UIForms;
@@ -21,7 +20,6 @@ using Accelerator.Registry;
 using Accelerator.MELMETIX_Settings;
 using Accelerator.Core;
 using Accelerator.Core.InstallationActions;
-using Accelerator.Core.AccessLayer;
 using Accelerator.GraphFlow;
 using Accelerator.Utilities;
 

@@ -6,5 +6,7 @@ namespace Accelerator.Utilities
         Invalid=0,
         Expired=1,
         Valid=2,
+        NullOrEmpty=3,
+        None=NullOrEmpty,
     }
 }

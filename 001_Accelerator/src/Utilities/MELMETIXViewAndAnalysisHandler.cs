@@ -1,7 +1,6 @@
 using System.IO;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.Registry;
-using DynamicsStandardAccelerator;
 
 namespace Accelerator.Utilities
 {

@@ -1,5 +1,4 @@
 using System.Xml;
-using ExtensionFileRenderer.Utilities;
 
 namespace Accelerator.Utilities
 {

@@ -1,5 +1,4 @@
 using Accelerator.ERP_Database.Specific;
-using Accelerator.Forms;
 using Accelerator.Registry;
 using Accelerator.MELMETIX_Settings;
 using System;
@@ -1302,7 +1301,7 @@ namespace Accelerator.Utilities
                     AddAttribute("username", dbCloud.Credentials.UserName.UserName, systemNode);
                     AddAttribute("encryptedpassword", GlobalsRegistry.EncryptString(dbCloud.Credentials.UserName.Password), systemNode);
                 }
-                else if (database is Accelerator.ERP_Database.Specific.ErpDB2Database)
+                else if (database is Accelerator.ErpDB2Database)
                 {
                     Accelerator.Drivers.ErpDB2Driver sqlDriver = (((database as ErpDB2Database).Driver)) as Drivers.ErpDB2Driver;
 

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using ExtensionFileRenderer.Utilities;
 using System.Text.RegularExpressions;
 using Accelerator.Registry;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.Core.XMLAModel;
-using DynamicsStandardAccelerator;
 
 namespace Accelerator.Utilities
 {

@@ -235,7 +235,7 @@ namespace Accelerator.Utilities
             }
         }
 
-        public void Log(string text, LogType logType, bool asChild, bool notify)
+        public void Log(string text, LogType logType = LogType.Normal, bool asChild = false, bool notify = false)
         {
             try
             {

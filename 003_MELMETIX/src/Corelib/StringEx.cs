@@ -4,9 +4,9 @@
  */
 namespace MELMETIX.Corelib
 {
-    public class StringEx
+    public static class StringEx
     {
-        public static string Quote(string S, char Quote)
+        public static string Quote(this string S, char Quote)
         {
             string QuotedS = "";
             foreach (char c in S)

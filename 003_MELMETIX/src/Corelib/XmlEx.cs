@@ -10,7 +10,7 @@ using System.Xml;
 
 namespace MELMETIX.Corelib
 {
-    class XmlEx
+    public class XmlEx
     {
         public static void Save(XmlDocument XmlDoc, String FileName)
         {

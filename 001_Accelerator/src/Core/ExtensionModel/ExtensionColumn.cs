@@ -1,4 +1,3 @@
-using Accelerator.Core.ERP;
 
 namespace Accelerator.Core.ExtensionModel
 {

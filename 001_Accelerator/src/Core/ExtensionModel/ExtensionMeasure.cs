@@ -3,8 +3,6 @@ using Accelerator.Core.TransferModels;
 using Accelerator.Core.TransferModels.Repository;
 using Accelerator.Utilities;
 using System;
-using static Accelerator.Core.TransferModels.DataSourceDefinition;
-using static Constants.Constants;
 
 namespace Accelerator.Core.ExtensionModel
 {

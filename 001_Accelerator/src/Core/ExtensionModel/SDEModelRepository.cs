@@ -2,25 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Accelerator.DSVModel;
 using Accelerator.Registry;
-using Accelerator.XMLAModel;
-using Accelerator.Transformation.Registry;
-using Accelerator.database;
 using System.IO;
 using System.Data;
-using Accelerator.ExtensionModel;
 using Accelerator.Core.PostModifiers;
 using Accelerator.Core.XMLAModel;
-using Accelerator.ModelToolkit.Storage;
 using Accelerator.Core.TransferModels.Repository;
 using Accelerator.ERP_Database;
 using Accelerator.Utilities;
 using Accelerator.Core.ExtensionModel.ProjectModel;
 using Accelerator.Core.DSVModel;
 using Accelerator.ERP_Database.Specific;
-using Accelerator.TransformationRun.BISchemaSpecifics;
-using Accelerator.Core.ExtensionModel.Registries;
 
 namespace Accelerator.Core.ExtensionModel
 {

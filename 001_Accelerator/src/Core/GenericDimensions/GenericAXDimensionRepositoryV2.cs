@@ -293,7 +293,7 @@ namespace Accelerator.Core.GenericDimensions
                             GenericDimension gendim = new GenericDimension();
                             gendim.Code = row["RECID"].ToString();
                             gendim.Name = row["NAME"].ToString();
-                            AXDimensionType type = row["TYPE"].ToString() == "0" ? AXDimensionType.Ledger : AXDimensionType.Existing;
+                            AXDimensionType type = row["TYPE"].ToString() == "0" ? AXDimensionType.Custom : AXDimensionType.Existing;
                             gendim.AxDimensionMetadata = new AXDimensionMetadata(type, row["VIEWNAME"].ToString());
                             if (GlobalsRegistry.Product.Generation > 2 && ExistsGenericDimensionByName(gendim.Name) != null)
                             {
@@ -315,7 +315,7 @@ namespace Accelerator.Core.GenericDimensions
                             GenericDimension gendim = new GenericDimension();
                             gendim.Code = dataReader["RECID"].ToString();
                             gendim.Name = dataReader["NAME"].ToString();
-                            AXDimensionType type = dataReader["TYPE"].ToString() == "0" ? AXDimensionType.Ledger : AXDimensionType.Existing;
+                            AXDimensionType type = dataReader["TYPE"].ToString() == "0" ? AXDimensionType.Custom : AXDimensionType.Existing;
                             gendim.AxDimensionMetadata = new AXDimensionMetadata(type, dataReader["VIEWNAME"].ToString());
                             if (GlobalsRegistry.Product.Generation > 2 && ExistsGenericDimensionByName(gendim.Name) != null)
                             {

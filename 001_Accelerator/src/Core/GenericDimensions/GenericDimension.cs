@@ -1,4 +1,3 @@
-using Accelerator.Core.RuleModel.AcceleratorRules;
 using Accelerator.Core.XMLAModel;
 using Microsoft.AnalysisServices;
 using System;

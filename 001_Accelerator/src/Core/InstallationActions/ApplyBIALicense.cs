@@ -1,4 +1,3 @@
-using Accelerator.Core.InstallSteps;
 using Accelerator.Registry;
 
 namespace Accelerator.Core.InstallationActions

@@ -713,7 +713,7 @@ namespace Accelerator.Core.InstallationActions
 
 			foreach (ExtensionSharedDimension dimension in SDEModelRepository.Instance.SharedDimensions)
 			{
-				if (dimension.DimensionOrigin == ExtensionOrigin.UserCreated && dimension.DimensionType == ExtensionSharedDimension.SharedDimensionType.Time)
+				if (dimension.DimensionOrigin == ExtensionOrigin.UserCreated && dimension.DimensionType == BIADimensionType.Time)
 				{
 					Dimension extraTimeDimension = stdTimeDimension.Clone();
 					extraTimeDimension.Name = Utils.GetSyntacticallyValidName(dimension.Name, typeof(Dimension));

@@ -841,7 +841,7 @@ namespace Accelerator.Core.InstallationActions
 
             foreach (ExtensionSharedDimension esd in SDEModelRepository.Instance.SharedDimensions)
             {
-                if (esd.DimensionOrigin == ExtensionOrigin.UserCreated && esd.DimensionType == ExtensionSharedDimensionType.Standard)
+                if (esd.DimensionOrigin == ExtensionOrigin.UserCreated && esd.DimensionType == Core.XMLAModel.BIADimensionType.Regular)
                 {
                     Dimension dimension = stdTimeDimension.Clone();
                     dimension.Name = Microsoft.AnalysisServices.Utils.GetSyntacticallyValidName(esd.Name, typeof(Microsoft.AnalysisServices.Dimension));
@@ -1682,7 +1682,7 @@ namespace Accelerator.Core.InstallationActions
             
             if (ErpDatabase.ConvertAttributeType(column.DataType) == OleDbType.Date)
             {
-                CalendarDateFormat dateFormat = AcceleratorTimeRegistry.Instance.CalendarDateFormat;
+                string dateFormat = AcceleratorTimeRegistry.Instance.CalendarDateFormat;
                 string nameColumnName = "dsvDateFormat" + column.ExtendedProperties["DbColumnName"].ToString();
                 string dateExpression = "convert(nvarchar(10),[" + column.ExtendedProperties["DbColumnName"].ToString() + "]," + AcceleratorTimeRegistry.Instance.SQLDateFormatModifier() + ")";
                 nameColumn = this.findDSVTableColumn(table, nameColumnName);
@@ -1701,7 +1701,7 @@ namespace Accelerator.Core.InstallationActions
             }
             else if (ErpDatabase.ConvertAttributeType(column.DataType) == OleDbType.Double)
             {
-                CalendarDateFormat dateFormat = AcceleratorTimeRegistry.Instance.CalendarDateFormat;
+                string dateFormat = AcceleratorTimeRegistry.Instance.CalendarDateFormat;
                 string nameColumnName = "dsvAmountFormat" + column.ExtendedProperties["DbColumnName"].ToString();
                 string dateExpression = "convert(nvarchar(100),convert(money,[" + column.ExtendedProperties["DbColumnName"].ToString() + "]))";
                 nameColumn = this.findDSVTableColumn(table, nameColumnName);

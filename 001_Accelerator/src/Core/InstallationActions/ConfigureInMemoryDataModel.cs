@@ -498,7 +498,7 @@ namespace Accelerator.Core.InstallationActions
                         foreach (XmlNode joinTableNode in joinTableNodes)
                         {
                             //multiple data sources: need to ask GlobalsRegistry for the connection
-                            DatawarehouseCore dwhCore = DatawarehouseFactory.Instance.Datawarehouse;
+                            Core.DW.IDatawarehouse dwhCore = DatawarehouseFactory.Instance.Datawarehouse;
                             
                             if (!dwhCore.ExistsBaseTableOrView(joinTableNode.Attributes["bia-table"].Value.ToString()))
                             {
@@ -1446,7 +1446,7 @@ namespace Accelerator.Core.InstallationActions
                 measureNode.Attributes.Append(aggregateAttribute);
 
                 XmlAttribute dataTypeAttribute = dataModel.CreateAttribute("datatype");
-                DSVTable dsvTableInDWH = DatawarehouseFactory.Instance.Datawarehouse.FindTable(measure.SourceTable.DSVTable.DBTableName);
+                Core.DW.IDWTable dsvTableInDWH = DatawarehouseFactory.Instance.Datawarehouse.FindTable(measure.SourceTable.DSVTable.DBTableName);
                 var dataColumn = dsvTableInDWH.FindColumn(measure.DSVColumn);
                 dataTypeAttribute.Value = this.GetMeasureDataType(dataColumn.DataType);
                 measureNode.Attributes.Append(dataTypeAttribute);

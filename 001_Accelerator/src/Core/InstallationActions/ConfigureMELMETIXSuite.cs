@@ -12,7 +12,6 @@ using MELMETIX_Settings = Accelerator.MELMETIX_Settings;
 using Accelerator.Content;
 using Accelerator.Core.GenericDimensions;
 using Accelerator.Core.GenericDimensions.Implementation;
-using Accelerator.Core.GenericDimensions.Process.AX;
 using Accelerator.Core.InstallationActions;
 using Accelerator.Core.ExtensionModel;
 using GlobalsRegistry = Accelerator.Registry.GlobalsRegistry;

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Accelerator.Core.OLAP;
 using Microsoft.SqlServer.Dts.Runtime;
 using Accelerator.Registry;
 using Microsoft.SqlServer.Management.Smo;

@@ -8,7 +8,6 @@ using Microsoft.AnalysisServices;
 using Accelerator.Registry;
 using Accelerator.Utilities;
 using Accelerator.Core.Datawarehouse;
-using Accelerator.Core.Extensions;
 using Accelerator.Core.XMLAModel;
 
 namespace Accelerator.Core.InstallationActions

@@ -3,8 +3,6 @@ using Microsoft.SqlServer.Dts.Runtime;
 
 using Accelerator.Registry;
 using MELMETIX.Corelib;
-using Accelerator.Core.SSIS.SsisBuilder;
-using Accelerator.Core.Extensions;
 using Accelerator.Core.TransferModels;
 using Accelerator.Core.SSIS.SsisWriter;
 

@@ -53,7 +53,7 @@ namespace Accelerator.Core.XMLAModel
             bool isInBusinessArea = false;
             if (cube != null)
             {
-                foreach (Registry.BusinessArea businessArea in Accelerator.Registry.BusinessAreasRegistry.Instance.BusinessAreas)
+                foreach (BusinessArea businessArea in Accelerator.Registry.BusinessAreasRegistry.Instance.BusinessAreas)
                 {
                     if (businessArea.Included && businessArea.LicenseKey == cube.BusinessArea.LicenseKey)
                     {
@@ -85,9 +85,9 @@ namespace Accelerator.Core.XMLAModel
             bool isInBusinessArea = false;
             if (sharedDimension != null)
             {
-                foreach (Registry.BusinessArea businessArea in Accelerator.Registry.BusinessAreasRegistry.Instance.BusinessAreas)
+                foreach (BusinessArea businessArea in Accelerator.Registry.BusinessAreasRegistry.Instance.BusinessAreas)
                 {
-                    foreach (Registry.BusinessArea sharedBusinessArea in sharedDimension.BusinessAreas)
+                    foreach (BusinessArea sharedBusinessArea in sharedDimension.BusinessAreas)
                     {
                         if (businessArea.Included && businessArea.LicenseKey == sharedBusinessArea.LicenseKey)
                         {

@@ -14,7 +14,6 @@ using Accelerator.Core.ExtensionModel;
 using Accelerator.Registry;
 using Accelerator.Pages.UIForms;
 using Accelerator.Utilities;
-using Accelerator.ERP_Database.Builder;
 using Accelerator.ERP_Database.Specific;
 
 

@@ -19,9 +19,7 @@ using Accelerator.Registry;
 using Accelerator.Pages.UISummary;
 using Accelerator.Pages;
 using Accelerator.Pages.UIMessaging;
-using Accelerator.RPCServices;
 using Accelerator.Utilities;
-using Accelerator.Database;
 
 namespace Accelerator.Pages.Advanced
 {

@@ -12,13 +12,9 @@
 using Accelerator.Controls;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.Core.GenericDimensions;
-using Accelerator.Core.Logging;
 using Accelerator.Core.XMLAModel;
-using Accelerator.Forms;
-using Accelerator.Helpers;
 using Accelerator.Pages.UIMessaging;
 using Accelerator.Registry;
-using Accelerator.UIMessaging;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using Accelerator.Controls;
 using Accelerator.Core.SSIS.Model;
-using Accelerator.Core.SSIS.Package;
 using Accelerator.Core.TransferModels;
 using Accelerator.Pages.UIForms;
 using Accelerator.Registry;

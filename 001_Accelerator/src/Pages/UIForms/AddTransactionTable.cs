@@ -502,7 +502,7 @@ namespace Accelerator.Pages.UIForms
 
                         // A usage of type None only unlinks: the old usage is gone and nothing
                         // replaces it.
-                        if (cubeUsage.UsageType != ExtensionCubeUsageType.None)
+                        if (cubeUsage.UsageType != ViaUsageType.None)
                         {
                             cd.SharedDimension.CubeUsages.Add(cubeUsage);
                             if (cubeUsage.Cube.FindDimension(cubeUsage.CubeDimension.Name) == null)

@@ -20,12 +20,6 @@ using Accelerator.Core.ExtensionModel;
 
 namespace Accelerator.Pages.UIForms
 {
-    /// <summary>
-    /// Signature for the delete event; the control passes itself so the host knows which panel to
-    /// remove.
-    /// </summary>
-    public delegate void DeleteAttributeControl(CustomAttributeControl ctrl);
-
     public partial class CustomAttributeControl : UserControl
     {
         #region Events

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 namespace Accelerator.Pages.UIForms
 {
-    public delegate void onCustomHierarchyOrAttributeDeletedDelegate(string name);
-    public delegate void onCustomHierarchyEditedDelegate(string name);
     public partial class CustomFieldTransferContainer : System.Windows.Forms.Panel
     {
         public event onCustomHierarchyOrAttributeDeletedDelegate onCustomHierarchyOrAttributeDeleted;

@@ -1,4 +1,3 @@
-using Accelerator.Events;
 using Accelerator.Registry;
 using System.Collections.Generic;
 using System.Drawing;

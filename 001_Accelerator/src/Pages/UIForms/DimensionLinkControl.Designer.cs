@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.Registry;
+using ExtensionDimensionType = Accelerator.Core.XMLAModel.BIADimensionType;
 
 namespace Accelerator.Pages.UIForms
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MELMETIX.CubeDocumenter;
 using MELMETIX.SSIS.CustomTasks;
 using System.Windows.Forms;
-using Accelerator.Utilities.Compatibility;
 using System.Xml;
 
 namespace Accelerator.Core.ExtensionModel.ProjectModel
@@ -409,14 +407,14 @@ namespace Accelerator.Core.ExtensionModel.ProjectModel
 
                         if (cubeNode.Attributes["origin"] != null)
                         {
-                            origin = cubeNode.Attributes["origin"].Value == ExtensionCubeOrigin.UserCreated.ToString() ? ExtensionCubeOrigin.UserCreated : ExtensionCubeOrigin.ExtendedPredefined;
+                            origin = cubeNode.Attributes["origin"].Value == ExtensionCubeOrigin.UserCreated.ToString() ? ExtensionCubeOrigin.UserCreated : ExtensionCubeOrigin.AutoCreated;
                         }
                         else
                         {
                             //ExtensionDocument will always create the "origin" attribute for cubes regardless of whether its predefined or user created.
                             //  However, during the upgrade we can get cubes that do not have the origin attribute (because the upgrade code doesn't change the document?)
-                            //  In this case we have to assume its ExtendedPredefined as this will be the most common scenario in upgrade cases.
-                            origin = ExtensionCubeOrigin.ExtendedPredefined;
+                            //  In this case we have to assume its AutoCreated as this will be the most common scenario in upgrade cases.
+                            origin = ExtensionCubeOrigin.AutoCreated;
                         }
 
                         ProjectCube projectCube = ProjectCube.CreateInstance(name, displayName, origin);

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Win32;
 using Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask;
 using MELMETIX.Corelib;
-using Accelerator.Core.SSIS.SsisBuilder;
 using Accelerator.Core.SSIS.Wrapper;
 using Accelerator.Registry;
 

@@ -7,14 +7,9 @@ using Accelerator.Core.InstallationActions;
 using Accelerator.Utilities;
 using Accelerator.Core.Datawarehouse.Implementation;
 using Accelerator.Core.Datawarehouse;
-using Accelerator.Core.Datawarehouse.Base;
-using Accelerator.Core.DW.Implementation;
 using Accelerator.Core.DW;
 using Accelerator.Core.SSIS.Model;
-using Accelerator.Core.SSIS.Model.Implementation;
 using Accelerator.Core.SSIS.Repository;
-using Accelerator.Core.SSIS.Model.Enums;
-using Accelerator.Core.SSIS.Model.Extensions;
 using Accelerator.Core.TransferModels;
 using Accelerator.Core.GenericDimensions;
 

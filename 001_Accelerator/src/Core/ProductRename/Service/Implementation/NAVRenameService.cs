@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 
 using Accelerator.Registry;
 using Accelerator.Data;
-using Accelerator.ERP_Database.Standard;
 using Accelerator.Core.TransferModels;
 using Accelerator.Core.SSIS.Model;
 using Accelerator.Core.ProductRename.Service.NAV;
@@ -180,7 +179,7 @@ namespace Accelerator.Core.ProductRename.Service.Implementation
             NavisionIdTable translatedNavisionIdTable = NavisionIDService.Instance.FindNavisionIdTableFromW1Name(company, w1Name);
             if (translatedNavisionIdTable == null && PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
             {
-				ErpTable tmptable = ((Accelerator.ERP_Database.Standard.ErpNAVSQLServerDatabase)company.ErpDatabase).ReadTable(RenameHelper.MakeSafeName(company, company.Name + "$" + w1Name, false));
+				ErpTable tmptable = ((Accelerator.ErpNAVSQLServerDatabase)company.ErpDatabase).ReadTable(RenameHelper.MakeSafeName(company, company.Name + "$" + w1Name, false));
                 if (tmptable != null)
                     return tmptable.Name;
             }

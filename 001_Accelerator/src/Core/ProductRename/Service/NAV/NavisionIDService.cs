@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using Accelerator.Ultility;
 
 namespace Accelerator.Core.ProductRename.Service.NAV
 {
@@ -64,7 +63,7 @@ namespace Accelerator.Core.ProductRename.Service.NAV
             NavisionIdTable result = null;
             while (found == false && i < navisionIdTables.Count)
             {
-                if (RenameHelper.MakeSafeName(company, navisionIdTables[i].Name, false) == RenameHelper.MakeSafeName(company, w1Name, false) || (company.ErpDatabase is Accelerator.ERP_Database.Standard.ErpNAVNativeDatabase && RenameHelper.MakeODBCName(navisionIdTables[i].Name) == RenameHelper.MakeODBCName(w1Name)) || (company.ErpDatabase is Accelerator.ERP_Database.Specific.ErpD365BCDatabase && RenameHelper.MakeODBCName(navisionIdTables[i].Name) == RenameHelper.MakeODBCName(w1Name)))
+                if (RenameHelper.MakeSafeName(company, navisionIdTables[i].Name, false) == RenameHelper.MakeSafeName(company, w1Name, false) || (company.ErpDatabase is Accelerator.ErpNAVNativeDatabase && RenameHelper.MakeODBCName(navisionIdTables[i].Name) == RenameHelper.MakeODBCName(w1Name)) || (company.ErpDatabase is Accelerator.ERP_Database.Specific.ErpD365BCDatabase && RenameHelper.MakeODBCName(navisionIdTables[i].Name) == RenameHelper.MakeODBCName(w1Name)))
                 {
                     result = navisionIdTables[i];
                     found = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 
-using Accelerator.ERP_Database.Standard;
 using Accelerator.ERP_Database.Specific;
 using Accelerator.Registry;
 using Accelerator.Data;
@@ -92,7 +91,7 @@ namespace Accelerator.Core.ProductRename.Service.NAV
             }
         }
 
-        public static string MakeSafeName(AcceleratorCompany company, string oldname, bool column)
+        public static string MakeSafeName(AcceleratorCompany company, string oldname, bool column = false)
         {
             string newname = oldname;
             if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData)

@@ -9,7 +9,6 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
     using Accelerator.Core.DW;
     using Accelerator.Core.Datawarehouse;
     using Accelerator.Core.SSIS.Model;
-    using Accelerator.Core.SSIS.Definitions;
     using Accelerator.Core.GenericDimensions;
     using Accelerator.Core.GenericDimensions.Implementation;
     using Accelerator.Core.Datawarehouse.Implementation;

@@ -319,7 +319,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                 {
                     foreach (Core.GenericDimensions.GenericDimension dimension in Core.GenericDimensions.GenericAXDimensionRepositoryV2.Instance.GenericDimensions)
                     {
-                        if (dimension.IsChecked && dimension.AxDimensionMetadata.Type == Core.GenericDimensions.MetadataType.Table)
+                        if (dimension.IsChecked && dimension.AxDimensionMetadata.Type == Core.GenericDimensions.AXDimensionType.Custom)
                         {
                             sql += "\n";
                             sql += string.Format("insert into\n[{0}] ([{1}],[{2}],[{3}])\n", QuoteIdentifier(dimension.TableNameFromName), "Code", "Value", "Description");
