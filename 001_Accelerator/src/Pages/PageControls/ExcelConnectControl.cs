@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using MELMETIX.SSIS.CustomTasks.ExcelHelper;
 using Accelerator.ERP_Database.Specific;
 
 namespace Accelerator.Pages.PageControls

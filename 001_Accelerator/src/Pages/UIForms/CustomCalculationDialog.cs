@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using MELMETIX.SSIS.CustomTasks.RedAcceleratorDataSets;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.Pages.PageControls;
 using Accelerator.Registry;

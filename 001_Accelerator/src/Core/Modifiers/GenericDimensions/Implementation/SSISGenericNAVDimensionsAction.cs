@@ -13,7 +13,6 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
     using System;
     using System.Text;
 
-    using MELMETIX.SSIS.CustomTasks.ExcelHelper;
     using MELMETIX.SSIS.CustomTasks.QualityCheck;
 
     /// <summary>
