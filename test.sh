@@ -6,7 +6,7 @@ dotnet build Accelerator.sln -nologo -v q || exit 1
 packages=$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 log=$(mktemp)
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/Accelerator.Tests/bin/Debug/Accelerator.Tests.dll -noshadow 2>&1 | tee "$log"
+MONO_IOMAP=all xvfb-run -a mono "$runner" tests/Accelerator.Tests/bin/Debug/Accelerator.Tests.dll -noshadow -parallel none 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
 summary=$(grep -E 'Total: [0-9]+' "$log" | tail -1)
 rm -f "$log"

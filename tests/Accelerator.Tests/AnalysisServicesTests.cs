@@ -89,7 +89,7 @@ namespace Accelerator.Tests
             input.MetaDataLanguageCode = "da";
             input.Transformations = new List<DocumentationTransformation> { transformation };
             input.OutputFileName = Path.Combine(folder, "Translated.html");
-            Translator.metadataXml = null;
+            MELMETIX.CubeDocumentation.Translator.metadataXml = null;
             new DocumentationWriter(input).CreateOutput();
 
             string html = File.ReadAllText(input.OutputFileName);

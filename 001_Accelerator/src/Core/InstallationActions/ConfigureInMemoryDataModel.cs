@@ -767,7 +767,7 @@ namespace Accelerator.Core.InstallationActions
             // iterate for all dims
             foreach (ExtensionSharedDimension extensionSharedDimension in SDEModelRepository.Instance.SharedDimensions)
             {
-                if (extensionSharedDimension.DimensionOrigin == ExtensionOrigin.UserCreated && extensionSharedDimension.DimensionType == DimensionType.Standard && standardTimeNodes.Count > 0)
+                if (extensionSharedDimension.DimensionOrigin == ExtensionOrigin.UserCreated && extensionSharedDimension.DimensionType == BIADimensionType.Regular && standardTimeNodes.Count > 0)
                 {
                     // create singledim nodes
                     string modifier = "-" + GlobalsRegistry.Instance.ToCamelCase(extensionSharedDimension.Name);

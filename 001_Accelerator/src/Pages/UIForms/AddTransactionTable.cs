@@ -143,7 +143,7 @@ namespace Accelerator.Pages.UIForms
 
                 foreach (ExtensionCubeDimension cubeDimension in workCubeDimensions)
                 {
-                    if (cubeDimension.SharedDimension.KeyAttributeTable.IsExtendable || cubeDimension.SharedDimension.DimensionType == DimensionType.Time)
+                    if (cubeDimension.SharedDimension.KeyAttributeTable.IsExtendable || cubeDimension.SharedDimension.DimensionType == Core.XMLAModel.BIADimensionType.Time)
                     {
                         // The fact table is built once, at the first qualifying dimension, and
                         // every control receives that same instance.
@@ -202,7 +202,7 @@ namespace Accelerator.Pages.UIForms
             dimensionTreeView.BeginUpdate();
             foreach (ExtensionCubeDimension cubeDimension in workCubeDimensions)
             {
-                if (cubeDimension.SharedDimension.KeyAttributeTable.IsExtendable || cubeDimension.SharedDimension.DimensionType == DimensionType.Time)
+                if (cubeDimension.SharedDimension.KeyAttributeTable.IsExtendable || cubeDimension.SharedDimension.DimensionType == Core.XMLAModel.BIADimensionType.Time)
                 {
                     TreeNode cubeDimNode = new TreeNode();
                     cubeDimNode.Text = useDisplayNames ? cubeDimension.DisplayName : cubeDimension.Name;

@@ -8,7 +8,6 @@ using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Accelerator.Core.TransferModels;
 using Accelerator.Core.SSIS.Model;
 using Accelerator.Core.InstallationActions;
-using Accelerator.Core.DataSource.ExtensionDataSource;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.Core.SSIS.Wrapper;
 using Accelerator.ERP_Database.Specific;
@@ -386,7 +385,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
             ActionStatus result = ActionStatus.Success;
             try
             {
-                PackageWriteStyle packageWriteStyle = serialize ? PackageWriteStyle.UseSerializedXmlDataFlow : PackageWriteStyle.AutoCreateDataFlow;
+                PackageWriteStyle packageWriteStyle = serialize ? PackageWriteStyle.Serialized : PackageWriteStyle.NotSerialized;
                 SsisTransferWriter writer = new SsisTransferWriter(mainPipe, packageWriteStyle, package, ssisTypeWriter);
                 result = writer.WriteTransfers(model, PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.Cside ||
                     PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.Google);

@@ -9,7 +9,6 @@ using Accelerator.Core.SSIS.Model;
 using Accelerator.Core.SSIS.Repository;
 using System.Windows.Forms;
 using Accelerator.Core.SSIS.Wrapper;
-using Accelerator.Core.SSIS.Writer;
 
 namespace Accelerator.Core.SSIS.SsisWriter
 {
@@ -215,7 +214,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
         public TaskHost CreateRecordSetLoadFlow(Package package, DtsContainer container, RecordSetMode mode)
         {
             TaskHost _task = null;
-            if (mode == RecordSetMode.DynamicsGPCompanyList)
+            if (mode == RecordSetMode.DynamicsGP)
             {
                 package.Variables.Add("CompanyRecordSet", false, "User", new object());
                 package.Variables.Add("DatabaseName", false, "User", CompanyRegistry.Instance.Companies[0].DatabaseName);
@@ -283,7 +282,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
             _source.ValidateExternalMetadata = false;
             _srcInstance.SetComponentProperty("AccessMode", 2);
-            if (mode == RecordSetMode.DynamicsGPCompanyList)
+            if (mode == RecordSetMode.DynamicsGP)
             {
                 _srcInstance.SetComponentProperty("SqlCommand",
                         "select [wCompany],[wCompanyName],[wDatabaseName] from [wdCompany]");
@@ -304,7 +303,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
             CManagedComponentWrapper _destInstance = _recordset.Instantiate();
             _destInstance.ProvideComponentProperties();
-            if (mode == RecordSetMode.DynamicsGPCompanyList)
+            if (mode == RecordSetMode.DynamicsGP)
             {
                 _recordset.Name = "Company Recordset";
                 _destInstance.SetComponentProperty("VariableName", "User::CompanyRecordSet");
@@ -412,6 +411,23 @@ namespace Accelerator.Core.SSIS.SsisWriter
         {
             TaskHost _t = (TaskHost)package.Executables.Add("DTS.Pipeline");
             _t.Name = title;
+            return _t;
+        }
+
+        public Executable CreateExecutePackageTask(Package package, string title, string packagePath, bool executeOutOfProcess)
+        {
+            return CreateExecutePackageTask(package, package, title, packagePath, executeOutOfProcess);
+        }
+
+        public Executable CreateExecutePackageTask(Package package, IDTSSequence parent, string title, string packagePath, bool executeOutOfProcess)
+        {
+            ConnectionManager connection = SSISWrapperFacade.Instance.CreateFileConnection(package, title, packagePath);
+            TaskHost _t = (TaskHost)parent.Executables.Add("STOCK:ExecutePackageTask");
+            _t.Name = title;
+            _t.Description = "Execute Package Task";
+            ExecutePackageTask task = (ExecutePackageTask)_t.InnerObject;
+            task.Connection = connection.Name;
+            task.ExecuteOutOfProcess = executeOutOfProcess;
             return _t;
         }
     }

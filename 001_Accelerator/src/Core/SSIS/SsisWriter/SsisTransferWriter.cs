@@ -11,8 +11,6 @@ namespace Accelerator.Core.SSIS.SsisWriter
     using Accelerator.Core.GenericDimensions;
     using Accelerator.Core.DW;
     using Accelerator.Core.Datawarehouse;
-    using Accelerator.Core.SsisGenerator;
-    using Accelerator.Core.SsisGenerator.Loops;
     using Accelerator.Registry;
     using Accelerator.Utilities;
     using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
@@ -193,7 +191,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                         if (whr.ColumnOperator != null)
                         {
                             MELMETIX.SSIS.CustomTasks.CoreDynamics365FO.Models.FilterCondition condition; 
-                            if (whr.WhereType == WhereType.Variable)
+                            if (whr.WhereType == WhereType.Parameterized)
                             {
                                 condition = MELMETIX.SSIS.CustomTasks.CoreDynamics365FO.Models.FilterCondition.CreateVariableFilterCondition(whr.ColumnName, whr.ColumnOperator, "User::" + whr.ColumnValue);
                             }
@@ -253,7 +251,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                         if (whr.ColumnOperator != null)
                         {
                             MELMETIX.SSIS.CustomTasks.CoreDynamics365BC.Core.Models.FilterCondition condition = null;
-                            if (whr.WhereType == WhereType.Variable)
+                            if (whr.WhereType == WhereType.Parameterized)
                             {
                                 Variable variable = null;
                                 foreach (var par in transformation.ParameterMappings)
@@ -263,7 +261,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                                         GlobalsRegistry.XmlLog.Log("Parameter: " + par.VariableName, Utilities.LogType.Normal, true, false);
                                         GlobalsRegistry.XmlLog.PopEntry();
 
-                                        int? variableId = par.VariableId;
+                                        string variableId = par.VariableId;
                                         variable = this.package.Variables[par.VariableName];
                                     }
                                     if (variable != null)
@@ -420,7 +418,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                             sql += whr.ColumnValue;
                         else
                         {
-                            if (whr.WhereType == WhereType.Variable)
+                            if (whr.WhereType == WhereType.Parameterized)
                             {
                                 if (GlobalsRegistry.Product.Id == "dynamicsax" && GlobalsRegistry.Product.Generation > 1)
                                     sql += string.Format("\"{3}\".\"{0}\" {1} {2}", whr.ColumnName, whr.ColumnOperator, "?", transformation.FromTables[0]);
@@ -434,7 +432,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                                         GlobalsRegistry.XmlLog.Log("Parameter: " + par.VariableName, Utilities.LogType.Normal, true, false);
                                         GlobalsRegistry.XmlLog.PopEntry();
 
-                                        int? variableId = par.VariableId;
+                                        string variableId = par.VariableId;
                                         Variable variable = this.package.Variables[par.VariableName];
                                         parameterMapping += string.Format("\"{0}\",{1};", whr.ColumnValue, variable.ID);
                                     }

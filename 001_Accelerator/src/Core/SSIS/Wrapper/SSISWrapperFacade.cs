@@ -794,7 +794,7 @@ namespace Accelerator.Core.SSIS.Wrapper
             catch (Exception ex)
             {
                 MessageBox.Show(string.Format("An error occurred loading the package:\n\n{0}\n\nThe application will now be closed. We appologize for any inconvenience this may cause", ex.Message),
-                                Translator.TranslateUI("error", LangContext.TranslationContext),
+                                Translator.TranslateUI("error", LangContext.General),
                                 MessageBoxButtons.OK,
                                 MessageBoxIcon.Error);
             }

@@ -1122,7 +1122,7 @@ namespace Accelerator.Core.SSIS.Wrapper
             ForEachEnumeratorInfo forEachInfo = null;
             foreach (ForEachEnumeratorInfo info in SsisApplication.ForEachEnumeratorInfos){
                 if ( ( type == ForeachType.ADO && info.CreationName.ToLower().Contains( "foreachadoenumerator" ) )
-                  || ( type == ForeachType.ItemEnumerator && info.CreationName.ToLower().Contains( "foreachitemenumerator" ) ) ){
+                  || ( type == ForeachType.Item && info.CreationName.ToLower().Contains( "foreachitemenumerator" ) ) ){
                     forEachInfo = info;
                     break;
                 }

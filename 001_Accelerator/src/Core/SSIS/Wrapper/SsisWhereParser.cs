@@ -45,7 +45,7 @@ namespace Accelerator.Core.SSIS.Wrapper
                         val = val.Replace("(", "");
                         val = val.Replace(")", "");
 
-                        item.WhereType = (val == "?") ? WhereType.Variable : WhereType.String;
+                        item.WhereType = (val == "?") ? WhereType.Parameterized : WhereType.FixedValue;
                     }
 
                     item.ColumnName = col.Replace("\"", "");

@@ -219,7 +219,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                 {
                     string updates = string.Empty;
                     string singleMap = SsisTransformationRepository.Instance.FindViaTableName(dimensionLink.FactTable);
-                    string tableName = dimensionLink.Update == Dimension.Locked && singleMap != null
+                    string tableName = dimensionLink.Update == UpdateType.Full && singleMap != null
                         ? singleMap : dimensionLink.FactTable;
 
                     sql.Append("\n");
