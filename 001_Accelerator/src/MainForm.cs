@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Accelerator.Breadcrumb;
 using Accelerator.Controls;
+using Accelerator.Core.DataAccess;
 using Accelerator.Properties;
 using Accelerator.Registry;
 using Accelerator.Structure;
@@ -27,6 +28,7 @@ namespace Accelerator
 
 		public MainForm()
 		{
+			ObjectFactory.InitializeObjectFactory();
 			InitializeComponent();
 
 			ImageRegistry.Instance.ImgLargeBackground = (Image)Resources.ResourceManager.GetObject("LargeBackground");

@@ -837,8 +837,15 @@ namespace Accelerator.MELMETIX_Settings
 		{
 			string autServerAccount = "";
 
-			// Get all services
-			ServiceController[] services = ServiceController.GetServices();
+			// Get all services (mono has no service control manager outside Windows: no service is found)
+			ServiceController[] services = new ServiceController[0];
+			try
+			{
+				services = ServiceController.GetServices();
+			}
+			catch (NotImplementedException)
+			{
+			}
 
 			foreach (ServiceController controller in services)
 			{
