@@ -1,0 +1,61 @@
+using System.Linq;
+using Accelerator.Structure;
+using MELMETIX.Corelib;
+using Xunit;
+
+namespace Accelerator.Tests
+{
+    /// <summary>
+    /// The page graph as MainForm loads it. The pages need a main window, so these tests need a
+    /// display (xvfb-run under mono).
+    /// </summary>
+    public class PageGraphTests
+    {
+        private static PageGraphLoader LoadGraph(string productId)
+        {
+            PageGraphLoader loader = new PageGraphLoader();
+            loader.LoadGraph(productId, new MainForm());
+            return loader;
+        }
+
+        [Fact]
+        public void NavGraphStartsOnTheLanguagePageAndListsItsStepsInOrder()
+        {
+            PageGraphLoader loader = LoadGraph("bianav");
+
+            Assert.Equal("Accelerator.Pages.LanguagePage", loader.GetStartPage().ToString());
+            Assert.Equal(new[] { "C007", "C003", "C018", "C006", "C009", "C012", "C017", "C015", "C014", "C016" },
+                         loader.ContextList.Select(page => page.ContextId).ToArray());
+        }
+
+        [Fact]
+        public void ProductPageConditionsLeadToTheSourcePagesOfTheProduct()
+        {
+            PageGraphLoader loader = LoadGraph("biacrm");
+            WizardPage productPage = loader.FindPage("Accelerator.Pages.ProductPage");
+
+            productPage.Condition = "mscrm";
+            Assert.Equal("Accelerator.Pages.MSCRMCompanyPage", productPage.GetNextPage().ToString());
+            productPage.Condition = "mscrmonline";
+            Assert.Equal("Accelerator.Pages.MSCRMOnlineCompanyPage", productPage.GetNextPage().ToString());
+            productPage.Condition = "mscrmonline365";
+            Assert.Equal("Accelerator.Pages.MSCRMOnline365CompanyPage", productPage.GetNextPage().ToString());
+        }
+
+        [Fact]
+        public void ConditionWithoutRouteFollowsNextAndNoRouteGivesNull()
+        {
+            PageGraphLoader loader = LoadGraph("biademo");
+            WizardPage productPage = loader.FindPage("Accelerator.Pages.ProductPage");
+            WizardPage completedPage = loader.FindPage("Accelerator.Pages.CompletedPage");
+
+            // The demo has one source step, so any product condition goes on to it.
+            productPage.Condition = "sqlserver";
+            Assert.Equal("Accelerator.Pages.CubeServerPage", productPage.GetNextPage().ToString());
+            productPage.Condition = "back";
+            Assert.Equal("Accelerator.Pages.StartPage", productPage.GetNextPage().ToString());
+            completedPage.Condition = "Default";
+            Assert.Null(completedPage.GetNextPage());
+        }
+    }
+}
