@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Xml;
 using MELMETIX.SSIS.CustomTasks.BiaLicense;
 using MELMETIX.SSIS.CustomTasks.ConnectionDynamicsCRMOnline;
 using MELMETIX.SSIS.CustomTasks.PeriodTable;
 using MELMETIX.SSIS.CustomTasks.QualityCheck;
 using Microsoft.SqlServer.Dts.Runtime;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Accelerator.Tests
@@ -51,6 +54,75 @@ namespace Accelerator.Tests
             BiaLicenseArea loadedArea = Assert.Single(loaded.LicenseData.Areas);
             Assert.Equal("finance", loadedArea.LicenseId);
             Assert.Equal(new[] { "Finance", "Budget" }, loadedArea.Cubes);
+        }
+
+        private class RecordedEvents : IDTSComponentEvents
+        {
+            public List<string> Errors = new List<string>();
+
+            public void FireError(int errorCode, string subComponent, string description, string helpFile, int helpContext)
+            {
+                Errors.Add(description);
+            }
+
+            public void FireInformation(int informationCode, string subComponent, string description, string helpFile, int helpContext, ref bool fireAgain)
+            {
+            }
+        }
+
+        [Fact]
+        public void BiaLicenseTaskShowsOnlyTheCubesOfLicensedAreas()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "bialicense-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "127.0.0.1"));
+            string serviceKey = @"System\CurrentControlSet\Services\ANTServer";
+            string createdKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("System") == null ? "System" : serviceKey;
+            try
+            {
+                Environment.SetEnvironmentVariable("AnalysisServicesStore", folder);
+                Microsoft.AnalysisServices.Server server = new Microsoft.AnalysisServices.Server();
+                server.Connect("Data Source=127.0.0.1");
+                server.Execute("<Create xmlns=\"http://schemas.microsoft.com/analysisservices/2003/engine\"><ObjectDefinition><Database>" +
+                    "<ID>BIA</ID><Name>BIA</Name><Cubes><Cube><ID>Sales</ID><Name>Sales</Name><Visible>false</Visible></Cube>" +
+                    "<Cube><ID>Budget</ID><Name>Budget</Name></Cube></Cubes></Database></ObjectDefinition></Create>");
+                server.Disconnect();
+                // The server executable's folder holds License.xml; its file version (1.0) keeps that folder.
+                string exe = Path.Combine(folder, "ANTServer.exe");
+                File.Copy(typeof(BiaLicenseTask).Assembly.Location, exe);
+                File.WriteAllText(Path.Combine(folder, "License.xml"), "<license><signed-block><options><group name=\"bianav\">" +
+                    "<option name=\"SALES\" value=\"True\" /><option name=\"BUDGET\" value=\"false\" /></group></options></signed-block></license>");
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
+                {
+                    key.SetValue("ImagePath", "\"" + exe + "\"");
+                }
+                BiaLicenseTask task = new BiaLicenseTask();
+                task.LicenseData.ConnectionString = "Data Source=127.0.0.1";
+                task.LicenseData.Database = "BIA";
+                task.LicenseData.ProductId = "bianav";
+                foreach (string name in new[] { "Sales", "Budget" })
+                {
+                    BiaLicenseArea area = new BiaLicenseArea();
+                    area.LicenseId = name.ToUpperInvariant();
+                    area.Cubes.Add(name);
+                    task.LicenseData.Areas.Add(area);
+                }
+                RecordedEvents events = new RecordedEvents();
+
+                Assert.Equal(DTSExecResult.Success, task.Execute(null, null, events, null, null));
+
+                Assert.Empty(events.Errors);
+                server = new Microsoft.AnalysisServices.Server();
+                server.Connect("Data Source=127.0.0.1");
+                Assert.True(server.Databases["BIA"].Cubes["Sales"].Visible);
+                Assert.False(server.Databases["BIA"].Cubes["Budget"].Visible);
+                server.Disconnect();
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(createdKey, false);
+                Environment.SetEnvironmentVariable("AnalysisServicesStore", null);
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
