@@ -1165,7 +1165,7 @@ namespace Accelerator.Core.XMLAModel
                 attribute.DisplayName = attributeDisplayName;
                 attribute.Description = sattributeDescription;
                 attribute.Visible = attributeVisible;
-                attribute.Usage = attributeUsage == "N/A" ? Accelerator.Core.ExtensionModel.UsageType.Key : attributeUsage == "Parent" ? Accelerator.Core.ExtensionModel.UsageType.Parent : Accelerator.Core.ExtensionModel.UsageType.Regular;
+                attribute.Usage = attributeUsage == "Key" ? Accelerator.Core.ExtensionModel.UsageType.Key : attributeUsage == "Parent" ? Accelerator.Core.ExtensionModel.UsageType.Parent : Accelerator.Core.ExtensionModel.UsageType.Regular;
                 attribute.Type = "unknown";
                 if (attributeDisplayFolder != "")
                 {

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Accelerator.Core.Datawarehouse;
+using Accelerator.Core.InstallationActions;
+using Accelerator.Core.SSIS.Model;
+using Accelerator.Core.SSIS.Wrapper;
+using Accelerator.Core.TransferModels;
+using Accelerator.Core.XMLAModel;
+using Accelerator.MELMETIX_Settings;
+using Accelerator.Registry;
+using Accelerator.Utilities;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Accelerator.Tests
+{
+    /// <summary>
+    /// The shipped product content (001_Accelerator/app/Versions, copied next to the program) read through the
+    /// program's own readers. The readers keep their state in singletons, so the tests share one class.
+    /// </summary>
+    public class ContentTests
+    {
+        public ContentTests()
+        {
+            // As the main form does at start.
+            Accelerator.Core.DataAccess.ObjectFactory.InitializeObjectFactory();
+        }
+
+        private static void UseProduct(string id, string folder, string subFolder)
+        {
+            GlobalsRegistry.Product = new AccProduct { Id = id, Version = subFolder, Folder = folder, SubFolder = subFolder };
+        }
+
+        /// <summary>
+        /// A source database whose schema is the tables given.
+        /// </summary>
+        private class SourceSchema : ErpDatabase
+        {
+            private readonly Dictionary<string, string[]> tables;
+
+            public SourceSchema(Dictionary<string, string[]> tables)
+            {
+                this.tables = tables;
+            }
+
+            public override List<string> GetTables(bool includeViews)
+            {
+                return tables.Keys.ToList();
+            }
+
+            public override ErpTable ReadTable(string TableName)
+            {
+                string[] columns;
+                if (!tables.TryGetValue(TableName, out columns))
+                {
+                    return null;
+                }
+                ErpTable table = new ErpTable();
+                table.Name = TableName;
+                foreach (string column in columns)
+                {
+                    table.Columns.Add(new ErpSourceColumn { Name = column });
+                }
+                return table;
+            }
+        }
+
+        private class NoNotification : INotifyLog
+        {
+            public void Notify(string text)
+            {
+            }
+        }
+
+        [Fact]
+        public void EachProductLineReadsItsOwnAcceleratorXml()
+        {
+            UseProduct("dynamicsnav", "NAV", "2016");
+            AcceleratorData nav = new DynamicsNAVAcceleratorData();
+            Assert.Equal("MELMETIX BIA NAV", nav.SsisSourcePackageName);
+            Assert.Equal("MELMETIX_NAV_DW", nav.SsdeDatabaseName);
+            Assert.Equal(new TimeSpan(2, 0, 0), nav.Schedule);
+            Assert.Equal("bianav", GlobalsRegistry.Instance.BusinessAreasProductId);
+            Assert.Equal("NAV", GlobalsRegistry.Instance.EMConnectionName);
+            Assert.Equal("dCompany", AcceleratorRegistry.Instance.CompanyTableName);
+            Assert.Equal("CompanyId", AcceleratorRegistry.Instance.CompanyIdColumnName);
+
+            UseProduct("dynamics sl", "SL", "2015");
+            AcceleratorData sl = new SLAcceleratorData();
+            Assert.Equal("MELMETIX BIA SL", sl.SsisSourcePackageName);
+            Assert.Equal("MELMETIX SL", sl.SsasDatabaseName);
+            Assert.Equal("biasl", GlobalsRegistry.Instance.BusinessAreasProductId);
+        }
+
+        [Fact]
+        public void TransfersAreMatchedAgainstTheSourceSchema()
+        {
+            UseProduct("dynamics sl", "SL", "2015");
+            AcceleratorRegistry.Instance.PlatformName = "SqlServer";
+            PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
+            DatawarehouseFactory.Instance.Datawarehouse.LoadDatawarehouse(true);
+            // The source has the customers without their Blocked field and no ledger entries.
+            SourceSchema source = new SourceSchema(new Dictionary<string, string[]> { { "Customer", new[] { "No_", "Name" } } });
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
+
+            TransferModelRepository.Instance.Initialize();
+
+            TransferModel model = Assert.Single(TransferModelRepository.Instance.TransferModels);
+            ModelTransformation customer = Assert.Single(model.Transformations);
+            Assert.Equal("dCustomer", customer.TargetTable.Name);
+            Assert.Equal(new[] { "CustomerNo", "CustomerName" }, customer.Transfers.Select(t => t.ToColumn.Name));
+            Assert.Equal("Blocked", Assert.Single(customer.SkippedTransfers).ToColumn.Name);
+            Assert.Equal("fSales", Assert.Single(model.SkippedTransformations).TargetTable.Name);
+        }
+
+        [Fact]
+        public void InMemoryDataModelIsBuiltFromInMemoryXml()
+        {
+            UseProduct("ga", "GoogleAnalytics", "v3");
+            AcceleratorRegistry.Instance.PlatformName = "InMemory";
+            AcceleratorRegistry.Instance.InstallationLocale = "w1";
+            GlobalsRegistry.Instance.EMConnectionName = "GoogleAnalytics";
+            GlobalsRegistry.Instance.InMemoryXml = new XmlDocument();
+            GlobalsRegistry.Instance.InMemoryXml.Load(CascadingFolder.Instance.GetFile("inMemory.xml").FullName);
+            BusinessAreasRegistry.Instance.Reload();
+            BusinessAreasRegistry.Instance.BusinessAreas.ForEach(a => a.Included = true);
+            DatawarehouseFactory.Instance.Datawarehouse.LoadDatawarehouse(true);
+            XmlaModelRepository.Instance.RefreshRepository();
+
+            // The installation page starts the log (kept beside the suite's server) before its steps.
+            string root = Path.Combine(Path.GetTempPath(), "suite" + Guid.NewGuid().ToString("N"));
+            string server = Path.Combine(root, "Server");
+            const string serviceKey = @"System\CurrentControlSet\Services\ANTServer";
+            string message;
+            try
+            {
+                Directory.CreateDirectory(server);
+                File.Copy(typeof(XmlLog).Assembly.Location, Path.Combine(server, "Antserver.exe"));
+                File.WriteAllText(Path.Combine(server, "LocalSettings.xml"), "<localsettings/>");
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
+                {
+                    key.SetValue("ImagePath", Path.Combine(server, "Antserver.exe"));
+                }
+                MELMETIXSuiteSettings.Instance.Initialize();
+                new XmlLog(new NoNotification());
+
+                Assert.Equal(ActionStatus.Success, new ConfigureInMemoryDataModel().Execute(out message));
+            }
+            finally
+            {
+                GlobalsRegistry.XmlLog = null;
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(serviceKey, false);
+                Directory.Delete(root, true);
+            }
+
+            XmlDocument model = GlobalsRegistry.Instance.InMemoryDataModel;
+            Assert.Equal("GoogleAnalytics", model.SelectSingleNode("analysisDatabase/@name").Value);
+            Assert.Equal("true", model.SelectSingleNode("analysisDatabase/@locked").Value);
+            Assert.NotNull(model.SelectSingleNode("analysisDatabase/cubes/cube[@name='Sales' and @virtual='true']"));
+            Assert.NotNull(model.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name='Customer']"));
+            Assert.NotNull(model.SelectSingleNode("analysisDatabase/tablerelations/table[@name='fSales']/join[@detailtable='dCustomer']"));
+        }
+
+        [Fact]
+        public void TemplatePackageHoldsTheCustomTasks()
+        {
+            UseProduct("dynamicsnav", "NAV", "2016");
+            SsisPackageWrapper wrapper = SsisPackageWrapper.Instance;
+            wrapper.InitializeWrapper(new Microsoft.SqlServer.Dts.Runtime.Application(), CascadingFolder.Instance.GetFile("SSISPackage.dtsx").FullName);
+            wrapper.Load();
+
+            Assert.Equal("dPeriod", Assert.Single(wrapper.GetPeriodTableTasks()).PeriodData.PeriodTableName);
+            Assert.Equal("dCustomer", Assert.Single(Assert.Single(wrapper.GetEnumerationTasks()).EnumData.Enumerations).Table);
+            Assert.Equal("dCustomer", Assert.Single(Assert.Single(wrapper.GetQualityCheckTasks()).Data.Tables).Name);
+            Assert.NotNull(wrapper.GetSqlTask("Create Company"));
+            Assert.NotNull(wrapper.TransferModifiersXml);
+        }
+    }
+}
