@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Accelerator.Breadcrumb;
 using Accelerator.Controls;
@@ -29,6 +30,10 @@ namespace Accelerator
 		public MainForm()
 		{
 			ObjectFactory.InitializeObjectFactory();
+			// The build decides the target platform: bianav2019 is SQL Server 2019, a name with "inmemory" the in-memory database.
+			AcceleratorRegistry.Instance.PlatformName = GlobalsRegistry.VersionName.Contains("inmemory") ? "InMemory" : "SqlServer";
+			Match platformVersion = Regex.Match(GlobalsRegistry.VersionName, "20[0-9][0-9]");
+			AcceleratorRegistry.Instance.PlatformVersion = platformVersion.Success ? int.Parse(platformVersion.Value) : 0;
 			InitializeComponent();
 
 			ImageRegistry.Instance.ImgLargeBackground = (Image)Resources.ResourceManager.GetObject("LargeBackground");

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Resources;
+using System.Xml;
 using Accelerator.Structure;
 using MELMETIX.Corelib;
 using Xunit;
@@ -26,6 +28,21 @@ namespace Accelerator.Tests
             Assert.Equal("Accelerator.Pages.LanguagePage", loader.GetStartPage().ToString());
             Assert.Equal(new[] { "C007", "C003", "C018", "C006", "C009", "C012", "C017", "C015", "C014", "C016" },
                          loader.ContextList.Select(page => page.ContextId).ToArray());
+        }
+
+        [Fact]
+        public void EveryProductOfTheGraphBuildsAllItsPages()
+        {
+            XmlDocument graph = new XmlDocument();
+            graph.LoadXml(new ResourceManager("Accelerator.Properties.Resources", typeof(MainForm).Assembly).GetString("PageGraphStructure"));
+            MainForm form = new MainForm();
+
+            foreach (XmlNode product in graph.SelectNodes("structure/product"))
+            {
+                PageGraphLoader loader = new PageGraphLoader();
+                loader.LoadGraph(product.Attributes["id"].Value.Split(' ')[0], form);
+                Assert.Equal(product.SelectNodes("pages/page").Count, loader.Wizard.Pages.Count);
+            }
         }
 
         [Fact]
