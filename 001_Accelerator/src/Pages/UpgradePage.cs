@@ -125,7 +125,7 @@ namespace Accelerator.Pages
             string saveFileName = GlobalsRegistry.UpgradeCabFileUrl.Replace("http://", "");
             saveFileName = Path.GetFileName(saveFileName);
             Directory.CreateDirectory(saveFilePath);
-            saveFileName = saveFilePath + saveFileName;
+            saveFileName = Path.Combine(saveFilePath, saveFileName);
             FileStream saveFileStream = new FileStream(saveFileName, FileMode.Create);
 
             int bytesSize = 10000;
