@@ -453,7 +453,7 @@ namespace Accelerator.Pages.Advanced
         /// <summary>
         /// Any Analysis Services logon account other than "LocalSystem" adds a security warning,
         /// with the account name put into the translated text through string.Format. The message is
-        /// added under the page name "noPage" rather than this page's name.
+        /// added and removed under the page name "noPage" rather than this page's name.
         /// </summary>
         private void ValidateASServiceAccount()
         {
@@ -465,7 +465,7 @@ namespace Accelerator.Pages.Advanced
             }
             else
             {
-                UIMessageRepository.Instance.RemoveMessage(Parent.Name, "warningASServiceLogonAccount");
+                UIMessageRepository.Instance.RemoveMessage("noPage", "warningASServiceLogonAccount");
             }
         }
 
