@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.Management;
 using System.Reflection;
 using System.Text;
 using System.Xml;
@@ -273,19 +272,15 @@ namespace Accelerator
             return list;
         }
 
+        /// <summary>
+        /// The logon account of a Windows service, as the service control manager keeps it in the registry; "" if absent.
+        /// </summary>
         private static string ServiceStartName(string serviceName)
         {
-            string account = "";
-            ManagementClass winServiceClass = new ManagementClass("Win32_Service");
-            foreach (ManagementObject service in winServiceClass.GetInstances())
+            using (RegistryKey service = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + serviceName))
             {
-                if (string.Compare((string)service.GetPropertyValue("Name"), serviceName, true) == 0)
-                {
-                    account = service.GetPropertyValue("StartName").ToString();
-                    break;
-                }
+                return service == null ? "" : (service.GetValue("ObjectName") as string ?? "");
             }
-            return account;
         }
 
         #endregion

@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Accelerator.Core.ExtensionModel;
+using Accelerator.ERP_Database;
+using Accelerator.Pages.PageControls;
+using Accelerator.Pages.UIForms;
+using Accelerator.Registry;
+using Xunit;
+
+namespace Accelerator.Tests
+{
+    /// <summary>
+    /// Drives the dialogs and page controls through their own controls (found by name), the way a
+    /// user would. Message boxes the controls show are closed by a background watcher.
+    /// </summary>
+    public class UIControlsTests
+    {
+        private class MemoryDatabase : ErpDatabase
+        {
+            public override List<string> GetTables(bool includeViews) { return new List<string>(); }
+            public override ErpTable ReadTable(string TableName) { return null; }
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        private static ToolStripButton FindButton(Control parent, string name)
+        {
+            return parent.Controls.Find("toolStrip1", true).OfType<ToolStrip>().Single().Items.OfType<ToolStripButton>().Single(b => b.Name == name);
+        }
+
+        /// <summary>The model repository needs a product and a first company before its first use.</summary>
+        private static void EnsureModel()
+        {
+            if (GlobalsRegistry.Product == null)
+            {
+                GlobalsRegistry.Product = GlobalsRegistry.Products[0];
+            }
+            if (CompanyRegistry.Instance.Companies.Count == 0)
+            {
+                CompanyRegistry.Instance.Companies.Add(new AcceleratorCompany(new MemoryDatabase()) { Name = "CRONUS" });
+            }
+        }
+
+        private static ExtensionTable FactTable(string columnName)
+        {
+            ErpTable erpTable = new ErpTable();
+            erpTable.Name = "Sales Line";
+            erpTable.LogicalName = "Sales Line";
+            erpTable.Columns.Add(new ErpSourceColumn { Name = columnName, DataType = new InternalDBDatatype { Datatype = "decimal" } });
+            return new ExtensionTable { ErpSourceTable = erpTable, LogicalName = erpTable.Name, IsExtendable = true };
+        }
+
+        /// <summary>Closes every other open form (message boxes) while the action runs.</summary>
+        private static void WithDialogsClosed(Form owner, Action action)
+        {
+            bool running = true;
+            Thread closer = new Thread(() =>
+            {
+                while (running)
+                {
+                    Thread.Sleep(200);
+                    foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (open != owner && open.IsHandleCreated)
+                        {
+                            open.BeginInvoke(new Action(open.Close));
+                        }
+                    }
+                }
+            });
+            closer.IsBackground = true;
+            closer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                running = false;
+            }
+        }
+
+        [Fact]
+        public void CustomMeasuresFormOkStoresTheNewMeasureOnTheRepositoryCube()
+        {
+            EnsureModel();
+            ExtensionCube cube = ExtensionCube.CreateInstance();
+            cube.Name = "UITestSales";
+            cube.DisplayName = "UITestSales";
+            cube.FactTables.Add(FactTable("Amount"));
+            SDEModelRepository.Instance.Cubes.Add(cube);
+            try
+            {
+                using (CustomMeasuresForm form = new CustomMeasuresForm(cube, true))
+                {
+                    form.Show();
+                    TreeView tree = Find<TreeView>(form, "tablesTreeView");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                    FindButton(form, "addMeasureButton").PerformClick();
+                    Find<Button>(form, "okButton").PerformClick();
+
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                }
+                ExtensionSelectedMeasure measure = SDEModelRepository.Instance.FindCube("UITestSales").SelectedExtensionMeasures.Single();
+                Assert.Equal("Amount", measure.Name);
+                Assert.Equal("SUM", measure.Function);
+            }
+            finally
+            {
+                SDEModelRepository.Instance.Cubes.Remove(cube);
+            }
+        }
+
+        [Fact]
+        public void CustomDimensionFormOkStoresTheNewAttributeOnTheRepositoryDimension()
+        {
+            EnsureModel();
+            ExtensionTable table = FactTable("Region");
+            ExtensionSharedDimension dimension = ExtensionSharedDimension.CreateInstance();
+            dimension.Name = "UITestCustomer";
+            dimension.Attributes.Add(new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = table });
+            SDEModelRepository.Instance.SharedDimensions.Add(dimension);
+            try
+            {
+                using (CustomDimensionForm form = new CustomDimensionForm(dimension, true, true))
+                {
+                    form.Show();
+                    TreeView tree = Find<TreeView>(form, "tablesTreeView");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                    FindButton(form, "addAttributeButton").PerformClick();
+                    Find<Button>(form, "okButton").PerformClick();
+
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                }
+                ExtensionAttribute attribute = SDEModelRepository.Instance.FindDimensionFromName("UITestCustomer").SelectedExtensionAttributes.Single();
+                Assert.Equal("Region", attribute.Name);
+                Assert.Same(table, attribute.SpecificExtensionTable);
+            }
+            finally
+            {
+                SDEModelRepository.Instance.SharedDimensions.Remove(dimension);
+            }
+        }
+
+        /// <summary>
+        /// The add button builds its company on an OLE DB connection, which mono does not implement,
+        /// so the company enters the control's list directly.
+        /// </summary>
+        [Fact]
+        public void ManualCompanyControlPutsItsCompaniesIntoCompanyRegistry()
+        {
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany>();
+            try
+            {
+                ManualCompanyControl control = new ManualCompanyControl();
+                AcceleratorCompany company = new AcceleratorCompany(new MemoryDatabase()) { Name = "Main office" };
+                Find<ListBox>(control, "companiesListBox").Items.Add(company);
+
+                Assert.True(control.ValidateControl());
+                Assert.Same(company, CompanyRegistry.Instance.Companies.Single());
+            }
+            finally
+            {
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
+        }
+
+        [Fact]
+        public void SqlServerConnectControlWithoutDatabaseFailsValidation()
+        {
+            using (Form host = new Form())
+            {
+                SQLServerDatabaseConnectControl control = new SQLServerDatabaseConnectControl();
+                host.Controls.Add(control);
+                control.InitializeUI();
+                Find<ComboBox>(control, "serverComboBox").Text = "127.0.0.1";
+
+                bool valid = true;
+                WithDialogsClosed(host, () => valid = control.ValidateControl());
+                Assert.False(valid);
+            }
+        }
+    }
+}
