@@ -58,11 +58,6 @@ namespace Microsoft.SqlServer.Dts.Runtime
             return LoadPackage(file, events);
         }
 
-        public bool ExistsOnDtsServer(string sPackagePath, string sServerName)
-        {
-            return File.Exists(StoreFile(sPackagePath, sServerName));
-        }
-
         public PackageInfos GetDtsServerPackageInfos(string sPackageFolder, string sServerName)
         {
             string folder = StoreFolder(sPackageFolder, sServerName);

@@ -163,11 +163,6 @@ namespace Microsoft.SqlServer.Dts.Runtime
         public string ID { get; internal set; }
         public bool DelayValidation { get; set; }
 
-        public string CreationName
-        {
-            get { return creationName; }
-        }
-
         public object InnerObject
         {
             get { return innerObject; }

@@ -151,11 +151,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
             this.pipe = pipe;
         }
 
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
         public IDTSComponentMetaData90 New()
         {
             IDTSComponentMetaData90 component = new IDTSComponentMetaData90(pipe, pipe.NextId());
@@ -430,11 +425,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         // A component whose properties are named after the data it reads takes any property name.
         internal bool Open { get; set; }
 
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
         public IDTSCustomProperty90 New()
         {
             IDTSCustomProperty90 property = new IDTSCustomProperty90(pipe.NextId());
@@ -525,11 +515,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
 
         internal IDTSRuntimeConnectionCollection90()
         {
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
         }
 
         public IDTSRuntimeConnection90 this[object index]
@@ -658,11 +643,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         {
         }
 
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
         public IDTSInput90 this[object index]
         {
             get { return items[Convert.ToInt32(index, CultureInfo.InvariantCulture)]; }
@@ -699,11 +679,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
 
         internal IDTSInputColumnCollection90()
         {
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
         }
 
         public IEnumerator GetEnumerator()
@@ -779,11 +754,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
 
         internal IDTSOutputCollection90()
         {
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
         }
 
         public IDTSOutput90 this[object index]
@@ -880,11 +850,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
             this.pipe = pipe;
         }
 
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
         public IDTSOutputColumn90 New()
         {
             IDTSOutputColumn90 column = new IDTSOutputColumn90(pipe, pipe.NextId());
@@ -950,11 +915,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         }
 
         public bool IsUsed { get; internal set; }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
 
         public IEnumerator GetEnumerator()
         {
@@ -1036,11 +996,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
             this.items = items;
         }
 
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return new List<IDTSVirtualInputColumn90>(items).GetEnumerator();
@@ -1089,11 +1044,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         internal IDTSPathCollection90(MainPipe pipe)
         {
             this.pipe = pipe;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
         }
 
         public IDTSPath90 New()
