@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace Accelerator.melmetix.com.license
 {
-    /// <summary>SOAP client of the licence web service; its address is the Accelerator_targitlicense_License setting</summary>
+    /// <summary>SOAP client of the licence web service; its address is the licence service setting of Properties/Settings</summary>
     [WebServiceBinding(Name = "LicenseSoap", Namespace = License.ServiceNamespace)]
     public class License : SoapHttpClientProtocol
     {
