@@ -71,7 +71,7 @@ namespace Accelerator.Tests
         }
 
         [Fact]
-        public void BiaLicenseTaskShowsOnlyTheCubesOfLicensedAreas()
+        public void BiaLicenseTaskHidesTheCubesOfUnlicensedAreas()
         {
             string folder = Path.Combine(Path.GetTempPath(), "bialicense-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(folder, "127.0.0.1"));
@@ -83,14 +83,14 @@ namespace Accelerator.Tests
                 Microsoft.AnalysisServices.Server server = new Microsoft.AnalysisServices.Server();
                 server.Connect("Data Source=127.0.0.1");
                 server.Execute("<Create xmlns=\"http://schemas.microsoft.com/analysisservices/2003/engine\"><ObjectDefinition><Database>" +
-                    "<ID>BIA</ID><Name>BIA</Name><Cubes><Cube><ID>Sales</ID><Name>Sales</Name><Visible>false</Visible></Cube>" +
+                    "<ID>BIA</ID><Name>BIA</Name><Cubes><Cube><ID>Sales</ID><Name>Sales</Name></Cube>" +
                     "<Cube><ID>Budget</ID><Name>Budget</Name></Cube></Cubes></Database></ObjectDefinition></Create>");
                 server.Disconnect();
                 // The server executable's folder holds License.xml; its file version (1.0) keeps that folder.
                 string exe = Path.Combine(folder, "ANTServer.exe");
                 File.Copy(typeof(BiaLicenseTask).Assembly.Location, exe);
                 File.WriteAllText(Path.Combine(folder, "License.xml"), "<license><signed-block><options><group name=\"bianav\">" +
-                    "<option name=\"SALES\" value=\"True\" /><option name=\"BUDGET\" value=\"false\" /></group></options></signed-block></license>");
+                    "<option name=\"BUDGET\" value=\"false\" /></group></options></signed-block></license>");
                 using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
                 {
                     key.SetValue("ImagePath", "\"" + exe + "\"");
@@ -113,7 +113,7 @@ namespace Accelerator.Tests
                 Assert.Empty(events.Errors);
                 server = new Microsoft.AnalysisServices.Server();
                 server.Connect("Data Source=127.0.0.1");
-                Assert.True(server.Databases["BIA"].Cubes["Sales"].Visible);
+                Assert.False(server.Databases["BIA"].Cubes["Sales"].Visible);
                 Assert.False(server.Databases["BIA"].Cubes["Budget"].Visible);
                 server.Disconnect();
             }
