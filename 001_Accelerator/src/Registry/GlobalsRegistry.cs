@@ -104,6 +104,7 @@ namespace Accelerator
 
         /// <summary>
         /// Build id such as bianav2019: the product line, the SQL Server version and possibly "inmemory".
+        /// It is compiled into the program (the VersionName assembly metadata), so no file beside it changes the build.
         /// </summary>
         public static string VersionName
         {
@@ -111,10 +112,25 @@ namespace Accelerator
             {
                 if (versionName == null)
                 {
-                    versionName = ((XmlElement)AcceleratorCommonXml.DocumentElement).GetAttribute("versionname");
+                    versionName = BuildMetadata("VersionName");
                 }
                 return versionName;
             }
+        }
+
+        /// <summary>
+        /// A value of the build, from the assembly metadata that Accelerator.csproj sets.
+        /// </summary>
+        private static string BuildMetadata(string key)
+        {
+            foreach (AssemblyMetadataAttribute metadata in typeof(GlobalsRegistry).Assembly.GetCustomAttributes(typeof(AssemblyMetadataAttribute), false))
+            {
+                if (metadata.Key == key)
+                {
+                    return metadata.Value;
+                }
+            }
+            return null;
         }
 
         public static string PlatformIndependentVersionName
@@ -135,9 +151,12 @@ namespace Accelerator
             get { return ((XmlElement)AcceleratorCommonXml.DocumentElement).GetAttribute("mainproductname"); }
         }
 
+        /// <summary>
+        /// 2: the licence is checked on the requirements page. Compiled in like VersionName.
+        /// </summary>
         public static int LicenseNavigationVersion
         {
-            get { return int.Parse(((XmlElement)AcceleratorCommonXml.DocumentElement).GetAttribute("licensenavigationversion"), CultureInfo.InvariantCulture); }
+            get { return int.Parse(BuildMetadata("LicenseNavigationVersion"), CultureInfo.InvariantCulture); }
         }
 
         public static int Major
