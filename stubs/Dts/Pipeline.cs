@@ -141,10 +141,36 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         }
     }
 
-    public class IDTSComponentMetaDataCollection90 : IEnumerable
+    /// <summary>
+    /// A list of pipeline objects. Enumeration runs over a copy, so the code may remove items while it loops.
+    /// </summary>
+    public abstract class PipeCollection<T> : IEnumerable
+    {
+        protected readonly List<T> items;
+
+        internal PipeCollection() : this(new List<T>())
+        {
+        }
+
+        internal PipeCollection(List<T> items)
+        {
+            this.items = items;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return new List<T>(items).GetEnumerator();
+        }
+
+        internal List<T> Items
+        {
+            get { return items; }
+        }
+    }
+
+    public class IDTSComponentMetaDataCollection90 : PipeCollection<IDTSComponentMetaData90>
     {
         private readonly MainPipe pipe;
-        private readonly List<IDTSComponentMetaData90> items = new List<IDTSComponentMetaData90>();
 
         internal IDTSComponentMetaDataCollection90(MainPipe pipe)
         {
@@ -162,16 +188,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         {
             items.Clear();
             pipe.PathCollection.RemoveAll();
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSComponentMetaData90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSComponentMetaData90> Items
-        {
-            get { return items; }
         }
     }
 
@@ -412,10 +428,9 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public bool ContainsID { get; set; }
     }
 
-    public class IDTSCustomPropertyCollection90 : IEnumerable
+    public class IDTSCustomPropertyCollection90 : PipeCollection<IDTSCustomProperty90>
     {
         private readonly MainPipe pipe;
-        private readonly List<IDTSCustomProperty90> items = new List<IDTSCustomProperty90>();
 
         internal IDTSCustomPropertyCollection90(MainPipe pipe)
         {
@@ -446,16 +461,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
                     throw new ArgumentException("The custom property '" + name + "' does not exist.", "index");
                 return found;
             }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSCustomProperty90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSCustomProperty90> Items
-        {
-            get { return items; }
         }
 
         internal IDTSCustomProperty90 Add(string name, object value)
@@ -509,10 +514,8 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public IDTSConnectionManager90 ConnectionManager { get; set; }
     }
 
-    public class IDTSRuntimeConnectionCollection90 : IEnumerable
+    public class IDTSRuntimeConnectionCollection90 : PipeCollection<IDTSRuntimeConnection90>
     {
-        private readonly List<IDTSRuntimeConnection90> items = new List<IDTSRuntimeConnection90>();
-
         internal IDTSRuntimeConnectionCollection90()
         {
         }
@@ -529,16 +532,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
                     throw new ArgumentException("The runtime connection '" + name + "' does not exist.", "index");
                 return found;
             }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSRuntimeConnection90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSRuntimeConnection90> Items
-        {
-            get { return items; }
         }
     }
 
@@ -635,10 +628,8 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         }
     }
 
-    public class IDTSInputCollection90 : IEnumerable
+    public class IDTSInputCollection90 : PipeCollection<IDTSInput90>
     {
-        private readonly List<IDTSInput90> items = new List<IDTSInput90>();
-
         internal IDTSInputCollection90()
         {
         }
@@ -646,16 +637,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public IDTSInput90 this[object index]
         {
             get { return items[Convert.ToInt32(index, CultureInfo.InvariantCulture)]; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSInput90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSInput90> Items
-        {
-            get { return items; }
         }
     }
 
@@ -673,22 +654,10 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public int ExternalMetadataColumnID { get; set; }
     }
 
-    public class IDTSInputColumnCollection90 : IEnumerable
+    public class IDTSInputColumnCollection90 : PipeCollection<IDTSInputColumn90>
     {
-        private readonly List<IDTSInputColumn90> items = new List<IDTSInputColumn90>();
-
         internal IDTSInputColumnCollection90()
         {
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSInputColumn90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSInputColumn90> Items
-        {
-            get { return items; }
         }
     }
 
@@ -748,10 +717,8 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         }
     }
 
-    public class IDTSOutputCollection90 : IEnumerable
+    public class IDTSOutputCollection90 : PipeCollection<IDTSOutput90>
     {
-        private readonly List<IDTSOutput90> items = new List<IDTSOutput90>();
-
         internal IDTSOutputCollection90()
         {
         }
@@ -759,16 +726,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public IDTSOutput90 this[object index]
         {
             get { return items[Convert.ToInt32(index, CultureInfo.InvariantCulture)]; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSOutput90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSOutput90> Items
-        {
-            get { return items; }
         }
     }
 
@@ -840,10 +797,9 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         }
     }
 
-    public class IDTSOutputColumnCollection90 : IEnumerable
+    public class IDTSOutputColumnCollection90 : PipeCollection<IDTSOutputColumn90>
     {
         private readonly MainPipe pipe;
-        private readonly List<IDTSOutputColumn90> items = new List<IDTSOutputColumn90>();
 
         internal IDTSOutputColumnCollection90(MainPipe pipe)
         {
@@ -855,16 +811,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
             IDTSOutputColumn90 column = new IDTSOutputColumn90(pipe, pipe.NextId());
             items.Add(column);
             return column;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSOutputColumn90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSOutputColumn90> Items
-        {
-            get { return items; }
         }
 
         internal void WriteXml(XmlElement parent)
@@ -903,10 +849,9 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public int Scale { get; internal set; }
     }
 
-    public class IDTSExternalMetadataColumnCollection90 : IEnumerable
+    public class IDTSExternalMetadataColumnCollection90 : PipeCollection<IDTSExternalMetadataColumn90>
     {
         private readonly MainPipe pipe;
-        private readonly List<IDTSExternalMetadataColumn90> items = new List<IDTSExternalMetadataColumn90>();
 
         internal IDTSExternalMetadataColumnCollection90(MainPipe pipe)
         {
@@ -915,11 +860,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         }
 
         public bool IsUsed { get; internal set; }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSExternalMetadataColumn90>(items).GetEnumerator();
-        }
 
         internal void WriteXml(XmlElement parent)
         {
@@ -987,23 +927,10 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public string UpstreamComponentName { get; private set; }
     }
 
-    public class IDTSVirtualInputColumnCollection90 : IEnumerable
+    public class IDTSVirtualInputColumnCollection90 : PipeCollection<IDTSVirtualInputColumn90>
     {
-        private readonly List<IDTSVirtualInputColumn90> items;
-
-        internal IDTSVirtualInputColumnCollection90(List<IDTSVirtualInputColumn90> items)
+        internal IDTSVirtualInputColumnCollection90(List<IDTSVirtualInputColumn90> items) : base(items)
         {
-            this.items = items;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSVirtualInputColumn90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSVirtualInputColumn90> Items
-        {
-            get { return items; }
         }
     }
 
@@ -1036,10 +963,9 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         }
     }
 
-    public class IDTSPathCollection90 : IEnumerable
+    public class IDTSPathCollection90 : PipeCollection<IDTSPath90>
     {
         private readonly MainPipe pipe;
-        private readonly List<IDTSPath90> items = new List<IDTSPath90>();
 
         internal IDTSPathCollection90(MainPipe pipe)
         {
@@ -1056,16 +982,6 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
         public void RemoveAll()
         {
             items.Clear();
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<IDTSPath90>(items).GetEnumerator();
-        }
-
-        internal List<IDTSPath90> Items
-        {
-            get { return items; }
         }
     }
 
