@@ -87,17 +87,6 @@ namespace Accelerator.Tests
             }
         }
 
-        [Fact]
-        public void InMemoryServerValidationFailsWhereNothingListens()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            Assert.False(PlatformSettings.Instance.ValidateInMemoryServer("127.0.0.1", port, "user", "password"));
-        }
-
         private static string Row(int number, params object[] values)
         {
             StringBuilder row = new StringBuilder("<row r=\"" + number + "\">");

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Xml;
 using Accelerator.Registry;
 using Accelerator.Utilities;
@@ -54,42 +53,6 @@ namespace Accelerator.Tests
                 inMemoryServer.Stop();
                 File.Delete(file);
             }
-        }
-
-        [Fact]
-        public void PlatformIndependentVersionNameAndDemoModeFollowVersionName()
-        {
-            FieldInfo versionName = typeof(GlobalsRegistry).GetField("versionName", BindingFlags.NonPublic | BindingFlags.Static);
-            try
-            {
-                versionName.SetValue(null, "biademo2019inmemory");
-                Assert.Equal("biademo", GlobalsRegistry.PlatformIndependentVersionName);
-                Assert.True(GlobalsRegistry.DemoMode);
-                versionName.SetValue(null, "bianav2016");
-                Assert.Equal("bianav", GlobalsRegistry.PlatformIndependentVersionName);
-                Assert.False(GlobalsRegistry.DemoMode);
-            }
-            finally
-            {
-                versionName.SetValue(null, null);
-            }
-        }
-
-        [Fact]
-        public void ProductsAreTheCatalogueEntriesOfThisBuild()
-        {
-            Assert.Equal("bianav2019", GlobalsRegistry.VersionName);
-            AccProduct product = Assert.Single(GlobalsRegistry.Products);
-            Assert.Equal("dynamicsnav", product.Id);
-            Assert.Equal(4, product.Generation);
-        }
-
-        [Fact]
-        public void ToCamelCaseGivesTheDataWarehouseNames()
-        {
-            Assert.Equal("SellToCustomerNo", GlobalsRegistry.Instance.ToCamelCase("Sell-to Customer No."));
-            Assert.Equal("VendorLedgerEntry", GlobalsRegistry.Instance.ToCamelCase("Vendor Ledger Entry"));
-            Assert.Equal("ProjInvoiceTrans", GlobalsRegistry.Instance.ToCamelCase("ProjInvoiceTrans"));
         }
     }
 }

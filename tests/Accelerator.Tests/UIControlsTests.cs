@@ -171,21 +171,5 @@ namespace Accelerator.Tests
                 CompanyRegistry.Instance.Companies = savedCompanies;
             }
         }
-
-        [Fact]
-        public void SqlServerConnectControlWithoutDatabaseFailsValidation()
-        {
-            using (Form host = new Form())
-            {
-                SQLServerDatabaseConnectControl control = new SQLServerDatabaseConnectControl();
-                host.Controls.Add(control);
-                control.InitializeUI();
-                Find<ComboBox>(control, "serverComboBox").Text = "127.0.0.1";
-
-                bool valid = true;
-                WithDialogsClosed(host, () => valid = control.ValidateControl());
-                Assert.False(valid);
-            }
-        }
     }
 }

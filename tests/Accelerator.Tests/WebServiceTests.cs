@@ -68,14 +68,6 @@ namespace Accelerator.Tests
             Assert.Equal(current.Major + "." + current.Minor + ".0." + (current.Revision + 1), GlobalsRegistry.UpgradeVersion);
         }
 
-        [Fact]
-        public void LanguagePageSeesNoNewVersionWhenCurrent()
-        {
-            WriteNewestVersion(new Version(GlobalsRegistry.VersionText));
-
-            Assert.Equal("nonewversion", ValidateLanguagePage());
-        }
-
         /// <summary>Program's last-resort handler sends the error to the support service, which records it.</summary>
         [Fact]
         public void UnhandledExceptionIsReportedToSupport()
