@@ -9,7 +9,9 @@
 //                       <ServerProperties><ServerProperty><Name/><Value/></ServerProperty>...</ServerProperties></Server>
 //                       (defaults below where absent)
 //   processing.log      one line per Process call
-// No engine runs: processing is recorded only, and .abf backups cannot be restored.
+//   Backup\             the default BackupDir, made on Connect
+// No engine runs: processing is recorded only. A backup (.abf) is a database as the store keeps it (the file
+// <DatabaseID>.xmla); Restore adds it to the store under the name given, as its ID and name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -82,6 +84,7 @@ namespace Microsoft.AnalysisServices
                 databases.Attach(database);
             }
             ReadFacts(store);
+            Directory.CreateDirectory(serverProperties["BackupDir"].Value);
             Name = serverName;
             ID = serverName;
             Store = store;
@@ -172,7 +175,20 @@ namespace Microsoft.AnalysisServices
             {
                 throw new InvalidOperationException("The server is not connected.");
             }
-            throw new NotSupportedException("The backup file '" + file + "' cannot be restored as database '" + databaseName + "': this server keeps databases as XMLA scripts and cannot read .abf backups.");
+            Database database = ServerStore.Read(file);
+            database.ID = databaseName;
+            database.Name = databaseName;
+            Database existing = databases.Find(databaseName);
+            if (existing != null)
+            {
+                if (!allowOverwrite)
+                {
+                    throw new InvalidOperationException("The database with the ID of '" + databaseName + "' already exists.");
+                }
+                databases.Remove(existing);
+            }
+            databases.Add(database);
+            Store.Save(database);
         }
     }
 
@@ -251,18 +267,24 @@ namespace Microsoft.AnalysisServices
             List<Database> result = new List<Database>();
             foreach (string file in Directory.GetFiles(folder, "*.xmla"))
             {
-                XmlDocument document = new XmlDocument();
-                document.Load(file);
-                XmlNamespaceManager namespaces = new XmlNamespaceManager(document.NameTable);
-                namespaces.AddNamespace("xmla", AsslSerializer.EngineNamespace);
-                XmlElement definition = document.SelectSingleNode("/xmla:Create/xmla:ObjectDefinition/xmla:Database", namespaces) as XmlElement;
-                if (definition == null)
-                {
-                    throw new InvalidDataException("The stored file " + file + " holds no database definition.");
-                }
-                result.Add((Database)AsslSerializer.Read(definition, typeof(Database)));
+                result.Add(Read(file));
             }
             return result;
+        }
+
+        // A database kept as a file of the store, or as a backup.
+        internal static Database Read(string file)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(file);
+            XmlNamespaceManager namespaces = new XmlNamespaceManager(document.NameTable);
+            namespaces.AddNamespace("xmla", AsslSerializer.EngineNamespace);
+            XmlElement definition = document.SelectSingleNode("/xmla:Create/xmla:ObjectDefinition/xmla:Database", namespaces) as XmlElement;
+            if (definition == null)
+            {
+                throw new InvalidDataException("The file " + file + " holds no database definition.");
+            }
+            return (Database)AsslSerializer.Read(definition, typeof(Database));
         }
 
         internal void Save(Database database)

@@ -1,8 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
+using Accelerator.Core.InstallationActions;
+using Accelerator.MELMETIX_Settings;
+using Accelerator.Registry;
+using Accelerator.Utilities;
 using MELMETIX.CubeDocumentation;
 using Microsoft.AnalysisServices;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Accelerator.Tests
@@ -36,6 +42,60 @@ namespace Accelerator.Tests
         public void Dispose()
         {
             Directory.Delete(folder, true);
+        }
+
+        private class NoNotification : INotifyLog
+        {
+            public void Notify(string text)
+            {
+            }
+        }
+
+        [Fact]
+        public void DemoInstallRestoresTheShippedCubeDatabase()
+        {
+            AccProduct savedProduct = GlobalsRegistry.Product;
+            AcceleratorData savedData = GlobalsRegistry.Data;
+            string platformName = AcceleratorRegistry.Instance.PlatformName;
+            string suiteServer = Path.Combine(folder, "Suite", "Server");
+            const string serviceKey = @"System\CurrentControlSet\Services\ANTServer";
+            string name;
+            try
+            {
+                // The demo product with its data, and the cube server the user chose.
+                GlobalsRegistry.Product = new AccProduct { Id = "demo", Version = "1", Folder = "Demo", SubFolder = "Demo" };
+                GlobalsRegistry.Data = new DemoAcceleratorData();
+                GlobalsRegistry.Data.AnalysisServicesInstanceName = "127.0.0.1";
+                name = GlobalsRegistry.Data.SsasDatabaseName;
+                // The installation page starts the log (kept beside the suite's server) before its steps. Its SQL
+                // Server facts need a SQL client that does not run under mono; the in-memory platform logs none.
+                AcceleratorRegistry.Instance.PlatformName = "InMemory";
+                Directory.CreateDirectory(suiteServer);
+                File.Copy(typeof(XmlLog).Assembly.Location, Path.Combine(suiteServer, "Antserver.exe"));
+                File.WriteAllText(Path.Combine(suiteServer, "LocalSettings.xml"), "<localsettings/>");
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
+                {
+                    key.SetValue("ImagePath", Path.Combine(suiteServer, "Antserver.exe"));
+                }
+                MELMETIXSuiteSettings.Instance.Initialize();
+                new XmlLog(new NoNotification());
+
+                Installation restore = new Installation("InstRestoreCubeDatabase", "", delegate { }, new ListView());
+                restore.Execute();
+                Assert.Equal(ActionStatus.Success, restore.Status);
+            }
+            finally
+            {
+                GlobalsRegistry.XmlLog = null;
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(serviceKey, false);
+                AcceleratorRegistry.Instance.PlatformName = platformName;
+                GlobalsRegistry.Product = savedProduct;
+                GlobalsRegistry.Data = savedData;
+            }
+
+            Server server = new Server();
+            server.Connect("Data Source=127.0.0.1");
+            Assert.Equal("Sales", Assert.Single(server.Databases.GetByName(name).Cubes).Name);
         }
 
         [Fact]
