@@ -117,6 +117,20 @@ namespace Accelerator.Tests
         }
 
         [Fact]
+        public void NavModelReportsGenericDimensions()
+        {
+            UseProduct("dynamicsnav", "NAV", "2016");
+            AcceleratorRegistry.Instance.PlatformName = "SqlServer";
+            AcceleratorRegistry.Instance.InstallationLocale = "w1";
+            BusinessAreasRegistry.Instance.Reload();
+            BusinessAreasRegistry.Instance.BusinessAreas.ForEach(a => a.Included = true);
+
+            XmlaModelRepository.Instance.RefreshRepository();
+
+            Assert.True(XmlaModelRepository.Instance.GetCube("Sales").HasGenericDimensions);
+        }
+
+        [Fact]
         public void InMemoryDataModelIsBuiltFromInMemoryXml()
         {
             UseProduct("ga", "GoogleAnalytics", "v3");
