@@ -232,7 +232,13 @@ namespace Accelerator
         public override void Execute(object sender, EventArgs e)
         {
             string tag = GlobalsRegistry.VersionName.Replace("2005", "").Replace("2008", "").Replace("2012", "").Replace("2014", "").Replace("2016", "").Replace("2017", "").Replace("2019", "").Replace("inmemory", "").ToUpper();
-            InteractiveContentHelper.OpenInteractiveUrl("Documentation" + tag);
+            if (InteractiveContentHelper.CanOpenInteractiveUrl("Documentation" + tag))
+                InteractiveContentHelper.OpenInteractiveUrl("Documentation" + tag);
+            else
+            {
+                parentPage.Condition = "documentation";
+                parentPage.form.Pages.Next(true);
+            }
         }
 
     }

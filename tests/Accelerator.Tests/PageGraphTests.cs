@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Reflection;
 using System.Resources;
+using System.Windows.Forms;
 using System.Xml;
 using Accelerator.Structure;
 using MELMETIX.Corelib;
@@ -18,6 +20,13 @@ namespace Accelerator.Tests
             PageGraphLoader loader = new PageGraphLoader();
             loader.LoadGraph(productId, new MainForm());
             return loader;
+        }
+
+        /// <summary>Goes to the page by the wizard's own GotoPage, as the home button does.</summary>
+        internal static void GotoPage(MainForm form, string className)
+        {
+            typeof(GraphFlow.Wizard).GetMethod("GotoPage", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(form.Pages, new object[] { form.graphLoader.FindPage("Accelerator.Pages." + className) });
         }
 
         [Fact]
@@ -73,6 +82,31 @@ namespace Accelerator.Tests
             Assert.Equal("Accelerator.Pages.StartPage", productPage.GetNextPage().ToString());
             completedPage.Condition = "Default";
             Assert.Null(completedPage.GetNextPage());
+        }
+
+        [Fact]
+        public void MenuOffersTheWebClientInstall()
+        {
+            using (MainForm form = new MainForm())
+            {
+                Assert.Single(form.Controls.OfType<MenuItemInstallNet>());
+            }
+        }
+
+        [Fact]
+        public void NavProductPageOffersCloudForBusinessCentral()
+        {
+            using (MainForm form = new MainForm())
+            {
+                GotoPage(form, "StartPage");
+                typeof(GraphFlow.Wizard).GetMethod("Next", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form.Pages, new object[] { true });
+                Assert.Equal("Accelerator.Pages.ProductPage", form.Pages.CurrentPage.ToString());
+
+                ComboBox products = (ComboBox)form.Controls["CbxSourceProduct"];
+                products.SelectedItem = products.Items.Cast<AccProduct>().Single(product => product.Version == "365BC");
+                ComboBox platforms = (ComboBox)form.Controls["CbxSourcePlatform"];
+                Assert.Contains("Cloud", platforms.Items.Cast<object>().Select(platforms.GetItemText));
+            }
         }
     }
 }

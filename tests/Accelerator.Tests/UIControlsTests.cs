@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.ERP_Database;
+using Accelerator.Pages.Advanced;
 using Accelerator.Pages.PageControls;
 using Accelerator.Pages.UIForms;
 using Accelerator.Registry;
@@ -170,6 +171,33 @@ namespace Accelerator.Tests
             {
                 CompanyRegistry.Instance.Companies = savedCompanies;
             }
+        }
+
+        [Fact]
+        public void TimeTabWithFiscalYearNumberMissingFailsValidationAndSaysWhy()
+        {
+            bool valid = true;
+            List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+            {
+                using (Form host = new Form())
+                {
+                    TabControl tabs = new TabControl();
+                    host.Controls.Add(tabs);
+                    tabs.TabPages.Add(new TabPage());
+                    AdvancedTimeControl control = new AdvancedTimeControl();
+                    tabs.TabPages[0].Controls.Add(control);
+                    control.InitializeUI();
+                    control.InitializeData();
+                    Find<CheckBox>(control, "fiscalCheckBox").Checked = true;
+                    Find<ComboBox>(control, "yearNameCombo").SelectedIndex = 4;
+                    Find<TextBox>(control, "yearNameTextBox").Text = "";
+
+                    valid = control.ValidatePage();
+                }
+            });
+
+            Assert.False(valid);
+            Assert.Equal(Translator.TranslateUI("TimeError1"), Assert.Single(shown));
         }
     }
 }

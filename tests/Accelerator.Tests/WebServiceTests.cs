@@ -68,6 +68,24 @@ namespace Accelerator.Tests
             Assert.Equal(current.Major + "." + current.Minor + ".0." + (current.Revision + 1), GlobalsRegistry.UpgradeVersion);
         }
 
+        /// <summary>The service has no online documentation for this build, so the menu's Documentation item opens the documentation page.</summary>
+        [Fact]
+        public void DocumentationItemLeadsToTheDocumentationPageWithoutOnlineLink()
+        {
+            string page = null;
+            RunClosingMessageBoxes(() =>
+            {
+                using (MainForm form = new MainForm())
+                {
+                    PageGraphTests.GotoPage(form, "MenuPage");
+                    form.Controls.OfType<MenuItemDocumentation>().Single().Execute(null, EventArgs.Empty);
+                    page = form.Pages.CurrentPage.ToString();
+                }
+            });
+
+            Assert.Equal("Accelerator.Pages.DocumentationPage", page);
+        }
+
         /// <summary>Program's last-resort handler sends the error to the support service, which records it.</summary>
         [Fact]
         public void UnhandledExceptionIsReportedToSupport()
@@ -149,7 +167,7 @@ namespace Accelerator.Tests
         }
 
         /// <summary>Runs the action on its own thread; each message box it opens is read and closed.</summary>
-        private static List<string> RunClosingMessageBoxes(Action action)
+        internal static List<string> RunClosingMessageBoxes(Action action)
         {
             List<string> shown = new List<string>();
             Exception error = null;

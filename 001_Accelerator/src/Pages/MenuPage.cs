@@ -50,6 +50,7 @@ namespace Accelerator.Pages
             }
 
             this.linkMenu.Add(this.menuItemInstallSuite);
+            this.linkMenu.Add(this.menuItemInstallNet);
             this.linkMenu.Add(this.menuItemRequirements);
             this.linkMenu.Add(this.menuItemInstall);
             this.linkMenu.Add(this.menuItemAccelerator);

@@ -27,6 +27,7 @@ namespace Accelerator.Pages.Advanced
         public AdvancedTimeControl()
         {
             InitializeComponent();
+            msg = text => Accelerator.Utilities.FormHelper.Instance.ShowMessage(text, Translator.TranslateUI("error", default(LangContext)), MessageBoxIcon.Error);
         }
         /// <summary>
         /// Initializes component
