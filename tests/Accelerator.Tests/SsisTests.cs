@@ -1,10 +1,22 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
 using System.IO;
+using Accelerator.Core.Datawarehouse;
+using Accelerator.Core.InstallationActions;
 using Accelerator.Core.SSIS.SsisWriter;
 using Accelerator.Core.SSIS.Wrapper;
+using Accelerator.Core.TransferModels;
+using Accelerator.Drivers;
+using Accelerator.MELMETIX_Settings;
+using Accelerator.Registry;
+using Accelerator.Utilities;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Accelerator.Tests
@@ -95,6 +107,159 @@ namespace Accelerator.Tests
                 count++;
             }
             Assert.Equal(1, count);
+        }
+
+        /// <summary>
+        /// A NAV source database on SQL Server holding the tables given; it reaches no server.
+        /// </summary>
+        private class NavSource : ErpNAVSQLServerDatabase
+        {
+            public NavSource(params ErpTable[] tables)
+                : base("localhost", "CRONUS", true, "", "")
+            {
+                SetDriver(new NoServerDriver { Server = "localhost", Database = "CRONUS", IntegratedSecurity = true });
+                Tables.AddRange(tables);
+            }
+
+            public override DbConnection GetConnection()
+            {
+                return new SqlConnection();
+            }
+
+            public override ErpTable ReadTable(string TableName)
+            {
+                return Tables.Find(t => t.Name == TableName);
+            }
+        }
+
+        private class NoServerDriver : ErpSqlServerDriver
+        {
+            public override DataTable ExecuteSQL(string sql, int limit)
+            {
+                return null;
+            }
+        }
+
+        private class NoNotification : INotifyLog
+        {
+            public void Notify(string text)
+            {
+            }
+        }
+
+        private static ErpTable SourceTable(int id, string name, params string[] columns)
+        {
+            ErpTable table = new ErpTable { Id = id, Name = "CRONUS$" + name };
+            foreach (string column in columns)
+            {
+                table.Columns.Add(new ErpSourceColumn { Name = column });
+            }
+            return table;
+        }
+
+        [Fact]
+        public void InstallWritesTheMasterAndTransferPackagesOfTheChosenAreas()
+        {
+            // NAV 2016 with a second business area, Purchase, whose extra table dVendor is transferred when it is chosen.
+            string versions = Path.Combine(EnvironmentSettings.Instance.AcceleratorDirectory.FullName, "Versions");
+            string nav = Path.Combine(versions, "NAV", "2016");
+            string product = Path.Combine(versions, "NAV", "2016SsisTest");
+            // The suite's server (the logs are kept beside it) and the package store.
+            string root = Path.Combine(Path.GetTempPath(), "suite" + Guid.NewGuid().ToString("N"));
+            string server = Path.Combine(root, "Server");
+            string packages = Path.Combine(root, "SsisStore", "Packages");
+            const string serviceKey = @"System\CurrentControlSet\Services\ANTServer";
+            AccProduct savedProduct = GlobalsRegistry.Product;
+            System.Xml.XmlDocument savedModifiers = SsisPackageWrapper.Instance.TransferModifiersXml;
+            string savedPlatform = AcceleratorRegistry.Instance.PlatformName;
+            int savedVersion = AcceleratorRegistry.Instance.PlatformVersion;
+            string savedStore = Environment.GetEnvironmentVariable(Application.StorePathVariable);
+            try
+            {
+                Directory.CreateDirectory(product);
+                Directory.CreateDirectory(server);
+                File.WriteAllText(Path.Combine(product, "Accelerator.xml"), File.ReadAllText(Path.Combine(nav, "Accelerator.xml"))
+                    .Replace("</business>", "<area name=\"Purchase\" licensekey=\"PURCHASE\" /></business>"));
+                File.WriteAllText(Path.Combine(product, "TransferModifiers.xml"), File.ReadAllText(Path.Combine(nav, "TransferModifiers.xml"))
+                    .Replace("</extra>", "<table source=\"Vendor\" destination=\"dVendor\" area=\"PURCHASE\"><column source=\"No_\" destination=\"VendorNo\" datatype=\"nvarchar\" length=\"20\" /></table></extra>"));
+
+                // As the main form (build bianav2019), the product page (NAV 2016 on SQL Server), the source page and
+                // the data mart page set it up.
+                Accelerator.Core.DataAccess.ObjectFactory.InitializeObjectFactory();
+                AcceleratorRegistry.Instance.PlatformVersion = 2019;
+                GlobalsRegistry.Product = new AccProduct { Id = "dynamicsnav", Version = "2016", Folder = "NAV", SubFolder = "2016SsisTest" };
+                PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
+                PlatformRegistry.Instance.SsisWriterType = SsisWriterType.TypeA;
+                GlobalsRegistry.Data = new DynamicsNAVAcceleratorData();
+                GlobalsRegistry.Data.SsdeInstanceName = "localhost";
+                GlobalsRegistry.Data.SsdeIntegratedSecurity = true;
+                NavSource source = new NavSource(SourceTable(18, "Customer", "No_", "Name", "Blocked"),
+                    SourceTable(21, "Cust_ Ledger Entry", "Customer No_", "Posting Date", "Sales (LCY)"),
+                    SourceTable(13, "Salesperson_Purchaser", "Code", "Name"), SourceTable(23, "Vendor", "No_"));
+                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
+
+                File.Copy(typeof(XmlLog).Assembly.Location, Path.Combine(server, "Antserver.exe"));
+                File.WriteAllText(Path.Combine(server, "LocalSettings.xml"), "<localsettings/>");
+                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
+                {
+                    key.SetValue("ImagePath", Path.Combine(server, "Antserver.exe"));
+                }
+                MELMETIXSuiteSettings.Instance.Initialize();
+                // The log start probes SQL Server through SMO, whose SqlClient connection crashes mono in its
+                // finalizer: the log is started as on the in-memory platform, which probes nothing.
+                AcceleratorRegistry.Instance.PlatformName = "InMemory";
+                new XmlLog(new NoNotification());
+                AcceleratorRegistry.Instance.PlatformName = "SqlServer";
+                Environment.SetEnvironmentVariable(Application.StorePathVariable, Path.Combine(root, "SsisStore"));
+
+                Install(false);
+                Assert.Contains("MELMETIX BIA NAV CRONUS.dtsx", File.ReadAllText(Path.Combine(packages, "MELMETIX BIA NAV.dtsx")));
+                string transfers = File.ReadAllText(Path.Combine(packages, "MELMETIX BIA NAV CRONUS.dtsx"));
+                Assert.Contains("[dbo].[dCustomer]", transfers);
+                Assert.DoesNotContain("[dbo].[dVendor]", transfers);
+
+                Install(true);
+                transfers = File.ReadAllText(Path.Combine(packages, "MELMETIX BIA NAV CRONUS.dtsx"));
+                Assert.Contains("[dbo].[dCustomer]", transfers);
+                Assert.Contains("[dbo].[dVendor]", transfers);
+            }
+            finally
+            {
+                GlobalsRegistry.XmlLog = null;
+                GlobalsRegistry.Product = savedProduct ?? GlobalsRegistry.Products[0];
+                BusinessAreasRegistry.Instance.Reload();
+                GlobalsRegistry.Product = savedProduct;
+                SsisPackageWrapper.Instance.TransferModifiersXml = savedModifiers;
+                AcceleratorRegistry.Instance.PlatformName = savedPlatform;
+                AcceleratorRegistry.Instance.PlatformVersion = savedVersion;
+                Environment.SetEnvironmentVariable(Application.StorePathVariable, savedStore);
+                Directory.Delete(product, true);
+                Directory.Delete(root, true);
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(serviceKey, false);
+            }
+        }
+
+        /// <summary>
+        /// The areas chosen on the product page; the model page builds the data warehouse and the transfers from the
+        /// template the SSIS wrapper loads; the installation page then runs its steps up to the SSIS package.
+        /// </summary>
+        private static void Install(bool purchase)
+        {
+            BusinessAreasRegistry.Instance.Reload();
+            BusinessAreasRegistry.Instance.BusinessAreas.ForEach(a => a.Included = a.LicenseKey == "SALES" || purchase);
+            DatawarehouseFactory.Instance.Datawarehouse.LoadDatawarehouse(true);
+            SsisPackageWrapper.Instance.InitializeWrapper(new Application(), CascadingFolder.Instance.GetFile("SSISPackage.dtsx").FullName);
+            SsisPackageWrapper.Instance.Load();
+            TransferModelRepository.Instance.Initialize();
+            using (System.Windows.Forms.ListView actions = new System.Windows.Forms.ListView())
+            {
+                foreach (string id in new[] { "InstCollectSourceInfo", "InstImportSsisPackage" })
+                {
+                    Installation step = new Installation(id, id, a => { }, actions);
+                    step.Execute();
+                    Assert.True(step.Status == ActionStatus.Success, id + ": " + step.Message);
+                }
+            }
         }
 
         private static Executable FindByName(Executables executables, string name)
