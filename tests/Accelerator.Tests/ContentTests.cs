@@ -159,8 +159,8 @@ namespace Accelerator.Tests
             XmlDocument model = GlobalsRegistry.Instance.InMemoryDataModel;
             Assert.Equal("GoogleAnalytics", model.SelectSingleNode("analysisDatabase/@name").Value);
             Assert.Equal("true", model.SelectSingleNode("analysisDatabase/@locked").Value);
-            Assert.NotNull(model.SelectSingleNode("analysisDatabase/cubes/cube[@name='Sales' and @virtual='true']"));
-            Assert.NotNull(model.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name='Customer']"));
+            Assert.NotNull(model.SelectSingleNode("analysisDatabase/cubes/cube[@name='Sales' and @virtual='virtual']"));
+            Assert.NotNull(model.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name='Customer.Customer']"));
             Assert.NotNull(model.SelectSingleNode("analysisDatabase/tablerelations/table[@name='fSales']/join[@detailtable='dCustomer']"));
         }
 
