@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.ERP_Database;
+using Accelerator.Pages.Advanced;
 using Accelerator.Pages.PageControls;
 using Accelerator.Pages.UIForms;
 using Accelerator.Registry;
@@ -22,6 +23,19 @@ namespace Accelerator.Tests
         {
             public override List<string> GetTables(bool includeViews) { return new List<string>(); }
             public override ErpTable ReadTable(string TableName) { return null; }
+        }
+
+        /// <summary>A source database with one table, Region (Code, Name).</summary>
+        private class RegionDatabase : ErpDatabase
+        {
+            public override List<string> GetTables(bool includeViews) { return new List<string> { "Region" }; }
+            public override ErpTable ReadTable(string TableName)
+            {
+                ErpTable table = new ErpTable { Name = TableName };
+                table.Columns.Add(new ErpSourceColumn { Name = "Code", DataType = new InternalDBDatatype { Datatype = "nvarchar" } });
+                table.Columns.Add(new ErpSourceColumn { Name = "Name", DataType = new InternalDBDatatype { Datatype = "nvarchar" } });
+                return table;
+            }
         }
 
         private static T Find<T>(Control parent, string name) where T : Control
@@ -145,6 +159,78 @@ namespace Accelerator.Tests
             finally
             {
                 SDEModelRepository.Instance.SharedDimensions.Remove(dimension);
+            }
+        }
+
+        /// <summary>
+        /// The toolbar button opens AddDimensionForm and then CustomDimensionForm modally; a timer on
+        /// the same thread answers them as a user would. Dialogs still open after ten seconds are
+        /// closed, so a stuck dialog fails the test instead of hanging it.
+        /// </summary>
+        [Fact]
+        public void NewDimensionButtonAddsADimensionThatKeepsItsKey()
+        {
+            EnsureModel();
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(new RegionDatabase()) { Name = "CRONUS" } };
+            // The program always has shared dimensions; the tree is refreshed through its selected node.
+            ExtensionSharedDimension existing = ExtensionSharedDimension.CreateInstance();
+            existing.Name = "UITestCustomer";
+            existing.Attributes.Add(new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = FactTable("No") });
+            SDEModelRepository.Instance.SharedDimensions.Add(existing);
+            TabPage page = new TabPage();
+            DimensionExtensionControl control = new DimensionExtensionControl();
+            page.Controls.Add(control);
+            control.InitializeUI();
+            control.InitializeData();
+            int ticks = 0;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                List<Form> open = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
+                if (++ticks > 100)
+                {
+                    open.ForEach(f => f.Close());
+                    return;
+                }
+                // A message box beside the dialog means it refused; the dialogs are then left to time out.
+                AddDimensionForm add = open.Count == 1 ? open[0] as AddDimensionForm : null;
+                CustomDimensionForm custom = open.Count == 1 ? open[0] as CustomDimensionForm : null;
+                if (add != null)
+                {
+                    Find<TextBox>(add, "nameTextbox").Text = "UITestRegion";
+                    Find<TextBox>(add, "displayNameTextbox").Text = "Region";
+                    Find<ComboBox>(add, "sourceTableDropDown").SelectedIndex = 0;
+                    Find<TreeView>(add, "keyColumnsTreeView").Nodes[0].Checked = true;
+                    Find<Button>(add, "okButton").PerformClick();
+                }
+                else if (custom != null)
+                {
+                    TreeView tree = Find<TreeView>(custom, "tablesTreeView");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[1];
+                    FindButton(custom, "addAttributeButton").PerformClick();
+                    Find<Button>(custom, "okButton").PerformClick();
+                }
+            };
+            try
+            {
+                timer.Start();
+                FindButton(control, "newDimensionToolStripButton").PerformClick();
+                timer.Stop();
+
+                ExtensionSharedDimension dimension = SDEModelRepository.Instance.FindDimensionFromName("UITestRegion");
+                ExtensionAttribute key = dimension.SelectedExtensionAttributes.Single(a => a.UsageType == UsageType.Key);
+                Assert.Equal("Code", key.Columns.Single().ErpColumn.Name);
+                Assert.Equal("Region", dimension.KeyAttributeTable.ErpSourceTable.Name);
+                Assert.Equal("Name", dimension.SelectedExtensionAttributes.Single(a => a.UsageType == UsageType.Regular).Name);
+                Assert.Contains(Find<TreeView>(control, "SharedDimensionsTree").Nodes.Cast<TreeNode>(), n => n.Tag == dimension);
+            }
+            finally
+            {
+                timer.Dispose();
+                SDEModelRepository.Instance.SharedDimensions.RemoveAll(d => d == existing || d.Name == "UITestRegion");
+                CompanyRegistry.Instance.Companies = savedCompanies;
+                page.Dispose();
             }
         }
 

@@ -6,7 +6,7 @@
  * extendable tables only), and calculated or denormalized columns added to a table. The cards hold
  * the edits; only OK writes them into SelectedExtensionAttributes and SelectedExtensionHierarchies
  * after the names and levels have been checked, so Cancel leaves the dimension's attributes and
- * hierarchies as they were.
+ * hierarchies as they were. The dimension's key attribute gets no card and is kept as it is.
  */
 using System;
 using System.Collections.Generic;
@@ -56,7 +56,7 @@ namespace Accelerator.Pages.UIForms
 
             transferContainer.onCustomHierarchyEditedDeleted += new onCustomHierarchyEditedDelegate(transferContainer_HierarchyEdited);
 
-            foreach (ExtensionAttribute attribute in dimension.SelectedExtensionAttributes)
+            foreach (ExtensionAttribute attribute in dimension.SelectedExtensionAttributes.FindAll(a => a.UsageType != UsageType.Key))
             {
                 ErpColumn orderBy = attribute.OrderByColumn != null ? attribute.OrderByColumn.ErpColumn : null;
                 transferContainer.AddAttributeControl(new CustomAttributeControl(attribute.SpecificExtensionTable, attribute.Columns[0].ErpColumn, attribute.Name, attribute.DisplayName, attribute.Enums, orderBy, attribute.DisplayFolder, attribute.Visible, !useDisplayNames));
@@ -288,7 +288,7 @@ namespace Accelerator.Pages.UIForms
                 return;
             }
 
-            List<ExtensionAttribute> attributes = new List<ExtensionAttribute>();
+            List<ExtensionAttribute> attributes = dimension.SelectedExtensionAttributes.FindAll(a => a.UsageType == UsageType.Key);
             foreach (CustomAttributeControl control in transferContainer.GetCustomAttributeControls())
             {
                 ExtensionColumn column = new ExtensionColumn();
