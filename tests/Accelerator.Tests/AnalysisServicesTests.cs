@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Accelerator.Core.InstallationActions;
-using Accelerator.MELMETIX_Settings;
 using Accelerator.Registry;
-using Accelerator.Utilities;
 using MELMETIX.CubeDocumentation;
 using Microsoft.AnalysisServices;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Accelerator.Tests
@@ -44,21 +41,12 @@ namespace Accelerator.Tests
             Directory.Delete(folder, true);
         }
 
-        private class NoNotification : INotifyLog
-        {
-            public void Notify(string text)
-            {
-            }
-        }
-
         [Fact]
         public void DemoInstallRestoresTheShippedCubeDatabase()
         {
             AccProduct savedProduct = GlobalsRegistry.Product;
             AcceleratorData savedData = GlobalsRegistry.Data;
-            string platformName = AcceleratorRegistry.Instance.PlatformName;
-            string suiteServer = Path.Combine(folder, "Suite", "Server");
-            const string serviceKey = @"System\CurrentControlSet\Services\ANTServer";
+            string suite = Path.Combine(folder, "Suite");
             string name;
             try
             {
@@ -67,18 +55,7 @@ namespace Accelerator.Tests
                 GlobalsRegistry.Data = new DemoAcceleratorData();
                 GlobalsRegistry.Data.AnalysisServicesInstanceName = "127.0.0.1";
                 name = GlobalsRegistry.Data.SsasDatabaseName;
-                // The installation page starts the log (kept beside the suite's server) before its steps. Its SQL
-                // Server facts need a SQL client that does not run under mono; the in-memory platform logs none.
-                AcceleratorRegistry.Instance.PlatformName = "InMemory";
-                Directory.CreateDirectory(suiteServer);
-                File.Copy(typeof(XmlLog).Assembly.Location, Path.Combine(suiteServer, "Antserver.exe"));
-                File.WriteAllText(Path.Combine(suiteServer, "LocalSettings.xml"), "<localsettings/>");
-                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
-                {
-                    key.SetValue("ImagePath", Path.Combine(suiteServer, "Antserver.exe"));
-                }
-                MELMETIXSuiteSettings.Instance.Initialize();
-                new XmlLog(new NoNotification());
+                InstallationLog.Start(suite);
 
                 Installation restore = new Installation("InstRestoreCubeDatabase", "", delegate { }, new ListView());
                 restore.Execute();
@@ -86,9 +63,7 @@ namespace Accelerator.Tests
             }
             finally
             {
-                GlobalsRegistry.XmlLog = null;
-                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(serviceKey, false);
-                AcceleratorRegistry.Instance.PlatformName = platformName;
+                InstallationLog.Stop(suite);
                 GlobalsRegistry.Product = savedProduct;
                 GlobalsRegistry.Data = savedData;
             }

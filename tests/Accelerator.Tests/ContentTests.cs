@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using Accelerator.Core.Datawarehouse;
+using Accelerator.Core.DSVModel;
+using Accelerator.Core.ExtensionModel;
 using Accelerator.Core.InstallationActions;
 using Accelerator.Core.SSIS.Model;
 using Accelerator.Core.SSIS.Wrapper;
@@ -12,6 +14,7 @@ using Accelerator.Core.XMLAModel;
 using Accelerator.MELMETIX_Settings;
 using Accelerator.Registry;
 using Accelerator.Utilities;
+using MELMETIX.CubeDocumentation;
 using Microsoft.Win32;
 using Xunit;
 
@@ -65,13 +68,6 @@ namespace Accelerator.Tests
                     table.Columns.Add(new ErpSourceColumn { Name = column });
                 }
                 return table;
-            }
-        }
-
-        private class NoNotification : INotifyLog
-        {
-            public void Notify(string text)
-            {
             }
         }
 
@@ -130,8 +126,10 @@ namespace Accelerator.Tests
             Assert.True(XmlaModelRepository.Instance.GetCube("Sales").HasGenericDimensions);
         }
 
-        [Fact]
-        public void InMemoryDataModelIsBuiltFromInMemoryXml()
+        /// <summary>
+        /// The Google Analytics product on the in-memory platform with the shipped inMemory.xml, its areas chosen.
+        /// </summary>
+        private static void UseInMemoryModel()
         {
             UseProduct("ga", "GoogleAnalytics", "v3");
             AcceleratorRegistry.Instance.PlatformName = "InMemory";
@@ -143,31 +141,58 @@ namespace Accelerator.Tests
             BusinessAreasRegistry.Instance.BusinessAreas.ForEach(a => a.Included = true);
             DatawarehouseFactory.Instance.Datawarehouse.LoadDatawarehouse(true);
             XmlaModelRepository.Instance.RefreshRepository();
+        }
 
-            // The installation page starts the log (kept beside the suite's server) before its steps.
-            string root = Path.Combine(Path.GetTempPath(), "suite" + Guid.NewGuid().ToString("N"));
-            string server = Path.Combine(root, "Server");
-            const string serviceKey = @"System\CurrentControlSet\Services\ANTServer";
+        /// <summary>Runs the installation's data model step, with its log started beside the suite's server in root.</summary>
+        private static void RunDataModelStep(string root)
+        {
+            InstallationLog.Start(root);
             string message;
+            Assert.Equal(ActionStatus.Success, new ConfigureInMemoryDataModel().Execute(out message));
+        }
+
+        [Fact]
+        public void ModelStepBuildsTheInMemoryModelFromInMemoryXml()
+        {
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
             try
             {
-                Directory.CreateDirectory(server);
-                File.Copy(typeof(XmlLog).Assembly.Location, Path.Combine(server, "Antserver.exe"));
-                File.WriteAllText(Path.Combine(server, "LocalSettings.xml"), "<localsettings/>");
-                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
+                UseInMemoryModel();
+                PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
+                SourceSchema source = new SourceSchema(new Dictionary<string, string[]>
                 {
-                    key.SetValue("ImagePath", Path.Combine(server, "Antserver.exe"));
-                }
-                MELMETIXSuiteSettings.Instance.Initialize();
-                new XmlLog(new NoNotification());
+                    { "Customer", new[] { "No_", "Name", "Blocked" } },
+                    { "Cust_ Ledger Entry", new[] { "Customer No_", "Posting Date", "Sales (LCY)" } }
+                });
+                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
 
-                Assert.Equal(ActionStatus.Success, new ConfigureInMemoryDataModel().Execute(out message));
+                // As ModelProgress builds the model, with the repositories of this platform.
+                TransferModelRepository.Instance.Initialize();
+                DSVModelRepository.Instance.RefreshRepository();
+                SDEModelRepository.Instance.RefreshRepositoryCubesAndDimensions(null);
+
+                Assert.Equal("Customer", Assert.Single(SDEModelRepository.Instance.FindCube("Sales").Dimensions).Name);
+                ExtensionSharedDimension customer = SDEModelRepository.Instance.FindDimension("Customer");
+                Assert.Equal("dCustomer", customer.FindKeyExtensionSelectedAttribute().SpecificExtensionTable.LogicalName);
             }
             finally
             {
-                GlobalsRegistry.XmlLog = null;
-                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(serviceKey, false);
-                Directory.Delete(root, true);
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
+        }
+
+        [Fact]
+        public void InMemoryDataModelIsBuiltFromInMemoryXml()
+        {
+            UseInMemoryModel();
+            string root = Path.Combine(Path.GetTempPath(), "suite" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                RunDataModelStep(root);
+            }
+            finally
+            {
+                InstallationLog.Stop(root);
             }
 
             XmlDocument model = GlobalsRegistry.Instance.InMemoryDataModel;
@@ -176,6 +201,33 @@ namespace Accelerator.Tests
             Assert.NotNull(model.SelectSingleNode("analysisDatabase/cubes/cube[@name='Sales' and @virtual='virtual']"));
             Assert.NotNull(model.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name='Customer.Customer']"));
             Assert.NotNull(model.SelectSingleNode("analysisDatabase/tablerelations/table[@name='fSales']/join[@detailtable='dCustomer']"));
+        }
+
+        [Fact]
+        public void DocumentationOfTheInMemoryModelListsItsCube()
+        {
+            UseInMemoryModel();
+            string root = Path.Combine(Path.GetTempPath(), "suite" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // The connection step writes the model as the suite's DataModel.xml; the completed page documents it.
+                RunDataModelStep(root);
+                MELMETIXSuiteSettings.Instance.FinalizeAndWriteDatamodel(Directory.CreateDirectory(Path.Combine(root, "Connection")));
+                DocumentationWriterInput input = new DocumentationWriterInput();
+                input.DisplayHiddenElements = false;
+                input.OutputFileName = Path.Combine(root, "Documentation.html");
+                input.DataModelFileName = GlobalsRegistry.Instance.InMemoryDataModelFileName;
+                input.SolutionName = "Mart";
+                new RelationalDocumentationWriter(input).CreateOutput();
+
+                string html = File.ReadAllText(input.OutputFileName);
+                Assert.Contains("<span class=\"subheader-sub\">Sales</span>", html);
+                Assert.Contains("<td class=\"left-cell\">Customer</td>", html);
+            }
+            finally
+            {
+                InstallationLog.Stop(root);
+            }
         }
 
         [Fact]

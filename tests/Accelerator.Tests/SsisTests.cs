@@ -16,7 +16,6 @@ using Accelerator.Utilities;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Accelerator.Tests
@@ -140,13 +139,6 @@ namespace Accelerator.Tests
             }
         }
 
-        private class NoNotification : INotifyLog
-        {
-            public void Notify(string text)
-            {
-            }
-        }
-
         private static ErpTable SourceTable(int id, string name, params string[] columns)
         {
             ErpTable table = new ErpTable { Id = id, Name = "CRONUS$" + name };
@@ -166,9 +158,7 @@ namespace Accelerator.Tests
             string product = Path.Combine(versions, "NAV", "2016SsisTest");
             // The suite's server (the logs are kept beside it) and the package store.
             string root = Path.Combine(Path.GetTempPath(), "suite" + Guid.NewGuid().ToString("N"));
-            string server = Path.Combine(root, "Server");
             string packages = Path.Combine(root, "SsisStore", "Packages");
-            const string serviceKey = @"System\CurrentControlSet\Services\ANTServer";
             AccProduct savedProduct = GlobalsRegistry.Product;
             System.Xml.XmlDocument savedModifiers = SsisPackageWrapper.Instance.TransferModifiersXml;
             string savedPlatform = AcceleratorRegistry.Instance.PlatformName;
@@ -177,7 +167,6 @@ namespace Accelerator.Tests
             try
             {
                 Directory.CreateDirectory(product);
-                Directory.CreateDirectory(server);
                 File.WriteAllText(Path.Combine(product, "Accelerator.xml"), File.ReadAllText(Path.Combine(nav, "Accelerator.xml"))
                     .Replace("</business>", "<area name=\"Purchase\" licensekey=\"PURCHASE\" /></business>"));
                 File.WriteAllText(Path.Combine(product, "TransferModifiers.xml"), File.ReadAllText(Path.Combine(nav, "TransferModifiers.xml"))
@@ -198,18 +187,8 @@ namespace Accelerator.Tests
                     SourceTable(13, "Salesperson_Purchaser", "Code", "Name"), SourceTable(23, "Vendor", "No_"));
                 CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
 
-                File.Copy(typeof(XmlLog).Assembly.Location, Path.Combine(server, "Antserver.exe"));
-                File.WriteAllText(Path.Combine(server, "LocalSettings.xml"), "<localsettings/>");
-                using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(serviceKey))
-                {
-                    key.SetValue("ImagePath", Path.Combine(server, "Antserver.exe"));
-                }
-                MELMETIXSuiteSettings.Instance.Initialize();
-                // The log start probes SQL Server through SMO, whose SqlClient connection crashes mono in its
-                // finalizer: the log is started as on the in-memory platform, which probes nothing.
-                AcceleratorRegistry.Instance.PlatformName = "InMemory";
-                new XmlLog(new NoNotification());
                 AcceleratorRegistry.Instance.PlatformName = "SqlServer";
+                InstallationLog.Start(root);
                 Environment.SetEnvironmentVariable(Application.StorePathVariable, Path.Combine(root, "SsisStore"));
 
                 Install(false);
@@ -225,7 +204,6 @@ namespace Accelerator.Tests
             }
             finally
             {
-                GlobalsRegistry.XmlLog = null;
                 GlobalsRegistry.Product = savedProduct ?? GlobalsRegistry.Products[0];
                 BusinessAreasRegistry.Instance.Reload();
                 GlobalsRegistry.Product = savedProduct;
@@ -234,8 +212,7 @@ namespace Accelerator.Tests
                 AcceleratorRegistry.Instance.PlatformVersion = savedVersion;
                 Environment.SetEnvironmentVariable(Application.StorePathVariable, savedStore);
                 Directory.Delete(product, true);
-                Directory.Delete(root, true);
-                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(serviceKey, false);
+                InstallationLog.Stop(root);
             }
         }
 
