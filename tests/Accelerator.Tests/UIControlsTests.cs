@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Accelerator.Core.ExtensionModel;
 using Accelerator.ERP_Database;
@@ -68,36 +67,6 @@ namespace Accelerator.Tests
             erpTable.LogicalName = "Sales Line";
             erpTable.Columns.Add(new ErpSourceColumn { Name = columnName, DataType = new InternalDBDatatype { Datatype = "decimal" } });
             return new ExtensionTable { ErpSourceTable = erpTable, LogicalName = erpTable.Name, IsExtendable = true };
-        }
-
-        /// <summary>Closes every other open form (message boxes) while the action runs.</summary>
-        private static void WithDialogsClosed(Form owner, Action action)
-        {
-            bool running = true;
-            Thread closer = new Thread(() =>
-            {
-                while (running)
-                {
-                    Thread.Sleep(200);
-                    foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        if (open != owner && open.IsHandleCreated)
-                        {
-                            open.BeginInvoke(new Action(open.Close));
-                        }
-                    }
-                }
-            });
-            closer.IsBackground = true;
-            closer.Start();
-            try
-            {
-                action();
-            }
-            finally
-            {
-                running = false;
-            }
         }
 
         [Fact]
