@@ -163,8 +163,9 @@ namespace Accelerator.Tests
                     return;
                 }
                 // A message box beside the dialog means it refused; the dialogs are then left to time out.
-                AddDimensionForm add = open.Count == 1 ? open[0] as AddDimensionForm : null;
-                CustomDimensionForm custom = open.Count == 1 ? open[0] as CustomDimensionForm : null;
+                bool refused = open.Exists(f => f.GetType().Name == "MessageBoxForm");
+                AddDimensionForm add = refused ? null : open.OfType<AddDimensionForm>().FirstOrDefault();
+                CustomDimensionForm custom = refused ? null : open.OfType<CustomDimensionForm>().FirstOrDefault();
                 if (add != null)
                 {
                     Find<TextBox>(add, "nameTextbox").Text = "UITestRegion";
