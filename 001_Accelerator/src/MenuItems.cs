@@ -232,8 +232,9 @@ namespace Accelerator
         public override void Execute(object sender, EventArgs e)
         {
             string tag = GlobalsRegistry.VersionName.Replace("2005", "").Replace("2008", "").Replace("2012", "").Replace("2014", "").Replace("2016", "").Replace("2017", "").Replace("2019", "").Replace("inmemory", "").ToUpper();
-            if (InteractiveContentHelper.CanOpenInteractiveUrl("Documentation" + tag))
-                InteractiveContentHelper.OpenInteractiveUrl("Documentation" + tag);
+            string key = "Documentation" + tag;
+            if (InteractiveContentHelper.CanOpenInteractiveUrl(key))
+                InteractiveContentHelper.OpenInteractiveUrl(key);
             else
             {
                 parentPage.Condition = "documentation";

@@ -135,9 +135,7 @@ namespace Microsoft.AnalysisServices
             {
                 XmlDocument document = new XmlDocument();
                 document.LoadXml(command);
-                XmlNamespaceManager namespaces = new XmlNamespaceManager(document.NameTable);
-                namespaces.AddNamespace("xmla", AsslSerializer.EngineNamespace);
-                XmlElement definition = document.SelectSingleNode("/xmla:Create/xmla:ObjectDefinition/xmla:Database", namespaces) as XmlElement;
+                XmlElement definition = ServerStore.DatabaseDefinition(document);
                 if (definition == null)
                 {
                     result.Messages.Add("Only an XMLA Create command with the definition of a database can be run on this server.");
@@ -149,18 +147,11 @@ namespace Microsoft.AnalysisServices
                     result.Messages.Add("The database definition must have an ID and a Name.");
                     return results;
                 }
-                Database existing = databases.Find(database.ID);
-                if (existing != null)
+                string refusal = Add(database, document.DocumentElement.GetAttribute("AllowOverwrite") == "true");
+                if (refusal != null)
                 {
-                    if (document.DocumentElement.GetAttribute("AllowOverwrite") != "true")
-                    {
-                        result.Messages.Add("The database with the ID of '" + database.ID + "' already exists.");
-                        return results;
-                    }
-                    databases.Remove(existing);
+                    result.Messages.Add(refusal);
                 }
-                databases.Add(database);
-                Store.Save(database);
             }
             catch (Exception ex)
             {
@@ -178,17 +169,29 @@ namespace Microsoft.AnalysisServices
             Database database = ServerStore.Read(file);
             database.ID = databaseName;
             database.Name = databaseName;
-            Database existing = databases.Find(databaseName);
+            string refusal = Add(database, allowOverwrite);
+            if (refusal != null)
+            {
+                throw new InvalidOperationException(refusal);
+            }
+        }
+
+        // Adds the database to the server and its store, in place of one with the same ID only where that is
+        // allowed; otherwise says why not.
+        private string Add(Database database, bool allowOverwrite)
+        {
+            Database existing = databases.Find(database.ID);
             if (existing != null)
             {
                 if (!allowOverwrite)
                 {
-                    throw new InvalidOperationException("The database with the ID of '" + databaseName + "' already exists.");
+                    return "The database with the ID of '" + database.ID + "' already exists.";
                 }
                 databases.Remove(existing);
             }
             databases.Add(database);
             Store.Save(database);
+            return null;
         }
     }
 
@@ -277,14 +280,20 @@ namespace Microsoft.AnalysisServices
         {
             XmlDocument document = new XmlDocument();
             document.Load(file);
-            XmlNamespaceManager namespaces = new XmlNamespaceManager(document.NameTable);
-            namespaces.AddNamespace("xmla", AsslSerializer.EngineNamespace);
-            XmlElement definition = document.SelectSingleNode("/xmla:Create/xmla:ObjectDefinition/xmla:Database", namespaces) as XmlElement;
+            XmlElement definition = DatabaseDefinition(document);
             if (definition == null)
             {
                 throw new InvalidDataException("The file " + file + " holds no database definition.");
             }
             return (Database)AsslSerializer.Read(definition, typeof(Database));
+        }
+
+        // The database definition of an XMLA Create, or null.
+        internal static XmlElement DatabaseDefinition(XmlDocument document)
+        {
+            XmlNamespaceManager namespaces = new XmlNamespaceManager(document.NameTable);
+            namespaces.AddNamespace("xmla", AsslSerializer.EngineNamespace);
+            return document.SelectSingleNode("/xmla:Create/xmla:ObjectDefinition/xmla:Database", namespaces) as XmlElement;
         }
 
         internal void Save(Database database)
