@@ -94,7 +94,17 @@ namespace Accelerator.Tests
                 .GetMethod("CurrentDomain_UnhandledException", BindingFlags.NonPublic | BindingFlags.Static);
             Exception failure = new InvalidOperationException("wizard failed on purpose");
 
-            RunClosingMessageBoxes(() => handler.Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(failure, false) }));
+            // As in the program, the handler runs inside a window's message loop, which its Application.Exit ends. Outside
+            // a loop, mono posts that quit to the queue of the thread that first used WinForms, where it would end the
+            // next dialog opened there.
+            RunClosingMessageBoxes(() =>
+            {
+                using (Form window = new Form())
+                {
+                    window.Shown += (sender, e) => handler.Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(failure, false) });
+                    Application.Run(window);
+                }
+            });
 
             string[] records = Directory.GetFiles(Path.Combine(service.DataFolder.FullName, "support"), "*-LogCompletion.xml");
             string record = File.ReadAllText(Assert.Single(records));
