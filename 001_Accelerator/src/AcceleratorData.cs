@@ -374,9 +374,10 @@ namespace Accelerator
 
 			    Accelerator.Core.Modifiers.PostModificationService.Instance.RunPostModificationTasks();
 			}
-			catch ( Exception)
+			catch ( Exception ex)
 			{
                 status = ActionStatus.Error;
+                Message = ex.Message;
 			}
 
 			return status;
