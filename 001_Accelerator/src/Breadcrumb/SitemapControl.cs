@@ -111,8 +111,8 @@ namespace Accelerator.Breadcrumb
             base.OnPaintBackground(e);
             // The gradient runs top to bottom, from secondGradientColor to firstGradientColor,
             // across the description band only.
-            Brush brush = new System.Drawing.Drawing2D.LinearGradientBrush(descriptionRectangle, Accelerator.Registry.UIRegistry.GetColor("secondGradientColor"), Accelerator.Registry.UIRegistry.GetColor("firstGradientColor"), System.Drawing.Drawing2D.LinearGradientMode.Vertical);
-            e.Graphics.FillRectangle(brush, descriptionRectangle);
+            using (Brush brush = new System.Drawing.Drawing2D.LinearGradientBrush(descriptionRectangle, Accelerator.Registry.UIRegistry.GetColor("secondGradientColor"), Accelerator.Registry.UIRegistry.GetColor("firstGradientColor"), System.Drawing.Drawing2D.LinearGradientMode.Vertical))
+                e.Graphics.FillRectangle(brush, descriptionRectangle);
             e.Graphics.DrawLine(System.Drawing.Pens.DarkGray, 0, descriptionRectangle.Bottom - 1, Width, descriptionRectangle.Bottom - 1);
             int left = 0;
             for (int i = 0; i < labels.Count; i++)
