@@ -88,7 +88,9 @@ namespace Accelerator
 
                     if ((!string.IsNullOrEmpty(columnCompanyCode))
                         && (!string.IsNullOrEmpty(columnData))
-                        && (!string.IsNullOrEmpty(columnFileName)))
+                        && (!string.IsNullOrEmpty(columnFileName))
+                        && (!string.IsNullOrEmpty(columnDivisionCode))
+                        && (!string.IsNullOrEmpty(columnCompanyName)))
                     {
                         break;
                     }
@@ -192,7 +194,9 @@ namespace Accelerator
 
                     if ((!string.IsNullOrEmpty(columnCompanyCode))
                         && (!string.IsNullOrEmpty(columnData))
-                        && (!string.IsNullOrEmpty(columnFileName)))
+                        && (!string.IsNullOrEmpty(columnFileName))
+                        && (!string.IsNullOrEmpty(columnDivisionCode))
+                        && (!string.IsNullOrEmpty(columnCompanyName)))
                     {
                         break;
                     }
@@ -280,12 +284,14 @@ namespace Accelerator
                 codeParameter.Value = code;
                 dbCommand.Parameters.Add(codeParameter);
 
-                DbDataReader dataReader = dbCommand.ExecuteReader();
-                dataReader.Read();
-                string columnName = dataReader[dataColumn].ToString().Substring(0, 20).Trim();
-                dataReader.Close();
+                using (DbDataReader dataReader = dbCommand.ExecuteReader())
+                {
+                    dataReader.Read();
+                    string columnName = dataReader[dataColumn].ToString().Substring(0, 20).Trim();
+                    dataReader.Close();
 
-                return columnName;
+                    return columnName;
+                }
             }
 
             catch (Exception)
