@@ -263,9 +263,10 @@ namespace Accelerator.Content
                                                 XmlNode colorCubeRoot = localColorCube.SelectSingleNode("colors");
                                                 if (colorCubeRoot != null)
                                                 {
-                                                    foreach (XmlNode cube in colorCubeRoot.SelectNodes("color[@database='" + GlobalsRegistry.Instance.EMConnectionName + "']"))
+                                                    XmlNodeList oldCubes = colorCubeRoot.SelectNodes("color[@database='" + GlobalsRegistry.Instance.EMConnectionName + "']");
+                                                    for (int i = oldCubes.Count - 1; i >= 0; i--)
                                                     {
-                                                        colorCubeRoot.RemoveChild(cube);
+                                                        colorCubeRoot.RemoveChild(oldCubes[i]);
                                                     }
                                                     foreach (XmlNode localColorCubeNode in coloringNodes)
                                                     {
@@ -368,16 +369,17 @@ namespace Accelerator.Content
                                                 XmlNode userDimensionRoot = sharedUserDimension.SelectSingleNode("shareduserdimensions");
                                                 if (userDimensionRoot != null)
                                                 {
-                                                    foreach (XmlNode userDimension in userDimensionRoot.SelectNodes("shareduserdimension/metadata[@database='" + GlobalsRegistry.Instance.EMConnectionName + "']"))
+                                                    XmlNodeList oldUserDimensions = userDimensionRoot.SelectNodes("shareduserdimension/metadata[@database='" + GlobalsRegistry.Instance.EMConnectionName + "']");
+                                                    for (int i = oldUserDimensions.Count - 1; i >= 0; i--)
                                                     {
-                                                        userDimensionRoot.RemoveChild(userDimension.ParentNode);
+                                                        userDimensionRoot.RemoveChild(oldUserDimensions[i].ParentNode);
                                                     }
                                                     userDimensionNodes = userDimensionXml.SelectNodes("shareduserdimensions/shareduserdimension");
-                                                }
-                                                foreach (XmlNode localUserDimensionNode in userDimensionNodes)
-                                                {
-                                                    XmlNode importNode = sharedUserDimension.ImportNode(localUserDimensionNode, true);
-                                                    userDimensionRoot.AppendChild(importNode);
+                                                    foreach (XmlNode localUserDimensionNode in userDimensionNodes)
+                                                    {
+                                                        XmlNode importNode = sharedUserDimension.ImportNode(localUserDimensionNode, true);
+                                                        userDimensionRoot.AppendChild(importNode);
+                                                    }
                                                 }
                                                 sharedUserDimension.Save(Path.Combine(MELMETIXSuiteSettings.Instance.UserDimensionsDir.FullName, userDimensionFile.Name));
                                             }

@@ -177,8 +177,9 @@ namespace Accelerator.Core.InstallationActions
             XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
             nsMgr.AddNamespace("DTS", "www.microsoft.com/SqlServer/Dts");
 
-            foreach (XmlNode xNode in doc.SelectNodes("DTS:Executable/DTS:PackageVariable", nsMgr))
-                xNode.ParentNode.RemoveChild(xNode);
+            XmlNodeList packageVariables = doc.SelectNodes("DTS:Executable/DTS:PackageVariable", nsMgr);
+            for (int i = packageVariables.Count - 1; i >= 0; i--)
+                packageVariables[i].ParentNode.RemoveChild(packageVariables[i]);
 
             // save and reload to recreate the xml
             MemoryStream memoryStream = new MemoryStream();
