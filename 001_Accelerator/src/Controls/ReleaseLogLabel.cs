@@ -107,6 +107,11 @@ namespace Accelerator.Controls
                 control.Visible = false;
                 CollapseAll((ReleaseLogLabel)control);
             }
+            if (label.subItems.Count > 0)
+            {
+                label.plusimage = true;
+                label.labelimage.Image = ReleaseLog.plus;
+            }
         }
 
         private void ToggleSubItems(ReleaseLogLabel label)
