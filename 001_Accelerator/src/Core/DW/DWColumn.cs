@@ -133,7 +133,7 @@ namespace Accelerator.Core.DW
         /// </summary>
         public Type SystemDataType
         {
-            get { return ConvertInternalDBTypeToType(datatype); }
+            get { return systemdatatype ?? ConvertInternalDBTypeToType(datatype); }
             set { systemdatatype = value; }
         }
 
