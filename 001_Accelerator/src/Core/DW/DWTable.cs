@@ -244,7 +244,7 @@ namespace Accelerator.Core.DW
             }
             else
             {
-                string ind = string.IsNullOrEmpty(indexName) ? "_" : "_" + name + "_";
+                string ind = string.IsNullOrEmpty(indexName) ? "_" : "_" + indexName + "_";
                 var indexname = name + ind + "Index";
                 var i = 1;
                 while(IndexNameExists(indexname))
