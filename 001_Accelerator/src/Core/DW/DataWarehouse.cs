@@ -186,6 +186,10 @@ namespace Accelerator.Core.DW
                         foreach(XmlNode columnNode in indexNode.SelectNodes("column"))
                         {
                             var tableColumn = dwTable.FindColumn(XmlEx.Value(columnNode, "@name"));
+                            if(tableColumn == null)
+                            {
+                                throw new Exception("Error in datawarehouse xml, index column not found");
+                            }
                             var indexColumn = DWIndexColumn.Convert(tableColumn);
                             indexColumn.IsIncluded = new bool?(columnNode.Attributes["IsIncluded"] != null
                                                                    ? columnNode.Attributes["IsIncluded"].Value == "True"
