@@ -170,6 +170,7 @@ namespace Accelerator.Core.Datawarehouse.Implementation
 			return new DWIndexColumn
 			{
 				datatype = this.datatype,
+				systemdatatype = this.systemdatatype,
 				defaultValue = this.defaultValue,
 				identity = this.identity,
 				included = this.included,
