@@ -61,7 +61,9 @@ namespace Accelerator.Core.ExtensionModel
 
         public override bool Equals(object obj)
         {
-            ExtensionJoin typed = (ExtensionJoin)obj;
+            ExtensionJoin typed = obj as ExtensionJoin;
+            if (typed == null || typed.SourceTable == null || typed.DestinationTable == null || SourceTable == null || DestinationTable == null)
+                return false;
             return typed.SourceTable.LogicalName.Equals(SourceTable.LogicalName) && typed.DestinationTable.LogicalName.Equals(DestinationTable.LogicalName);
         }
     }

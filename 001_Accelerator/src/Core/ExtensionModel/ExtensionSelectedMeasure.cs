@@ -18,7 +18,9 @@ namespace Accelerator.Core.ExtensionModel
 
         public override bool Equals(object obj)
         {
-            ExtensionSelectedMeasure esm = (ExtensionSelectedMeasure)obj;
+            ExtensionSelectedMeasure esm = obj as ExtensionSelectedMeasure;
+            if (esm == null)
+                return false;
             return this.Name.Equals(esm.Name);
         }
     }
