@@ -115,7 +115,7 @@ namespace Accelerator.Core.ExtensionModel
 		public List<ExtensionTable> GetUniqueERPExtensionTables()
 		{
 			List<ExtensionTable> tables = new List<ExtensionTable>();
-			if(KeyAttributeTable.ErpSourceTable !=null)
+			if(KeyAttributeTable != null && KeyAttributeTable.ErpSourceTable !=null)
 			{
 				AddToUniqueListByNameAndSource(tables, KeyAttributeTable);
 			}
@@ -372,7 +372,7 @@ namespace Accelerator.Core.ExtensionModel
             ExtensionJoin toReturn = null;
             foreach (ExtensionJoin join in Relations)
             {
-                if (join.DestinationTable.ErpSourceTable.Name == tableName)
+                if (join.DestinationTable.ErpSourceTable != null && join.DestinationTable.ErpSourceTable.Name == tableName)
                 {
                     toReturn = join;
                     break;

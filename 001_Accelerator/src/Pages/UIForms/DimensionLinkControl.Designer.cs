@@ -504,7 +504,7 @@ namespace Accelerator.Pages.UIForms
 
             foreach (var dim in cube.Dimensions)
             {
-                if ((dim.SharedDimension.KeyAttributeTable.IsExtendable) && (dim.Name != dimension.Name))
+                if (dim.SharedDimension.KeyAttributeTable != null && (dim.SharedDimension.KeyAttributeTable.IsExtendable) && (dim.Name != dimension.Name))
                 {
                     selectDimensionCombo.Items.Add(dim);
                 }
