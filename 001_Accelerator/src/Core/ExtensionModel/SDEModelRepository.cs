@@ -898,6 +898,7 @@ namespace Accelerator.Core.ExtensionModel
             foreach (ProjectDimension pd in ProjectModelRepository.Instance.Dimensions)
             {
                 bool addDimension = true;
+                timeAdded = false;
 
                 ExtensionSharedDimension ed = FindDimensionFromName(pd.Name);
 
@@ -947,6 +948,10 @@ namespace Accelerator.Core.ExtensionModel
                                 if (pa.DataSource != null)
                                 {
                                     attributeDataSource = SDEModelRepository.Instance.GetDataSourceByName(pa.DataSource);
+                                    if (attributeDataSource == null)
+                                    {
+                                        return new Utilities.ErrorObject(Translator.TranslateUI("dataSourceNotFound") + ": " + pa.DataSource);
+                                    }
                                     attributeDatabase = attributeDataSource.ErpDatabase;
                                 } else
                                 {
@@ -1015,7 +1020,12 @@ namespace Accelerator.Core.ExtensionModel
                                 sourceTableDatabase = CompanyRegistry.Instance.Companies[0].ErpDatabase;
                             } else
                             {
-                                sourceTableDatabase = SDEModelRepository.Instance.GetDataSourceByName(pr.SourceTable.DataSource).ErpDatabase;
+                                ExtensionDataSource sourceDataSource = SDEModelRepository.Instance.GetDataSourceByName(pr.SourceTable.DataSource);
+                                if (sourceDataSource == null)
+                                {
+                                    return new Utilities.ErrorObject(Translator.TranslateUI("dataSourceNotFound") + ": " + pr.SourceTable.DataSource);
+                                }
+                                sourceTableDatabase = sourceDataSource.ErpDatabase;
                             }
 
                             ErpDatabase destinationTableDatabase;
@@ -1025,7 +1035,12 @@ namespace Accelerator.Core.ExtensionModel
                                 destinationTableDatabase = CompanyRegistry.Instance.Companies[0].ErpDatabase;
                             } else
                             {
-                                destinationTableDatabase = SDEModelRepository.Instance.GetDataSourceByName(pr.DestinationTable.DataSource).ErpDatabase;
+                                ExtensionDataSource destinationDataSource = SDEModelRepository.Instance.GetDataSourceByName(pr.DestinationTable.DataSource);
+                                if (destinationDataSource == null)
+                                {
+                                    return new Utilities.ErrorObject(Translator.TranslateUI("dataSourceNotFound") + ": " + pr.DestinationTable.DataSource);
+                                }
+                                destinationTableDatabase = destinationDataSource.ErpDatabase;
                             }
 
                             ErpTable sourceErpTable = sourceTableDatabase.ReadTable(sourceTableName);
@@ -1326,6 +1341,10 @@ namespace Accelerator.Core.ExtensionModel
                             if (projectCubeUsage.FactTableDataSource != null)
                             {
                                 factDataSource = SDEModelRepository.Instance.GetDataSourceByName(projectCubeUsage.FactTableDataSource);
+                                if (factDataSource == null)
+                                {
+                                    return false;
+                                }
                                 factDatabase = factDataSource.ErpDatabase;                                
                             } else
                             {
@@ -1361,6 +1380,10 @@ namespace Accelerator.Core.ExtensionModel
                         if (join1.SourceErpTableDataSource != null)
                         {
                             joinTableDataSource = SDEModelRepository.Instance.GetDataSourceByName(join1.SourceErpTableDataSource);
+                            if (joinTableDataSource == null)
+                            {
+                                return false;
+                            }
                             joinTableDatabase = joinTableDataSource.ErpDatabase;
                         } else
                         {
