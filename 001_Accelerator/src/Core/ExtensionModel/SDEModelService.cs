@@ -489,7 +489,7 @@ namespace Accelerator.Core.ExtensionModel
                                                 factColumnTransformation.FromColumn = fromColumn;
                                                 ModelDestinationColumn destinationColumn = new ModelDestinationColumn();
                                                 destinationColumn.DataType = ErpDatabase.ConvertToRuntimeDataType(extensionM.SourceColumn.DataType);
-                                                destinationColumn.Length = addedWarehouseColumn.Length.Value;
+                                                destinationColumn.Length = addedWarehouseColumn.Length.GetValueOrDefault();
                                                 destinationColumn.Precision = addedWarehouseColumn.Precision.Value;
                                                 destinationColumn.Scale = addedWarehouseColumn.Scale.Value;
                                                 destinationColumn.Name = addedWarehouseColumn.Name;
@@ -846,7 +846,7 @@ namespace Accelerator.Core.ExtensionModel
                                                 factColumnTransformation.FromColumn = fromColumn;
                                                 ModelDestinationColumn destinationColumn = new ModelDestinationColumn();
                                                 destinationColumn.DataType = ErpDatabase.ConvertToRuntimeDataType(column.ErpColumn.DataType);
-                                                destinationColumn.Length = addedWarehouseColumn.Length.Value;
+                                                destinationColumn.Length = addedWarehouseColumn.Length.GetValueOrDefault();
                                                 destinationColumn.Precision = addedWarehouseColumn.Precision.Value;
                                                 destinationColumn.Scale = addedWarehouseColumn.Scale.Value;
                                                 destinationColumn.Name = addedWarehouseColumn.Name;
@@ -1223,7 +1223,7 @@ namespace Accelerator.Core.ExtensionModel
                 finalColumnTransformation.FromColumn = fromColumn;
                 ModelDestinationColumn destinationColumn = new ModelDestinationColumn();
                 destinationColumn.DataType = ErpDatabase.ConvertToRuntimeDataType(sourceColumn.DataType);
-                destinationColumn.Length = addedColumn.Length.Value;
+                destinationColumn.Length = addedColumn.Length.GetValueOrDefault();
                 destinationColumn.Precision = addedColumn.Precision.Value;
                 destinationColumn.Scale = addedColumn.Scale.Value;
                 destinationColumn.Name = addedColumn.Name;
@@ -1453,6 +1453,7 @@ namespace Accelerator.Core.ExtensionModel
 
                     //Add all Columns For Inner Relation Table
                     ExtensionJoin relation = dimension.FindJoinFromDestinationTable(innerRelation.SourceTable.ErpSourceTable.Name);
+                    if (relation != null)
                     foreach (ExtensionColumn select in relation.DestinationColumns)
                     {
                         AddColumnTransformation(innerTransformation, relation.DestinationTable.ErpSourceTable, select.ErpColumn);
