@@ -363,12 +363,12 @@ namespace Accelerator.Core.GenericDimensions
                         //[Variant Dimension]
                         attribute = dimension.Attributes.Add(lsbiVariant.Name, Utils.GetSyntacticallyValidID(lsbiVariant.Name, typeof(DimensionAttribute)));
                         attribute.Usage = AttributeUsage.Regular;
-                        dataItem.NullProcessing = Microsoft.AnalysisServices.NullProcessing.ZeroOrBlank;
                         attribute.Type = AttributeType.RegularDesignIsNameKey;
                         attribute.AttributeHierarchyVisible = true;
                         attribute.OrderBy = OrderBy.Key;
 
                         dataItem = new DataItem("wdItemVariantDimensions", lsbiVariant.ColumnName);
+                        dataItem.NullProcessing = Microsoft.AnalysisServices.NullProcessing.ZeroOrBlank;
                         dataItem.DataType = OleDbType.WChar;
                         dataItem.DataSize = 255;
                         attribute.KeyColumns.Add(dataItem);
@@ -381,12 +381,12 @@ namespace Accelerator.Core.GenericDimensions
                 //[Description]
                 attribute = dimension.Attributes.Add("Description", Utils.GetSyntacticallyValidID("Description", typeof(DimensionAttribute)));
                 attribute.Usage = AttributeUsage.Regular;
-                dataItem.NullProcessing = Microsoft.AnalysisServices.NullProcessing.ZeroOrBlank;
                 attribute.Type = AttributeType.RegularDesignIsNameKey;
                 attribute.AttributeHierarchyVisible = true;
                 attribute.OrderBy = OrderBy.Key;
 
                 dataItem = new DataItem("wdItemVariantDimensions", "Description");
+                dataItem.NullProcessing = Microsoft.AnalysisServices.NullProcessing.ZeroOrBlank;
                 dataItem.DataType = OleDbType.WChar;
                 dataItem.DataSize = 255;
                 attribute.KeyColumns.Add(dataItem);
@@ -397,12 +397,12 @@ namespace Accelerator.Core.GenericDimensions
                 //[Description 2]
                 attribute = dimension.Attributes.Add("Description 2", Utils.GetSyntacticallyValidID("Description 2", typeof(DimensionAttribute)));
                 attribute.Usage = AttributeUsage.Regular;
-                dataItem.NullProcessing = Microsoft.AnalysisServices.NullProcessing.ZeroOrBlank;
                 attribute.Type = AttributeType.RegularDesignIsNameKey;
                 attribute.AttributeHierarchyVisible = true;
                 attribute.OrderBy = OrderBy.Key;
 
                 dataItem = new DataItem("wdItemVariantDimensions", "Description2");
+                dataItem.NullProcessing = Microsoft.AnalysisServices.NullProcessing.ZeroOrBlank;
                 dataItem.DataType = OleDbType.WChar;
                 dataItem.DataSize = 255;
                 attribute.KeyColumns.Add(dataItem);
@@ -445,6 +445,10 @@ namespace Accelerator.Core.GenericDimensions
                                         var query = ((QueryBinding)measureGroup.Partitions[0].Source).QueryDefinition;
                                         var pos1 = query.ToUpper().IndexOf("FROM") + 4;
                                         var pos2 = query.ToUpper().IndexOf("WHERE");
+                                        if (pos2 < 0)
+                                        {
+                                            pos2 = query.Length;
+                                        }
                                         table = query.Substring(pos1, pos2 - pos1).Trim();
                                         var lpos = table.LastIndexOf("[");
                                         if (lpos > -1)
@@ -457,7 +461,7 @@ namespace Accelerator.Core.GenericDimensions
                                     {
                                         foreach (var linkInfo in GenericNAVDimensionRepository.Instance.GenericNAVDimensionLinks)
                                         {
-                                            if (linkInfo.FactTable == table)
+                                            if (linkInfo.FactTable == table && genericDimension.Facttables.Contains(linkInfo.FactTable))
                                             {
                                                 var dimensionReference = amoDatabase.Dimensions.FindByName(genericDimension.TranslatedName);
                                                 CubeDimension cubeDimension;
@@ -520,6 +524,10 @@ namespace Accelerator.Core.GenericDimensions
                             var query = ((QueryBinding)measureGroup.Partitions[0].Source).QueryDefinition;
                             var pos1 = query.ToUpper().IndexOf("FROM") + 4;
                             var pos2 = query.ToUpper().IndexOf("WHERE");
+                            if (pos2 < 0)
+                            {
+                                pos2 = query.Length;
+                            }
                             table = query.Substring(pos1, pos2 - pos1).Trim();
                             var lpos = table.LastIndexOf("[");
                             if (lpos > -1)
@@ -885,6 +893,7 @@ namespace Accelerator.Core.GenericDimensions
                                         var sharedAttr = cubeNode.OwnerDocument.CreateAttribute("shared");
                                         sharedAttr.Value = "shared";
                                         dimensionNode.Attributes.Append(sharedAttr);
+                                        cubeNode.RemoveChild(dimensionNode);
 
                                         foreach (var linkInfo in GenericNAVDimensionRepository.Instance.GenericNAVDimensionLinks)
                                         {
