@@ -463,11 +463,12 @@ namespace Accelerator.Core.GenericDimensions
 
         public void PopulateLSBIItemVariants()
         {
-            try
-            {
-                this.LSBIItemVariants.Clear();
+            this.LSBIItemVariants.Clear();
+            this.lsbiCompanyDimensionCounts.Clear();
 
-                foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
+            foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
+            {
+                try
                 {
                     int dimensions = 0;
 
@@ -556,9 +557,10 @@ namespace Accelerator.Core.GenericDimensions
                         this.lsbiCompanyDimensionCounts.Add(comp);
                     }
                 }
-            }
-            catch (Exception)
-            {
+                catch (Exception)
+                {
+                    // A company whose variants cannot be read is skipped; the other companies are still read.
+                }
             }
         }
         
