@@ -78,6 +78,12 @@ namespace Accelerator.Core.GenericDimensions
                 sourcekeysnodes = factTableNode.SelectNodes("key");
             }
 
+            System.Xml.XmlNode valueTableNode = linkNode.SelectSingleNode("valuetable");
+            if (valueTableNode != null)
+            {
+                destkeysnodes = valueTableNode.SelectNodes("key");
+            }
+
             if (destkeysnodes != null && sourcekeysnodes != null && destkeysnodes.Count == sourcekeysnodes.Count)
             {
                 for (int i = 0; i < destkeysnodes.Count; i++)
