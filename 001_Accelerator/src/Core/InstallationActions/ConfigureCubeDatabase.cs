@@ -415,7 +415,7 @@ namespace Accelerator.Core.InstallationActions
 				else if (login.StartsWith(".", true, System.Globalization.CultureInfo.InvariantCulture)) // remote machines
 				{
 					logonAccount = Environment.MachineName + @"\";
-					logonAccount = logonAccount + login.Replace(@"\", "").Replace(".", "");
+					logonAccount = logonAccount + login.Substring(1).TrimStart('\\');
 				}
 				else
 					logonAccount = login;
@@ -625,13 +625,10 @@ namespace Accelerator.Core.InstallationActions
 			int number = 1;
 			string nextID = name;
 
-			foreach (MeasureGroup group in cube.MeasureGroups)
+			while (cube.MeasureGroups.Cast<MeasureGroup>().Any(group => group.Measures.Contains(Utils.GetSyntacticallyValidID(nextID, typeof(Measure)))))
 			{
-				while (group.Measures.Contains(Utils.GetSyntacticallyValidID(nextID, typeof(Measure))))
-				{
-					nextID = name + " " + number.ToString();
-					number++;
-				}
+				nextID = name + " " + number.ToString();
+				number++;
 			}
 
 			return nextID;
@@ -765,6 +762,10 @@ namespace Accelerator.Core.InstallationActions
 									AttributeRelationship relation = amoKeyAttribute.AttributeRelationships.Add(amoAttribute.ID);
 									relation.Name = amoAttribute.Name + "_";
 								}
+							}
+							else
+							{
+								amoAttribute = amoKeyAttribute;
 							}
 
 
@@ -1359,7 +1360,7 @@ namespace Accelerator.Core.InstallationActions
 
 			foreach (DataColumn aColumn in table.Columns)
 			{
-				if (aColumn.ExtendedProperties["DbColumnName"].ToString().Equals(column, StringComparison.InvariantCultureIgnoreCase))
+				if (aColumn.ExtendedProperties["DbColumnName"] != null && aColumn.ExtendedProperties["DbColumnName"].ToString().Equals(column, StringComparison.InvariantCultureIgnoreCase))
 				{
 					dsvColumn = aColumn;
 					break;
@@ -1845,8 +1846,8 @@ namespace Accelerator.Core.InstallationActions
 							FindSimilarMeasureGroup(newCube, clone, CubeElementSearchType.ID) != null ||
 							FindSimilarMeasureGroup(newCube, clone, CubeElementSearchType.Name) != null)
 							{
-								clone.ID = Utils.GetSyntacticallyValidID(clone.Name + " " + oldCube.Name + " " + iteration.ToString(), typeof(MeasureGroup));
-								clone.Name = clone.Name + " " + oldCube.Name + " " + iteration.ToString();
+								clone.ID = Utils.GetSyntacticallyValidID(group.Name + " " + oldCube.Name + " " + iteration.ToString(), typeof(MeasureGroup));
+								clone.Name = group.Name + " " + oldCube.Name + " " + iteration.ToString();
 								iteration++;
 							}
 						}
@@ -1902,6 +1903,8 @@ namespace Accelerator.Core.InstallationActions
 					}
 					else
 					{
+						AddUniqueMeasureGroupReplacement(measureGroupReplacements, group.ID, similarMeasureGroup.ID);
+
 						foreach (Measure m in clone.Measures)
 						{
 							Measure similarMeasure = FindSimilarMeasure(similarMeasureGroup, m, CubeElementSearchType.Source);

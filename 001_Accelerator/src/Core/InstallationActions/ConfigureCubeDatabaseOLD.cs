@@ -525,7 +525,7 @@ namespace Accelerator.Core.InstallationActions
                 else if (serverAccount.StartsWith(".", true, CultureInfo.InvariantCulture))
                 {
                     roleMemberName = Environment.MachineName + "\\";
-                    roleMemberName += serverAccount.Replace("\\", "").Replace(".", "");
+                    roleMemberName += serverAccount.Substring(1).TrimStart('\\');
                 }
                 else
                 {

@@ -623,7 +623,7 @@ namespace Accelerator.Core.InstallationActions
                 else if (asLogonAccount.StartsWith(".", true, System.Globalization.CultureInfo.InvariantCulture))
                 {
                     transLogonAccount = System.Environment.MachineName + "\\";
-                    transLogonAccount += asLogonAccount.Replace("\\", "").Replace(".", "");
+                    transLogonAccount += asLogonAccount.Substring(1).TrimStart('\\');
                 }
                 else
                 {
@@ -749,7 +749,7 @@ namespace Accelerator.Core.InstallationActions
                     else if (asLogonAccount.StartsWith("."))
                     {
                         transLogonAccount = System.Environment.MachineName + "\\";
-                        transLogonAccount +=  asLogonAccount.Replace("\\", "").Replace(".", "");
+                        transLogonAccount +=  asLogonAccount.Substring(1).TrimStart('\\');
                     }
                     else
                     {
