@@ -1968,7 +1968,7 @@ namespace Accelerator.Core.InstallationActions
 						if (item.Type == CubeElementRenameItem.CubeElementType.Measure)
 						{
 							// we use a regex to check for the actual replacement
-							oldScriptCommand = Regex.Replace(oldScriptCommand, @"\[" + Regex.Escape(item.From) + @"\]", "[" + item.To + "]", RegexOptions.IgnoreCase);
+							oldScriptCommand = Regex.Replace(oldScriptCommand, @"\[" + Regex.Escape(item.From) + @"\]", "[" + item.To.Replace("$", "$$") + "]", RegexOptions.IgnoreCase);
 						}
 					}
 
@@ -1990,7 +1990,7 @@ namespace Accelerator.Core.InstallationActions
 						// Check for calculation and measure name collision - remove override with renaming
 						if (FindSimilarCalculation(expression.Name, command.Text) || FindSimilarMeasureByName(newCube, expression.Name) != null)
 						{
-							oldScriptCommand = Regex.Replace(oldScriptCommand, @"\[" + Regex.Escape(expression.Name) + @"\]", "[" + expression.Name + " - " + oldCube.Name + "]", RegexOptions.IgnoreCase);
+							oldScriptCommand = Regex.Replace(oldScriptCommand, @"\[" + Regex.Escape(expression.Name) + @"\]", "[" + (expression.Name + " - " + oldCube.Name).Replace("$", "$$") + "]", RegexOptions.IgnoreCase);
 							renameItems.Add(new CubeElementRenameItem(oldCube.Name, expression.Name, expression.Name + " - " + oldCube.Name, CubeElementRenameItem.CubeElementType.Calculation));
 							expression.Name = expression.Name + " - " + oldCube.Name;
 						}

@@ -275,9 +275,9 @@ namespace Accelerator.Core.InstallationActions
                             {
                                 if (key.DataType == OleDbType.WChar)
                                 {
+                                    string olderCollationRefactored = key.Collation == null ? "None" : key.Collation;
                                     key.Collation = serverCollation;
                                     key.InvalidXmlCharacters = Microsoft.AnalysisServices.InvalidXmlCharacters.Remove;
-                                    string olderCollationRefactored = key.Collation == null ? "None" : key.Collation;
                                     string messageRefactored = "Changing KeyColumn collation: " + olderCollationRefactored + " >> " + serverCollation;
                                     if (key.Source is Microsoft.AnalysisServices.ColumnBinding)
                                     {
@@ -411,7 +411,7 @@ namespace Accelerator.Core.InstallationActions
                                 partitionMG.Update(UpdateOptions.AlterDependents);
                             }
 
-                            for (int i = 0; i < mg.AggregationDesigns.Count; i++)
+                            for (int i = mg.AggregationDesigns.Count - 1; i >= 0; i--)
                             {
                                 //Drop old and create new
                                 mg.AggregationDesigns[i].Drop();
@@ -730,12 +730,18 @@ namespace Accelerator.Core.InstallationActions
         {
             int number = 1;
             string newIdName = name;
-            foreach (MeasureGroup mg in cube.MeasureGroups)
+            bool changed = true;
+            while (changed)
             {
-                while (mg.Measures.Contains(Microsoft.AnalysisServices.Utils.GetSyntacticallyValidID(newIdName, typeof(Measure))))
+                changed = false;
+                foreach (MeasureGroup mg in cube.MeasureGroups)
                 {
-                    newIdName = name + " " + number.ToString();
-                    number++;
+                    while (mg.Measures.Contains(Microsoft.AnalysisServices.Utils.GetSyntacticallyValidID(newIdName, typeof(Measure))))
+                    {
+                        newIdName = name + " " + number.ToString();
+                        number++;
+                        changed = true;
+                    }
                 }
             }
             return newIdName;
@@ -885,6 +891,10 @@ namespace Accelerator.Core.InstallationActions
                                 {
                                     keyAttr.AttributeRelationships.Add(amoAttr.ID).Name = amoAttr.Name + "_";
                                 }
+                            }
+                            else
+                            {
+                                amoAttr = keyAttr;
                             }
 
                             if (selectedAttribute.OrderByColumn != null && selectedAttribute.OrderByColumn.ErpColumn != null)
@@ -1917,13 +1927,14 @@ namespace Accelerator.Core.InstallationActions
                             checkingConflictMG = this.FindSimilarMeasureGroup(targetCube, mgClone, CubeElementSearchType.Name);
                         if (checkingConflictMG != null)
                         {
+                            string originalGroupName = mgClone.Name;
                             mgClone.ID = Microsoft.AnalysisServices.Utils.GetSyntacticallyValidID(mgClone.Name + " " + inboundCube.Name, typeof(MeasureGroup));
                             mgClone.Name = mgClone.Name + " " + inboundCube.Name;
                             int tellingNumber = 1;
                             while(this.FindSimilarMeasureGroup(targetCube, mgClone, CubeElementSearchType.ID) != null || this.FindSimilarMeasureGroup(targetCube, mgClone, CubeElementSearchType.Name) != null)
                             {
-                                mgClone.ID = Microsoft.AnalysisServices.Utils.GetSyntacticallyValidID(mgClone.Name + " " + inboundCube.Name + " " + tellingNumber.ToString(), typeof(MeasureGroup));
-                                mgClone.Name = mgClone.Name + " " + inboundCube.Name + " " + tellingNumber.ToString();
+                                mgClone.ID = Microsoft.AnalysisServices.Utils.GetSyntacticallyValidID(originalGroupName + " " + inboundCube.Name + " " + tellingNumber.ToString(), typeof(MeasureGroup));
+                                mgClone.Name = originalGroupName + " " + inboundCube.Name + " " + tellingNumber.ToString();
                                 tellingNumber++;
                             }
                         }
@@ -2014,6 +2025,7 @@ namespace Accelerator.Core.InstallationActions
                                 }
                             }
                         }
+                        this.AddUniqueMeasureGroupReplacement(newMeasureIDs, mg.ID, similarMeasureGroup.ID);
                     }
                 }
 
@@ -2021,13 +2033,14 @@ namespace Accelerator.Core.InstallationActions
                 string script2_0 = inboundCube.MdxScripts.Contains("MdxScript") ? inboundCube.MdxScripts["MdxScript"].Commands[0].Text : "";
                 if (script2_0 != "")
                 {
-                    script2_0 = script2_0.Substring(script2_0.IndexOf("CREATE MEMBER"));
+                    int createMemberIndex = script2_0.IndexOf("CREATE MEMBER");
+                    script2_0 = createMemberIndex >= 0 ? script2_0.Substring(createMemberIndex) : "";
 
                     foreach (CubeElementRenameItem renameItem in renameItems)
                     {
                         if (renameItem.Type == CubeElementRenameItem.CubeElementType.Measure)
                         {
-                            script2_0 = Regex.Replace(script2_0, "\\[" + renameItem.From + "\\]", "[" + renameItem.To + "]", RegexOptions.IgnoreCase);
+                            script2_0 = Regex.Replace(script2_0, "\\[" + Regex.Escape(renameItem.From) + "\\]", "[" + renameItem.To.Replace("$", "$$") + "]", RegexOptions.IgnoreCase);
                         }
                     }
                     foreach (CalculationExpression expression in this.ResolveCalculations(script2_0))
@@ -2044,7 +2057,7 @@ namespace Accelerator.Core.InstallationActions
 
                         if (this.FindSimilarCalculation(expression.Name, command2_0.Text) || this.FindSimilarMeasureByName(targetCube, expression.Name) != null)
                         {
-                            script2_0 = Regex.Replace(script2_0, "\\[" + expression.Name + "\\]", "[" + expression.Name + " - " + inboundCube.Name + "]", RegexOptions.IgnoreCase);
+                            script2_0 = Regex.Replace(script2_0, "\\[" + Regex.Escape(expression.Name) + "\\]", "[" + (expression.Name + " - " + inboundCube.Name).Replace("$", "$$") + "]", RegexOptions.IgnoreCase);
                             renameItems.Add(new CubeElementRenameItem(inboundCube.Name, expression.Name, expression.Name + " - " + inboundCube.Name, CubeElementRenameItem.CubeElementType.Calculation));
                             expression.Name = expression.Name + " - " + inboundCube.Name;
                         }
