@@ -101,7 +101,7 @@ namespace Accelerator.Core.InstallationActions
                     XmlNode timeDefNode = dataModel.CreateElement("timedef");
                     timeDim.AppendChild(timeDefNode);
 
-                    if (timeDim.Attributes[nodeType].Value.ToString().EndsWith("Hierarchy"))
+                    if (timeDim.Attributes[nodeType].Value.ToString().EndsWith("Hierarchy") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("Calendar Hierarchy") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("Week Hierarchy"))
                     {
                         if (!AcceleratorTimeRegistry.Instance.UseShiftedCalendar)
                         {
@@ -120,7 +120,7 @@ namespace Accelerator.Core.InstallationActions
                     {
                         timeDefNode.InnerText = "&[<>].&[<YYYYWW>].&[<YYYYMMDD>]";
                     }
-                    else if (timeDim.Attributes[nodeType].Value.ToString().EndsWith("Year") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Quarter") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Month") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Date"))
+                    else if ((timeDim.Attributes[nodeType].Value.ToString().EndsWith("Year") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Quarter") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Month") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Date")) && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("Calendar Year") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("Calendar Quarter") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("Calendar Month") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("Calendar Date") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("Week Year") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("wYearMonth") && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("wYearQuarter"))
                     {
                         if (dimLevel.Attributes["type"].Value.ToString() == "timeyears" || dimLevel.Attributes["type"].Value.ToString() == "timequarters" || dimLevel.Attributes["type"].Value.ToString() == "timemonths")
                         {
@@ -178,7 +178,7 @@ namespace Accelerator.Core.InstallationActions
                             timeDefNode.InnerText = "&[<YYYYQ>],Offset:-" + (AcceleratorTimeRegistry.Instance.ShiftedMonths);
                         }
                     }
-                    else if (timeDim.Attributes[nodeType].Value.ToString().EndsWith("Week") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Week Year"))
+                    else if ((timeDim.Attributes[nodeType].Value.ToString().EndsWith("Week") || timeDim.Attributes[nodeType].Value.ToString().EndsWith("Week Year")) && !timeDim.Attributes[nodeType].Value.ToString().EndsWith("wYearWeek"))
                     {
                         timeDefNode.InnerText = "&[<>]";
                     }
@@ -1039,7 +1039,7 @@ namespace Accelerator.Core.InstallationActions
                         if (extensionAttribute.Visible)
                         {
                             //Add to master cube
-                            XmlNode cubeAttributeNode = masterCube.SelectSingleNode("dimension[name='" + extensionSharedDimension.Name + "." + extensionAttribute.Name + "']");
+                            XmlNode cubeAttributeNode = masterCube.SelectSingleNode("dimension[@name='" + extensionSharedDimension.Name + "." + extensionAttribute.Name + "']");
                             if (cubeAttributeNode == null)
                             {
                                 cubeAttributeNode = dataModel.CreateElement("dimension");
@@ -1059,7 +1059,7 @@ namespace Accelerator.Core.InstallationActions
                                 //Add to fact cubes
                                 foreach (XmlNode factCubeNode in cubeNodes)
                                 {
-                                    cubeAttributeNode = factCubeNode.SelectSingleNode("dimension[name='" + extensionSharedDimension.Name + "." + extensionAttribute.Name + "']");
+                                    cubeAttributeNode = factCubeNode.SelectSingleNode("dimension[@name='" + extensionSharedDimension.Name + "." + extensionAttribute.Name + "']");
                                     if (cubeAttributeNode == null)
                                     {
                                         cubeAttributeNode = dataModel.CreateElement("dimension");
@@ -1087,7 +1087,7 @@ namespace Accelerator.Core.InstallationActions
 
                     foreach (ExtensionHierarchy extensionHierarchy in extensionSharedDimension.AllHierarchies)
                     {
-                        XmlNode cubeAttributeNode = masterCube.SelectSingleNode("dimension[name='" + extensionSharedDimension.Name + "." + extensionHierarchy.Name + "']");
+                        XmlNode cubeAttributeNode = masterCube.SelectSingleNode("dimension[@name='" + extensionSharedDimension.Name + "." + extensionHierarchy.Name + "']");
                         if (cubeAttributeNode == null)
                         {
                             cubeAttributeNode = dataModel.CreateElement("dimension");
@@ -1106,7 +1106,7 @@ namespace Accelerator.Core.InstallationActions
 
                             foreach (XmlNode factCubeNode in cubeNodes)
                             {
-                                cubeAttributeNode = factCubeNode.SelectSingleNode("dimension[name='" + extensionSharedDimension.Name + "." + extensionHierarchy.Name + "']");
+                                cubeAttributeNode = factCubeNode.SelectSingleNode("dimension[@name='" + extensionSharedDimension.Name + "." + extensionHierarchy.Name + "']");
                                 if (cubeAttributeNode == null)
                                 {
                                     cubeAttributeNode = dataModel.CreateElement("dimension");
@@ -1171,8 +1171,8 @@ namespace Accelerator.Core.InstallationActions
                                 if (rel.SourceTable == tablename || rel.DestinationTable == tablename)
                                 {
                                     DSVRelationship newrel = (DSVRelationship)rel.Clone();
-                                    newrel.SourceTable += extensionSharedDimension.InMemoryTableModifier;
-                                    newrel.DestinationTable += extensionSharedDimension.InMemoryTableModifier;
+                                    if (extensionSharedDimension.SelectedExtensionAttributes.Any(a => a.SpecificExtensionTable.DSVTable.DBTableName == rel.SourceTable)) newrel.SourceTable += extensionSharedDimension.InMemoryTableModifier;
+                                    if (extensionSharedDimension.SelectedExtensionAttributes.Any(a => a.SpecificExtensionTable.DSVTable.DBTableName == rel.DestinationTable)) newrel.DestinationTable += extensionSharedDimension.InMemoryTableModifier;
                                     relations.Add(newrel);
                                 }
                             }
@@ -1300,7 +1300,7 @@ namespace Accelerator.Core.InstallationActions
                     newRelation = parentTable.SelectSingleNode("join[@detailtable='" + relation.DestinationTable + "']");
                 }
 
-                if (newRelation == null)
+                if (newRelation == null && parentTable != null)
                 {
                     // <join detailtable="COMPANY_NAV_20150427054724">
                     newRelation = dataModel.CreateElement("join");
@@ -1545,13 +1545,13 @@ namespace Accelerator.Core.InstallationActions
                 case "SUM":
                     return "sum";
                 case "AVG":
-                    return "min";
+                    return "avg";
                 case "MAX":
                     return "max";
                 case "MIN":
                     return "min";
                 case "DISTINCT":
-                    return "discountcount";
+                    return "distinctcount";
                 case "ROWCOUNT":
                     return "count";
                 default:
