@@ -54,7 +54,13 @@ namespace Accelerator.Core.InstallationActions
                     if (ctl.Status == ServiceControllerStatus.Running)
                     {
                         ctl.Stop();
-                        ctl.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(5));
+                        try
+                        {
+                            ctl.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(5));
+                        }
+                        catch (System.ServiceProcess.TimeoutException)
+                        {
+                        }
                         if (ctl.Status != ServiceControllerStatus.Stopped)
                         {
                             foreach (System.Diagnostics.Process proc in System.Diagnostics.Process.GetProcessesByName("ANTServer"))
@@ -298,7 +304,7 @@ namespace Accelerator.Core.InstallationActions
                                         folder.Attributes.Append(folderName);
                                         foreach (XmlNode cloneNode in sourceFavorites.ChildNodes)
                                         {
-                                            folder.PrependChild(cloneNode.Clone());
+                                            folder.AppendChild(cloneNode.Clone());
                                         }
                                         sourceFavorites.RemoveAll();
                                         sourceFavorites.PrependChild(folder);
@@ -331,7 +337,7 @@ namespace Accelerator.Core.InstallationActions
                                     folder.Attributes.Append(folderName);
                                     foreach (XmlNode cloneNode in targetFavorites.ChildNodes)
                                     {
-                                        folder.PrependChild(cloneNode.Clone());
+                                        folder.AppendChild(cloneNode.Clone());
                                     }
                                     targetFavorites.RemoveAll();
                                     targetFavorites.PrependChild(folder);
@@ -678,14 +684,14 @@ namespace Accelerator.Core.InstallationActions
                                 }
                             }
 
-                            if (GlobalsRegistry.Instance.MergeCubes && !GlobalsRegistry.Instance.MergeCubesKeepBase)
+                            if (GlobalsRegistry.Instance.MergeCubes)
                             {
                                 dirty = true;
                                 foreach (CubeElementRenameItem celm in SDEModelRepository.Instance.CubeElementsForRenaming)
                                 {
                                     if (celm.Type == CubeElementRenameItem.CubeElementType.Dimension || celm.Type == CubeElementRenameItem.CubeElementType.Calculation)
                                     {
-                                        XmlNode nNode = reloadeddocument.SelectSingleNode("languagedriver/database[@name='" + GlobalsRegistry.Instance.EMConnectionName + "']/cube[@name='" + celm.Cube + "']/measure[@name='" + celm.From + "']");
+                                        XmlNode nNode = reloadeddocument.SelectSingleNode("languagedriver/database[@name='" + GlobalsRegistry.Instance.EMConnectionName + "']/cube[@name='" + celm.Cube + "']/" + (celm.Type == CubeElementRenameItem.CubeElementType.Dimension ? "dimension" : "measure") + "[@name='" + celm.From + "']");
                                         if (nNode != null)
                                         {
                                             nNode.Attributes["name"].Value = celm.To;
@@ -717,19 +723,19 @@ namespace Accelerator.Core.InstallationActions
                                     XmlAttribute cubeFolderName = reloadeddocument.CreateAttribute("name");
                                     cubeFolderName.Value = cNode.Attributes["name"].Value;
                                     cubeFolder.Attributes.Append(cubeFolderName);
+                                    foreach (AccLanguage al in GlobalsRegistry.ProductLanguages)
+                                    {
+                                        XmlNode cubeDisplayName = cNode.SelectSingleNode(al.Code);
+                                        if (cubeDisplayName != null)
+                                        {
+                                            XmlNode nameNode = reloadeddocument.CreateElement(al.Code);
+                                            nameNode.InnerText = cubeDisplayName.InnerText;
+                                            cubeFolder.AppendChild(nameNode);
+                                        }
+                                    }
                                     foreach (XmlNode dimfolder in displayFolders)
                                     {
                                         cubeFolder.AppendChild(dimfolder.Clone());
-                                        foreach (AccLanguage al in GlobalsRegistry.ProductLanguages)
-                                        {
-                                            XmlNode cubeDisplayName = cNode.SelectSingleNode(al.Code);
-                                            if (cubeDisplayName != null)
-                                            {
-                                                XmlNode nameNode = reloadeddocument.CreateElement(al.Code);
-                                                nameNode.InnerText = cubeDisplayName.InnerText;
-                                                cubeFolder.AppendChild(nameNode);
-                                            }
-                                        }
                                         master.AppendChild(cubeFolder);
                                     }
                                     XmlNodeList dims = cNode.SelectNodes("dimension");
@@ -746,6 +752,21 @@ namespace Accelerator.Core.InstallationActions
                                     foreach (XmlNode cNode in allCubes)
                                     {
                                         cNode.ParentNode.RemoveChild(cNode);
+                                    }
+                                }
+                                else
+                                {
+                                    //The kept base cubes keep their own names; only the Master copies are renamed
+                                    foreach (CubeElementRenameItem celm in SDEModelRepository.Instance.CubeElementsForRenaming)
+                                    {
+                                        if (celm.Type == CubeElementRenameItem.CubeElementType.Dimension || celm.Type == CubeElementRenameItem.CubeElementType.Calculation)
+                                        {
+                                            XmlNode nNode = database.SelectSingleNode("cube[@name='" + celm.Cube + "']/" + (celm.Type == CubeElementRenameItem.CubeElementType.Dimension ? "dimension" : "measure") + "[@name='" + celm.To + "']");
+                                            if (nNode != null)
+                                            {
+                                                nNode.Attributes["name"].Value = celm.From;
+                                            }
+                                        }
                                     }
                                 }
                                 database.AppendChild(master);
@@ -925,6 +946,7 @@ namespace Accelerator.Core.InstallationActions
             }
             catch (IOException)
             {
+                throw;
             }
         }
 
