@@ -54,6 +54,7 @@ namespace Accelerator.Core.InstallationActions
                 SSISGenericNAVDimensionsAction genericNAVDimension = new SSISGenericNAVDimensionsAction();
                 string msg = "";
                 result = genericNAVDimension.Execute(out msg);
+                Message = msg;
             }
 
             if (GlobalsRegistry.Product.Id == "dynamicsax")
@@ -178,6 +179,7 @@ namespace Accelerator.Core.InstallationActions
                                 Microsoft.SqlServer.Dts.Runtime.Enumerators.Item.ForEachItemEnumerator itemEnum = incrementalLoop.ForEachEnumerator.InnerObject as Microsoft.SqlServer.Dts.Runtime.Enumerators.Item.ForEachItemEnumerator;
                                 if (itemEnum == null)
                                     GlobalsRegistry.XmlLog.Log("The ForeachItemEnumerator is not available in the collection", Utilities.LogType.Error, false, false);
+                                else
 
 
                                 foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
@@ -191,7 +193,8 @@ namespace Accelerator.Core.InstallationActions
                 }
             }
 
-            Message = "";
+            if (result == ActionStatus.Success)
+                Message = "";
 
             #region Configure PeriodTableTasks
             var tasks = Wrapper.SsisPackageWrapper.Instance.GetPeriodTableTasks();
