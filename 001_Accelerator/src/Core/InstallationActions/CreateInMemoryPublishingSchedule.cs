@@ -96,7 +96,7 @@ namespace Accelerator.Core.InstallationActions
                 buildstatus.AppendChild(node);
 
                 node = jobDoc.CreateElement("BuildDate");
-                node.InnerText = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffZ",
+                node.InnerText = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ",
                     CultureInfo.InvariantCulture);
                 buildstatus.AppendChild(node);
 
