@@ -71,7 +71,7 @@ namespace Accelerator.Core.InstallationActions
                     string fileName = System.IO.Path.Combine(GlobalsRegistry.Data.SsdeDataFolder, GlobalsRegistry.Data.SsdeDatabaseName);
                     dataFile1.FileName = fileName + "_Data.mdf";
                     dataFile1.Size = 1024.0 * size;
-                    dataFile1.GrowthType = FileGrowthType.KB;
+                    dataFile1.GrowthType = FileGrowthType.Percent;
                     dataFile1.Growth = 10.0;
 
                     LogFile logFile1 = new LogFile(smoDatabase, GlobalsRegistry.Data.SsdeDatabaseName + "_Log");
@@ -79,7 +79,7 @@ namespace Accelerator.Core.InstallationActions
                     string fileName2 = System.IO.Path.Combine(GlobalsRegistry.Data.SsdeDataFolder, GlobalsRegistry.Data.SsdeDatabaseName);
                     logFile1.FileName = fileName2 + "_Log.ldf";
                     logFile1.Size = 1024.0 * GlobalsRegistry.Data.SsdeLogSize;
-                    logFile1.GrowthType = FileGrowthType.KB;
+                    logFile1.GrowthType = FileGrowthType.Percent;
                     logFile1.Growth = 10.0;
 
                     smoDatabase.Create();
@@ -237,7 +237,7 @@ namespace Accelerator.Core.InstallationActions
                 else if (accountName.StartsWith(@".",true,System.Globalization.CultureInfo.InvariantCulture))
                 {
                     sqlAccountName = System.Environment.MachineName + @"\";
-                    sqlAccountName += accountName.Replace(@"\","").Replace(".","");
+                    sqlAccountName += accountName.Substring(1).TrimStart('\\');
                 }
                 else
                 {
