@@ -118,7 +118,7 @@ namespace Microsoft.SqlServer.Dts.Runtime
         }
     }
 
-    public abstract class DtsContainer : Executable, DtsObject
+    public abstract class DtsContainer : Executable, DtsObject, IDisposable
     {
         private readonly Variables variables;
 
@@ -148,6 +148,10 @@ namespace Microsoft.SqlServer.Dts.Runtime
             if (package != null)
                 package.Errors.Add(new DtsError(-1073659855, "The SSIS runtime is not available here: the package '" + package.Name + "' cannot be executed."));
             return DTSExecResult.Failure;
+        }
+
+        public void Dispose()
+        {
         }
 
         internal abstract string ExecutableType { get; }

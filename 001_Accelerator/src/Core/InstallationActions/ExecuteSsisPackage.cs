@@ -74,6 +74,9 @@ namespace Accelerator.Core.InstallationActions
                         return ActionStatus.Error;
                     }
 
+                    try
+                    {
+
                     DTSExecResult execResult = package.Execute();
 
                     // if package execution failed, report the error
@@ -93,6 +96,11 @@ namespace Accelerator.Core.InstallationActions
                     else
                     {
                         status = ActionStatus.Success;
+                    }
+                    }
+                    finally
+                    {
+                        package.Dispose();
                     }
                 }
                 GlobalsRegistry.XmlLog.Log("", LogType.Notify,false,true);
