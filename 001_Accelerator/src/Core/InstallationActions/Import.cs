@@ -98,6 +98,8 @@ namespace Accelerator.Core.InstallationActions
                     GlobalsRegistry.Data.InMemoryUserName,
                     GlobalsRegistry.Data.InMemoryPassword,
                     out connected, true);
+                try
+                {
                 if (connected)
                 {
                     foreach (object obj in (object[])ipClient.listDatabases())
@@ -113,7 +115,11 @@ namespace Accelerator.Core.InstallationActions
                         ipClient.unload(GlobalsRegistry.Data.SsdeDatabaseName, ref szOutput);
                     }
                 }
-                ipClient.close();
+                }
+                finally
+                {
+                    ipClient.close();
+                }
                 if (File.Exists(System.IO.Path.Combine(GlobalsRegistry.Instance.InMemoryDataFolder.FullName, GlobalsRegistry.Data.SsdeDatabaseName + ".targitdb")))
                 {
                     File.Delete(System.IO.Path.Combine(GlobalsRegistry.Instance.InMemoryDataFolder.FullName, GlobalsRegistry.Data.SsdeDatabaseName + ".targitdb"));
@@ -132,15 +138,17 @@ namespace Accelerator.Core.InstallationActions
                 p.StartInfo.WorkingDirectory = Path.GetDirectoryName(GlobalsRegistry.Instance.InMemoryImportExecutable);
                 p.StartInfo.Arguments = "\"" + GlobalsRegistry.Data.InMemoryDataFolder + @"\" + GlobalsRegistry.Data.SsdeDatabaseName + ".imp" + "\"";
 
+                System.Threading.Tasks.Task<string> errorTask = null;
                 if (p.Start())
                 {
+                    errorTask = p.StandardError.ReadToEndAsync();
                     toLog = p.StandardOutput.ReadToEnd();
                     Console.WriteLine(toLog);
                     p.WaitForExit();
                 }
                 if (p.ExitCode != 0)
                 {
-                    string szOutputError = p.StandardError.ReadToEnd();
+                    string szOutputError = errorTask.Result;
                     Message = "(" + p.ExitCode + ")" + "\r\n\r\n" + toLog + "\r\n" + szOutputError;
                     GlobalsRegistry.XmlLog.LogException("Error", new Exception(szOutputError + "\r\n" + Message));
                     ActionStatus = ActionStatus.Error;
@@ -316,7 +324,7 @@ namespace Accelerator.Core.InstallationActions
                             }
 
                             // remove all aggregation designs
-                            for (int l = 0; l < mg.AggregationDesigns.Count; l++)
+                            for (int l = mg.AggregationDesigns.Count - 1; l >= 0; l--)
                             {
                                 mg.AggregationDesigns[l].Drop();
                             }
@@ -546,9 +554,12 @@ namespace Accelerator.Core.InstallationActions
 
                     Server server = new Server();
                     server.Connect(Accelerator.Registry.ConnectionStringRegistry.Instance.CubeConnectionString);
+                    FileInfo file;
+                    try
+                    {
 
                     string backupdir = server.ServerProperties["BackupDir"].Value;
-                    FileInfo file = new FileInfo(System.IO.Path.Combine(backupdir, node.Attributes["filename"].Value.ToString()));
+                    file = new FileInfo(System.IO.Path.Combine(backupdir, node.Attributes["filename"].Value.ToString()));
                     int count = 0;
                     while (file.Exists) //make unique filenames
                     {
@@ -558,8 +569,6 @@ namespace Accelerator.Core.InstallationActions
 
                     FileInfo bcpfile = new FileInfo(CascadingFolder.Instance.GetFile(node.Attributes["filename"].Value.ToString()).FullName);
                     bcpfile.CopyTo(file.FullName, true);
-                    try
-                    {
                         if (server.Databases.ContainsName(node.Attributes["name"].Value.ToString()))
                         {
                             server.Databases.GetByName(node.Attributes["name"].Value.ToString()).Drop();
@@ -676,9 +685,12 @@ namespace Accelerator.Core.InstallationActions
 
                 Server server = new Server();
                 server.Connect(Accelerator.Registry.ConnectionStringRegistry.Instance.CubeConnectionString);
+                FileInfo file;
+                try
+                {
 
                 string backupdir = server.ServerProperties["BackupDir"].Value;
-                FileInfo file = new FileInfo(System.IO.Path.Combine(backupdir, "CubeDatabase.abf"));
+                file = new FileInfo(System.IO.Path.Combine(backupdir, "CubeDatabase.abf"));
                 int count = 0;
                 while (file.Exists) //make unique filenames
                 {
@@ -689,8 +701,6 @@ namespace Accelerator.Core.InstallationActions
 
                 FileInfo bcpfile = new FileInfo(CascadingFolder.Instance.GetFile("CubeDatabase.abf").FullName);
                 bcpfile.CopyTo(file.FullName, true);
-                try
-                {
                     if (server.Databases.ContainsName(GlobalsRegistry.Data.SsasDatabaseName))
                     {
                         server.Databases.GetByName(GlobalsRegistry.Data.SsasDatabaseName).Drop();
