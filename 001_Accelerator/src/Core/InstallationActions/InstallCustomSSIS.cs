@@ -171,7 +171,9 @@ namespace Accelerator.Core.InstallationActions
                 if (regKey2 != null)
                 {
 
-                    string ssisPath = (string)regKey2.GetValue("SQLPath");
+                    object sqlPathValue = regKey2.GetValue("SQLPath");
+                    regKey2.Close();
+                    string ssisPath = (string)sqlPathValue;
                     if (ssisPath != null)
                     {
                         GlobalsRegistry.Instance.SSISPackageFolder = ssisPath;
@@ -184,6 +186,7 @@ namespace Accelerator.Core.InstallationActions
                     if (MsiQueryProductState(productCode) != (uint)InstallState.Default)
                     {
                         result = ActionStatus.Error;
+                        Message = "Could not install Custom tasks. Installation of " + msiFileName + " failed";
                         return;
                     }
                 }
