@@ -22,7 +22,7 @@ namespace Accelerator.Core.InstallationActions.SpecificActions
 
                     sqlTask = SsisPackageWrapper.Instance.GetSqlTask("Create Company");
                     string sqlStatement = "-- Created by the Accelerator\n";
-                    sqlStatement += "truncate table [wdCompany];\n";
+                    sqlStatement += String.Format("truncate table [{0}];\n", AcceleratorRegistry.Instance.CompanyTableName);
                     foreach (AcceleratorCompany AcceleratorCompany in CompanyRegistry.Instance.Companies)
                     {
                         sqlStatement += String.Format("insert into [{2}] ([{3}], [{4}]) values ({0}, N{1})\n",
