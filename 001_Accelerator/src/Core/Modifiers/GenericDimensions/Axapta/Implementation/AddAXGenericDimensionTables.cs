@@ -75,6 +75,10 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                 foreach (DynamicsAXGenericDimensionInfo info in GenericAXDimensionRepository.Instance.GenericDimensionInfos)
                 {
                     ModelTransformation transformation = GetTransformationByTarget(info.TargetFactTableName);
+                    if (transformation == null)
+                    {
+                        continue;
+                    }
                     ErpTable table = TransferModelRepository.Instance.TransferModels[0].Company.ErpDatabase.ReadTable(transformation.SourceTable.Name);
 
                     for (int i = 0; i < GenericAXDimensionRepository.Instance.GenericDimensionCount; i++)
