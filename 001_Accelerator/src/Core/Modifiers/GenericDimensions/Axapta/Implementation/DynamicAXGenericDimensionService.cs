@@ -81,24 +81,24 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                     dataTable = dataSourceView.Schema.Tables.Add(tableName);
                 }
 
-                dataTable.ExtendedProperties.Add("TableType", "Table");
-                dataTable.ExtendedProperties.Add("DbSchemaName", "dbo");
-                dataTable.ExtendedProperties.Add("DbTableName", tableName);
+                dataTable.ExtendedProperties["TableType"] = "Table";
+                dataTable.ExtendedProperties["DbSchemaName"] = "dbo";
+                dataTable.ExtendedProperties["DbTableName"] = tableName;
 
-                DataColumn dataAreaIDColumn = dataTable.Columns.Add("DataAreaID");
+                DataColumn dataAreaIDColumn = dataTable.Columns.Contains("DataAreaID") ? dataTable.Columns["DataAreaID"] : dataTable.Columns.Add("DataAreaID");
                 dataAreaIDColumn.DataType = typeof(string);
                 dataAreaIDColumn.MaxLength = 100;
-                dataAreaIDColumn.ExtendedProperties.Add("DbColumnName", "DataAreaID");
+                dataAreaIDColumn.ExtendedProperties["DbColumnName"] = "DataAreaID";
 
-                DataColumn codeColumn = dataTable.Columns.Add("Code");
+                DataColumn codeColumn = dataTable.Columns.Contains("Code") ? dataTable.Columns["Code"] : dataTable.Columns.Add("Code");
                 codeColumn.DataType = typeof(string);
                 codeColumn.MaxLength = 100;
-                codeColumn.ExtendedProperties.Add("DbColumnName", "Code");
+                codeColumn.ExtendedProperties["DbColumnName"] = "Code";
 
-                DataColumn nameColumn = dataTable.Columns.Add("Name");
+                DataColumn nameColumn = dataTable.Columns.Contains("Name") ? dataTable.Columns["Name"] : dataTable.Columns.Add("Name");
                 nameColumn.DataType = typeof(string);
                 nameColumn.MaxLength = 100;
-                nameColumn.ExtendedProperties.Add("DbColumnName", "Name");
+                nameColumn.ExtendedProperties["DbColumnName"] = "Name";
 
                 foreach (Core.GenericDimensions.DynamicsAXGenericDimensionInfo info in genericDimensionInfos)
                 {
@@ -184,6 +184,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                         codeAttribute.NameColumn = new DataItem(dataTable.TableName, codeColumn.ColumnName);
 
 
+                        dataSourceView.Update();
                         dimension.Update();
 
                         //update cube dimensions
@@ -191,7 +192,11 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                         {
                             foreach (MeasureGroup measureGroup in cube.MeasureGroups)
                             {
-                                DsvTableBinding tableBinding = (DsvTableBinding)measureGroup.Partitions[0].Source;
+                                DsvTableBinding tableBinding = measureGroup.Partitions[0].Source as DsvTableBinding;
+                                if (tableBinding == null)
+                                {
+                                    continue;
+                                }
                                 DataTable dataTable1 = amoDatabase.DataSourceViews[0].Schema.Tables[tableBinding.TableID];
                                 string targetFactTableName = (string)dataTable1.ExtendedProperties["DbTableName"];
 
@@ -203,13 +208,13 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                                         if (dataTable1.Columns[columnName] != null)
                                         {
                                             CubeDimension cubeDimension = null;
-                                            if (cube.Dimensions.Contains(dimension.Name))
+                                            if (cube.Dimensions.Contains(dimension.ID))
                                             {
-                                                cubeDimension = cube.Dimensions[dimension.Name];
+                                                cubeDimension = cube.Dimensions[dimension.ID];
                                             }
                                             else
                                             {
-                                                cubeDimension = cube.Dimensions.Add(dimension.Name);
+                                                cubeDimension = cube.Dimensions.Add(dimension.ID);
                                             }
                                             MeasureGroupAttribute attr = measureGroup.Dimensions.Add(cubeDimension.ID).Attributes.Add(keyAttribute.ID);
                                             attr.Type = MeasureGroupAttributeType.Granularity;
@@ -342,6 +347,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                         bool oldestWay = (link.Keys[0].FactTableKey.Equals("DefaultDimension", StringComparison.InvariantCultureIgnoreCase) ? true : false);
                         string updateColumns = "";
                         Core.SSIS.Repository.SsisTransformationRepository.Instance.FindViaTableName(link.FactTable);
+                        int linkStart = dimensionsCommand.Length;
                         dimensionsCommand.Append("\n");
                         dimensionsCommand.Append("update\n[" + link.FactTable + "]\n");
                         dimensionsCommand.Append("set\n");
@@ -357,6 +363,11 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                                 updateColumns += " = ";
                                 updateColumns += string.Format("isnull([{0}].[{1}],0)", link.FactTable + "_DimensionsQuery", QuoteIdentifier(dimension.FactColumnNameFromName));
                             }
+                        }
+                        if (updateColumns == "")
+                        {
+                            dimensionsCommand.Length = linkStart;
+                            continue;
                         }
                         dimensionsCommand.Append(updateColumns);
                         dimensionsCommand.Append("\nfrom\n");
@@ -993,6 +1004,10 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                                         string queryDefinition = ((QueryBinding)measureGroup.Partitions[0].Source).QueryDefinition;
                                         int startPos = queryDefinition.ToUpper().IndexOf("FROM") + 4; //"FROM".Length;
                                         int endPos = queryDefinition.ToUpper().IndexOf("WHERE");
+                                        if (endPos < 0)
+                                        {
+                                            endPos = queryDefinition.Length;
+                                        }
 
                                         factTable = queryDefinition.Substring(startPos, endPos - startPos).Trim();
                                         int pos = factTable.LastIndexOf("[");
