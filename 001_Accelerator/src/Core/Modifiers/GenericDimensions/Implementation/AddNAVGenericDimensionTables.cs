@@ -30,7 +30,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                 ActionStatus modifyTableActionStatus = this.ModifyFactTables(models);
 
                 // Create generic dimension tables
-                if (actionStatus == ActionStatus.Success)
+                if (modifyTableActionStatus == ActionStatus.Success)
                 {
                     actionStatus = this.AddDimensionTables();
                     if(actionStatus == ActionStatus.Success)
