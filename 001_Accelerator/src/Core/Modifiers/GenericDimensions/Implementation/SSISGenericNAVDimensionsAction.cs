@@ -423,7 +423,10 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                         value1.DateValue = new DateTime(1900, 1, 1);
 
                         QualityCheckValue value = new QualityCheckValue();
-                        qtask.Data.Values.Add(value);
+                        if (qtask != null)
+                        {
+                            qtask.Data.Values.Add(value);
+                        }
                         value.Name = "ItemVariantDimensions";
                         value.NumericValue = -1;
                         value.ByteValue = "-";
