@@ -53,7 +53,11 @@ namespace Accelerator.Core.Modifiers
             {
                 try
                 {
-                    result = task.Execute(TransferModelRepository.Instance.TransferModels);
+                    ActionStatus taskResult = task.Execute(TransferModelRepository.Instance.TransferModels);
+                    if (taskResult != ActionStatus.Success)
+                    {
+                        result = taskResult;
+                    }
                 }
                 catch (Exception)
                 {
