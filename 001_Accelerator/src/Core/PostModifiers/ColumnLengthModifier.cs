@@ -65,7 +65,7 @@ namespace Accelerator.Core.PostModifiers
             }
             catch (Exception)
             {
-
+                actionStatus = InstallationActions.ActionStatus.Error;
             }
             return actionStatus;
         }
