@@ -27,7 +27,7 @@ namespace Accelerator.Core.ProductRename.Service.NAV
                 }
             }
 
-            if (companytable == "")
+            if (companytable == "" && regEx != null)
                 companytable = regEx.Match(input).Groups["companytable"].Value;
 
             int index = companytable.LastIndexOf('$');
@@ -47,6 +47,8 @@ namespace Accelerator.Core.ProductRename.Service.NAV
 
             Regex regEx = new Regex(@"from.*?\[(?<companytable>[^]].+?)\](.*)", RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.Singleline);
             Group companyTable = regEx.Match(str).Groups["companytable"];
+            if (!companyTable.Success)
+                return str;
 
             return str.Remove(companyTable.Index, companyTable.Length).Insert(companyTable.Index, symbol);
         }
