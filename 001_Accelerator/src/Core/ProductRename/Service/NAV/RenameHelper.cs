@@ -77,7 +77,10 @@ namespace Accelerator.Core.ProductRename.Service.NAV
             }
             else // Not found by ID: read the table from the SQL Server database
             {
-                ErpTable tmptable = ((ErpNAVSQLServerDatabase)company.ErpDatabase).ReadTable(MakeSafeName(company, company.Name + "$" + tableNameForLookup, false));
+                ErpNAVSQLServerDatabase sqlDatabase = company.ErpDatabase as ErpNAVSQLServerDatabase;
+                if (sqlDatabase == null)
+                    return null;
+                ErpTable tmptable = sqlDatabase.ReadTable(MakeSafeName(company, company.Name + "$" + tableNameForLookup, false));
                 if (tmptable != null)
                 {
                     ErpColumn col = tmptable.FindColumn(MakeSafeName(company, columnName, true));
