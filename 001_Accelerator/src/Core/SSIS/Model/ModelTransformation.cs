@@ -51,7 +51,7 @@ namespace Accelerator.Core.SSIS.Model
             string result = null;
             foreach (ModelColumnTransformation column in transfers)
             {
-                if (column.FromColumn.Name == name)
+                if (column.FromColumn.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase))
                 {
                     result = column.ToColumn.Name;
                     break;
@@ -123,8 +123,12 @@ namespace Accelerator.Core.SSIS.Model
             {
                 result.ParameterMappings.Add((SourceParameterMapping)mapping.Clone());
             }
+            foreach (var transfer in this.SkippedTransfers)
+            {
+                result.SkippedTransfers.Add((ModelColumnTransformation)transfer.Clone());
+            }
 
-            result.fromTables = fromTables;
+            result.fromTables = new List<string>(fromTables);
             result.intellidealerCompanyColumn = intellidealerCompanyColumn;
             result.intellidealerDivisionColumn = intellidealerDivisionColumn;
             result.intellidealerBranchColumn = intellidealerBranchColumn;
