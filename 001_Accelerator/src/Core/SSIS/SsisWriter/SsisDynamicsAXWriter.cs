@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.Collections.Generic;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask;
 using Accelerator.Core.SSIS.Wrapper;
@@ -62,14 +63,20 @@ namespace Accelerator.Core.SSIS.SsisWriter
         private void RemovePrecedenceConstraints()
         {
             PrecedenceConstraintEnumerator enumerator = SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.GetEnumerator();
+            List<PrecedenceConstraint> constraintsToRemove = new List<PrecedenceConstraint>();
 
             while (enumerator.MoveNext())
             {
                 PrecedenceConstraint constraint = enumerator.Current;
                 if (constraint.ConstrainedExecutable == SSISWrapperFacade.Instance.PackageWrapper.Transfer)
                 {
-                    SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
+                    constraintsToRemove.Add(constraint);
                 }
+            }
+
+            foreach (PrecedenceConstraint constraint in constraintsToRemove)
+            {
+                SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
             }
         }
 
@@ -142,6 +149,8 @@ namespace Accelerator.Core.SSIS.SsisWriter
         {
             Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ExecuteSQLTask executeSqlTask = null;
             Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ExecuteSQLTask executeSqlTaskDelete = null;
+            List<string> deltaBoundParams = new List<string>();
+            List<string> deleteBoundParams = new List<string>();
 
             if (transferModel == null)
                 transferModel = TransferModelRepository.Instance.TransferModels[0];
@@ -166,12 +175,13 @@ namespace Accelerator.Core.SSIS.SsisWriter
                             executeSqlTask.SqlStatementSourceType = Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.SqlStatementSourceType.DirectInput;
                             executeSqlTask.SqlStatementSource = "";
                             executeSqlTask.IsStoredProcedure = false;
+                        }
 
-                            if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.D365FOCloud)
-                            {
-                                Variable foundVariable = (mT.d365FODataAreaSpecific == true) ? GetPackageVariableByName(package, "ParentDataAreaID") : GetPackageVariableByName(package, "ParentPartitionID");                                
-                                MapParameter(executeSqlTask, foundVariable , Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ParameterDirections.Input);
-                            }
+                        if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.D365FOCloud && !deltaBoundParams.Contains(primaryKeyParam))
+                        {
+                            deltaBoundParams.Add(primaryKeyParam);
+                            Variable foundVariable = (mT.d365FODataAreaSpecific == true) ? GetPackageVariableByName(package, "ParentDataAreaID") : GetPackageVariableByName(package, "ParentPartitionID");                                
+                            MapParameter(executeSqlTask, foundVariable , Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ParameterDirections.Input);
                         }
 
                         executeSqlTask.SqlStatementSource += executeSqlTask.SqlStatementSource != "" ? "\n" : "";
@@ -197,12 +207,13 @@ namespace Accelerator.Core.SSIS.SsisWriter
                             executeSqlTaskDelete.SqlStatementSourceType = Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.SqlStatementSourceType.DirectInput;
                             executeSqlTaskDelete.SqlStatementSource = "";
                             executeSqlTaskDelete.IsStoredProcedure = false;
+                        }
 
-                            if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.D365FOCloud)
-                            {
-                                Variable foundVariable = (mT.d365FODataAreaSpecific == true) ? GetPackageVariableByName(package, "ParentDataAreaID") : GetPackageVariableByName(package, "ParentPartitionID");
-                                MapParameter(executeSqlTaskDelete, foundVariable, Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ParameterDirections.Input);
-                            }
+                        if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.D365FOCloud && !deleteBoundParams.Contains(primaryKeyParam))
+                        {
+                            deleteBoundParams.Add(primaryKeyParam);
+                            Variable foundVariable = (mT.d365FODataAreaSpecific == true) ? GetPackageVariableByName(package, "ParentDataAreaID") : GetPackageVariableByName(package, "ParentPartitionID");
+                            MapParameter(executeSqlTaskDelete, foundVariable, Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ParameterDirections.Input);
                         }
 
                         executeSqlTaskDelete.SqlStatementSource += executeSqlTaskDelete.SqlStatementSource != "" ? "\n" : "";
