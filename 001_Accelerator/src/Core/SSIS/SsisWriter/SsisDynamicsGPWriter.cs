@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.Collections.Generic;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Runtime.Enumerators;
 using Microsoft.SqlServer.Dts.Runtime.Enumerators.ADO;
@@ -62,14 +63,20 @@ namespace Accelerator.Core.SSIS.SsisWriter
         private void RemovePrecedenceConstraints()
         {
             PrecedenceConstraintEnumerator enumerator = SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.GetEnumerator();
+            List<PrecedenceConstraint> toRemove = new List<PrecedenceConstraint>();
 
             while (enumerator.MoveNext())
             {
                 PrecedenceConstraint constraint = enumerator.Current;
                 if (constraint.ConstrainedExecutable == SSISWrapperFacade.Instance.PackageWrapper.TransferLoop || constraint.PrecedenceExecutable == SSISWrapperFacade.Instance.PackageWrapper.TransferLoop)
                 {
-                    SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
+                    toRemove.Add(constraint);
                 }
+            }
+
+            foreach (PrecedenceConstraint constraint in toRemove)
+            {
+                SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
             }
         }
 
