@@ -123,8 +123,19 @@ namespace Accelerator.Core.SSIS.SsisWriter
                 TransferModel modelDataAreaSpecific = GetD365FOCloudTransferModel(models[0], true);
                 TransferModel modelNonDataAreaSpecific = GetD365FOCloudTransferModel(models[0], false);
 
-                result = CreatePackage(modelDataAreaSpecific, serialize, "- DataArea Specific Tables", dtsPackageDirectory, out Message);
-                result = CreatePackage(modelNonDataAreaSpecific, serialize, "- Partition Specific Tables", dtsPackageDirectory, out Message);
+                string packageMessage;
+                ActionStatus packageResult = CreatePackage(modelDataAreaSpecific, serialize, "- DataArea Specific Tables", dtsPackageDirectory, out packageMessage);
+                if (result == ActionStatus.Success)
+                {
+                    result = packageResult;
+                    Message = packageMessage;
+                }
+                packageResult = CreatePackage(modelNonDataAreaSpecific, serialize, "- Partition Specific Tables", dtsPackageDirectory, out packageMessage);
+                if (result == ActionStatus.Success)
+                {
+                    result = packageResult;
+                    Message = packageMessage;
+                }
             }
             else
             {
@@ -217,7 +228,13 @@ namespace Accelerator.Core.SSIS.SsisWriter
                         previousContainer = executeTask;
 
                         GlobalsRegistry.XmlLog.Log("Creating transfers package " + package.Name + " for company: " + model.Company.Name, LogType.Normal);
-                        result = CreateTransfers(model, mainPipe, package, transformationWriter, serialize, out Message);
+                        string transferMessage;
+                        ActionStatus transferResult = CreateTransfers(model, mainPipe, package, transformationWriter, serialize, out transferMessage);
+                        if (result == ActionStatus.Success)
+                        {
+                            result = transferResult;
+                            Message = transferMessage;
+                        }
 
                         if (!SsisPackageWrapper.Instance.SavePackageToServer(package, package.Name))
                         {
@@ -716,7 +733,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                                         {
                                             IDTSCustomProperty90 partitionFriendlyexpression = partitionCompanyColumn.CustomPropertyCollection.New();
                                             partitionFriendlyexpression.Name = "FriendlyExpression";
-                                            partitionFriendlyexpression.Value = "@[User::" + VariableSafeName(datasource.Name + "_" + transformation.SourceTable.Name) + "Partition]";
+                                            partitionFriendlyexpression.Value = "@[User::" + VariableSafeName(datasource.Name + "_" + transformation.SourceTable.Name) + "_Partition]";
                                             partitionFriendlyexpression.ContainsID = true;
                                         }
                                     }
@@ -1337,7 +1354,10 @@ namespace Accelerator.Core.SSIS.SsisWriter
                                     SSISWrapperFacade.Instance.CreateDestinationConnection(GlobalsRegistry.Data.SsisTargetConnectionName, package);
                                     SSISWrapperFacade.Instance.CreateDestinationNETConnection(GlobalsRegistry.Data.SsisTargetConnectionName + ".NET", package);
 
-                                    SsisPackageWrapper.Instance.SavePackageToServer(package, package.Name);
+                                    if (!SsisPackageWrapper.Instance.SavePackageToServer(package, package.Name))
+                                    {
+                                        return ActionStatus.Error;
+                                    }
                                 }
                                 else
                                 {
@@ -1419,7 +1439,10 @@ namespace Accelerator.Core.SSIS.SsisWriter
                                     SSISWrapperFacade.Instance.CreateDestinationConnection(GlobalsRegistry.Data.SsisTargetConnectionName, package);
                                     SSISWrapperFacade.Instance.CreateDestinationNETConnection(GlobalsRegistry.Data.SsisTargetConnectionName + ".NET", package);
 
-                                    SsisPackageWrapper.Instance.SavePackageToServer(package, package.Name);
+                                    if (!SsisPackageWrapper.Instance.SavePackageToServer(package, package.Name))
+                                    {
+                                        return ActionStatus.Error;
+                                    }
                                 }
                                 else
                                 {
@@ -1490,7 +1513,10 @@ namespace Accelerator.Core.SSIS.SsisWriter
                                     SSISWrapperFacade.Instance.CreateDestinationConnection(GlobalsRegistry.Data.SsisTargetConnectionName, package);
                                     SSISWrapperFacade.Instance.CreateDestinationNETConnection(GlobalsRegistry.Data.SsisTargetConnectionName + ".NET", package);
 
-                                    SsisPackageWrapper.Instance.SavePackageToServer(package, package.Name);
+                                    if (!SsisPackageWrapper.Instance.SavePackageToServer(package, package.Name))
+                                    {
+                                        return ActionStatus.Error;
+                                    }
                                 }
                                 else
                                 {
