@@ -178,7 +178,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
             _destination.ValidateExternalMetadata = true;
             _destination.Name = AcceleratorRegistry.Instance.CompanyTableName;
-            _dstInstance.SetComponentProperty("OpenRowset", "[dbo].[" + AcceleratorRegistry.Instance.CompanyTableName + "]");
+            _dstInstance.SetComponentProperty("OpenRowset", "[dbo].[wdCompany]");
             _dstInstance.SetComponentProperty("FastLoadKeepIdentity", false);
             _dstInstance.SetComponentProperty("FastLoadKeepNulls", false);
             _dstInstance.SetComponentProperty("FastLoadMaxInsertCommitSize", 0);
