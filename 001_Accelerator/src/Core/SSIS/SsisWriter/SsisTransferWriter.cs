@@ -977,7 +977,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                     ((Sequence)this.mainPipeParent).PrecedenceConstraints.Add(dataFlowTaskHost, nextExecutable);
             }
 
-            if (GlobalsRegistry.VersionName.StartsWith("lsbi", true, CultureInfo.InvariantCulture))
+            if (result == ActionStatus.Success && GlobalsRegistry.VersionName.StartsWith("lsbi", true, CultureInfo.InvariantCulture))
             {
                 string itemItemVariantSQL = GenericNAVDimensionRepository.Instance.LSBIItemVariantSQL(model.Company);
                 if (!string.IsNullOrEmpty(itemItemVariantSQL))
@@ -1008,6 +1008,9 @@ namespace Accelerator.Core.SSIS.SsisWriter
                         this.previousTaskHost = dataFlowTaskHost;
                         this.mainPipe = (MainPipe)dataFlowTaskHost.InnerObject;
                         dataflowCount++;
+
+                        if (concurrentLimit > 0 && nextExecutable != null)
+                            this.AddPreviousPrecedenceConstraint(dataFlowTaskHost, nextExecutable);
                     }
                     result = WriteCustomSQLTransfer(model, itemItemVariantSQL, "wdItemVariantDimensions");
                     concurrentCount++;
