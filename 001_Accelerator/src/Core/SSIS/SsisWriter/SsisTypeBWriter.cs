@@ -63,13 +63,18 @@ namespace Accelerator.Core.SSIS.SsisWriter
         {
             PrecedenceConstraintEnumerator precedenceConstraintEnumerator;
             precedenceConstraintEnumerator = SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.GetEnumerator();
+            List<PrecedenceConstraint> toRemove = new List<PrecedenceConstraint>();
             while (precedenceConstraintEnumerator.MoveNext())
             {
                 PrecedenceConstraint constraint = precedenceConstraintEnumerator.Current;
                 if (constraint.ConstrainedExecutable == SSISWrapperFacade.Instance.PackageWrapper.Transfer)
                 {
-                    SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
+                    toRemove.Add(constraint);
                 }
+            }
+            foreach (PrecedenceConstraint constraint in toRemove)
+            {
+                SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
             }
         }
     }
