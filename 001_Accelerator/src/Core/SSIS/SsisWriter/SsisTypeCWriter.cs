@@ -88,14 +88,19 @@ namespace Accelerator.Core.SSIS.SsisWriter
         {
             PrecedenceConstraintEnumerator precedenceConstraintEnumerator;
             precedenceConstraintEnumerator = SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.GetEnumerator();
+            List<PrecedenceConstraint> constraintsToRemove = new List<PrecedenceConstraint>();
             while (precedenceConstraintEnumerator.MoveNext())
             {
                 PrecedenceConstraint constraint = precedenceConstraintEnumerator.Current;
                 if (constraint.ConstrainedExecutable == SSISWrapperFacade.Instance.PackageWrapper.TransferLoop
                     || constraint.PrecedenceExecutable == SSISWrapperFacade.Instance.PackageWrapper.TransferLoop)
                 {
-                    SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
+                    constraintsToRemove.Add(constraint);
                 }
+            }
+            foreach (PrecedenceConstraint constraint in constraintsToRemove)
+            {
+                SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.Remove(constraint);
             }
         }
 
