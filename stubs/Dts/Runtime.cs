@@ -434,6 +434,16 @@ namespace Microsoft.SqlServer.Dts.Runtime
             executables.Constraints = this;
         }
 
+        public int Count
+        {
+            get { return items.Count; }
+        }
+
+        public PrecedenceConstraint this[object index]
+        {
+            get { return items[(int)index]; }
+        }
+
         public PrecedenceConstraint Add(Executable fromExecutable, Executable toExecutable)
         {
             if (executables.Find(fromExecutable) == null || executables.Find(toExecutable) == null)

@@ -88,11 +88,11 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
         private void RemovePrecedenceConstraints()
         {
-            PrecedenceConstraintEnumerator enumerator = SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints.GetEnumerator();
+            PrecedenceConstraints constraints = SSISWrapperFacade.Instance.PackageWrapper.Package.PrecedenceConstraints;
 
-            while (enumerator.MoveNext())
+            for (int i = constraints.Count - 1; i >= 0; i--)
             {
-                PrecedenceConstraint constraint = enumerator.Current;
+                PrecedenceConstraint constraint = constraints[i];
 
                 if (constraint.ConstrainedExecutable == SSISWrapperFacade.Instance.PackageWrapper.Transfer)
                 {
