@@ -148,6 +148,11 @@ namespace Accelerator.Core.SSIS.Wrapper
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.7");
             }
 
+            if (logProvider == null)
+            {
+                return loggingConnectionManager;
+            }
+
             logProvider.ConfigString = loggingConnectionManager.Name;
             logProvider.Description = "Writes log entries for events to a CSV file";
             logProvider.Name = "SSISLog";
@@ -658,10 +663,10 @@ namespace Accelerator.Core.SSIS.Wrapper
 
                         transformations.Add(transformation);
 
-                        transformation.TransformationName = TransformationSafeName(transformations, table.Attributes["source"].Value.ToString() + "Query");
+                        transformation.TransformationName = TransformationSafeName(transformations, (table.Attributes["source"] == null ? table.Attributes["destination"].Value.ToString() : table.Attributes["source"].Value.ToString()) + "Query");
 
                         ModelTable sourceTable = new ModelTable();
-                        sourceTable.Name = table.Attributes["source"] == null ? table.Attributes["source"].Value.ToString() + "Query" : table.Attributes["source"].Value.ToString();
+                        sourceTable.Name = table.Attributes["source"] == null ? table.Attributes["destination"].Value.ToString() + "Query" : table.Attributes["source"].Value.ToString();
                         transformation.SourceTable = sourceTable;
 
                         ModelTable targetTable = new ModelTable();
@@ -797,6 +802,7 @@ namespace Accelerator.Core.SSIS.Wrapper
                                 Translator.TranslateUI("error", LangContext.General),
                                 MessageBoxButtons.OK,
                                 MessageBoxIcon.Error);
+                throw;
             }
         }
 
