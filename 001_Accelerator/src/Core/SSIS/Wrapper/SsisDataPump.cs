@@ -67,9 +67,23 @@ namespace Accelerator.Core.SSIS.Wrapper
 				string tempStr = PumpSql;
 				int idx = tempStr.IndexOf("FROM");
 				idx += 4;
+                int nameStart = idx;
                 idx = tempStr.IndexOf('[', idx);
-                int idx2 = tempStr.IndexOf(']', idx);
-                tempStr = tempStr.Substring(idx + 1, idx2 - idx - 1);
+                if (idx < 0)
+                {
+                    string[] words = tempStr.Substring(nameStart).Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    tempStr = words.Length > 0 ? words[0].Substring(words[0].LastIndexOf('.') + 1) : "";
+                }
+                else
+                {
+                    int idx2 = tempStr.IndexOf(']', idx);
+                    while (idx2 >= 0 && idx2 + 2 < tempStr.Length && tempStr[idx2 + 1] == '.' && tempStr[idx2 + 2] == '[')
+                    {
+                        idx = idx2 + 2;
+                        idx2 = tempStr.IndexOf(']', idx);
+                    }
+                    tempStr = tempStr.Substring(idx + 1, idx2 - idx - 1);
+                }
 				SourceTableName = string.Format("{0}", tempStr);
 			}
 
