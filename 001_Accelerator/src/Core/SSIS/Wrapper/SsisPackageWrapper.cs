@@ -233,7 +233,11 @@ namespace Accelerator.Core.SSIS.Wrapper
         #region Public Methods
         public void ReplaceSqlInSqlTasks( Executables executables, IDTSSequence container )
         {
-            ExecutableEnumerator executablesEnum = executables.GetEnumerator();
+            List<Executable> executablesSnapshot = new List<Executable>();
+            foreach (Executable item in executables){
+                executablesSnapshot.Add( item );
+            }
+            List<Executable>.Enumerator executablesEnum = executablesSnapshot.GetEnumerator();
             while (executablesEnum.MoveNext()){
                 Executable exec = executablesEnum.Current;
 
@@ -431,6 +435,8 @@ namespace Accelerator.Core.SSIS.Wrapper
                     sourceWrapper.ProvideComponentProperties();
                     source.ValidateExternalMetadata = false;
                     ConnectionManager targetSourceConnection = SSISWrapperFacade.Instance.GetConnection( "Destination", package );
+                    if (targetSourceConnection == null)
+                        targetSourceConnection = SSISWrapperFacade.Instance.GetConnection( GlobalsRegistry.Data.SsisTargetConnectionName, package );
                     source.RuntimeConnectionCollection[0].ConnectionManagerID = targetSourceConnection.ID;
                     source.RuntimeConnectionCollection[0].ConnectionManager = DtsConvert.ToConnectionManager90(targetSourceConnection);
                     source.Name = transformation.TransformationName;
@@ -477,6 +483,7 @@ namespace Accelerator.Core.SSIS.Wrapper
 
                     sourceWrapper.AcquireConnections( null );
                     sourceWrapper.ReinitializeMetaData();
+                    sourceWrapper.ReleaseConnections();
 
                     dataFlow.PathCollection.New().AttachPathAndPropagateNotifications( source.OutputCollection[0], destination.InputCollection[0] );
 
@@ -634,6 +641,7 @@ namespace Accelerator.Core.SSIS.Wrapper
 
             sourceWrapper.AcquireConnections(null);
             sourceWrapper.ReinitializeMetaData();
+            sourceWrapper.ReleaseConnections();
 
             dataFlow.PathCollection.New().AttachPathAndPropagateNotifications(source.OutputCollection[0], destination.InputCollection[0]);
 
@@ -798,6 +806,7 @@ namespace Accelerator.Core.SSIS.Wrapper
         }
         public void LoadInternalPumps()
         {
+            if (incrementalMoveToFinal == null) return;
             foreach (IDTSComponentMetaData90 metaData in ( (MainPipe)  incrementalMoveToFinal.InnerObject ).ComponentMetaDataCollection){
                 if (metaData.ObjectType == DTSObjectType.OLEDBDestination){
                     SsisPump pump = new SsisPump();
@@ -1014,7 +1023,6 @@ namespace Accelerator.Core.SSIS.Wrapper
 
                 if (task.InnerObject is QualityCheckTask){
                     tasks.Add( (QualityCheckTask)task.InnerObject );
-                    break;
                 }
             }
 
@@ -1186,7 +1194,8 @@ namespace Accelerator.Core.SSIS.Wrapper
                 }
             }
 
-            AddtoFinalPackageNamesList( name );
+            if (toReturn)
+                AddtoFinalPackageNamesList( name );
             
             return toReturn;
         }
