@@ -19,7 +19,7 @@ namespace Accelerator.Core.SSIS.Wrapper
             whereClause = whereClause.Replace("\n", "");
             whereClause = whereClause.Replace("\r", "");
 
-            string[] wheres = whereClause.Split(new string[] { " and ", " AND ", " And " }, StringSplitOptions.RemoveEmptyEntries);
+            string[] wheres = SplitOutsideQuotes(whereClause, new string[] { " and ", " AND ", " And " });
 
             foreach (string whereCol in wheres)
             {
@@ -74,6 +74,51 @@ namespace Accelerator.Core.SSIS.Wrapper
         #endregion
 
         #region .  Private Methods  .
+
+        /// <summary>
+        /// Splits text on the separators, ignoring separators inside single-quoted literals
+        /// </summary>
+        private static string[] SplitOutsideQuotes(string text, string[] separators)
+        {
+            List<string> parts = new List<string>();
+            bool inQuote = false;
+            int start = 0;
+
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '\'')
+                {
+                    inQuote = !inQuote;
+                    continue;
+                }
+
+                if (inQuote)
+                {
+                    continue;
+                }
+
+                foreach (string sep in separators)
+                {
+                    if (i + sep.Length <= text.Length && string.CompareOrdinal(text, i, sep, 0, sep.Length) == 0)
+                    {
+                        if (i > start)
+                        {
+                            parts.Add(text.Substring(start, i - start));
+                        }
+                        start = i + sep.Length;
+                        i = start - 1;
+                        break;
+                    }
+                }
+            }
+
+            if (start < text.Length)
+            {
+                parts.Add(text.Substring(start));
+            }
+
+            return parts.ToArray();
+        }
 
         /// <summary>
         /// Returns the where column
