@@ -16,7 +16,7 @@ namespace Accelerator.Core.TransferModels.Repository
 			Data.UIProgressMessages.Instance.AddMessage(Translator.TranslateUI("modelPreProcess", new LangContext[1]));
 
 			//load transformations for every company
-			foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
+			foreach (AcceleratorCompany company in companies)
 			{
 				TransferModel transferModel = new TransferModel(company, PlatformRegistry.Instance.DatabasePlatform);
 				models.Add(transferModel);
