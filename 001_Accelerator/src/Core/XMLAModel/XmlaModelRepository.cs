@@ -125,7 +125,7 @@ namespace Accelerator.Core.XMLAModel
 
                     XmlNode cubeInfoNode = acceleratorXmlDocument.SelectSingleNode("accelerator/cubes/cube[@name='" + cubeNameNode.InnerText + "']");
 
-                    if (BusinessAreasRegistry.Instance.IsBusinessAreaActive(cubeInfoNode.Attributes["area"].Value))
+                    if (cubeInfoNode != null && BusinessAreasRegistry.Instance.IsBusinessAreaActive(cubeInfoNode.Attributes["area"].Value))
                     {
                         // create cube instance
                         XmlaCube xmlaCube = XmlaCube.CreateInstance();
@@ -420,7 +420,7 @@ namespace Accelerator.Core.XMLAModel
 
                             XmlNode cubeInfoNode = acceleratorXmlDocument.SelectSingleNode("accelerator/cubes/cube[@name='" + cubeName + "']");
 
-                            if (BusinessAreasRegistry.Instance.IsBusinessAreaActive(cubeInfoNode.Attributes["area"].Value))
+                            if (cubeInfoNode != null && BusinessAreasRegistry.Instance.IsBusinessAreaActive(cubeInfoNode.Attributes["area"].Value))
                             {
                                 XmlaCube xmlaCube = XmlaCube.CreateInstance();
                                 cubes.Add(xmlaCube);
@@ -468,7 +468,7 @@ namespace Accelerator.Core.XMLAModel
                         XmlNode cubeInfoNode;
 
                         cubeInfoNode = acceleratorXmlDocument.SelectSingleNode("accelerator/cubes/cube[@name='" + cubeName + "']");
-                        if (BusinessAreasRegistry.Instance.IsBusinessAreaActive(cubeInfoNode.Attributes["area"].Value))
+                        if (cubeInfoNode != null && BusinessAreasRegistry.Instance.IsBusinessAreaActive(cubeInfoNode.Attributes["area"].Value))
                         {
                             // create cube instance
                             XmlaCube xmlaCube = XmlaCube.CreateInstance();
