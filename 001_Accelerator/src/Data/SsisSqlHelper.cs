@@ -36,6 +36,7 @@ namespace Accelerator.Data
             string generatedSql = "";
             
             bool matchFound = false;
+            int lastIndex = 0;
             Regex regEx = new Regex(@"/\*\s*BEGIN BIA AREAS(?<operator>.*?):(?<areas>.+?)\*/(?<sql>.*?)/\*\s*END.*?\*/", RegexOptions.Singleline);
 
             foreach (Match areaMatch in regEx.Matches(sqlData))
@@ -48,7 +49,7 @@ namespace Accelerator.Data
                     bool operatorAnd = !String.IsNullOrEmpty(areasOperator) ? areasOperator.Trim() == "ALL" : false; // Parse operator to see if 'And' or 'Or'. Set default to 'Or'
 
                     int firstColonIndex = areas.IndexOf(':');
-                    string[] areaKeys = areas.Substring(firstColonIndex + 1).Split(new char[] { ';', ',', ' ' });
+                    string[] areaKeys = areas.Substring(firstColonIndex + 1).Split(new char[] { ';', ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                     bool append = false;
                     foreach (string key in areaKeys)
@@ -69,11 +70,16 @@ namespace Accelerator.Data
                         }
                     }
 
+                    generatedSql += sqlData.Substring(lastIndex, areaMatch.Index - lastIndex);
                     if (append)
                         generatedSql += sqlData.Substring(areaMatch.Index, areaMatch.Length) + "\n"; // Add "\n" to ensure no 'sticky' statements after regEx removal!
+                    lastIndex = areaMatch.Index + areaMatch.Length;
                 }
             }
 
+            generatedSql += sqlData.Substring(lastIndex);
+            if (String.IsNullOrWhiteSpace(generatedSql))
+                generatedSql = "";
             string query_less_comments = "";
             if (!matchFound)
                 query_less_comments = sqlData;
