@@ -19,8 +19,7 @@ using Accelerator.Registry;
                 bool IsForce = false;
                 try
                 {
-                    database.ExecuteSql("select [Name] from [OrganizationBase] where 1=0");
-                    IsForce = true;
+                    IsForce = database.ExecuteSql("select [Name] from [OrganizationBase] where 1=0") != null;
                 }
                 catch
                 {

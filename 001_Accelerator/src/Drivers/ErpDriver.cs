@@ -40,6 +40,8 @@ namespace Accelerator.Drivers
                     }
                 } catch
                 {
+                    connection = null;
+                    throw;
                     
                 }
                 return dbconnection;
@@ -263,7 +265,7 @@ namespace Accelerator.Drivers
             }
             // Add all the rows from the adodb recordset
             int count = 0;
-            while (reader.Read() && count <= limit)
+            while (reader.Read() && count < limit)
             {
 
                 DataRow newrow = result.NewRow();
