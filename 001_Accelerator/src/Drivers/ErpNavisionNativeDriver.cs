@@ -81,6 +81,7 @@ namespace Accelerator.Drivers
                 if (Key != null)
                 {
                     driver = Key.GetValue("Driver").ToString();
+                    Key.Close();
                 }
 
                 Key = Registry.LocalMachine.CreateSubKey("Software\\ODBC\\ODBC.INI\\ODBC Data Sources");
@@ -91,8 +92,11 @@ namespace Accelerator.Drivers
                 {
                     Key.SetValue(DSNName, "Microsoft Navision Driver");
                 }
-                if (Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\" + DSNName) != null)
+                Key.Close();
+                RegistryKey ExistingKey = Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\" + DSNName);
+                if (ExistingKey != null)
                 {
+                    ExistingKey.Close();
                     Registry.LocalMachine.DeleteSubKey(@"Software\ODBC\ODBC.INI\" + DSNName);
                 }
 
@@ -136,6 +140,7 @@ namespace Accelerator.Drivers
                 Key.SetValue("UserID", UserName);
                 Key.SetValue("ViewFileHistory", "");
                 Key.SetValue("WindowsLogin", "no");
+                Key.Close();
             } else
             {
 
@@ -143,13 +148,16 @@ namespace Accelerator.Drivers
                 if (Key != null)
                 {
                     driver = Key.GetValue("Driver").ToString();
+                    Key.Close();
                 }
 
                 Key = Registry.LocalMachine.CreateSubKey("Software\\ODBC\\ODBC.INI\\ODBC Data Sources");
                 Key.SetValue(DSNName, "C/ODBC 32 bit");
                 Key.Close();
-                if (Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\" + DSNName) != null)
+                RegistryKey ExistingKey = Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\" + DSNName);
+                if (ExistingKey != null)
                 {
+                    ExistingKey.Close();
                     Registry.LocalMachine.DeleteSubKey(@"Software\ODBC\ODBC.INI\" + DSNName);
                 }
 

@@ -301,6 +301,7 @@ namespace Accelerator.Pages
                 {
                     cbxDSN.Items.Add(valueName);
                 }
+                driversRoot.Close();
             }
         }
 
