@@ -887,6 +887,7 @@ namespace Accelerator.Utilities
 
                             if (!cloudConnected)
                             {
+                                bcdp.ReleaseConnection();
                                 return new ErrorObject(Translator.TranslateUI("UnableToConnectToCloud", new LangContext[1]));
                             }
                             else

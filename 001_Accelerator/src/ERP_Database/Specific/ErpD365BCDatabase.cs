@@ -26,16 +26,23 @@ namespace Accelerator.ERP_Database.Specific
         public override List<string> GetTables(bool includeViews)
         {
             List<string> tables = new List<string>();
-            D365BCTableInfo[] axTables = this.d365BCProvider.GetAllTables();
-            if (axTables.Length > 0)
+            if (d365BCProvider == null)
+                d365BCProvider = new D365BCDataProvider(ConnectionDetails);
+            try
             {
-                foreach (D365BCTableInfo row in axTables)
+                D365BCTableInfo[] axTables = this.d365BCProvider.GetAllTables();
+                if (axTables.Length > 0)
                 {
-                    tables.Add(row.Name);
+                    foreach (D365BCTableInfo row in axTables)
+                    {
+                        tables.Add(row.Name);
+                    }
                 }
             }
-
-            d365BCProvider.ReleaseConnection();
+            finally
+            {
+                d365BCProvider.ReleaseConnection();
+            }
             return tables;
         }
 
@@ -94,7 +101,7 @@ namespace Accelerator.ERP_Database.Specific
                 }
                 catch (Exception)
                 {
-                    table = null;
+                    throw;
                 }
                 finally
                 {
@@ -102,7 +109,7 @@ namespace Accelerator.ERP_Database.Specific
                 }
             }
 
-            ErpTable t = this.Tables.Where(x => string.Equals(x.Name, TableName.ToLower(), StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            ErpTable t = table ?? this.Tables.Where(x => string.Equals(x.Name, TableName.ToLower(), StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
 
             if (t != null && t.Columns.Count == 0)
             {
@@ -116,20 +123,26 @@ namespace Accelerator.ERP_Database.Specific
         {
             if (d365BCProvider == null)
                 d365BCProvider = new D365BCDataProvider(ConnectionDetails);
-            D365BCTableInfo[] axTables = d365BCProvider.GetAllTables();
-            if (axTables.Length > 0)
+            try
             {
-                foreach (D365BCTableInfo row in axTables)
+                D365BCTableInfo[] axTables = d365BCProvider.GetAllTables();
+                if (axTables.Length > 0)
                 {
-                    ErpTable newTable = new ErpTable();
-                    newTable.Name = row.Name;
-                    newTable.LogicalName = newTable.Name;
-                    newTable.Id = row.ID;
-                    newTable.ExtendedErpMetaData = row;
-                    this.Tables.Add(newTable);
+                    foreach (D365BCTableInfo row in axTables)
+                    {
+                        ErpTable newTable = new ErpTable();
+                        newTable.Name = row.Name;
+                        newTable.LogicalName = newTable.Name;
+                        newTable.Id = row.ID;
+                        newTable.ExtendedErpMetaData = row;
+                        this.Tables.Add(newTable);
+                    }
                 }
             }
-            d365BCProvider.ReleaseConnection();
+            finally
+            {
+                d365BCProvider.ReleaseConnection();
+            }
         }
 
         private void ReadColumns(ErpTable table)
@@ -137,25 +150,31 @@ namespace Accelerator.ERP_Database.Specific
             if (d365BCProvider == null)
                 d365BCProvider = new D365BCDataProvider(ConnectionDetails);
 
-            var columns = d365BCProvider.GetTableColumns(table.Name);
-            if (columns.Count > 0)
+            try
             {
-                foreach (TableColumn row in columns)
+                var columns = d365BCProvider.GetTableColumns(table.Name);
+                if (columns.Count > 0)
                 {
+                    foreach (TableColumn row in columns)
+                    {
 
-                    ErpSourceColumn newColumn = new ErpSourceColumn();
-                    newColumn.BaseName = row.Name;
-                    newColumn.Name = row.Name;
-                    newColumn.Id = row.Id;
+                        ErpSourceColumn newColumn = new ErpSourceColumn();
+                        newColumn.BaseName = row.Name;
+                        newColumn.Name = row.Name;
+                        newColumn.Id = row.Id;
 
-                    Type type = Type.GetType(row.Type);
-                    newColumn.DataType = ErpDatabase.ConvertOdbcDbType(type, 0, 0, row.StringLength);
-                    newColumn.D365BCColumn = row;
+                        Type type = Type.GetType(row.Type);
+                        newColumn.DataType = ErpDatabase.ConvertOdbcDbType(type, 0, 0, row.StringLength);
+                        newColumn.D365BCColumn = row;
 
-                    table.Columns.Add(newColumn);
+                        table.Columns.Add(newColumn);
+                    }
                 }
             }
-            d365BCProvider.ReleaseConnection();
+            finally
+            {
+                d365BCProvider.ReleaseConnection();
+            }
         }
 
         public override DataTable PreviewTable(string tableName, string columnName)
@@ -198,7 +217,14 @@ namespace Accelerator.ERP_Database.Specific
             {
                 columnsList.Add(new TableColumn(col));
             }
-            result = d365BCProvider.GetData(tableName, columnsList, 0, 0, new List<FilterCondition>());
+            try
+            {
+                result = d365BCProvider.GetData(tableName, columnsList, 0, 0, new List<FilterCondition>());
+            }
+            finally
+            {
+                d365BCProvider.ReleaseConnection();
+            }
             return result;
         }
         public ErpTable ReadTableById(int TableId, AcceleratorCompany company)
@@ -218,6 +244,9 @@ namespace Accelerator.ERP_Database.Specific
             {
                 try
                 {
+                    if (d365BCProvider == null)
+                        d365BCProvider = new D365BCDataProvider(ConnectionDetails);
+
                     var fc = new FilterCondition(false);
                     fc.ColumnName = "ID";
                     fc.Operator = "=";
@@ -244,7 +273,7 @@ namespace Accelerator.ERP_Database.Specific
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
                 finally
                 {
