@@ -158,6 +158,8 @@ namespace Accelerator.ERP_Database.Specific
                 else
                 {
                     var axTable = ReadTable(tableName);
+                    if (axTable == null)
+                        return result;
                     foreach (var col in axTable.Columns)
                     {
                         columns.Add(new TableColumn(col.Name));
@@ -168,7 +170,8 @@ namespace Accelerator.ERP_Database.Specific
             }
             finally
             {
-                d365Provider.ReleaseConnection();
+                if (d365Provider != null)
+                    d365Provider.ReleaseConnection();
             }
             return result;
         }
