@@ -151,12 +151,13 @@ namespace Accelerator.ERP_Database.Specific
             if (File.Exists(ExcelConnection) && IsValidExcelFileExtension(ExcelConnection))
             {
                 IExcelDataReader excelReader = null;
+                FileStream stream = null;
 
 
                 try
                 {
                     // Open the Excel file for reading
-                    FileStream stream = File.Open(ExcelConnection, FileMode.Open, FileAccess.Read);
+                    stream = File.Open(ExcelConnection, FileMode.Open, FileAccess.Read);
 
                     switch (Path.GetExtension(ExcelConnection).ToLower())
                     {
@@ -201,6 +202,10 @@ namespace Accelerator.ERP_Database.Specific
                     {
                         excelReader.Close();
                         excelReader.Dispose();
+                    }
+                    if (stream != null)
+                    {
+                        stream.Dispose();
                     }
                 }
             }
@@ -318,7 +323,7 @@ namespace Accelerator.ERP_Database.Specific
                             catch
                             {
                                 erpTable.Columns.Clear();
-                                break;
+                                throw;
                             }
                         }
                     }
@@ -380,7 +385,7 @@ namespace Accelerator.ERP_Database.Specific
             // Detect if valid extension
             for (int i = 0; i < possibleExcelExtensions.Length; i++)
             {
-                if (filePath.Trim().ToLower().Contains(possibleExcelExtensions[i]))
+                if (fileExtension == possibleExcelExtensions[i])
                 {
                     isValidExtension = true;
                     break;
@@ -398,7 +403,7 @@ namespace Accelerator.ERP_Database.Specific
                 "datasource=" + ExcelFile +
                 ";detectionrowscount=100" +
                 ";skiplines=0" +
-                ";hasheaders=True" +
+                ";hasheaders=" + (isFirstRowHeader ? "True" : "False") +
                 ";loadasstring=false'";
             return stmt;
         }
