@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using MELMETIX.SSIS.CustomTasks.CommonGoogleAnalytics;
 
 namespace Accelerator.ERP_Database.Specific
@@ -36,7 +37,7 @@ namespace Accelerator.ERP_Database.Specific
         {
             if (measure.ToLower().Contains("goalxx"))
             {
-                return measure.Replace("goalXX", "goal").Replace("ga:", "");
+                return Regex.Replace(measure, "goalxx", "goal", RegexOptions.IgnoreCase).Replace("ga:", "");
             }
             return Mesure.Find(measure).Name;
         }
