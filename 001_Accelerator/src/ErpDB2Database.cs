@@ -78,12 +78,18 @@ namespace Accelerator
 						TableName);
 
 
-					DbCommand dbCommand = this.GetConnection().CreateCommand();
-					dbCommand.CommandText = sqlCommand;
+					DataTable dataTable;
+					using (DbCommand dbCommand = this.GetConnection().CreateCommand())
+					{
+						dbCommand.CommandText = sqlCommand;
 
-					this.GetConnection().Open();
+						this.GetConnection().Open();
 
-					DataTable dataTable = dbCommand.ExecuteReader(CommandBehavior.SchemaOnly).GetSchemaTable();
+						using (DbDataReader dataReader = dbCommand.ExecuteReader(CommandBehavior.SchemaOnly))
+						{
+							dataTable = dataReader.GetSchemaTable();
+						}
+					}
 
 					if (dataTable.Rows.Count > 0)
 					{
@@ -168,6 +174,10 @@ namespace Accelerator
 		public override string TableAdoName(string TableName)
 		{
 			ErpTable erpTable = ReadTable(TableName);
+			if (erpTable == null)
+			{
+				return string.Format("{0}.{1}", ((ErpDB2Driver)this.Driver).Schema, TableName);
+			}
 			string tableName = string.Format("{0}.{1}", erpTable.Schema, erpTable.Name);
 			return tableName;
 		}
