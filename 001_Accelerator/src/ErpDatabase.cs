@@ -330,8 +330,11 @@ namespace Accelerator
                     break;
 
                 case "int":
-                case "bigint":
                     result = System.Data.OleDb.OleDbType.Integer;
+                    break;
+
+                case "bigint":
+                    result = System.Data.OleDb.OleDbType.BigInt;
                     break;
 
                 case "binary":
@@ -773,9 +776,15 @@ namespace Accelerator
                         datatype.Scale = 0;
                         break;
 
+                    case "System.Byte":
+                        datatype.Datatype = "int";
+                        datatype.Length = 0;
+                        datatype.Precision = 0;
+                        datatype.Scale = 0;
+                        break;
+
                     case "System.Boolean": // BIT
-                    case "System.Byte": // BIT
-                        // Both Boolean and single Byte values become bit.
+                        // Boolean values become bit.
                         datatype.Datatype = "bit";
                         datatype.Length = 0;
                         datatype.Precision = 0;
