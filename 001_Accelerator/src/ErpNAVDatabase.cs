@@ -114,18 +114,21 @@ namespace Accelerator
             try
             {
                 GetConnection().Open();
-                DbDataReader myReader = cmdtable.ExecuteReader();
+                using (DbDataReader myReader = cmdtable.ExecuteReader())
                 while (myReader.Read())
                 {
                     tableId = (int)myReader[0];
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GlobalsRegistry.XmlLog.Log("Could not read table id for: " + tableName + " " + ex.Message, Utilities.LogType.Error, false, false);
+                return "";
             }
             finally
             {
                 GetConnection().Close();
+                cmdtable.Dispose();
             }
 
             DbCommand cmd = GetConnection().CreateCommand();
@@ -134,7 +137,7 @@ namespace Accelerator
             try
             {
                 GetConnection().Open();
-                DbDataReader myReader = cmd.ExecuteReader();
+                using (DbDataReader myReader = cmd.ExecuteReader())
                 while (myReader.Read())
                 {
                     result = myReader.GetString(0);
@@ -146,6 +149,7 @@ namespace Accelerator
             finally
             {
                 GetConnection().Close();
+                cmd.Dispose();
             }
             return result;
         }
@@ -160,13 +164,18 @@ namespace Accelerator
 
 
             ErpTable table = ReadTableById(tableid, company);
+            if (table == null)
+            {
+                GlobalsRegistry.XmlLog.Log("Could not locate table from id: " + tableid.ToString(), Utilities.LogType.Error, false, false);
+                return "";
+            }
             int tableId = 0;
             DbCommand cmdtable = GetConnection().CreateCommand();
             cmdtable.CommandText = string.Format("select [id] from [sysobjects] where [name] = '{0}'", (table.Name ?? string.Empty).Replace("'", "''"));
             try
             {
                 GetConnection().Open();
-                DbDataReader myReader = cmdtable.ExecuteReader();
+                using (DbDataReader myReader = cmdtable.ExecuteReader())
                 while (myReader.Read())
                 {
                     tableId = (int)myReader[0];
@@ -178,6 +187,7 @@ namespace Accelerator
             finally
             {
                 GetConnection().Close();
+                cmdtable.Dispose();
             }
 
             DbCommand cmd = GetConnection().CreateCommand();
@@ -186,7 +196,7 @@ namespace Accelerator
             try
             {
                 GetConnection().Open();
-                DbDataReader myReader = cmd.ExecuteReader();
+                using (DbDataReader myReader = cmd.ExecuteReader())
                 while (myReader.Read())
                 {
                     result = myReader.GetString(0);
@@ -198,6 +208,7 @@ namespace Accelerator
             finally
             {
                 GetConnection().Close();
+                cmd.Dispose();
             }
             return result;
         }
@@ -246,7 +257,7 @@ namespace Accelerator
                     cmdGetTables.CommandText = String.Format("select distinct \"TableNo\", \"TableName\" from \"Field\" where \"TableNo\" = {0}", TableId);
 
                     cmdGetTables.CommandType = System.Data.CommandType.Text;
-                    DbDataReader rdrTables = cmdGetTables.ExecuteReader();
+                    using (DbDataReader rdrTables = cmdGetTables.ExecuteReader())
 
                     while (rdrTables.Read())
                     {
@@ -298,7 +309,7 @@ namespace Accelerator
                     cmdGetTables.CommandText = String.Format("select distinct \"TableNo\", \"TableName\" from \"Field\" where \"TableNo\" = {0}", TableId);
 
                     cmdGetTables.CommandType = System.Data.CommandType.Text;
-                    DbDataReader rdrTables = cmdGetTables.ExecuteReader();
+                    using (DbDataReader rdrTables = cmdGetTables.ExecuteReader())
 
                     while (rdrTables.Read())
                     {
@@ -310,9 +321,9 @@ namespace Accelerator
                         this.Tables.Add(returnTable);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    GlobalsRegistry.XmlLog.Log("Could not read table metadata for id: " + TableId.ToString() + " " + ex.Message, Utilities.LogType.Error, false, false);
                 }
                 finally
                 {
