@@ -244,7 +244,7 @@ namespace Accelerator
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
                 finally
                 {
@@ -325,7 +325,7 @@ namespace Accelerator
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {
@@ -345,6 +345,8 @@ namespace Accelerator
         public override string TableAdoName(string TableName)
         {
             ErpTable table = ReadTable(TableName);
+            if (table == null)
+                throw new ArgumentException("Table not found: " + TableName, "TableName");
 			return "\"" + table.Name + "\"";
         }
     }
