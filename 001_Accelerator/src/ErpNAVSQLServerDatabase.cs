@@ -302,7 +302,7 @@ namespace Accelerator
                     DbCommand sqlCmd = this.GetConnection().CreateCommand();
                     sqlCmd.CommandText = String.Format("select * from [{0}] where 1=0", TableName.Replace("]", "]]"));
 
-                    DataTable t = sqlCmd.ExecuteReader().GetSchemaTable();
+                    DataTable t = this.GetConnection().GetSchema("Tables", new string[] { null, null, TableName, null });
                     if (t.Rows.Count > 0)
                     {
                         DataRow r = t.Rows[0];
@@ -340,9 +340,9 @@ namespace Accelerator
                         col.BaseName = r["COLUMN_NAME"].ToString();
                         col.SqlColId = schema.Rows.IndexOf(r) + 1;
                         OleDbType type = (OleDbType)Enum.Parse(typeof(OleDbType), System.Enum.GetName(typeof(OleDbType), r["DATA_TYPE"]), true);
-                        int precision = r["NUMERIC_PRECISION"] is DBNull ? 0 : (int)r["NUMERIC_PRECISION"];
-                        int scale = r["NUMERIC_SCALE"] is DBNull ? 0 : (int)r["NUMERIC_SCALE"];
-                        int length = r["CHARACTER_MAXIMUM_LENGTH"] is DBNull ? 0 : (int)r["CHARACTER_MAXIMUM_LENGTH"];
+                        int precision = r["NUMERIC_PRECISION"] is DBNull ? 0 : Convert.ToInt32(r["NUMERIC_PRECISION"]);
+                        int scale = r["NUMERIC_SCALE"] is DBNull ? 0 : Convert.ToInt32(r["NUMERIC_SCALE"]);
+                        int length = r["CHARACTER_MAXIMUM_LENGTH"] is DBNull ? 0 : Convert.ToInt32(r["CHARACTER_MAXIMUM_LENGTH"]);
                         col.DataType = ConvertOleDbType(type, precision, scale, length);
 
                         table.Columns.Add(col);
@@ -507,7 +507,7 @@ namespace Accelerator
                     ApplicationDatabase.GetConnection().Close();
                 }
 
-                if (tableName != null)
+                if (!string.IsNullOrEmpty(tableName))
                 {
                     tableName = ApplicationDatabase.ReplaceInvalidCharacters(tableName, false);
                     tableName = CheckActualTableName(tableName);
@@ -541,7 +541,7 @@ namespace Accelerator
 
             foreach (string item in allTableNames)
             {
-                if (item.StartsWith(partTableName))
+                if (item.StartsWith(partTableName + "$"))
                 {
                     return item;
                 }
@@ -636,13 +636,9 @@ namespace Accelerator
                         int i = System.Convert.ToInt32(r[0]);
                         convertidentifiers = GetRule(i);
                         illegalCharacters = r[1].ToString();
-                        foreach (char c in illegalCharacters.ToCharArray())
-                        {
-                            value = value.Replace(c, '_');
-                        }
                     }
                 }
-                else
+
                 {
                     if (convertidentifiers == ConvertIdentifierRule.ConvertAll)
                     {
@@ -708,7 +704,11 @@ namespace Accelerator
             if (tableName != null)
             {
                 if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
+                {
+                    if (tableName.IndexOf("$") >= 0 && tableName.IndexOf("$") == tableName.LastIndexOf("$"))
+                        return tableName.Substring(0, tableName.IndexOf("$"));
                     return tableName.Substring(tableName.IndexOf("$") + 1, tableName.LastIndexOf("$") - tableName.IndexOf("$") - 1);
+                }
                 else
                 {
                     string s = RenameHelper.MakeSafeName(CompanyRegistry.Instance.Companies[0], CompanyRegistry.Instance.Companies[0].Name, false);
