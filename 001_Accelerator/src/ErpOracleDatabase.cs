@@ -43,7 +43,7 @@ namespace Accelerator
                     }
                 }
             }
-            catch { }
+            catch { throw; }
             finally
             {
                 conn.Close();
@@ -61,7 +61,8 @@ namespace Accelerator
             {
                 string name = r["TABLE_NAME"].ToString();
 
-                if (r[3].ToString().Contains("TABLE"))
+                string tableType = r[3].ToString();
+                if (tableType == "TABLE" || (includeViews && tableType == "VIEW"))
                     tables.Add(name);
             }
 
