@@ -75,6 +75,7 @@ namespace Accelerator
 
         public ErpSqlServerDatabase(ErpDriver driver)
         {
+            this.driver = driver as ErpSqlServerDriver ?? this.driver;
             SetDriver(driver);
         }
 
@@ -212,7 +213,7 @@ namespace Accelerator
                     {
                         GetConnection().Open();
 
-                        DataTable columns = GetConnection().GetSchema("Columns", new string[] { null, null, result.Name, null });                        
+                        DataTable columns = GetConnection().GetSchema("Columns", new string[] { null, result.Schema, result.Name, null });                        
 
                         foreach (DataRow row in columns.Rows)
                         {
@@ -220,7 +221,7 @@ namespace Accelerator
                             srcColumn.Name = row["COLUMN_NAME"].ToString();
                             srcColumn.BaseName = row["COLUMN_NAME"].ToString();
                             OleDbType dbType = (OleDbType)Enum.Parse(typeof(OleDbType), Enum.GetName(typeof(OleDbType), row["DATA_TYPE"]), true);
-                            int NumericPrecision = row["NUMERIC_PRECISION"] is DBNull ? 0 : (Int32)row["NUMERIC_PRECISION"];
+                            int NumericPrecision = row["NUMERIC_PRECISION"] is DBNull ? 0 : Convert.ToInt32(row["NUMERIC_PRECISION"]);
                             int NumericScale = row["NUMERIC_SCALE"] is DBNull ? 0 : Convert.ToInt32(row["NUMERIC_SCALE"]);
                             int CharacterMaximumLength = row["CHARACTER_MAXIMUM_LENGTH"] is DBNull ? 0 : Convert.ToInt32(row["CHARACTER_MAXIMUM_LENGTH"].ToString());
                             srcColumn.DataType = ConvertOleDbType(dbType, NumericPrecision, NumericScale, CharacterMaximumLength);
