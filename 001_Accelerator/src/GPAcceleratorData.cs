@@ -108,6 +108,7 @@ namespace Accelerator
             }
             catch
             {
+                throw;
             }
             finally
             {

@@ -103,6 +103,7 @@ namespace Accelerator
 			}
 			catch
 			{
+				throw;
 			}
 			finally
 			{
