@@ -121,7 +121,7 @@ namespace Accelerator.GraphFlow
 
 				if (!(nextPage is InstallationPage) || isContinueInstallationAfterBackup)
 				{
-					if (currentPage.PageType == WizardPageType.Automatic)
+					if (currentPage.PageType == WizardPageType.Automatic && nextPage != null)
 					{
 						Next(validate);
 					}
