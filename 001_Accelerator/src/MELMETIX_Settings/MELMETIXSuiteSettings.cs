@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using Accelerator;
 using System.Xml;
@@ -347,7 +348,7 @@ namespace Accelerator.MELMETIX_Settings
 			else
             {
                 // Generate cubecconnection.xml
-                cubeConnection.LoadXml(@"<?xml version=""1.0"" encoding=""UTF-8""?><" + PlatformSettings.Instance.GetCubeConnectionName() + "><maxactiveconnections>0</maxactiveconnections><datamining>true</datamining><cachestructure>false</cachestructure><maxcellsinanswer>0</maxcellsinanswer><recyclecputime>0</recyclecputime><recyclememorylimit>0</recyclememorylimit><connectionstring>Integrated Security=SSPI;Persist Security Info=False;Data source=" + servername + ";MDX Compatibility=2;MDX Unique Name Style=3;Initial Catalog=" + catalogname + "</connectionstring><visualtotals>true</visualtotals><impersonate>false</impersonate><cubefile>false</cubefile>" + nonemptyCriteria + "<usesubcubes>true</usesubcubes><as2000multiselect>false</as2000multiselect></" + PlatformSettings.Instance.GetCubeConnectionName() + ">");
+                cubeConnection.LoadXml(@"<?xml version=""1.0"" encoding=""UTF-8""?><" + PlatformSettings.Instance.GetCubeConnectionName() + "><maxactiveconnections>0</maxactiveconnections><datamining>true</datamining><cachestructure>false</cachestructure><maxcellsinanswer>0</maxcellsinanswer><recyclecputime>0</recyclecputime><recyclememorylimit>0</recyclememorylimit><connectionstring>Integrated Security=SSPI;Persist Security Info=False;Data source=" + System.Security.SecurityElement.Escape(servername) + ";MDX Compatibility=2;MDX Unique Name Style=3;Initial Catalog=" + System.Security.SecurityElement.Escape(catalogname) + "</connectionstring><visualtotals>true</visualtotals><impersonate>false</impersonate><cubefile>false</cubefile>" + nonemptyCriteria + "<usesubcubes>true</usesubcubes><as2000multiselect>false</as2000multiselect></" + PlatformSettings.Instance.GetCubeConnectionName() + ">");
                 cubeConnection.Save(directory + "\\" + PlatformSettings.Instance.GetCubeConnectionName() + ".xml");
             }
 
@@ -497,7 +498,7 @@ namespace Accelerator.MELMETIX_Settings
 		/// <param name="connectionsDir">The connections dir.</param>
 		private void RemoveAllConnections(XmlDocument connectionsDocument, DirectoryInfo connectionsDir)
 		{
-			foreach (XmlNode connection in connectionsDocument.SelectNodes("connections/connection"))
+			foreach (XmlNode connection in connectionsDocument.SelectNodes("connections/connection").Cast<XmlNode>().ToList())
 			{
 				bool remove = true;
 
@@ -544,7 +545,27 @@ namespace Accelerator.MELMETIX_Settings
 			XmlDocument document = new XmlDocument();
 			document.Load(connectionsFile.FullName);
 
-			return document.SelectSingleNode("connections/connection [@name = '" + name + "']") != null;
+			return document.SelectSingleNode("connections/connection [@name = " + XPathLiteral(name) + "]") != null;
+		}
+
+		/// <summary>
+		/// Builds an XPath string literal for the specified value.
+		/// </summary>
+		/// <param name="value">The value.</param>
+		/// <returns>The XPath literal expression.</returns>
+		private static string XPathLiteral(string value)
+		{
+			if (!value.Contains("'"))
+			{
+				return "'" + value + "'";
+			}
+
+			if (!value.Contains("\""))
+			{
+				return "\"" + value + "\"";
+			}
+
+			return "concat('" + value.Replace("'", "',\"'\",'") + "')";
 		}
 
 		/// <summary>
@@ -762,7 +783,7 @@ namespace Accelerator.MELMETIX_Settings
 							}
 
 							// Remove existing decorations with specified name, as new values are about to come...
-							XmlNode databaseToRemove = databases.SelectSingleNode("database[@name='" + GlobalsRegistry.Instance.EMConnectionName + "']");
+							XmlNode databaseToRemove = databases.SelectSingleNode("database[@name=" + XPathLiteral(GlobalsRegistry.Instance.EMConnectionName) + "]");
 							if (databaseToRemove != null)
 							{
 								databases.RemoveChild(databaseToRemove);
@@ -852,13 +873,19 @@ namespace Accelerator.MELMETIX_Settings
 				if (String.Compare(controller.ServiceName, "AntServer", true) == 0)
 				{
 					// Create ManagementObject to query Windows Management Instrumentation
-					ManagementClass winServiceClass = new ManagementClass("Win32_Service");
-					foreach (ManagementObject service in winServiceClass.GetInstances())
+					using (ManagementClass winServiceClass = new ManagementClass("Win32_Service"))
+					using (ManagementObjectCollection instances = winServiceClass.GetInstances())
 					{
-						if ((string)service.GetPropertyValue("Name") == controller.ServiceName)
+						foreach (ManagementObject service in instances)
 						{
-							autServerAccount = service.GetPropertyValue("StartName").ToString();
-							break;
+							using (service)
+							{
+								if ((string)service.GetPropertyValue("Name") == controller.ServiceName)
+								{
+									autServerAccount = service.GetPropertyValue("StartName").ToString();
+									break;
+								}
+							}
 						}
 					}
 				}
@@ -1064,6 +1091,7 @@ namespace Accelerator.MELMETIX_Settings
 			{
 				// Release path
 				string filePath = (string)key.GetValue("ImagePath");
+				key.Close();
 
 				// Remove leading backslash
 				if (filePath[0] == '\\' || filePath[0] == '"')
