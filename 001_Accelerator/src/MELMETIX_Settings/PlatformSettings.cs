@@ -204,10 +204,11 @@ namespace Accelerator.MELMETIX_Settings
 		public bool ValidateSingleASInstanceServer(string name)
 		{
 			bool isValid = false;
+			ASServer server = null;
 			try
 			{
 				string connStr = "Data Source=" + name;
-				var server = new ASServer();
+				server = new ASServer();
 
 				server.Connect(connStr);
 
@@ -259,6 +260,11 @@ namespace Accelerator.MELMETIX_Settings
 			catch
 			{
 				isValid = false;
+			}
+			finally
+			{
+				if (server != null && server.Connected)
+					server.Disconnect();
 			}
 
 			return isValid;
@@ -485,10 +491,11 @@ namespace Accelerator.MELMETIX_Settings
 		public bool ValidateAS2005ServicePack(string name)
 		{
 			bool isValid = false;
+			ASServer server = null;
 			try
 			{
 				string connStr = "Data Source=" + name;
-				var server = new ASServer();
+				server = new ASServer();
 
 				server.Connect(connStr);
 
@@ -507,6 +514,11 @@ namespace Accelerator.MELMETIX_Settings
 			catch
 			{
 				isValid = false;
+			}
+			finally
+			{
+				if (server != null && server.Connected)
+					server.Disconnect();
 			}
 
 			return isValid;

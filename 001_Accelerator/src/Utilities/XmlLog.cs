@@ -92,9 +92,10 @@ namespace Accelerator.Utilities
 
         private void LogAnalysisServerData()
         {
+            Microsoft.AnalysisServices.Server server = null;
             try
             {
-                Microsoft.AnalysisServices.Server server = new Microsoft.AnalysisServices.Server();
+                server = new Microsoft.AnalysisServices.Server();
                 server.Connect(Registry.ConnectionStringRegistry.Instance.CubeConnectionString);
 
                 GlobalsRegistry.XmlLog.Log("Analysis Services Instance=" + GlobalsRegistry.Data.AnalysisServicesInstanceName, LogType.System, false, false);
@@ -107,6 +108,11 @@ namespace Accelerator.Utilities
             catch
             {
                 GlobalsRegistry.XmlLog.Log("Exception logging Analysis Services Information", LogType.System, false, false);
+            }
+            finally
+            {
+                if (server != null && server.Connected)
+                    server.Disconnect();
             }
         }
 
