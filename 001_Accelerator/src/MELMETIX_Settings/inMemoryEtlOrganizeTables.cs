@@ -52,6 +52,8 @@ namespace Accelerator.MELMETIX_Settings
                     tablesList = lXmlNode.SelectNodes("//tablerelations/table");
                 }
 
+                if (lXmlNode == null) return;
+
                 Add(this.MiscTabName, "");
 
                 foreach (XmlNode lDimension in lXmlNode.SelectNodes("//shareddimensions/dimension"))
@@ -120,7 +122,7 @@ namespace Accelerator.MELMETIX_Settings
 
                 foreach (KeyValuePair<string, List<string>> dimension in dimensionTables)
                 {
-                    var xtab = lDesignerTabs.SelectSingleNode($"tab[@name='{dimension.Key}']");
+                    var xtab = lDesignerTabs.SelectNodes("tab").Cast<XmlNode>().FirstOrDefault(t => t.Attributes?["name"]?.Value == dimension.Key);
                     if (xtab == null)
                     {
                         xtab = dataModel.CreateElement("tab");
