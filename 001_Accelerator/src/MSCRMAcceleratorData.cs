@@ -64,6 +64,7 @@ using Accelerator.Registry;
                 }
                 catch
                 {
+                    throw;
                 }
 
                 return retVal;
