@@ -40,7 +40,8 @@ namespace Accelerator
 		public override void Execute(object sender, System.EventArgs e){
             if (System.IO.File.Exists(System.IO.Path.Combine(GlobalsRegistry.Instance.GetExePath(), "Common\\Analysis\\MELMETIXWebClient64.msi")))
             {
-                System.Diagnostics.Process proc = new System.Diagnostics.Process();
+                using (System.Diagnostics.Process proc = new System.Diagnostics.Process())
+                {
 
                 proc.StartInfo.FileName = System.IO.Path.Combine(GlobalsRegistry.Instance.GetExePath(), "Common\\Analysis\\MELMETIXWebClient64.msi");
 
@@ -49,6 +50,7 @@ namespace Accelerator
                 if (proc.Start())
                 {
                     proc.WaitForExit();
+                }
                 }
             }
             else
