@@ -49,13 +49,15 @@ namespace Accelerator
 		/// <param name="e">Event arguments.</param>
 		public override void Execute(object sender, System.EventArgs e){
 			try{
-				System.Diagnostics.Process proc = new System.Diagnostics.Process();
+				using (System.Diagnostics.Process proc = new System.Diagnostics.Process())
+				{
 
 				proc.StartInfo.FileName = Path.Combine(GlobalsRegistry.Instance.GetExePath(), "Common\\Documentation.pdf");
 
 				proc.StartInfo.CreateNoWindow = true;
 				proc.StartInfo.UseShellExecute = true;
 				proc.Start ();
+				}
 
 				base.Execute ( sender, e ); //Necesary because of step change				
 			}catch{
@@ -113,13 +115,15 @@ namespace Accelerator
 		/// <param name="e">Event arguments.</param>
 		public override void Execute(object sender, System.EventArgs e){
 			try{
-				System.Diagnostics.Process proc = new System.Diagnostics.Process();
+				using (System.Diagnostics.Process proc = new System.Diagnostics.Process())
+				{
 
 				proc.StartInfo.FileName = PdfFilePath + "\\Documentation\\Analytical Scope.html";
 
 				proc.StartInfo.CreateNoWindow = true;
 				proc.StartInfo.UseShellExecute = true;
 				proc.Start ();
+				}
 
 				base.Execute ( sender, e ); //Necesary because of step change				
 			}

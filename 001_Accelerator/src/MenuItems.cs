@@ -285,12 +285,14 @@ namespace Accelerator
         {
             if (File.Exists(Path.Combine(GlobalsRegistry.Instance.GetExePath(), @"Common\Analysis\MELMETIXDecisionSuite64.msi")))
             {
-                Process process = new Process();
+                using (Process process = new Process())
+                {
                 process.StartInfo.FileName = Path.Combine(GlobalsRegistry.Instance.GetExePath(), @"Common\Analysis\MELMETIXDecisionSuite64.msi");
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.UseShellExecute = true;
                 if (process.Start())
                     process.WaitForExit();
+                }
             }
             else
                 InteractiveContentHelper.OpenInteractiveUrl("DownloadLinkSuite2014");
