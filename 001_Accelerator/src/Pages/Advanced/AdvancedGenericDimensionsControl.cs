@@ -239,12 +239,15 @@ namespace Accelerator.Pages.Advanced
                 }
             }
 
+            this.Controls.RemoveByKey("lblNoAvailableNAVDimesions");
+
             if (topNode.Nodes.Count == 0)
             {
                 // With no dimensions at all, the tree is replaced by a centred message label.
                 this.Controls.Remove(genericDimensionsTree);
 
                 Label lblNoAvailableNAVDimesions = new Label();
+                lblNoAvailableNAVDimesions.Name = "lblNoAvailableNAVDimesions";
                 lblNoAvailableNAVDimesions.AutoSize = false;
                 lblNoAvailableNAVDimesions.BackColor = Color.Transparent;
                 lblNoAvailableNAVDimesions.Text = Translator.TranslateUI("noGenDimAvailableNoBusinessAreas", new LangContext[1]);
@@ -255,6 +258,9 @@ namespace Accelerator.Pages.Advanced
             }
             else
             {
+                if (!this.Controls.Contains(genericDimensionsTree))
+                    this.Controls.Add(genericDimensionsTree);
+
                 topNode.ExpandAll();
                 topNode.EnsureVisible();
 
@@ -338,15 +344,17 @@ namespace Accelerator.Pages.Advanced
 
             if (node != null)
             {
-                // Descendants take the clicked node's state. Then the parent is checked if this
-                // node is checked, or unchecked if all its siblings are now unchecked. Only one
-                // level upward is adjusted.
+                // Descendants take the clicked node's state. Then the parent and grandparent are
+                // checked if this node is checked, or the parent is unchecked if all its siblings
+                // are now unchecked.
                 ToggleAllBelow(node,node.Checked);
 
                 // Select parent as well if box in child is set and parent is not.
                 if (node.Checked && node.Parent != null)
                 {
                     node.Parent.Checked = true;
+                    if (node.Parent.Parent != null)
+                        node.Parent.Parent.Checked = true;
                 }
 
                 if (node.Parent != null && IsAllDeselectedAtNodeLvl(node))

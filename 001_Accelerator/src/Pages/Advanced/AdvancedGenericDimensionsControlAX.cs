@@ -263,6 +263,8 @@ namespace Accelerator.Pages.Advanced
                 }
             }
 
+            this.Controls.RemoveByKey("lblNoAvailableNAVDimesions");
+
             //No available cubes -> Visible is not working
             if (topNode.Nodes.Count == 0)
             {
@@ -270,6 +272,7 @@ namespace Accelerator.Pages.Advanced
                 Controls.Remove(genericDimensionsTree);
                 Label lbl = new Label();
 
+                lbl.Name = "lblNoAvailableNAVDimesions";
                 lbl.AutoSize = false;
                 lbl.BackColor = Color.Transparent;
                 lbl.Text = Translator.TranslateUI("noGenDimAvailableNoBusinessAreas");
@@ -279,6 +282,8 @@ namespace Accelerator.Pages.Advanced
             }
             else
             {
+                if (!this.Controls.Contains(genericDimensionsTree))
+                    this.Controls.Add(genericDimensionsTree);
 
                 //Method for safe checking
                 topNode.ExpandAll();
@@ -331,11 +336,14 @@ namespace Accelerator.Pages.Advanced
             {
                 ToggleAllBelow(node, node.Checked);
 
-                // Checking a node checks its parent, and unchecking the last checked sibling
-                // unchecks it; only one level is adjusted and the parent's tag receives no Check
-                // call.
+                // Checking a node checks its parent and grandparent, and unchecking the last
+                // checked sibling unchecks the parent; their tags receive no Check call.
                 if (node.Checked && node.Parent != null)
+                {
                     node.Parent.Checked = true;
+                    if (node.Parent.Parent != null)
+                        node.Parent.Parent.Checked = true;
+                }
 
                 if (node.Parent != null)
                 {
