@@ -144,11 +144,11 @@ namespace Accelerator.Pages.Advanced
                     message = Translator.TranslateUI("illegalCharsInPath");
                     FormHelper.Instance.ShowMessage(message, "", MessageBoxIcon.Error);
 
+                    dummy = false;
                     if (databaseNameTextBox.CanFocus)
                     {
                         databaseNameTextBox.Focus();
                         databaseNameTextBox.SelectAll();
-                        dummy = false;
                     }
                 }
             }
@@ -161,11 +161,11 @@ namespace Accelerator.Pages.Advanced
                     message = Translator.TranslateUI("illegalCharsInPath");
                     FormHelper.Instance.ShowMessage(message, "", MessageBoxIcon.Error);
 
+                    dummy = false;
                     if (etlScriptTextBox.CanFocus)
                     {
                         etlScriptTextBox.Focus();
                         etlScriptTextBox.SelectAll();
-                        dummy = false;
                     }
                 }
             }
@@ -178,11 +178,11 @@ namespace Accelerator.Pages.Advanced
                     message = Translator.TranslateUI("illegalCharsInPath");
                     FormHelper.Instance.ShowMessage(message, "", MessageBoxIcon.Error);
 
+                    dummy = false;
                     if (scheduleNameTextBox.CanFocus)
                     {
                         scheduleNameTextBox.Focus();
                         scheduleNameTextBox.SelectAll();
-                        dummy = false;
                     }
                 }
             }
@@ -257,6 +257,8 @@ namespace Accelerator.Pages.Advanced
             // boxes.
             GlobalsRegistry.Data.InMemoryDataFolder = GlobalsRegistry.Instance.InMemoryDataFolder.FullName;
             GlobalsRegistry.Data.InMemorySchedulerFolder = GlobalsRegistry.Instance.InMemorySchedulerFolder.FullName;
+            databaseFolderTextbox.Text = GlobalsRegistry.Data.InMemoryDataFolder;
+            publishingFolderTextBox.Text = GlobalsRegistry.Data.InMemorySchedulerFolder;
 
             if (GlobalsRegistry.Product.Id == "intellidealer")
             {
@@ -280,7 +282,7 @@ namespace Accelerator.Pages.Advanced
         /// </summary>
         private void ValidateDatabase(TextBox textBox)
         {
-            if (EnvironmentRegistry.Instance.ExistsDatabase(textBox.Text) || File.Exists(Path.Combine(GlobalsRegistry.Instance.InMemoryDataFolder.FullName, textBox.Text + ".targitdb")))
+            if (EnvironmentRegistry.Instance.ExistsDatabase(textBox.Text) || ExistsFileIn(GlobalsRegistry.Instance.InMemoryDataFolder.FullName, textBox.Text + ".targitdb"))
             {
                 databaseWarningImage.Visible = true;
                 UIMessageRepository.Instance.AddMessage(new UIMessage(warningHeader, databaseWarning, UIMessageType.Warning, Parent.Text, Parent.Name, "warningDatabaseElementAlreadyExistText"));
@@ -334,6 +336,18 @@ namespace Accelerator.Pages.Advanced
             }
         }
 
+        private bool ExistsFileIn(string folder, string fileName)
+        {
+            try
+            {
+                return File.Exists(Path.Combine(folder, fileName));
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
         private void sqlAgentJobTextBox_TextChanged(object sender, EventArgs e)
         {
             var tb = (TextBox)sender;
@@ -346,7 +360,7 @@ namespace Accelerator.Pages.Advanced
         /// </summary>
         private void ValidateAgent(TextBox textBox)
         {
-            if (File.Exists(Path.Combine(GlobalsRegistry.Instance.InMemorySchedulerFolder.FullName, textBox.Text + ".impd")))
+            if (ExistsFileIn(GlobalsRegistry.Instance.InMemorySchedulerFolder.FullName, textBox.Text + ".impd"))
             {
                 agentWarningImage.Visible = true;
                 UIMessageRepository.Instance.AddMessage(new UIMessage(warningHeader, agentWarning, UIMessageType.Warning, Parent.Text, Parent.Name, "warningAgentJobElementAlreadyExistText"));
