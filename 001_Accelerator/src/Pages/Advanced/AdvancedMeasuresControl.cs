@@ -335,7 +335,7 @@ namespace Accelerator.Pages.Advanced
             {
                 if (string.IsNullOrEmpty(result))
                 {
-                    result = calculation.Name;
+                    result = toolStripButton1.Checked ? calculation.DisplayName : calculation.Name;
                 }
                 else
                 {
@@ -475,6 +475,7 @@ namespace Accelerator.Pages.Advanced
             string title = Translator.TranslateUI("advDefaultMeasuresText");
             DialogForm form = new DialogForm(summary, title);
             form.ShowDialog();
+            form.Dispose();
         }
 
         /// <summary>
