@@ -401,9 +401,9 @@ namespace Accelerator.Pages.Advanced
             // Setting SelectedIndex raises SelectedIndexChanged when the index changes, so
             // yearNameTextBox is enabled or disabled here to match index 4.
             yearNameCombo.SelectedIndex = AcceleratorTimeRegistry.Instance.CalendarYearFormatOption;
-            // The combo starts disabled, and SetFiscalEnabled enables it when fiscalCheckBox is
-            // checked.
-            yearNameCombo.Enabled = false;
+            // The combo starts enabled only for a stored fiscal setting, and SetFiscalEnabled
+            // updates it when fiscalCheckBox changes.
+            yearNameCombo.Enabled = AcceleratorTimeRegistry.Instance.UseShiftedCalendar;
 
             quarterNameCombo.Items.Add(Translator.TranslateUI("TimeFiscalQuarterName0", default(LangContext)));
             quarterNameCombo.Items.Add(Translator.TranslateUI("TimeFiscalQuarterName1", default(LangContext)));
@@ -502,7 +502,7 @@ namespace Accelerator.Pages.Advanced
         /// </summary>
         private void yearNameCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
-            yearNameTextBox.Enabled = (yearNameCombo.SelectedIndex == 4);
+            yearNameTextBox.Enabled = fiscalCheckBox.Checked && (yearNameCombo.SelectedIndex == 4);
         }
 
         /// <summary>
