@@ -78,6 +78,7 @@ namespace Accelerator.Pages.Advanced
                 )
             {
                 organizationStructure = ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).oranizationalStructure;
+                selectedList.Items.Clear();
                 foreach (object item in ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).selectedOrganizationalUnits)
                 {
                     selectedList.Items.Add(item);
@@ -90,6 +91,7 @@ namespace Accelerator.Pages.Advanced
             else
             {
                 organizationStructure = new CDKOrganizationStructure(CompanyRegistry.Instance.Companies);
+                ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).oranizationalStructure = organizationStructure;
                 allCheckBox.Checked = true;
                 organizationTreeView.Enabled = false;
             }
