@@ -291,6 +291,7 @@ namespace Accelerator.Pages.Advanced
             {
                 this.LoadDataSources();
             }
+            form.Dispose();
         }
 
         private void DataSourceTree_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
@@ -302,6 +303,7 @@ namespace Accelerator.Pages.Advanced
             {
                 this.LoadDataSources();
             }
+            form.Dispose();
         }
 
         private void toolStripButton5_Click(object sender, EventArgs e)
