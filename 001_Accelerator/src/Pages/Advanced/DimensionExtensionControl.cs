@@ -72,6 +72,8 @@ namespace Accelerator.Pages.Advanced
     /// </summary>
     private CheckBox AXSharedCheckbox;
     private Label AXSharedLabel;
+    private Font boldNodeFont;
+    private Font regularNodeFont;
 
     public DimensionExtensionControl()
     {
@@ -99,7 +101,12 @@ namespace Accelerator.Pages.Advanced
       this.SharedDimensionsTree.Nodes.Clear();
 			// The tree font is bold, so nodes are bold by default. Auto-created dimensions are set
 			// to regular below and user-created ones stay bold, which sets them apart in the list.
-			this.SharedDimensionsTree.Font = new Font(this.Font, FontStyle.Bold);
+			if (this.boldNodeFont == null)
+			{
+				this.boldNodeFont = new Font(this.Font, FontStyle.Bold);
+				this.regularNodeFont = new Font(this.Font, FontStyle.Regular);
+			}
+			this.SharedDimensionsTree.Font = this.boldNodeFont;
 
       foreach (ExtensionSharedDimension dimension in SDEModelRepository.Instance.SharedDimensions)
       {
@@ -109,16 +116,16 @@ namespace Accelerator.Pages.Advanced
         {
           if (dimension.SelectedExtensionAttributes.Count > 0)
           {
-            nodeToAdd.NodeFont = new Font(this.Font, FontStyle.Regular);
+            nodeToAdd.NodeFont = this.regularNodeFont;
           }
           else
           {
-            nodeToAdd.NodeFont = new Font(this.Font, FontStyle.Regular);
+            nodeToAdd.NodeFont = this.regularNodeFont;
           }
         }
         else
         {
-					nodeToAdd.NodeFont = new Font(this.Font, FontStyle.Bold);
+					nodeToAdd.NodeFont = this.boldNodeFont;
         }
 
         nodeToAdd.Tag = dimension;
@@ -340,7 +347,7 @@ namespace Accelerator.Pages.Advanced
     /// </summary>
     private void SharedDimensionsTree_AfterSelect(object sender, TreeViewEventArgs e)
     {
-      ExtensionSharedDimension dimension = (ExtensionSharedDimension)e.Node.Tag;
+      ExtensionSharedDimension dimension = e.Node != null ? (ExtensionSharedDimension)e.Node.Tag : null;
 
       if (dimension != null)
       {
@@ -415,6 +422,8 @@ namespace Accelerator.Pages.Advanced
         }
         this.userDefinedAttributesTextLabel.Tag = dimension;
         this.userDefinedAttributesTextLabel.Enabled = dimension.KeyAttributeTable.IsExtendable;
+        this.AXSharedCheckbox.Tag = dimension;
+        this.AXSharedCheckbox.Checked = dimension.AXSharedDimension;
       }
       else
       {
@@ -440,6 +449,7 @@ namespace Accelerator.Pages.Advanced
       }
 
       dialog.Close();
+      dialog.Dispose();
     }
 
     #region ITabPage Members
@@ -610,7 +620,9 @@ namespace Accelerator.Pages.Advanced
           this.LoadDimensions();
           
           dlg.Close();
+          dlg.Dispose();
       }
+      newDlg.Dispose();
     }
 
     /// <summary>
@@ -729,7 +741,7 @@ namespace Accelerator.Pages.Advanced
               {
                 if (attrib.Keys[0].Column != null)
                 {
-                  string tableName = attrib.Keys[0].Table.Name;
+                  string tableName = attrib.Keys[0].Table != null ? attrib.Keys[0].Table.Name : attrib.Keys[0].TableName;
                   if (tableName.Contains("$"))
                   {
                     tableName = tableName.Substring(tableName.LastIndexOf("$") + 1);
@@ -750,7 +762,7 @@ namespace Accelerator.Pages.Advanced
                 if (attrib.Keys[0].Column != null)
                 {
 
-                  string tableName = attrib.Keys[0].Table.Name;
+                  string tableName = attrib.Keys[0].Table != null ? attrib.Keys[0].Table.Name : attrib.Keys[0].TableName;
                   if (tableName.Contains("$"))
                   {
                     tableName = tableName.Substring(tableName.LastIndexOf("$") + 1);
@@ -784,6 +796,7 @@ namespace Accelerator.Pages.Advanced
         DialogForm form = new DialogForm(summary, title);
 
         form.ShowDialog();
+        form.Dispose();
       }
     }
 
@@ -829,6 +842,7 @@ namespace Accelerator.Pages.Advanced
       DialogForm form = new DialogForm(summary, title);
 
       form.ShowDialog();
+      form.Dispose();
     }
 
     /// <summary>
@@ -879,6 +893,7 @@ namespace Accelerator.Pages.Advanced
         }
 
         dialog.Close();
+        dialog.Dispose();
       }
     }
 
@@ -896,6 +911,14 @@ namespace Accelerator.Pages.Advanced
       }
 
       base.Dispose(disposing);
+
+      if (disposing)
+      {
+        if (this.boldNodeFont != null)
+          this.boldNodeFont.Dispose();
+        if (this.regularNodeFont != null)
+          this.regularNodeFont.Dispose();
+      }
     }
 
     /// <summary>
