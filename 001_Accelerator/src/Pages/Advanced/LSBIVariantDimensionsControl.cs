@@ -254,6 +254,7 @@ namespace Accelerator.Pages.Advanced
             // With no dimension left, the tree is replaced by a centred message label.
             if (topNode.Nodes.Count == 0)
             {
+                RemoveMessageLabels();
                 this.Controls.Remove(itemVariantsTree);
                 Label lbl = new Label();
                 lbl.AutoSize = false;
@@ -265,6 +266,11 @@ namespace Accelerator.Pages.Advanced
             }
             else
             {
+                RemoveMessageLabels();
+                if (!this.Controls.Contains(itemVariantsTree))
+                {
+                    this.Controls.Add(itemVariantsTree);
+                }
                 topNode.ExpandAll();
                 topNode.EnsureVisible();
                 // Calls Check(true) on every dimension and cube tag, so the model matches the
@@ -393,14 +399,14 @@ namespace Accelerator.Pages.Advanced
 
         /// <summary>
         /// Matches dimensions and cubes by Text. An unticked dimension forces all its cubes off;
-        /// otherwise each cube takes its old tick. Dimensions are read from TopNode, so this
-        /// expects the root to be the topmost visible node. Tags are not updated here.
+        /// otherwise each cube takes its old tick. Dimensions are read from the root node built by
+        /// InitializeData. Tags are not updated here.
         /// </summary>
         private void SetStates(List<TreeNode> stateList)
         {
-            if (stateList.Count > 0 && itemVariantsTree.TopNode.Nodes.Count > 0)
+            if (stateList.Count > 0 && topNode != null && topNode.Nodes.Count > 0)
             {
-                foreach (TreeNode childDim in itemVariantsTree.TopNode.Nodes)
+                foreach (TreeNode childDim in topNode.Nodes)
                 {
                     foreach (TreeNode oldNode in stateList)
                     {
@@ -427,6 +433,18 @@ namespace Accelerator.Pages.Advanced
                 }
             }
 
+        }
+
+        private void RemoveMessageLabels()
+        {
+            for (int i = this.Controls.Count - 1; i >= 0; i--)
+            {
+                if (this.Controls[i] is Label lbl)
+                {
+                    this.Controls.RemoveAt(i);
+                    lbl.Dispose();
+                }
+            }
         }
 
         /// <summary>
