@@ -44,6 +44,8 @@ namespace Accelerator.Pages
             e.Graphics.DrawImage(Resources.footer, buttonBox);
             SolidBrush brush = new SolidBrush(Color.White);
             e.Graphics.FillRectangle(brush, 0, buttonBox.Top - borderWidth, form.ClientSize.Width, borderWidth);
+            brush.Dispose();
+            bgBrush.Dispose();
         }
 
         public void NextClick(object sender, EventArgs e)
@@ -176,7 +178,7 @@ namespace Accelerator.Pages
                 {
                     if (ctrl is IAdvancedPage)
                     {
-                        valid = ((IAdvancedPage)ctrl).ValidatePage();
+                        valid &= ((IAdvancedPage)ctrl).ValidatePage();
                     }
                     if (!valid)
                     {
