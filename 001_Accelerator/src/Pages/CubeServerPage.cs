@@ -183,6 +183,12 @@ namespace Accelerator.Pages
 
 				string message = MELMETIX.Corelib.Translator.TranslateUI("DataMartPage7");
 				message += "\n" + GlobalsRegistry.IllegalCharsString();
+
+				if (returnValue && databaseNameList.Count == 0 && GlobalsRegistry.ContainsIllegalChars(asDatabaseTextBox.Text))
+				{
+					form.ShowErrorMessage(message);
+					returnValue = false;
+				}
 			}
 			if (returnValue)
 			{
