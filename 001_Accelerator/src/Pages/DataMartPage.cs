@@ -172,6 +172,7 @@ namespace Accelerator.Pages
             asInstanceComboBox.SelectedIndex = -1;
             sqlInstanceComboBox.SelectedIndex = -1;
             sqlIntegratedSecurityCheckBox.Checked = true;
+            IntegratedSecurityClick(sqlIntegratedSecurityCheckBox, EventArgs.Empty);
             sqlUserNameTextBox.Text = "";
             sqlPasswordTextBox.Text = "";
 
@@ -311,7 +312,6 @@ namespace Accelerator.Pages
             updateGroupBox.Top = asGroupBox.Bottom + 15;
             updateGroupBox.Width = contentBox.Width - 30;
             updateGroupBox.Text = string.Format(Translator.TranslateUI("DataMartSchedule"), AcceleratorRegistry.Instance.PlatformVersion);
-            updateGroupBox.Height = sqlUpdateDateTimePicker.Bottom + 15;
 
             //Label for update time
 
@@ -330,6 +330,7 @@ namespace Accelerator.Pages
             sqlUpdateDateTimePicker.ShowUpDown = true;
             sqlUpdateDateTimePicker.CustomFormat = "HH':'mm";
             sqlUpdateDateTimePicker.Value = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, GlobalsRegistry.Data.Schedule.Hours, GlobalsRegistry.Data.Schedule.Minutes, GlobalsRegistry.Data.Schedule.Seconds);
+            updateGroupBox.Height = sqlUpdateDateTimePicker.Bottom + 15;
 
             //Label for as instance
 
@@ -363,9 +364,11 @@ namespace Accelerator.Pages
             Cursor.Current = Cursors.WaitCursor;
             try
             {
+                string text = sqlInstanceComboBox.Text;
                 sqlInstanceComboBox.Items.Clear();
                 foreach (InstanceInfo instanceInfo in GlobalsRegistry.SqlServerInstanceInfos)
                     sqlInstanceComboBox.Items.Add(instanceInfo.Name);
+                sqlInstanceComboBox.Text = text;
             }
             finally
             {
@@ -378,9 +381,11 @@ namespace Accelerator.Pages
             Cursor.Current = Cursors.WaitCursor;
             try
             {
+                string text = asInstanceComboBox.Text;
                 asInstanceComboBox.Items.Clear();
                 foreach (InstanceInfo instanceInfo in GlobalsRegistry.AnalysisServicesInstanceInfos)
                     asInstanceComboBox.Items.Add(instanceInfo.Name);
+                asInstanceComboBox.Text = text;
             }
             finally
             {

@@ -346,6 +346,7 @@ namespace Accelerator.Pages
 
 			try
 			{
+				string text = cbxServer.Text;
 				cbxServer.Items.Clear();
 
 				if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
@@ -358,7 +359,7 @@ namespace Accelerator.Pages
 						cbxServer.Items.Add(sqlInstanceInfo.Name);
 					}
 				}
-
+				cbxServer.Text = text;
 			}
 			finally
 			{
