@@ -199,7 +199,9 @@ namespace Accelerator.Pages
                     foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
                     {
                         lstCompanies.Items.Add(company, true);
-                        company.TenantName = ((ErpSqlServerDatabase)company.ErpDatabase).DatabaseName;
+                        var sqlDatabase = company.ErpDatabase as ErpSqlServerDatabase;
+                        if (sqlDatabase != null)
+                            company.TenantName = sqlDatabase.DatabaseName;
                     }
                 }
                 else

@@ -125,31 +125,31 @@ namespace Accelerator.Pages
             txtD365FOAosURI.Name = "txtD365FOAosURI";
             txtD365FOAosURI.Left = contentBox.Left + 200;
             txtD365FOAosURI.Top = lblD365FOAosURI.Top - 3;
-            txtD365FOAosURI.Width = cbxServer.Width;
+            txtD365FOAosURI.Width = contentBox.Width - txtD365FOAosURI.Left - 45;
             txtD365FOAosURI.TabIndex = 1;
 
             txtD365FOAdResource.Name = "txtD365FOAdResource";
             txtD365FOAdResource.Left = contentBox.Left + 200;
             txtD365FOAdResource.Top = lblD365FOAdResource.Top - 3;
-            txtD365FOAdResource.Width = cbxServer.Width;
+            txtD365FOAdResource.Width = contentBox.Width - txtD365FOAdResource.Left - 45;
             txtD365FOAdResource.TabIndex = 2;
 
             txtD365FOAdTenant.Name = "txtD365FOAdTenant";
             txtD365FOAdTenant.Left = contentBox.Left + 200;
             txtD365FOAdTenant.Top = lblD365FOAdTenant.Top - 3;
-            txtD365FOAdTenant.Width = cbxServer.Width;
+            txtD365FOAdTenant.Width = contentBox.Width - txtD365FOAdTenant.Left - 45;
             txtD365FOAdTenant.TabIndex = 3;
 
             txtD365FOAdClientAppId.Name = "txtD365FOAdClientAppId";
             txtD365FOAdClientAppId.Left = contentBox.Left + 200;
             txtD365FOAdClientAppId.Top = lblD365FOAdClientAppId.Top - 3;
-            txtD365FOAdClientAppId.Width = cbxServer.Width;
+            txtD365FOAdClientAppId.Width = contentBox.Width - txtD365FOAdClientAppId.Left - 45;
             txtD365FOAdClientAppId.TabIndex = 4;
 
             txtD365FOAdClientAppSecret.Name = "txtD365FOAdClientAppSecret";
             txtD365FOAdClientAppSecret.Left = contentBox.Left + 200;
             txtD365FOAdClientAppSecret.Top = lblD365FOAdClientAppSecret.Top - 3;
-            txtD365FOAdClientAppSecret.Width = cbxServer.Width;
+            txtD365FOAdClientAppSecret.Width = contentBox.Width - txtD365FOAdClientAppSecret.Left - 45;
             txtD365FOAdClientAppSecret.TabIndex = 5;
 
             btnD365FOConnect.Name = "btnD365FOConnect";
@@ -263,7 +263,9 @@ namespace Accelerator.Pages
                     foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
 					{
 						lstCompanies.Items.Add(company, true);
-                        company.TenantName = ((ErpSqlServerDatabase)company.ErpDatabase).DatabaseName;
+                        var sqlDatabase = company.ErpDatabase as ErpSqlServerDatabase;
+                        if (sqlDatabase != null)
+                            company.TenantName = sqlDatabase.DatabaseName;
                     }
 				}
 				else
