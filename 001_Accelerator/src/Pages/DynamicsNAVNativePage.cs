@@ -449,11 +449,13 @@ namespace Accelerator.Pages
 								break;
 							}
 						}
+						rsk.Close();
 						if (blnProgramFolderFound == true)
 						{
 							break;
 						}
 					}
+					rk.Close();
 				}
 			}
 
