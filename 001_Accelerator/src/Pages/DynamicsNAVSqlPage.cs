@@ -538,6 +538,8 @@ namespace Accelerator.Pages
                 doc.Load(dialog.FileName);
                 LoadTenantsFromXML(doc);
             }
+
+            dialog.Dispose();
         }
 
         private bool LoadTenantsFromXML(XmlDocument tenants)
@@ -557,9 +559,9 @@ namespace Accelerator.Pages
 
                 foreach (XmlNode t in configTenants.SelectNodes("tenant"))
                 {
-                    tenantName = t.Attributes["id"].Value.ToString();
-                    databaseName = t.Attributes["databaseName"].Value.ToString();
-                    databaseServer = t.Attributes["databaseServer"].Value.ToString();
+                    tenantName = t.Attributes["id"] != null ? t.Attributes["id"].Value.ToString() : null;
+                    databaseName = t.Attributes["databaseName"] != null ? t.Attributes["databaseName"].Value.ToString() : null;
+                    databaseServer = t.Attributes["databaseServer"] != null ? t.Attributes["databaseServer"].Value.ToString() : null;
 
                     if (string.IsNullOrEmpty(tenantName) || string.IsNullOrEmpty(databaseName) || string.IsNullOrEmpty(databaseServer))
                     {
@@ -583,6 +585,7 @@ namespace Accelerator.Pages
 
                             foreach (AcceleratorCompany company in companies)
                             {
+                                ((ErpNAVSQLServerDatabase)company.ErpDatabase).BCBaseApplicationID = this.textBoxBaseAppID.Text;
                                 company.TenantName = tenantName;
 
                                 TreeNode companyNode = new TreeNode(company.Name);
