@@ -88,8 +88,9 @@ namespace Accelerator.Pages
                     form.ShowErrorMessage(Translator.TranslateUI("notGPDBDynamicsGP"));
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                form.ShowErrorMessage(ex.Message);
             }
             finally
             {
