@@ -58,6 +58,7 @@ namespace Accelerator.Pages
 
             string sPath = null;
 
+            using (key)
             if (key != null)
             {
                 sPath = key.GetValue("ImagePath").ToString();
@@ -146,6 +147,7 @@ namespace Accelerator.Pages
 
             string sPath = null;
 
+            using (key)
             if (key != null)
             {
                 sPath = key.GetValue("ImagePath").ToString();
@@ -181,7 +183,8 @@ namespace Accelerator.Pages
                 {
                   string sSettingsPath = null;
 
-                  RegistryKey keyControlSet = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\MELMETIX\MELMETIX InMemory Scheduler Service", false);
+                  RegistryKey keyControlSet = machineKey.OpenSubKey(@"Software\MELMETIX\MELMETIX InMemory Scheduler Service", false);
+                  using (keyControlSet)
                   if (keyControlSet != null)
                   {
                       sSettingsPath = keyControlSet.GetValue("settingsPath").ToString();
