@@ -53,11 +53,18 @@ namespace Accelerator.Pages
 
 		public override bool Validate()
 		{
-			bool returnValue = base.Validate();
+			bool returnValue = base.Validate() && pageControl.ValidateControl();
 
-			CompanyRegistry.Instance.Companies.AddRange(pageControl.GetCompanies());
+			if (returnValue)
+			{
+				foreach (var company in pageControl.GetCompanies())
+				{
+					if (!CompanyRegistry.Instance.Companies.Contains(company))
+						CompanyRegistry.Instance.Companies.Add(company);
+				}
+			}
 
-			return returnValue && pageControl.ValidateControl();
+			return returnValue;
 		}
 	}
 }
