@@ -49,6 +49,11 @@ namespace Accelerator.Pages
 
 		void Instance_OnUIMessageAdded(string message)
 		{
+			if (form.InvokeRequired)
+			{
+				form.Invoke(new UIMessageAddedDelegate(Instance_OnUIMessageAdded), message);
+				return;
+			}
 			messageLabel.Text= message;
 		}
 
@@ -312,7 +317,10 @@ namespace Accelerator.Pages
 				#region project file
 				if (GlobalsRegistry.Instance.ProjectFileToLoad != null)
 				{
-					messageLabel.Text = MELMETIX.Corelib.Translator.TranslateUI("modelLoadProjectCustomizations");
+					form.Invoke((MethodInvoker)delegate
+					{
+						messageLabel.Text = MELMETIX.Corelib.Translator.TranslateUI("modelLoadProjectCustomizations");
+					});
 					ErrorObject projectError = BIAProject.Instance.Load(GlobalsRegistry.Instance.ProjectFileToLoad.FullName);
 					if (!projectError.Error)
 					{
@@ -330,16 +338,22 @@ namespace Accelerator.Pages
 				}
 				#endregion
 
-				progressLabel.Text = MELMETIX.Corelib.Translator.TranslateUI("modelDone");
-				progressBox.Hide();
-				messageLabel.Hide();
+				form.Invoke((MethodInvoker)delegate
+				{
+					progressLabel.Text = MELMETIX.Corelib.Translator.TranslateUI("modelDone");
+					progressBox.Hide();
+					messageLabel.Hide();
+				});
 
 				UpdateTree();
 			}
 
-			form.leftBox.ButtonEnabled = false;
-			form.rightBox.ButtonEnabled = true;
-			form.homeBox.ButtonEnabled = true;
+			form.Invoke((MethodInvoker)delegate
+			{
+				form.leftBox.ButtonEnabled = false;
+				form.rightBox.ButtonEnabled = true;
+				form.homeBox.ButtonEnabled = true;
+			});
 		}
 
 		private void BuildEnvironmentRegistry()
@@ -390,9 +404,16 @@ namespace Accelerator.Pages
 			Microsoft.AnalysisServices.Server asServer = new Microsoft.AnalysisServices.Server();
 			asServer.Connect(ConnectionStringRegistry.Instance.CubeConnectionString);
 
-			foreach (Microsoft.AnalysisServices.Database cube in asServer.Databases)
+			try
 			{
-				EnvironmentRegistry.Instance.AddCube(cube.Name);
+				foreach (Microsoft.AnalysisServices.Database cube in asServer.Databases)
+				{
+					EnvironmentRegistry.Instance.AddCube(cube.Name);
+				}
+			}
+			finally
+			{
+				asServer.Disconnect();
 			}
 
 			Microsoft.SqlServer.Dts.Runtime.Application app = new Microsoft.SqlServer.Dts.Runtime.Application();
