@@ -19,12 +19,12 @@ namespace Accelerator.Pages.PageControls
             base.OnPaintBackground(e);
 
             // Define brush and pen
-            System.Drawing.SolidBrush myBrush = new System.Drawing.SolidBrush(UIRegistry.GetColor("bottomButtonPanelColor"));
-            e.Graphics.FillRectangle(myBrush, this.ClientRectangle);
+            using (System.Drawing.SolidBrush myBrush = new System.Drawing.SolidBrush(UIRegistry.GetColor("bottomButtonPanelColor")))
+                e.Graphics.FillRectangle(myBrush, this.ClientRectangle);
 
-            Pen grayPen = new Pen(UIRegistry.GetColor("bottomButtonBorderColor"));
-            // Draw above
-            e.Graphics.DrawLine(grayPen, 0, 0, this.Width, 0);
+            using (Pen grayPen = new Pen(UIRegistry.GetColor("bottomButtonBorderColor")))
+                // Draw above
+                e.Graphics.DrawLine(grayPen, 0, 0, this.Width, 0);
         }
 
         private void BottomButtonPanel_Resize(object sender, EventArgs e)
