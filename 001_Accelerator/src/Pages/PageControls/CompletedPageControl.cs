@@ -148,6 +148,7 @@ namespace Accelerator.Pages.PageControls
                             {
                                 form.Close();
                             }
+                            form.Dispose();
 
                             this.liveFeedbackButton2.Description = String.Format(Translator.TranslateUI("liveSupportDescriptionThankYou"), supportID);
                             this.liveFeedbackButton2.Enabled = false;
@@ -266,6 +267,7 @@ namespace Accelerator.Pages.PageControls
                 documentationOutputLanguage = lang.GetLanguage();
             }
             lang.Close();
+            lang.Dispose();
 
             if (documentationOutputLanguage != null)
             {
