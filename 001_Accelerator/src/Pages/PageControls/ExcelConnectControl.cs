@@ -196,17 +196,19 @@ namespace Accelerator.Pages.PageControls
 
         private void openFileButton_Click(object sender, EventArgs e)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = "Microsoft Office Excel File |*.xls;*.xlsx";
-            openFileDialog.InitialDirectory = @"C:\";
-
-            // Cancelling leaves the current file, sheets and database untouched.
-            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog openFileDialog = new OpenFileDialog())
             {
-                this.fileTextBox.Text = openFileDialog.FileName;
-                this.sheetComboBox.Items.Clear();
+                openFileDialog.Filter = "Microsoft Office Excel File |*.xls;*.xlsx";
+                openFileDialog.InitialDirectory = @"C:\";
 
-                LoadSheets();
+                // Cancelling leaves the current file, sheets and database untouched.
+                if (openFileDialog.ShowDialog() == DialogResult.OK)
+                {
+                    this.fileTextBox.Text = openFileDialog.FileName;
+                    this.sheetComboBox.Items.Clear();
+
+                    LoadSheets();
+                }
             }
         }
 
@@ -224,9 +226,11 @@ namespace Accelerator.Pages.PageControls
             if (dtTable != null && dtTable.Columns.Count > 0)
             {
                 var previewTable = ExcelFileExecuter.PreviewTable(dtTable.Name, null);
-                Accelerator.Pages.UIForms.PreviewDataForm form = new Accelerator.Pages.UIForms.PreviewDataForm(previewTable);
-                form.ShowDialog();
-                form.Close();
+                using (Accelerator.Pages.UIForms.PreviewDataForm form = new Accelerator.Pages.UIForms.PreviewDataForm(previewTable))
+                {
+                    form.ShowDialog();
+                    form.Close();
+                }
             }
             else
             {
@@ -238,7 +242,11 @@ namespace Accelerator.Pages.PageControls
         private void firstRowColumnNamesCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             // The header flag is passed into the database constructor, so toggling it rebuilds
-            // everything; with no file chosen yet, this shows the missing-file error.
+            // everything; with no file chosen yet, there is nothing to reload.
+            if (this.fileTextBox.Text == "")
+            {
+                return;
+            }
             LoadSheets();
         }
 
