@@ -86,6 +86,7 @@ namespace Accelerator.Pages.PageControls
                 googleConnection = form.googleConnection;
             }
             form.Close();
+            form.Dispose();
 
             // Reset and PopulateTreeView run even when the form is cancelled, so the tree is
             // rebuilt from the accounts already held and any checks are lost. Reset must come
