@@ -189,7 +189,7 @@ namespace Accelerator.Pages
 			int num2 = this.lblLanguage.Width + 15 + this.cbxLanguage.Width;
 			int num3 = this.lblPlatform.Width + 15 + this.cbxPlatform.Width;
 			int num4 = this.lblArchitecture.Width + 15 + this.cbxArchitecture.Width;
-			int num5 = this.lblBusinessAreas.Width + 15 + this.lblBusinessAreas.Width;
+			int num5 = this.lblBusinessAreas.Width + 15 + this.lstBusinessAreas.Width;
 			int num6 = (num > num2) ? num : num2;
 			num6 = ((num6 > num3) ? num6 : num3);
 			num6 = ((num6 > num4) ? num6 : num4);
