@@ -332,6 +332,11 @@ namespace Accelerator.Pages
 		/// </summary>
 		public void ItemChanged(Action Item)
 		{
+			if (this.lstActions.InvokeRequired)
+			{
+				this.lstActions.Invoke(new ActionDelegate(ItemChanged), Item);
+				return;
+			}
 			Requirement req = (Requirement)Item;
 			req.ListItem.ImageIndex = (int)Item.Status;
 			req.ListItem.SubItems[2].Text = req.StatusText;
@@ -343,6 +348,11 @@ namespace Accelerator.Pages
 		/// </summary>
 		public void RequirementsChanged()
 		{
+			if (this.lblStatus.InvokeRequired)
+			{
+				this.lblStatus.Invoke(new ActionsDelegate(RequirementsChanged));
+				return;
+			}
 			this.imgStatus.Image = this.imlStatusLarge.Images[(int)this.requirements.Status];
 			this.lblStatus.Text = this.requirements.StatusText;
 		}
@@ -801,7 +811,7 @@ namespace Accelerator.Pages
 						{
 							FileVersionInfo fileVersion = FileVersionInfo.GetVersionInfo(imagePath);
 	                        
-							if (fileVersion.FileBuildPart < 42) // 15.0.0.42
+							if (fileVersion.FilePrivatePart < 42) // 15.0.0.42
 							{
 								Status = ActionStatus.Error;
 								Message = string.Format(Translator.TranslateUI("ReqErrorInMemoryInsufficientVersion"), LangContext.General);
