@@ -47,8 +47,9 @@ namespace Accelerator.Pages
                     form.ShowErrorMessage(Translator.TranslateUI("notSAPDBSAPBusinessOne"));
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                form.ShowErrorMessage(ex.Message);
             }
             finally
             {
