@@ -84,9 +84,9 @@ namespace Accelerator.Pages
                     form.ShowErrorMessage(Translator.TranslateUI("notSLDBDynamicsSL"));
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
-                return;
+                form.ShowErrorMessage(ex.Message);
             }
             finally
             {
