@@ -180,6 +180,7 @@ namespace Accelerator.Pages
             else
             {
                 noProjectsListLabel.Hide();
+                projectFromListRadioButton.Enabled = true;
             }
 
 
@@ -426,6 +427,10 @@ namespace Accelerator.Pages
         private void projectList_DrawItem(object sender, DrawItemEventArgs e)
         {
             ListBox listBox = (sender as ListBox);
+            if (e.Index < 0)
+            {
+                return;
+            }
             string text = (string)listBox.Items[e.Index];
             e.DrawBackground();
 
@@ -437,8 +442,12 @@ namespace Accelerator.Pages
                 r.Width -= SelectMargin * 2;
                 r.Height -= SelectMargin * 2;
 
-                e.Graphics.FillRectangle(new SolidBrush(System.Drawing.Color.White), e.Bounds);
-                e.Graphics.FillRectangle(new SolidBrush(UIRegistry.GetColor("firstGradientColor")), r);
+                using (SolidBrush whiteBrush = new SolidBrush(System.Drawing.Color.White))
+                using (SolidBrush selectBrush = new SolidBrush(UIRegistry.GetColor("firstGradientColor")))
+                {
+                    e.Graphics.FillRectangle(whiteBrush, e.Bounds);
+                    e.Graphics.FillRectangle(selectBrush, r);
+                }
                 e.Graphics.DrawString(text, form.Font, SystemBrushes.HighlightText, e.Bounds.Left + ItemMargin, e.Bounds.Top + ItemMargin);
             }
             else
@@ -454,8 +463,10 @@ namespace Accelerator.Pages
                 var startPos = new System.Drawing.Point(e.Bounds.Left + ItemMargin, e.Bounds.Top);
                 var endPos = new System.Drawing.Point(e.Bounds.Right - ItemMargin, e.Bounds.Top);
 
-                var pen = new System.Drawing.Pen(System.Drawing.Color.LightGray, 1);
-                e.Graphics.DrawLine(pen, startPos, endPos);
+                using (var pen = new System.Drawing.Pen(System.Drawing.Color.LightGray, 1))
+                {
+                    e.Graphics.DrawLine(pen, startPos, endPos);
+                }
                 
             }
             
