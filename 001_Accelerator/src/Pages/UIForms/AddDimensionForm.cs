@@ -276,7 +276,11 @@ namespace Accelerator.Pages.UIForms
                     comboBox2.Items.Clear();
                     // Columns of the table in the extension database, offered for when company
                     // names live in one column; comboBox2 also displays items by Name.
-                    comboBox2.Items.AddRange(activeDataSource.ErpDatabase.ReadTable(sourceTableDropDown.Text).Columns.ToArray());
+                    ErpTable mappingTable = activeDataSource.ErpDatabase.ReadTable(sourceTableDropDown.Text);
+                    if (mappingTable != null)
+                    {
+                        comboBox2.Items.AddRange(mappingTable.Columns.ToArray());
+                    }
                     // An empty column list leaves comboBox2 with no selection.
                     if (comboBox2.Items.Count > 0)
                     {
