@@ -123,7 +123,15 @@ namespace Accelerator.Pages.UIForms
 				// the main source.
 				if (this.activeDataSource != this.mainDataSource)
 				{
-					ErpTable erpTable = this.activeDataSource.ErpDatabase.ReadTable(this.sourceTableDropDown.Text);
+					string sourceTableName = this.sourceTableDropDown.Text;
+
+					//add company prefix if NAV
+					if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData && activeDataSource.ErpDatabase is ErpNAVSQLServerDatabase)
+					{
+						sourceTableName = companyName + "$" + sourceTableName;
+					}
+
+					ErpTable erpTable = this.activeDataSource.ErpDatabase.ReadTable(sourceTableName);
 					if (erpTable != null)
 					{
 						result.Add(new ExtensionTable
@@ -548,7 +556,13 @@ namespace Accelerator.Pages.UIForms
 				// for the mapping is the company's name.
 				this.comboBox1.SelectedIndex = 0;
 				this.comboBox2.Items.Clear();
-				this.comboBox2.Items.AddRange(this.activeDataSource.ErpDatabase.ReadTable(this.sourceTableDropDown.Text).Columns.ToArray());
+				string sourceTableName = this.sourceTableDropDown.Text;
+				//add company prefix if NAV
+				if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData && activeDataSource.ErpDatabase is ErpNAVSQLServerDatabase)
+				{
+					sourceTableName = companyName + "$" + sourceTableName;
+				}
+				this.comboBox2.Items.AddRange(this.activeDataSource.ErpDatabase.ReadTable(sourceTableName).Columns.ToArray());
 				if (comboBox2.Items.Count > 0)
 				{
 					comboBox2.SelectedIndex = 0;

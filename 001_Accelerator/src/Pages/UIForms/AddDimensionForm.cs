@@ -276,7 +276,14 @@ namespace Accelerator.Pages.UIForms
                     comboBox2.Items.Clear();
                     // Columns of the table in the extension database, offered for when company
                     // names live in one column; comboBox2 also displays items by Name.
-                    ErpTable mappingTable = activeDataSource.ErpDatabase.ReadTable(sourceTableDropDown.Text);
+                    string mappingTableName = sourceTableDropDown.Text;
+                    if ((GlobalsRegistry.Data is DynamicsNAVAcceleratorData)
+                        &&
+                        (activeDataSource.ErpDatabase is ErpNAVSQLServerDatabase))
+                    {
+                        mappingTableName = companyName + "$" + mappingTableName;
+                    }
+                    ErpTable mappingTable = activeDataSource.ErpDatabase.ReadTable(mappingTableName);
                     if (mappingTable != null)
                     {
                         comboBox2.Items.AddRange(mappingTable.Columns.ToArray());

@@ -318,9 +318,15 @@ namespace Accelerator.Pages.UIForms
                 this.comboBox1.SelectedIndex = 0;
 
                 this.comboBox2.Items.Clear();
-                // Reads the destination by its bare name here. Key rows and OK add the company
-                // prefix in the NAV case.
-                this.comboBox2.Items.AddRange(activeDataSource.ErpDatabase.ReadTable(this.destinationTableComboBox.Text).Columns.ToArray());
+                // Reads the destination with the company prefix in the NAV case, as key rows and
+                // OK do.
+                string mappingTable = this.destinationTableComboBox.Text;
+                if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData
+                    && activeDataSource.ErpDatabase is ErpNAVSQLServerDatabase)
+                {
+                    mappingTable = companyName + "$" + mappingTable;
+                }
+                this.comboBox2.Items.AddRange(activeDataSource.ErpDatabase.ReadTable(mappingTable).Columns.ToArray());
                 if (this.comboBox2.Items.Count > 0)
                 {
                     this.comboBox2.SelectedIndex = 0;

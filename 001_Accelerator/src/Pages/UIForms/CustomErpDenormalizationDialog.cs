@@ -617,9 +617,14 @@ namespace Accelerator.Pages.UIForms
                     comboBox1.SelectedIndex = 0;
 
                     comboBox2.Items.Clear();
-                    // Read by the short name shown in the list, without the company prefix used
-                    // for NAV reads elsewhere.
-                    comboBox2.Items.AddRange(activeDataSource.ErpDatabase.ReadTable(fromTableComboBox.Text).Columns.ToArray());
+                    // The short name shown in the list is turned back into the first company's
+                    // physical table name for NAV before reading, as in the OK handler.
+                    string qualifiedName = fromTableComboBox.Text;
+                    if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData && activeDataSource.ErpDatabase is ErpNAVSQLServerDatabase)
+                    {
+                        qualifiedName = Registry.CompanyRegistry.Instance.Companies[0].MakeQualifiedName(qualifiedName);
+                    }
+                    comboBox2.Items.AddRange(activeDataSource.ErpDatabase.ReadTable(qualifiedName).Columns.ToArray());
                     if (comboBox2.Items.Count > 0)
                     {
                         comboBox2.SelectedIndex = 0;
