@@ -139,6 +139,10 @@ namespace Accelerator.Pages.UIForms
 
             if (transactionTableCombo.SelectedItem != null)
             {
+                foreach (DimensionLinkControl oldControl in dimLinkDictionary)
+                {
+                    oldControl.Dispose();
+                }
                 dimLinkDictionary.Clear();
 
                 foreach (ExtensionCubeDimension cubeDimension in workCubeDimensions)
@@ -400,6 +404,32 @@ namespace Accelerator.Pages.UIForms
                     findTableName = CompanyRegistry.Instance.Companies[0].MakeQualifiedName(tableName);
                 }
                 ErpTable table = activeDataSource.ErpDatabase.ReadTable(findTableName);
+                if (table == null)
+                {
+                    MessageBox.Show(Translator.TranslateUI("noTransactionTableSelected"), Translator.TranslateUI("error"));
+                    return;
+                }
+
+                // Every control is checked before the cube or any usage changes. On the first
+                // failure an error is shown and the dialog stays open; an empty message falls back
+                // to the general text.
+                foreach (DimensionLinkControl control in dimLinkDictionary)
+                {
+                    string message = "";
+                    if (!control.IsValid(out message))
+                    {
+                        if (String.IsNullOrEmpty(message))
+                        {
+                            MessageBox.Show(Translator.TranslateUI("addTableErrorSelectTableAndKeys"), Translator.TranslateUI("Error"), System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        }
+                        else
+                        {
+                            MessageBox.Show(message, Translator.TranslateUI("Error"), System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        }
+                        return;
+                    }
+                }
+
                 ExtensionDataSource dataSource = activeDataSource != mainDataSource ? activeDataSource : null;
                 // An existing fact table is found first by cube lookup, then by source-table
                 // logical name plus source. Only if both fail is a new user-created fact table
@@ -431,26 +461,6 @@ namespace Accelerator.Pages.UIForms
                         {
                             fact.DataSource = activeDataSource;
                         }
-                    }
-                }
-
-                // Every control is checked before any usage changes. On the first failure an error
-                // is shown and the dialog stays open; an empty message falls back to the general
-                // text.
-                foreach (DimensionLinkControl control in dimLinkDictionary)
-                {
-                    string message = "";
-                    if (!control.IsValid(out message))
-                    {
-                        if (String.IsNullOrEmpty(message))
-                        {
-                            MessageBox.Show(Translator.TranslateUI("addTableErrorSelectTableAndKeys"), Translator.TranslateUI("Error"), System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                        }
-                        else
-                        {
-                            MessageBox.Show(message, Translator.TranslateUI("Error"), System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                        }
-                        return;
                     }
                 }
 
@@ -627,9 +637,14 @@ namespace Accelerator.Pages.UIForms
 
                     //populate comboBox2
                     comboBox2.Items.Clear();
-                    // The table is read by the plain combo text, without the NAV qualifying used
-                    // for the main source. Its columns fill the company-column choice.
-                    comboBox2.Items.AddRange(activeDataSource.ErpDatabase.ReadTable(transactionTableCombo.Text).Columns.ToArray());
+                    // The table is read by the combo text, qualified for NAV as in
+                    // PopulateDimensionLinks. Its columns fill the company-column choice.
+                    string columnTableName = transactionTableCombo.Text;
+                    if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData && activeDataSource.ErpDatabase is ErpNAVSQLServerDatabase)
+                    {
+                        columnTableName = CompanyRegistry.Instance.Companies[0].MakeQualifiedName(columnTableName);
+                    }
+                    comboBox2.Items.AddRange(activeDataSource.ErpDatabase.ReadTable(columnTableName).Columns.ToArray());
                     if (comboBox2.Items.Count > 0)
                     {
                         comboBox2.SelectedIndex = 0;
