@@ -137,6 +137,7 @@ namespace Accelerator.Pages.Advanced
                 Accelerator.Utilities.BIAProject.Instance.Save(dialog.FileName, "2.0", dialog.SaveOptions == Accelerator.Pages.UIForms.ProjectSaveOptions.Specific);
             }
             dialog.Close();
+            dialog.Dispose();
         }
 
         private void AddTab(Control control)

@@ -396,6 +396,7 @@ namespace Accelerator.Pages.UIForms
                         SetEnumButtonImage();
                     }
                     valueForm.Close();
+                    valueForm.Dispose();
                 }
                 else
                 {
@@ -424,6 +425,7 @@ namespace Accelerator.Pages.UIForms
                 SetSortOrderButtonImage();
             }
             colSelectForm.Close();
+            colSelectForm.Dispose();
         }
 
         private void sortingPictureBox_MouseEnter(object sender, EventArgs e)

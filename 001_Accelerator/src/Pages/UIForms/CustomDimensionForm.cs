@@ -188,6 +188,7 @@ namespace Accelerator.Pages.UIForms
                 AddHierarchyControl(dialog.GetHierarchy());
             }
             dialog.Close();
+            dialog.Dispose();
         }
 
         private void addTableButton_Click(object sender, EventArgs e)
@@ -198,6 +199,7 @@ namespace Accelerator.Pages.UIForms
                 PopulateTables();
             }
             dialog.Close();
+            dialog.Dispose();
         }
 
         private void addCalculatedColumnButton_Click(object sender, EventArgs e)
@@ -208,6 +210,7 @@ namespace Accelerator.Pages.UIForms
                 PopulateTables();
             }
             dialog.Close();
+            dialog.Dispose();
         }
 
         private void addDenormalizedColumnButton_Click(object sender, EventArgs e)
@@ -218,6 +221,7 @@ namespace Accelerator.Pages.UIForms
                 PopulateTables();
             }
             dialog.Close();
+            dialog.Dispose();
         }
 
         /// <summary>

@@ -158,6 +158,7 @@ namespace Accelerator.Pages.UIForms
             }
 
             dialog.Close();
+            dialog.Dispose();
         }
 
         private string levelDisplayValue(string levelName)
@@ -329,6 +330,7 @@ namespace Accelerator.Pages.UIForms
                     ((ComboBox)sender).SelectedIndex = 0;
                 }
                 adff.Close();
+                adff.Dispose();
             }
         }
 

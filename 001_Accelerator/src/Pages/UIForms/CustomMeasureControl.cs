@@ -408,6 +408,7 @@ namespace Accelerator.Pages.UIForms
                     ((ComboBox)sender).SelectedIndex = 0;
                 }
                 fld.Close();
+                fld.Dispose();
 
             }
 

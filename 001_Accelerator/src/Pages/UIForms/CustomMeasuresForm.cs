@@ -154,6 +154,7 @@ namespace Accelerator.Pages.UIForms
                 AddCalculationControl(dialog.Getcalculation());
             }
             dialog.Close();
+            dialog.Dispose();
         }
 
         private void addTableButton_Click(object sender, EventArgs e)
@@ -164,6 +165,7 @@ namespace Accelerator.Pages.UIForms
                 PopulateTables();
             }
             dialog.Close();
+            dialog.Dispose();
         }
 
         /// <summary>
