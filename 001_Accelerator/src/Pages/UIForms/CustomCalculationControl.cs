@@ -193,9 +193,10 @@ namespace Accelerator.Pages.UIForms
                 headingLabel.Text = udCalculation.Name;
                 nameTextBox.Text = udCalculation.Name;
                 displayNameTextBox.Text = udCalculation.DisplayName;
+                label1.Text = udCalculation.GetPreviewExpression();
             }
 
-            customCalculationDialog.Close();
+            customCalculationDialog.Dispose();
         }
 
         protected override void OnPaintBackground(PaintEventArgs e)
@@ -389,7 +390,7 @@ namespace Accelerator.Pages.UIForms
                 {
                     ((System.Windows.Forms.ComboBox)sender).SelectedIndex = 0;
                 }
-                addDisplayFolderForm.Close();
+                addDisplayFolderForm.Dispose();
             }
         }
 
