@@ -6,6 +6,7 @@ using System.Xml;
 using Accelerator.Core.Datawarehouse;
 using Accelerator.Core.DSVModel;
 using Accelerator.Core.ExtensionModel;
+using Accelerator.Core.ExtensionModel.ProjectModel;
 using Accelerator.Core.InstallationActions;
 using Accelerator.Core.SSIS.Model;
 using Accelerator.Core.SSIS.Wrapper;
@@ -243,6 +244,135 @@ namespace Accelerator.Tests
             Assert.Equal("dCustomer", Assert.Single(Assert.Single(wrapper.GetQualityCheckTasks()).Data.Tables).Name);
             Assert.NotNull(wrapper.GetSqlTask("Create Company"));
             Assert.NotNull(wrapper.TransferModifiersXml);
+        }
+
+        [Fact]
+        public void DesignerTabsAreWrittenForADimensionWithAnApostrophe()
+        {
+            XmlDocument model = new XmlDocument();
+            model.LoadXml("<analysisDatabase><shareddimensions><dimension bia-dimension=\"Customer's\"><level><table>dCustomer</table></level></dimension></shareddimensions>"
+                + "<tablerelations><table name=\"dCustomer\" /></tablerelations></analysisDatabase>");
+
+            new inMemoryEtlOrganizeTables().OrganizeTables(model);
+
+            Assert.NotNull(model.SelectSingleNode("analysisDatabase/designertabs/tab[@name=\"Customer's.Dimension\"]"));
+            Assert.Equal("Customer's.Dimension", model.SelectSingleNode("analysisDatabase/tablerelations/table/bounds/@tab").Value);
+        }
+
+        [Fact]
+        public void ClonedTransformationKeepsItsSkippedColumnsAndItsOwnTableList()
+        {
+            ModelTransformation customer = new ModelTransformation
+            {
+                TransformationName = "Customer",
+                SourceTable = new ModelTable { Name = "Customer" },
+                TargetTable = new ModelTable { Name = "dCustomer" }
+            };
+            customer.FromTables.Add("Customer");
+            customer.SkippedTransfers.Add(new ModelColumnTransformation
+            {
+                FromColumn = new ModelColumn { Name = "Blocked" },
+                ToColumn = new ModelDestinationColumn { Name = "Blocked" }
+            });
+
+            ModelTransformation clone = (ModelTransformation)customer.Clone();
+            clone.FromTables.Add("Customer Ledger Entry");
+
+            Assert.Equal("Blocked", Assert.Single(clone.SkippedTransfers).ToColumn.Name);
+            Assert.Equal(new[] { "Customer" }, customer.FromTables);
+        }
+
+        /// <summary>
+        /// A project whose user-created dimension comes before a dimension of the model: the model's dimension
+        /// stays in the repository once.
+        /// </summary>
+        [Fact]
+        public void ModelDimensionAfterAUserDimensionIsNotAddedTwice()
+        {
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            try
+            {
+                UseInMemoryModel();
+                PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
+                SourceSchema source = new SourceSchema(new Dictionary<string, string[]>
+                {
+                    { "Customer", new[] { "No_", "Name", "Blocked" } },
+                    { "Cust_ Ledger Entry", new[] { "Customer No_", "Posting Date", "Sales (LCY)" } },
+                    { "Region", new[] { "Code", "Name" } }
+                });
+                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
+                TransferModelRepository.Instance.Initialize();
+                DSVModelRepository.Instance.RefreshRepository();
+                XmlDocument project = new XmlDocument();
+                project.LoadXml(
+                    "<project><extensiondimensions>" +
+                    "<dimension name='Region' origin='UserCreated' displayname='Region'>" +
+                    "<extensionattribute name='Region' displayname='Region' erptable='Region' extensiondimension='Region' type='Key'>" +
+                    "<columns><column name='Code' /></columns></extensionattribute><cubeusages /></dimension>" +
+                    "<dimension name='Customer'><cubeusages /></dimension>" +
+                    "</extensiondimensions></project>");
+
+                Assert.False(SDEModelRepository.Instance.RefreshRepositoryCubesAndDimensions(project.DocumentElement).Error);
+
+                Assert.Single(SDEModelRepository.Instance.SharedDimensions, d => d.Name == "Region");
+                Assert.Single(SDEModelRepository.Instance.SharedDimensions, d => d.Name == "Customer");
+            }
+            finally
+            {
+                ProjectModelRepository.Instance.Dimensions = new List<ProjectDimension>();
+                // Rebuilt without the project, so its user dimension does not reach later tests.
+                SDEModelRepository.Instance.RefreshRepositoryCubesAndDimensions(null);
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
+        }
+
+        [Fact]
+        public void InMemoryDataModelWritesTheAggregateOfAverageAndDistinctCountMeasures()
+        {
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            AccProduct savedProduct = GlobalsRegistry.Product;
+            string root = Path.Combine(Path.GetTempPath(), "suite" + Guid.NewGuid().ToString("N"));
+            ExtensionCube sales = null;
+            try
+            {
+                UseInMemoryModel();
+                PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
+                SourceSchema source = new SourceSchema(new Dictionary<string, string[]>
+                {
+                    { "Customer", new[] { "No_", "Name", "Blocked" } },
+                    { "Cust_ Ledger Entry", new[] { "Customer No_", "Posting Date", "Sales (LCY)" } }
+                });
+                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
+                TransferModelRepository.Instance.Initialize();
+                DSVModelRepository.Instance.RefreshRepository();
+                SDEModelRepository.Instance.RefreshRepositoryCubesAndDimensions(null);
+
+                // A user's measures on the Sales fact table, added the way the measures page adds them.
+                sales = SDEModelRepository.Instance.FindCube("Sales");
+                ExtensionTable fact = new ExtensionTable();
+                fact.DSVTable = new DSVTable { DBTableName = "fSales" };
+                fact.ErpSourceTable = new ErpTable { Name = "Cust_ Ledger Entry" };
+                sales.SelectedExtensionMeasures.Add(new ExtensionSelectedMeasure { Name = "Average Amount", DisplayName = "Average Amount", Function = "AVG", DSVColumn = "Amount", SourceTable = fact, Cube = sales, Visible = true });
+                sales.SelectedExtensionMeasures.Add(new ExtensionSelectedMeasure { Name = "Customers", DisplayName = "Customers", Function = "DISTINCT", DSVColumn = "CustomerNo", SourceTable = fact, Cube = sales, Visible = true });
+
+                // The step adds user measures for every product line except Google Analytics.
+                GlobalsRegistry.Product.Id = "demo";
+                RunDataModelStep(root);
+            }
+            finally
+            {
+                if (sales != null)
+                {
+                    sales.SelectedExtensionMeasures.Clear();
+                }
+                CompanyRegistry.Instance.Companies = savedCompanies;
+                GlobalsRegistry.Product = savedProduct;
+                InstallationLog.Stop(root);
+            }
+
+            XmlDocument model = GlobalsRegistry.Instance.InMemoryDataModel;
+            Assert.Equal("avg", model.SelectSingleNode("analysisDatabase/cubes/cube[@bia-cube='Sales' and @fact='fSales']/measure[@name='Average Amount']/@aggregate").Value);
+            Assert.Equal("distinctcount", model.SelectSingleNode("analysisDatabase/cubes/cube[@bia-cube='Sales' and @fact='fSales']/measure[@name='Customers']/@aggregate").Value);
         }
     }
 }

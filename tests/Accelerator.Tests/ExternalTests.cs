@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Threading.Tasks;
 using Accelerator;
 using Accelerator.Core.InstallationActions;
 using Accelerator.ERP_Database.Specific;
@@ -138,6 +140,64 @@ namespace Accelerator.Tests
             using (StreamWriter writer = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false)))
             {
                 writer.Write("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?>" + xml);
+            }
+        }
+
+        /// <summary>A tinyint column holds 0 to 255, so it must not become a bit column.</summary>
+        [Fact]
+        public void ByteColumnBecomesIntNotBit()
+        {
+            Assert.Equal("int", ErpDatabase.ConvertOdbcDbType(typeof(byte), 0, 0, 0).Datatype);
+            Assert.Equal("bit", ErpDatabase.ConvertOdbcDbType(typeof(bool), 0, 0, 0).Datatype);
+        }
+
+        /// <summary>The import program writes more to its error stream than the pipe holds before it writes its
+        /// output, and fails: the deploy step still ends and reports both.</summary>
+        [Fact]
+        public void DeployStepEndsWhenTheImportProgramFillsItsErrorStream()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "ExternalTests-" + Guid.NewGuid().ToString("N"));
+            DirectoryInfo folder = Directory.CreateDirectory(Path.Combine(root, "data"));
+            InstallationLog.Start(root);
+            try
+            {
+                string import = Path.Combine(folder.FullName, "import.sh");
+                File.WriteAllText(import, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' e >&2\necho imported\nexit 3\n");
+                using (Process chmod = Process.Start("chmod", "+x \"" + import + "\""))
+                {
+                    chmod.WaitForExit();
+                }
+
+                // No in-memory server answers on this port, so the step goes straight to the import.
+                TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+                closed.Start();
+                int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+                closed.Stop();
+
+                AcceleratorData data = (AcceleratorData)FormatterServices.GetUninitializedObject(typeof(DemoAcceleratorData));
+                data.InMemoryServer = "127.0.0.1";
+                data.InMemoryPort = port;
+                data.InMemoryUserName = "user";
+                data.InMemoryPassword = "password";
+                data.SsdeDatabaseName = "Sales";
+                data.InMemoryDataFolder = folder.FullName;
+                GlobalsRegistry.Data = data;
+                GlobalsRegistry.Instance.InMemoryDataFolder = folder;
+                GlobalsRegistry.Instance.InMemoryImportExecutable = import;
+
+                string message = null;
+                ActionStatus status = ActionStatus.Success;
+                Task run = Task.Run(() => status = new DeployInMemoryDatabase().Execute(out message));
+
+                Assert.True(run.Wait(TimeSpan.FromMinutes(1)), "The deploy step does not end.");
+                Assert.Equal(ActionStatus.Error, status);
+                Assert.Contains("(3)", message);
+                Assert.Contains("imported", message);
+                Assert.Contains("eeee", message);
+            }
+            finally
+            {
+                InstallationLog.Stop(root);
             }
         }
     }

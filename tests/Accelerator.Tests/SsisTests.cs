@@ -250,5 +250,124 @@ namespace Accelerator.Tests
             }
             return null;
         }
+
+        [Fact]
+        public void WhereClauseKeepsAndInsideAQuotedValue()
+        {
+            List<Accelerator.Core.SSIS.Model.ModelWhereItem> items = new SsisWhereParser().LoadWhereItems("[Name] = 'Smith and Sons' AND [No_] = ?");
+
+            Assert.Equal(2, items.Count);
+            Assert.Equal("Name", items[0].ColumnName);
+            Assert.Equal("'Smith and Sons'", items[0].ColumnValue);
+            Assert.Equal(Accelerator.Core.SSIS.Model.WhereType.FixedValue, items[0].WhereType);
+            Assert.Equal("No_", items[1].ColumnName);
+            Assert.Equal(Accelerator.Core.SSIS.Model.WhereType.Parameterized, items[1].WhereType);
+        }
+
+        [Fact]
+        public void AreaBlocksKeepTheSqlAroundThemAndHonourAll()
+        {
+            List<string> areas = new List<string> { "SALES", "PURCHASE" };
+            string sql = "delete from [dSales]\n/*BEGIN BIA AREAS ALL: SALES;PURCHASE*/insert into [dSales] select 1\n/*END BIA AREAS*/";
+
+            string result = Accelerator.Data.SsisSqlHelper.Instance.RemoveBusinessAreaComments(sql, areas);
+
+            Assert.Contains("delete from [dSales]", result);
+            Assert.Contains("insert into [dSales] select 1", result);
+            Assert.DoesNotContain("BIA AREAS", result);
+            // Blocks of areas that are not chosen leave nothing, so the SQL task is dropped.
+            Assert.Equal("", Accelerator.Data.SsisSqlHelper.Instance.RemoveBusinessAreaComments(
+                "/*BEGIN BIA AREAS: FINANCE*/select 1\n/*END BIA AREAS*/\n/*BEGIN BIA AREAS: HR*/select 2\n/*END BIA AREAS*/\n", areas));
+        }
+
+        /// <summary>
+        /// An OLE DB source reading the SQL given, its pipe ending in an OLE DB destination into dCustomer.
+        /// </summary>
+        private static SsisPump SqlCommandPump(string sql)
+        {
+            Package package = new Package();
+            TaskHost flow = SsisStructureWriter.Instance.CreateDataFlowTask(package, "Transfer all tables");
+            MainPipe pipe = (MainPipe)flow.InnerObject;
+            IDTSComponentMetaData90 source = pipe.ComponentMetaDataCollection.New();
+            source.ComponentClassID = "DTSAdapter.OLEDBSource.7";
+            CManagedComponentWrapper sourceInstance = source.Instantiate();
+            sourceInstance.ProvideComponentProperties();
+            source.Name = "Customer";
+            sourceInstance.SetComponentProperty("AccessMode", 2);
+            sourceInstance.SetComponentProperty("SqlCommand", sql);
+            IDTSComponentMetaData90 destination = pipe.ComponentMetaDataCollection.New();
+            destination.ComponentClassID = "DTSAdapter.OLEDBDestination.7";
+            destination.Instantiate().ProvideComponentProperties();
+            destination.Name = "dCustomer";
+            destination.Instantiate().SetComponentProperty("OpenRowset", "[dbo].[dCustomer]");
+            SsisPump pump = new SsisPump { StartComponent = source, EndComponent = destination };
+            pump.Components.Add(source);
+            pump.Components.Add(destination);
+            return pump;
+        }
+
+        [Fact]
+        public void SqlCommandPumpTakesTheTableAfterItsSchema()
+        {
+            SsisDataPump pump = new SsisDataPump(SqlCommandPump("SELECT [No_],[Name] FROM [dbo].[CRONUS$Customer]"));
+
+            Assert.Equal("CRONUS$Customer", pump.SourceTableName);
+            Assert.Equal("dCustomer", pump.TargetTableName);
+        }
+
+        [Fact]
+        public void SqlCommandPumpReadsATableNameWithoutBrackets()
+        {
+            SsisDataPump pump = new SsisDataPump(SqlCommandPump("SELECT No_, Name FROM dbo.Customer WHERE Blocked = 0"));
+
+            Assert.Equal("Customer", pump.SourceTableName);
+        }
+
+        [Fact]
+        public void GpCompanyLoopReadsTheTableTheCompanyLoadFills()
+        {
+            AcceleratorData savedData = GlobalsRegistry.Data;
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            AccProduct savedProduct = GlobalsRegistry.Product;
+            System.Xml.XmlDocument savedModifiers = SsisPackageWrapper.Instance.TransferModifiersXml;
+            string savedPlatform = AcceleratorRegistry.Instance.PlatformName;
+            try
+            {
+                // The SSIS wrapper loads the master package of the product chosen when it is first used.
+                GlobalsRegistry.Product = new AccProduct { Id = "dynamicsnav", Version = "2016", Folder = "NAV", SubFolder = "2016" };
+                AcceleratorRegistry.Instance.PlatformName = "SqlServer";
+                AcceleratorData data = (AcceleratorData)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DynamicsNAVAcceleratorData));
+                data.SsisTargetConnectionName = "Destination";
+                GlobalsRegistry.Data = data;
+                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany { Id = 1, Name = "Fabrikam", DatabaseName = "TWO" } };
+                Package package = new Package();
+                package.Connections.Add("OLEDB").Name = "GP System";
+                package.Connections.Add("OLEDB").Name = "Destination";
+                Sequence initialize = SsisStructureWriter.Instance.CreateSequence("Initialize", package);
+
+                TaskHost load = SsisStructureWriter.Instance.CreateDynamicsGPCompanyLoadFlow(package, initialize);
+                TaskHost loopList = SsisStructureWriter.Instance.CreateRecordSetLoadFlow(package, initialize, RecordSetMode.DynamicsGP);
+
+                string filled = null;
+                foreach (IDTSComponentMetaData90 component in ((MainPipe)load.InnerObject).ComponentMetaDataCollection)
+                    if (component.ObjectType == DTSObjectType.OLEDBDestination)
+                        filled = (string)component.CustomPropertyCollection["OpenRowset"].Value;
+                string read = null;
+                foreach (IDTSComponentMetaData90 component in ((MainPipe)loopList.InnerObject).ComponentMetaDataCollection)
+                    if (component.ComponentClassID.StartsWith("DTSAdapter.OLEDBSource"))
+                        read = (string)component.CustomPropertyCollection["SqlCommand"].Value;
+                // The table the GP set-up empties before the load (ConfigureSsisPackageAction, "truncate wdCompany").
+                Assert.Equal("[dbo].[wdCompany]", filled);
+                Assert.EndsWith(" from " + filled.Replace("[dbo].", ""), read);
+            }
+            finally
+            {
+                GlobalsRegistry.Data = savedData;
+                CompanyRegistry.Instance.Companies = savedCompanies;
+                GlobalsRegistry.Product = savedProduct;
+                SsisPackageWrapper.Instance.TransferModifiersXml = savedModifiers;
+                AcceleratorRegistry.Instance.PlatformName = savedPlatform;
+            }
+        }
     }
 }

@@ -37,6 +37,13 @@ namespace Accelerator.Tests
             }
         }
 
+        /// <summary>A source database that lists the table Region but cannot read it.</summary>
+        private class UnreadableDatabase : ErpDatabase
+        {
+            public override List<string> GetTables(bool includeViews) { return new List<string> { "Region" }; }
+            public override ErpTable ReadTable(string TableName) { return null; }
+        }
+
         private static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
@@ -253,6 +260,185 @@ namespace Accelerator.Tests
 
             Assert.False(valid);
             Assert.Equal(Translator.TranslateUI("TimeError1"), Assert.Single(shown));
+        }
+
+        [Fact]
+        public void CdkOrganizationTabKeepsTheChosenUnitWhenShownAgain()
+        {
+            AccProduct savedProduct = GlobalsRegistry.Product;
+            AcceleratorData savedData = GlobalsRegistry.Data;
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            try
+            {
+                GlobalsRegistry.Product = new AccProduct { Id = "intellidealer", Version = "1", Folder = "IntelliDealer", SubFolder = "1" };
+                GlobalsRegistry.Data = new CDKIntelliDealerAcceleratorData();
+                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany>
+                {
+                    new AcceleratorCompany(new MemoryDatabase())
+                    {
+                        Name = "Main", intellidealerCompanyCode = "01", intellidealerCompanyName = "Main",
+                        intellidealerDivisionCode = "10", intellidealerDivisionName = "Parts"
+                    }
+                };
+                using (Form host = new Form())
+                {
+                    CDKAdvancedOrganizationControl control = new CDKAdvancedOrganizationControl();
+                    host.Controls.Add(control);
+                    host.Show();
+                    control.InitializeUI();
+                    control.InitializeData();
+                    Find<CheckBox>(control, "allCheckBox").Checked = false;
+                    TreeView tree = Find<TreeView>(control, "organizationTreeView");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                    Find<Button>(control, "addButton").PerformClick();
+                    Assert.True(control.ValidatePage());
+
+                    // The advanced page fills its tabs again each time it is shown, e.g. after Back.
+                    control.InitializeData();
+
+                    Assert.False(Find<CheckBox>(control, "allCheckBox").Checked);
+                    Assert.Single(Find<ListBox>(control, "selectedList").Items);
+                    Assert.True(control.ValidatePage());
+                    Assert.Single(((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).selectedOrganizationalUnits);
+                }
+            }
+            finally
+            {
+                GlobalsRegistry.Product = savedProduct;
+                GlobalsRegistry.Data = savedData;
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
+        }
+
+        [Fact]
+        public void InMemoryTabNotYetShownRefusesAnEmptyDatabaseName()
+        {
+            bool valid = true;
+            List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+            {
+                using (Form host = new Form())
+                {
+                    // The form is never shown, so the boxes cannot take the focus, as on a tab not selected.
+                    AdvancedInMemoryControl control = new AdvancedInMemoryControl();
+                    host.Controls.Add(control);
+                    Find<DateTimePicker>(control, "tableLoadStartDate").Value = DateTime.Today.AddMonths(-1);
+
+                    valid = control.ValidatePage();
+                }
+            });
+
+            Assert.False(valid);
+            Assert.Equal(Translator.TranslateUI("illegalCharsInPath"), Assert.Single(shown));
+        }
+
+        /// <summary>
+        /// OK with a link that fails its check shows the error and keeps the dialog open; the cube
+        /// must not gain the fact table.
+        /// </summary>
+        [Fact]
+        public void AddTransactionTableRefusedByItsLinksLeavesTheCubeUnchanged()
+        {
+            EnsureModel();
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(new RegionDatabase()) { Name = "CRONUS" } };
+            ExtensionSharedDimension shared = ExtensionSharedDimension.CreateInstance();
+            shared.Name = "UITestCustomer";
+            shared.Attributes.Add(new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = FactTable("No") });
+            ExtensionCubeDimension cubeDimension = ExtensionCubeDimension.CreateInstance();
+            cubeDimension.Name = "UITestCustomer";
+            cubeDimension.DisplayName = "Customer";
+            cubeDimension.SharedDimension = shared;
+            ExtensionCube cube = ExtensionCube.CreateInstance();
+            cube.Name = "UITestSales";
+            cube.Dimensions.Add(cubeDimension);
+            DialogResult result = DialogResult.None;
+            try
+            {
+                List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+                {
+                    using (AddTransactionTable form = new AddTransactionTable(cube, null, true))
+                    {
+                        form.Show();
+                        Find<ComboBox>(form, "transactionTableCombo").SelectedIndex = 0;
+                        TreeView tree = Find<TreeView>(form, "dimensionTreeView");
+                        tree.SelectedNode = tree.Nodes[0];
+                        // Linking via a dimension without choosing one fails the link's check.
+                        Find<RadioButton>(form, "viaDimRadio").Checked = true;
+                        Find<Button>(form, "okButton").PerformClick();
+                        result = form.DialogResult;
+                    }
+                });
+
+                Assert.Equal(Translator.TranslateUI("addTableErrorSelectTableAndKeys"), Assert.Single(shown));
+                Assert.NotEqual(DialogResult.OK, result);
+                Assert.Empty(cube.FactTables);
+            }
+            finally
+            {
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
+        }
+
+        /// <summary>OK on a table the source cannot read says so and keeps the dialog open.</summary>
+        [Fact]
+        public void AddTransactionTableOkOnAnUnreadableTableShowsAnError()
+        {
+            EnsureModel();
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(new UnreadableDatabase()) { Name = "CRONUS" } };
+            ExtensionCube cube = ExtensionCube.CreateInstance();
+            cube.Name = "UITestSales";
+            DialogResult result = DialogResult.None;
+            try
+            {
+                List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+                {
+                    using (AddTransactionTable form = new AddTransactionTable(cube, null, true))
+                    {
+                        form.Show();
+                        Find<ComboBox>(form, "transactionTableCombo").SelectedIndex = 0;
+                        Find<Button>(form, "okButton").PerformClick();
+                        result = form.DialogResult;
+                    }
+                });
+
+                Assert.Equal(Translator.TranslateUI("noTransactionTableSelected"), Assert.Single(shown));
+                Assert.NotEqual(DialogResult.OK, result);
+                Assert.Empty(cube.FactTables);
+            }
+            finally
+            {
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
+        }
+
+        /// <summary>Going on from the online CRM company page twice leaves each chosen company once in the registry.</summary>
+        [Fact]
+        public void CrmOnlineCompanyPageAddsEachCompanyOnceWhenValidatedTwice()
+        {
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany>();
+            try
+            {
+                using (Accelerator.MainForm form = new Accelerator.MainForm())
+                {
+                    Accelerator.Structure.PageGraphLoader loader = new Accelerator.Structure.PageGraphLoader();
+                    loader.LoadGraph("biacrm", form);
+                    AcceleratorWizardPage page = loader.FindPage("Accelerator.Pages.MSCRMOnlineCompanyPage");
+                    Control pageControl = (Control)page.GetType().GetField("pageControl", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page);
+                    AcceleratorCompany company = new AcceleratorCompany(new MemoryDatabase()) { Name = "Main office" };
+                    Find<CheckedListBox>(pageControl, "companiesListBox").Items.Add(company, true);
+
+                    Assert.True(page.Validate());
+                    Assert.True(page.Validate());
+
+                    Assert.Same(company, CompanyRegistry.Instance.Companies.Single());
+                }
+            }
+            finally
+            {
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
         }
     }
 }
