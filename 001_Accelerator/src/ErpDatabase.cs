@@ -737,6 +737,7 @@ namespace Accelerator
                         datatype.Scale = 0;
                         break;
 
+                    case "System.Byte":
                     case "System.Int16":
                     case "System.Int32":
                         datatype.Datatype = "int";
@@ -771,13 +772,6 @@ namespace Accelerator
 
                     case "System.DateTime":
                         datatype.Datatype = "datetime";
-                        datatype.Length = 0;
-                        datatype.Precision = 0;
-                        datatype.Scale = 0;
-                        break;
-
-                    case "System.Byte":
-                        datatype.Datatype = "int";
                         datatype.Length = 0;
                         datatype.Precision = 0;
                         datatype.Scale = 0;

@@ -57,11 +57,7 @@ namespace Accelerator.Pages
 
 			if (returnValue)
 			{
-				foreach (var company in pageControl.GetCompanies())
-				{
-					if (!CompanyRegistry.Instance.Companies.Contains(company))
-						CompanyRegistry.Instance.Companies.Add(company);
-				}
+				pageControl.AddCompaniesToRegistry();
 			}
 
 			return returnValue;

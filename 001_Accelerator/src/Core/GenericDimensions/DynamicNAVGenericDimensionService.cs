@@ -442,19 +442,7 @@ namespace Accelerator.Core.GenericDimensions
                                     }
                                     else
                                     {
-                                        var query = ((QueryBinding)measureGroup.Partitions[0].Source).QueryDefinition;
-                                        var pos1 = query.ToUpper().IndexOf("FROM") + 4;
-                                        var pos2 = query.ToUpper().IndexOf("WHERE");
-                                        if (pos2 < 0)
-                                        {
-                                            pos2 = query.Length;
-                                        }
-                                        table = query.Substring(pos1, pos2 - pos1).Trim();
-                                        var lpos = table.LastIndexOf("[");
-                                        if (lpos > -1)
-                                        {
-                                            table = table.Substring(lpos + 1, table.Length - lpos - 2);
-                                        }
+                                        table = QueryTableName(((QueryBinding)measureGroup.Partitions[0].Source).QueryDefinition);
                                         tableName = FindDataSourceViewTableName(amoDatabase, table);
                                     }
                                     if (table != "")
@@ -521,19 +509,7 @@ namespace Accelerator.Core.GenericDimensions
                         }
                         else
                         {
-                            var query = ((QueryBinding)measureGroup.Partitions[0].Source).QueryDefinition;
-                            var pos1 = query.ToUpper().IndexOf("FROM") + 4;
-                            var pos2 = query.ToUpper().IndexOf("WHERE");
-                            if (pos2 < 0)
-                            {
-                                pos2 = query.Length;
-                            }
-                            table = query.Substring(pos1, pos2 - pos1).Trim();
-                            var lpos = table.LastIndexOf("[");
-                            if (lpos > -1)
-                            {
-                                table = table.Substring(lpos + 1, table.Length - lpos - 2);
-                            }
+                            table = QueryTableName(((QueryBinding)measureGroup.Partitions[0].Source).QueryDefinition);
                             tableName = FindDataSourceViewTableName(amoDatabase, table);
                         }
                         if (table != "")
@@ -627,6 +603,27 @@ namespace Accelerator.Core.GenericDimensions
                 }
             }
             return f;
+        }
+
+        /// <summary>
+        /// The table a query binding reads: the text between FROM and WHERE (or the end of the query), the last
+        /// bracketed part when the name is bracketed.
+        /// </summary>
+        private static string QueryTableName(string query)
+        {
+            var pos1 = query.ToUpper().IndexOf("FROM") + 4;
+            var pos2 = query.ToUpper().IndexOf("WHERE");
+            if (pos2 < 0)
+            {
+                pos2 = query.Length;
+            }
+            var table = query.Substring(pos1, pos2 - pos1).Trim();
+            var lpos = table.LastIndexOf("[");
+            if (lpos > -1)
+            {
+                table = table.Substring(lpos + 1, table.Length - lpos - 2);
+            }
+            return table;
         }
 
         /// <summary>

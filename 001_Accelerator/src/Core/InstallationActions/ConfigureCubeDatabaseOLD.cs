@@ -730,19 +730,10 @@ namespace Accelerator.Core.InstallationActions
         {
             int number = 1;
             string newIdName = name;
-            bool changed = true;
-            while (changed)
+            while (cube.MeasureGroups.Cast<MeasureGroup>().Any(mg => mg.Measures.Contains(Microsoft.AnalysisServices.Utils.GetSyntacticallyValidID(newIdName, typeof(Measure)))))
             {
-                changed = false;
-                foreach (MeasureGroup mg in cube.MeasureGroups)
-                {
-                    while (mg.Measures.Contains(Microsoft.AnalysisServices.Utils.GetSyntacticallyValidID(newIdName, typeof(Measure))))
-                    {
-                        newIdName = name + " " + number.ToString();
-                        number++;
-                        changed = true;
-                    }
-                }
+                newIdName = name + " " + number.ToString();
+                number++;
             }
             return newIdName;
         }

@@ -687,19 +687,9 @@ namespace Accelerator.Core.InstallationActions
                             if (GlobalsRegistry.Instance.MergeCubes)
                             {
                                 dirty = true;
-                                foreach (CubeElementRenameItem celm in SDEModelRepository.Instance.CubeElementsForRenaming)
-                                {
-                                    if (celm.Type == CubeElementRenameItem.CubeElementType.Dimension || celm.Type == CubeElementRenameItem.CubeElementType.Calculation)
-                                    {
-                                        XmlNode nNode = reloadeddocument.SelectSingleNode("languagedriver/database[@name='" + GlobalsRegistry.Instance.EMConnectionName + "']/cube[@name='" + celm.Cube + "']/" + (celm.Type == CubeElementRenameItem.CubeElementType.Dimension ? "dimension" : "measure") + "[@name='" + celm.From + "']");
-                                        if (nNode != null)
-                                        {
-                                            nNode.Attributes["name"].Value = celm.To;
-                                        }
-                                    }
-                                }
-
                                 XmlNode database = reloadeddocument.SelectSingleNode("languagedriver/database[@name='" + GlobalsRegistry.Instance.EMConnectionName + "']");
+                                RenameCubeElements(database, true);
+
                                 XmlNodeList allCubes = database.SelectNodes("cube");
                                 XmlNode master = reloadeddocument.CreateElement("cube");
                                 XmlAttribute masterName = reloadeddocument.CreateAttribute("name");
@@ -757,17 +747,7 @@ namespace Accelerator.Core.InstallationActions
                                 else
                                 {
                                     //The kept base cubes keep their own names; only the Master copies are renamed
-                                    foreach (CubeElementRenameItem celm in SDEModelRepository.Instance.CubeElementsForRenaming)
-                                    {
-                                        if (celm.Type == CubeElementRenameItem.CubeElementType.Dimension || celm.Type == CubeElementRenameItem.CubeElementType.Calculation)
-                                        {
-                                            XmlNode nNode = database.SelectSingleNode("cube[@name='" + celm.Cube + "']/" + (celm.Type == CubeElementRenameItem.CubeElementType.Dimension ? "dimension" : "measure") + "[@name='" + celm.To + "']");
-                                            if (nNode != null)
-                                            {
-                                                nNode.Attributes["name"].Value = celm.From;
-                                            }
-                                        }
-                                    }
+                                    RenameCubeElements(database, false);
                                 }
                                 database.AppendChild(master);
                             }
@@ -925,6 +905,25 @@ namespace Accelerator.Core.InstallationActions
         }
 
 
+
+        /// <summary>
+        /// Gives the renamed dimensions and calculations of the cubes in the language file's database their new
+        /// names, or back their old ones.
+        /// </summary>
+        private static void RenameCubeElements(XmlNode database, bool toNewNames)
+        {
+            foreach (CubeElementRenameItem celm in SDEModelRepository.Instance.CubeElementsForRenaming)
+            {
+                if (celm.Type == CubeElementRenameItem.CubeElementType.Dimension || celm.Type == CubeElementRenameItem.CubeElementType.Calculation)
+                {
+                    XmlNode nNode = database.SelectSingleNode("cube[@name='" + celm.Cube + "']/" + (celm.Type == CubeElementRenameItem.CubeElementType.Dimension ? "dimension" : "measure") + "[@name='" + (toNewNames ? celm.From : celm.To) + "']");
+                    if (nNode != null)
+                    {
+                        nNode.Attributes["name"].Value = toNewNames ? celm.To : celm.From;
+                    }
+                }
+            }
+        }
 
         public void RecursiveFileCopy(System.IO.DirectoryInfo source, System.IO.DirectoryInfo target)
         {

@@ -180,8 +180,6 @@ namespace Accelerator.Core.InstallationActions
                                 if (itemEnum == null)
                                     GlobalsRegistry.XmlLog.Log("The ForeachItemEnumerator is not available in the collection", Utilities.LogType.Error, false, false);
                                 else
-
-
                                 foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
                                 {
                                     itemEnum.Items.Add().Add().Value = company.Id;

@@ -67,6 +67,18 @@ namespace Accelerator.Pages.PageControls
             return companies;
         }
 
+        /// <summary>
+        /// Adds the checked companies that the company registry does not hold yet.
+        /// </summary>
+        public void AddCompaniesToRegistry()
+        {
+            foreach (AcceleratorCompany company in GetCompanies())
+            {
+                if (!CompanyRegistry.Instance.Companies.Contains(company))
+                    CompanyRegistry.Instance.Companies.Add(company);
+            }
+        }
+
         private void connectButton_Click(object sender, EventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
