@@ -128,6 +128,19 @@ namespace Accelerator.Tests
         }
 
         /// <summary>
+        /// The in-memory model over the company CRONUS on a SQL Server source with the tables given, the transfer
+        /// and DSV repositories built as ModelProgress builds them.
+        /// </summary>
+        private static void UseInMemoryModelOver(Dictionary<string, string[]> sourceTables)
+        {
+            UseInMemoryModel();
+            PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(new SourceSchema(sourceTables)) { Id = 1, Name = "CRONUS" } };
+            TransferModelRepository.Instance.Initialize();
+            DSVModelRepository.Instance.RefreshRepository();
+        }
+
+        /// <summary>
         /// The Google Analytics product on the in-memory platform with the shipped inMemory.xml, its areas chosen.
         /// </summary>
         private static void UseInMemoryModel()
@@ -158,18 +171,11 @@ namespace Accelerator.Tests
             List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
             try
             {
-                UseInMemoryModel();
-                PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
-                SourceSchema source = new SourceSchema(new Dictionary<string, string[]>
+                UseInMemoryModelOver(new Dictionary<string, string[]>
                 {
                     { "Customer", new[] { "No_", "Name", "Blocked" } },
                     { "Cust_ Ledger Entry", new[] { "Customer No_", "Posting Date", "Sales (LCY)" } }
                 });
-                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
-
-                // As ModelProgress builds the model, with the repositories of this platform.
-                TransferModelRepository.Instance.Initialize();
-                DSVModelRepository.Instance.RefreshRepository();
                 SDEModelRepository.Instance.RefreshRepositoryCubesAndDimensions(null);
 
                 Assert.Equal("Customer", Assert.Single(SDEModelRepository.Instance.FindCube("Sales").Dimensions).Name);
@@ -292,17 +298,12 @@ namespace Accelerator.Tests
             List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
             try
             {
-                UseInMemoryModel();
-                PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
-                SourceSchema source = new SourceSchema(new Dictionary<string, string[]>
+                UseInMemoryModelOver(new Dictionary<string, string[]>
                 {
                     { "Customer", new[] { "No_", "Name", "Blocked" } },
                     { "Cust_ Ledger Entry", new[] { "Customer No_", "Posting Date", "Sales (LCY)" } },
                     { "Region", new[] { "Code", "Name" } }
                 });
-                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
-                TransferModelRepository.Instance.Initialize();
-                DSVModelRepository.Instance.RefreshRepository();
                 XmlDocument project = new XmlDocument();
                 project.LoadXml(
                     "<project><extensiondimensions>" +
@@ -335,16 +336,11 @@ namespace Accelerator.Tests
             ExtensionCube sales = null;
             try
             {
-                UseInMemoryModel();
-                PlatformRegistry.Instance.DatabasePlatform = ErpDatabasePlatform.SqlServer;
-                SourceSchema source = new SourceSchema(new Dictionary<string, string[]>
+                UseInMemoryModelOver(new Dictionary<string, string[]>
                 {
                     { "Customer", new[] { "No_", "Name", "Blocked" } },
                     { "Cust_ Ledger Entry", new[] { "Customer No_", "Posting Date", "Sales (LCY)" } }
                 });
-                CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Id = 1, Name = "CRONUS" } };
-                TransferModelRepository.Instance.Initialize();
-                DSVModelRepository.Instance.RefreshRepository();
                 SDEModelRepository.Instance.RefreshRepositoryCubesAndDimensions(null);
 
                 // A user's measures on the Sales fact table, added the way the measures page adds them.

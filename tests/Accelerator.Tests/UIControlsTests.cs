@@ -332,6 +332,37 @@ namespace Accelerator.Tests
         }
 
         /// <summary>
+        /// Opens the add-transaction-table dialog for the cube over the company CRONUS on the source given, picks
+        /// the first table, lets choose set the rest and presses OK; returns the message boxes shown.
+        /// </summary>
+        private static List<string> PressOkInAddTransactionTable(ErpDatabase source, ExtensionCube cube, Action<AddTransactionTable> choose, out DialogResult result)
+        {
+            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
+            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(source) { Name = "CRONUS" } };
+            DialogResult formResult = DialogResult.None;
+            try
+            {
+                List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+                {
+                    using (AddTransactionTable form = new AddTransactionTable(cube, null, true))
+                    {
+                        form.Show();
+                        Find<ComboBox>(form, "transactionTableCombo").SelectedIndex = 0;
+                        choose(form);
+                        Find<Button>(form, "okButton").PerformClick();
+                        formResult = form.DialogResult;
+                    }
+                });
+                result = formResult;
+                return shown;
+            }
+            finally
+            {
+                CompanyRegistry.Instance.Companies = savedCompanies;
+            }
+        }
+
+        /// <summary>
         /// OK with a link that fails its check shows the error and keeps the dialog open; the cube
         /// must not gain the fact table.
         /// </summary>
@@ -339,8 +370,6 @@ namespace Accelerator.Tests
         public void AddTransactionTableRefusedByItsLinksLeavesTheCubeUnchanged()
         {
             EnsureModel();
-            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
-            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(new RegionDatabase()) { Name = "CRONUS" } };
             ExtensionSharedDimension shared = ExtensionSharedDimension.CreateInstance();
             shared.Name = "UITestCustomer";
             shared.Attributes.Add(new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = FactTable("No") });
@@ -351,32 +380,19 @@ namespace Accelerator.Tests
             ExtensionCube cube = ExtensionCube.CreateInstance();
             cube.Name = "UITestSales";
             cube.Dimensions.Add(cubeDimension);
-            DialogResult result = DialogResult.None;
-            try
-            {
-                List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
-                {
-                    using (AddTransactionTable form = new AddTransactionTable(cube, null, true))
-                    {
-                        form.Show();
-                        Find<ComboBox>(form, "transactionTableCombo").SelectedIndex = 0;
-                        TreeView tree = Find<TreeView>(form, "dimensionTreeView");
-                        tree.SelectedNode = tree.Nodes[0];
-                        // Linking via a dimension without choosing one fails the link's check.
-                        Find<RadioButton>(form, "viaDimRadio").Checked = true;
-                        Find<Button>(form, "okButton").PerformClick();
-                        result = form.DialogResult;
-                    }
-                });
 
-                Assert.Equal(Translator.TranslateUI("addTableErrorSelectTableAndKeys"), Assert.Single(shown));
-                Assert.NotEqual(DialogResult.OK, result);
-                Assert.Empty(cube.FactTables);
-            }
-            finally
+            DialogResult result;
+            List<string> shown = PressOkInAddTransactionTable(new RegionDatabase(), cube, form =>
             {
-                CompanyRegistry.Instance.Companies = savedCompanies;
-            }
+                TreeView tree = Find<TreeView>(form, "dimensionTreeView");
+                tree.SelectedNode = tree.Nodes[0];
+                // Linking via a dimension without choosing one fails the link's check.
+                Find<RadioButton>(form, "viaDimRadio").Checked = true;
+            }, out result);
+
+            Assert.Equal(Translator.TranslateUI("addTableErrorSelectTableAndKeys"), Assert.Single(shown));
+            Assert.NotEqual(DialogResult.OK, result);
+            Assert.Empty(cube.FactTables);
         }
 
         /// <summary>OK on a table the source cannot read says so and keeps the dialog open.</summary>
@@ -384,32 +400,15 @@ namespace Accelerator.Tests
         public void AddTransactionTableOkOnAnUnreadableTableShowsAnError()
         {
             EnsureModel();
-            List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
-            CompanyRegistry.Instance.Companies = new List<AcceleratorCompany> { new AcceleratorCompany(new UnreadableDatabase()) { Name = "CRONUS" } };
             ExtensionCube cube = ExtensionCube.CreateInstance();
             cube.Name = "UITestSales";
-            DialogResult result = DialogResult.None;
-            try
-            {
-                List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
-                {
-                    using (AddTransactionTable form = new AddTransactionTable(cube, null, true))
-                    {
-                        form.Show();
-                        Find<ComboBox>(form, "transactionTableCombo").SelectedIndex = 0;
-                        Find<Button>(form, "okButton").PerformClick();
-                        result = form.DialogResult;
-                    }
-                });
 
-                Assert.Equal(Translator.TranslateUI("noTransactionTableSelected"), Assert.Single(shown));
-                Assert.NotEqual(DialogResult.OK, result);
-                Assert.Empty(cube.FactTables);
-            }
-            finally
-            {
-                CompanyRegistry.Instance.Companies = savedCompanies;
-            }
+            DialogResult result;
+            List<string> shown = PressOkInAddTransactionTable(new UnreadableDatabase(), cube, form => { }, out result);
+
+            Assert.Equal(Translator.TranslateUI("noTransactionTableSelected"), Assert.Single(shown));
+            Assert.NotEqual(DialogResult.OK, result);
+            Assert.Empty(cube.FactTables);
         }
 
         /// <summary>Going on from the online CRM company page twice leaves each chosen company once in the registry.</summary>
