@@ -21,7 +21,7 @@ namespace Accelerator.Pages.UIForms
 	{
       /// <summary>
       /// True when a column was passed in; then OK updates that column instead of adding a new one,
-      /// and the duplicate-name check is skipped.
+      /// and the duplicate-name check ignores that column itself.
       /// </summary>
       private bool editMode;
       private ErpCalculatedColumn column;
@@ -43,8 +43,8 @@ namespace Accelerator.Pages.UIForms
       /// </summary>
       private char[] validChars = { '?', '(', ')', '+', '-', '*', '/', ' ', '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
       /// <summary>
-      /// Running bottom edge used by GetTopForDock; it keeps its value between calls, so each new
-      /// combobox is placed below the lowest one seen so far.
+      /// Running bottom edge used by GetTopForDock; it restarts at 0 on each call, so each new
+      /// combobox is placed below the lowest one in the panel.
       /// </summary>
       private int result;
 
@@ -143,8 +143,9 @@ namespace Accelerator.Pages.UIForms
 
       /// <summary>
       /// Checks run in this order: name, expression, every parameter bound, expression accepted by
-      /// the database, and for new columns a unique name. The first failure shows a message and
-      /// stops. The database check comes before the name check and sets dataType as a side effect.
+      /// the database, and a name unique among the other columns. The first failure shows a message
+      /// and stops. The database check comes before the name check and sets dataType as a side
+      /// effect.
       /// </summary>
       private bool ValidateInput()
       {
@@ -178,11 +179,10 @@ namespace Accelerator.Pages.UIForms
             MessageBox.Show(message, caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
             return false;
          }
-         // Compares against every column in the table; an edited column keeps its name without
-         // this check.
+         // Compares against every column in the table except the one being edited.
          foreach (ErpColumn column in table.ErpSourceTable.Columns)
          {
-            if (!IsEdit && column.Name == nameTextbox.Text)
+            if (column != this.column && column.Name == nameTextbox.Text)
             {
                message = Translator.TranslateUI("userDefinedColumnNameAlreadyExists");
                caption = Translator.TranslateUI("error");
@@ -194,9 +194,9 @@ namespace Accelerator.Pages.UIForms
       }
 
       /// <summary>
-      /// Returns the Top for the combobox just added. A lone combobox goes to 0. Otherwise every
-      /// control whose bottom lies below result moves result to that bottom plus 2. The new
-      /// combobox is already in the panel with Top 0, so it does not raise result. With 21-pixel
+      /// Returns the Top for the combobox just added. A lone combobox goes to 0. Otherwise result
+      /// starts at 0 and every control whose bottom lies below result moves result to that bottom
+      /// plus 2. The new combobox is already in the panel with Top 0, so it does not raise result. With 21-pixel
       /// comboboxes, the second call gives 23, and the third sees the second's bottom of 44 and
       /// gives 46.
       /// </summary>
@@ -206,6 +206,7 @@ namespace Accelerator.Pages.UIForms
             result = 0;
          else
          {
+            result = 0;
             foreach (Control c in comboboxPanel.Controls)
             {
                result = c.Bottom > result ? c.Bottom + 2 : result;
@@ -255,6 +256,8 @@ namespace Accelerator.Pages.UIForms
          {
             if (numberOfComboboxes == 0)
             {
+               foreach (Control c in comboboxPanel.Controls.Cast<Control>().ToList())
+                  c.Dispose();
                comboboxPanel.Controls.Clear();
             }
             else
@@ -263,7 +266,9 @@ namespace Accelerator.Pages.UIForms
                // the first comboboxes' selections by position.
                while (comboboxPanel.Controls.Count > numberOfComboboxes)
                {
+                  Control last = comboboxPanel.Controls[comboboxPanel.Controls.Count - 1];
                   comboboxPanel.Controls.RemoveAt(comboboxPanel.Controls.Count - 1);
+                  last.Dispose();
                }
             }
          }
@@ -298,8 +303,8 @@ namespace Accelerator.Pages.UIForms
 
       /// <summary>
       /// Copies the expression and replaces the placeholders one by one with [Name] of the matching
-      /// combobox's selection, or leaves "?" where nothing is chosen. Searching resumes at index +
-      /// 1, past the start of the inserted text. Example: "?*2" with Amount chosen becomes
+      /// combobox's selection, or leaves "?" where nothing is chosen. Searching resumes past the
+      /// end of the inserted text. Example: "?*2" with Amount chosen becomes
       /// "[Amount]*2". Relies on the panel holding one combobox per placeholder, which TextChanged
       /// ensures before calling this.
       /// </summary>
@@ -311,6 +316,7 @@ namespace Accelerator.Pages.UIForms
          while (index >= 0)
          {
             previewText = previewText.Remove(index, placeholderName.Length);
+            int lengthWithoutPlaceholder = previewText.Length;
             ComboBox selectedCombobox = (ComboBox)comboboxPanel.Controls[comboboxCount];
             if (selectedCombobox.SelectedItem != null)
             {
@@ -320,7 +326,7 @@ namespace Accelerator.Pages.UIForms
             else
                previewText = previewText.Insert(index, String.Format("{0}", placeholderName));
             comboboxCount++;
-            index = previewText.IndexOf(placeholderName, index + 1);
+            index = previewText.IndexOf(placeholderName, index + previewText.Length - lengthWithoutPlaceholder);
          }
          previewRichTextEditor.Text = previewText;
       }
