@@ -56,6 +56,10 @@ namespace Accelerator.Pages.UIForms
             hierarchyControls.Remove(chc);
             this.Controls.Remove(chc);
             AddHierarchyControls();
+            if (onCustomHierarchyOrAttributeDeleted != null)
+            {
+                onCustomHierarchyOrAttributeDeleted(chc.NormalName);
+            }
         }
 
         private void chc_OnEditHierarchyControl(CustomHierarchyControl chc)
@@ -78,8 +82,9 @@ namespace Accelerator.Pages.UIForms
 
         private void ClearHierarchyControls()
         {
-            foreach (Control control in this.Controls)
+            for (int i = this.Controls.Count - 1; i >= 0; i--)
             {
+                Control control = this.Controls[i];
                 if (control is CustomHierarchyControl)
                 {
                     this.Controls.Remove(control);
