@@ -96,6 +96,10 @@ namespace Accelerator.Pages.UIForms
         {
             this.calculationsControls.Remove(cac);
             this.Controls.Remove(cac);
+            if (onCustomCalculationOrMeasureDeleted != null)
+            {
+                this.onCustomCalculationOrMeasureDeleted(cac.NormalName);
+            }
             
             AddCalculationControls();
         }
