@@ -124,7 +124,7 @@ namespace Accelerator.Pages.UIForms
 
                 dimensionGrid.Visible = true;
 
-                var height = dimensionGrid.Bottom - selectDimensionLabel.Top;
+                var height = DimensionGridTopPlacement + DimensionGridHeight - selectDimensionLabel.Top;
 
                 selectKeyPairLabel.Top = selectDimensionLabel.Top;
                 dimensionGrid.Top = selectDimensionCombo.Top;
@@ -178,11 +178,11 @@ namespace Accelerator.Pages.UIForms
             if (valid && !(radioNone.Checked))
             {
 
-                valid = false;
+                valid = dimensionGrid.Rows.Count > 0;
 
                 foreach (DataGridViewRow row in dimensionGrid.Rows)
                 {
-                    valid = (((DataGridViewComboBoxCell)row.Cells[0]).Value.ToString() != "") && (((DataGridViewTextBoxCell)row.Cells[1]).Value.ToString() != "");
+                    valid = valid && (((DataGridViewComboBoxCell)row.Cells[0]).Value.ToString() != "") && (((DataGridViewTextBoxCell)row.Cells[1]).Value.ToString() != "");
                 }
             }
 
@@ -359,14 +359,12 @@ namespace Accelerator.Pages.UIForms
                 if (attr.UsageType == UsageType.Key)
                 {
 
-                    int ii = 0;
-
                     foreach (var col in attr.Columns)
                     {
                         var rowIndex = dimensionGrid.Rows.Add();
                         dimensionGrid.Rows[rowIndex].Cells[0].Value = "";
                         dimensionGrid.Rows[rowIndex].Cells[1].Value = (col.ErpColumn != null) ? col.ErpColumn.Name : "<date>";
-                        dimensionGrid.Rows[rowIndex].Cells[1].Tag = attr.Columns[ii].Name;
+                        dimensionGrid.Rows[rowIndex].Cells[1].Tag = col.Name;
 
                         DataGridViewComboBoxCell leftCell = (DataGridViewComboBoxCell)dimensionGrid.Rows[rowIndex].Cells[0];
                         leftCell.DisplayMember = "Name";
@@ -405,7 +403,6 @@ namespace Accelerator.Pages.UIForms
                         {
                             leftCell.Items.AddRange(extensionTable.ErpSourceTable.Columns.ToArray());
                             dimensionGrid.Rows[rowIndex].Visible = true;
-                            ii++;
                         }
                     }
                 }
