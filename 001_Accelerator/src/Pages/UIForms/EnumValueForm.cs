@@ -117,15 +117,15 @@ namespace Accelerator.Pages.UIForms
          return Enums;
       }
       /// <summary>
-      /// Converts each row's ID cell to int and stops at the first match; an empty cell converts to
-      /// 0.
+      /// Converts each row's ID cell, except the new-row line's, to int and stops at the first
+      /// match; an empty cell converts to 0.
       /// </summary>
       private bool ExistsEnumInGridView(int ID)
       {
          bool ret = false;
          foreach (DataGridViewRow row in dataGridView1.Rows)
          {
-            if (Convert.ToInt32(dataGridView1.Rows[row.Index].Cells[0].Value) == ID)
+            if (!row.IsNewRow && Convert.ToInt32(dataGridView1.Rows[row.Index].Cells[0].Value) == ID)
             {
                ret = true;
                break;
