@@ -49,9 +49,8 @@ namespace Accelerator.Pages.UIForms
             browser.Top = redHeadingDescription1.Bottom + 25;
             browser.Height = bottomButtonPanel1.Top - 50 - browser.Top;
 
-            // The refresh call or the first navigation starts from the constructor, before the
-            // dialog is shown.
-            authenticate();
+            // The refresh call or the first navigation starts once the dialog is shown.
+            Shown += (sender, e) => authenticate();
         }
         private void buttonRetry_Click(object sender, EventArgs e)
         {
