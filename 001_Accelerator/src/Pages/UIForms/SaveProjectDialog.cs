@@ -170,18 +170,19 @@ namespace Accelerator.Pages.UIForms
 
         private void browseLocationButton_Click(object sender, EventArgs e)
         {
-            var fbd = new FolderBrowserDialog();
-
-            // The browser starts in the current folder only when that folder still exists, and
-            // cancelling it keeps the old location.
-            if (Directory.Exists(locationTextbox.Text))
+            using (var fbd = new FolderBrowserDialog())
             {
-                fbd.SelectedPath = locationTextbox.Text;
-            }
+                // The browser starts in the current folder only when that folder still exists, and
+                // cancelling it keeps the old location.
+                if (Directory.Exists(locationTextbox.Text))
+                {
+                    fbd.SelectedPath = locationTextbox.Text;
+                }
 
-            if (fbd.ShowDialog() == DialogResult.OK)
-            {
-                this.locationTextbox.Text = fbd.SelectedPath;
+                if (fbd.ShowDialog() == DialogResult.OK)
+                {
+                    this.locationTextbox.Text = fbd.SelectedPath;
+                }
             }
         }
 
