@@ -115,7 +115,7 @@ namespace Accelerator.Pages
         {
             WebResponse webResponse = WebRequest.Create(GlobalsRegistry.UpgradeCabFileUrl).GetResponse();
 
-            pbrUpgradeProgress.Maximum = (int)webResponse.ContentLength;
+            pbrUpgradeProgress.Maximum = (int)Math.Max(webResponse.ContentLength, 0);
             pbrUpgradeProgress.Value = 0;
 
             lblUpgradeTask.Text = Translator.TranslateUI("LblUpgradeTaskDownloading");
@@ -127,19 +127,23 @@ namespace Accelerator.Pages
             Directory.CreateDirectory(saveFilePath);
             saveFileName = Path.Combine(saveFilePath, saveFileName);
             FileStream saveFileStream = new FileStream(saveFileName, FileMode.Create);
-
-            int bytesSize = 10000;
-            byte[] downBuffer = new byte[bytesSize];
-
-            int byteSize;
-            while ((byteSize = stream.Read(downBuffer, 0, downBuffer.Length)) > 0)
+            try
             {
-                saveFileStream.Write(downBuffer, 0, byteSize);
-                pbrUpgradeProgress.Value += byteSize;
-            }
+                int bytesSize = 10000;
+                byte[] downBuffer = new byte[bytesSize];
 
-            saveFileStream.Close();
-            webResponse.Close();
+                int byteSize;
+                while ((byteSize = stream.Read(downBuffer, 0, downBuffer.Length)) > 0)
+                {
+                    saveFileStream.Write(downBuffer, 0, byteSize);
+                    pbrUpgradeProgress.Value = (int)Math.Min((long)pbrUpgradeProgress.Value + byteSize, pbrUpgradeProgress.Maximum);
+                }
+            }
+            finally
+            {
+                saveFileStream.Close();
+                webResponse.Close();
+            }
 
             TCabinetFile cab = new TCabinetFile(saveFileName);
 
