@@ -122,6 +122,7 @@ namespace Accelerator.Registry
                 if (this.companies[i].Name == name)
                 {
                     result = this.companies[i];
+                    found = true;
                 }
             }
 
