@@ -33,10 +33,14 @@ namespace Accelerator
                 conn = (OleDbConnection)db.GetConnection();
                 conn.Open();
 
-                OleDbCommand cmd = conn.CreateCommand();
-                cmd.CommandText = "select * from SRGC where 1=0";
-                OleDbDataReader dr = cmd.ExecuteReader();
-                dr.Read();
+                using (OleDbCommand cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = "select * from SRGC where 1=0";
+                    using (OleDbDataReader dr = cmd.ExecuteReader())
+                    {
+                        dr.Read();
+                    }
+                }
             }
             catch
             {
