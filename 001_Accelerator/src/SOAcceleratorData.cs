@@ -134,6 +134,7 @@ namespace Accelerator
             }
             catch
             {
+                throw;
             }
             //End retrieve companies
             return companyList;
