@@ -178,15 +178,15 @@ namespace Accelerator.Structure
         }
 
         /// <summary>
-        /// Uses a substring match and keeps the last match: with productid C001, the ids C001 and
-        /// C0010 both match and the later element wins. Returns null when no id contains productid.
+        /// An id lists one or more product names separated by spaces; productid must equal one of
+        /// them, so C001 matches "C001 C002" but not C0010. The last match wins; null when none matches.
         /// </summary>
         private XmlNode FindProductNode(string productid, XmlDocument document)
         {
             XmlNode productNode = null;
             foreach (XmlNode candidate in document.SelectNodes("structure/product"))
             {
-                if (candidate.Attributes["id"].Value.Contains(productid))
+                if (Array.IndexOf(candidate.Attributes["id"].Value.Split(' '), productid) >= 0)
                 {
                     productNode = candidate;
                 }
