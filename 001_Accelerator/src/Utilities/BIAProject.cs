@@ -505,7 +505,7 @@ namespace Accelerator.Utilities
 
             if (cubeUsage.Join.SourceTable.DataSource != null)
             {
-                AddAttribute("datasource", cubeUsage.FactTable.DataSource.Name, tableJoinNode);
+                AddAttribute("datasource", cubeUsage.Join.SourceTable.DataSource.Name, tableJoinNode);
             }
 
             int i = 0;
