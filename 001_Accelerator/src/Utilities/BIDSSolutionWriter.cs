@@ -49,12 +49,16 @@ namespace Accelerator.Utilities
             if (AcceleratorRegistry.Instance.PlatformVersion == 2017 | AcceleratorRegistry.Instance.PlatformVersion == 2019)
             {
                 RegistryKey VS7 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Microsoft\VisualStudio\" + visualStudioVersionString);
+                string vsReleaseValue = AcceleratorRegistry.Instance.PlatformVersion == 2019 ? "16.0" : "15.0";
 
                 if (VS7 != null)
                 {
-                    if (VS7.GetValue("15.0") != null)
+                    // Without the 2019 IDE, the 2017 IDE serves 2019 projects as before.
+                    if (VS7.GetValue(vsReleaseValue) == null)
+                        vsReleaseValue = "15.0";
+                    if (VS7.GetValue(vsReleaseValue) != null)
                     {
-                        string installDir = VS7.GetValue("15.0").ToString();
+                        string installDir = VS7.GetValue(vsReleaseValue).ToString();
 
                         visualStudioExecutable = new FileInfo(Path.Combine(installDir + @"Common7\IDE", "devenv.exe")).FullName;
 
@@ -580,16 +584,16 @@ namespace Accelerator.Utilities
 
                     // Input file path:
                     this.xmlaFile = new FileInfo(Path.GetTempPath() + "TmpXmla.xmla");
-                    XmlWriter xmlWriter = XmlWriter.Create(this.xmlaFile.FullName, settings);
+                    using (XmlWriter xmlWriter = XmlWriter.Create(this.xmlaFile.FullName, settings))
+                    {
+                        // Generate XMLA:
+                        modelToXMLA.ScriptCreate(objects, xmlWriter, true);
 
 
-                    // Generate XMLA:
-                    modelToXMLA.ScriptCreate(objects, xmlWriter, true);
-
-
-                    // Write and close:
-                    xmlWriter.Flush();
-                    xmlWriter.Close();
+                        // Write and close:
+                        xmlWriter.Flush();
+                        xmlWriter.Close();
+                    }
                 }
                 else
                     result = "Database not found: " + GlobalsRegistry.Data.SsasDatabaseName;
