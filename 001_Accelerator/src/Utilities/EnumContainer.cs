@@ -19,8 +19,9 @@ namespace Accelerator.Utilities
         int position = -1;
         public IEnumerator GetEnumerator()
         {
-            position = -1;
-            return (IEnumerator)this;
+            EnumContainer enumerator = new EnumContainer();
+            enumerator.list = list;
+            return (IEnumerator)enumerator;
         }
 
         public bool MoveNext()
