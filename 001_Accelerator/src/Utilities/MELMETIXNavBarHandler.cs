@@ -1,5 +1,6 @@
 using Accelerator.Utilities;
 using System.Xml;
+using System.Linq;
 using MELMETIX.Corelib;
 using Accelerator.MELMETIX_Settings;
 using Accelerator.Registry;
@@ -23,7 +24,7 @@ namespace Accelerator.Utilities
             doc.Load(filename);
 
             //Remove buttons and sub menus that refer to non active business areas
-            foreach (XmlNode buttonNd in doc.SelectNodes(@"navigationbar/menu/button"))
+            foreach (XmlNode buttonNd in doc.SelectNodes(@"navigationbar/menu/button").Cast<XmlNode>().ToList())
             {
                 XmlNode subMenuId = buttonNd.SelectSingleNode("action/menu[@type='submenu']/@id");
                 if (subMenuId != null)
