@@ -40,7 +40,7 @@ namespace Accelerator.Utilities
                             else
                             {
                                 string fullline = "";
-                                while (line.EndsWith(" +") && line != "")
+                                while (line != null && line.EndsWith(" +") && line != "")
                                 {
                                     if (line != "")
                                     {
@@ -53,7 +53,7 @@ namespace Accelerator.Utilities
                                     line = sr.ReadLine();
                                 }
 
-                                if (line != "")
+                                if (!string.IsNullOrEmpty(line))
                                 {
                                     string temp = line.Replace("\n", "").Trim();
                                     temp = ReplaceSpecialCharsInXml(temp);
@@ -286,9 +286,14 @@ namespace Accelerator.Utilities
             }
 
             var titleMatches = Regex.Matches(dataToEdit, @"<text>(.*?)</text>");
+            var handledTexts = new HashSet<string>();
             foreach (Match match in titleMatches)
             {
                 string textToSearch = match.Groups[1].ToString();
+                if (!handledTexts.Add(textToSearch))
+                {
+                    continue;
+                }
                 var fullMatchValue = match.Groups[0].ToString();
                 foreach (AccLanguage lang in GlobalsRegistry.ProductLanguages)
                 {
@@ -308,7 +313,7 @@ namespace Accelerator.Utilities
                 {
                     var translatedTitle = Translator.TranslateVFS(titleMatch.Groups[1].ToString());
                     translatedTitle = Encoding.GetEncoding(1252).GetString(Encoding.UTF8.GetBytes(translatedTitle));
-                    var newFormulaValue = Regex.Replace(fullMatchValue, titleMatch.Groups[0].ToString(), "<title>"+ translatedTitle + "</title>");
+                    var newFormulaValue = fullMatchValue.Replace(titleMatch.Groups[0].ToString(), "<title>"+ translatedTitle + "</title>");
                     dataToEdit = dataToEdit.Replace(fullMatchValue, newFormulaValue);
                 }
             }
@@ -323,7 +328,7 @@ namespace Accelerator.Utilities
                 {
                     var translatedformat = Translator.TranslateVFS(formatMatch.Groups[1].ToString());
                     translatedformat = Encoding.GetEncoding(1252).GetString(Encoding.UTF8.GetBytes(translatedformat));
-                    var newFormatValue = Regex.Replace(fullMatchValue, formatMatch.Groups[0].ToString(), "format=\"" + translatedformat + "\"/>");
+                    var newFormatValue = fullMatchValue.Replace(formatMatch.Groups[0].ToString(), "format=\"" + translatedformat + "\"/>");
                     dataToEdit = dataToEdit.Replace(fullMatchValue, newFormatValue);
                 }
             }
@@ -346,17 +351,21 @@ namespace Accelerator.Utilities
                             {
                                 var tempFormat = formatstrings[i].Replace("\"", "");
                                 var translatedText = Translator.TranslateVFS(tempFormat);
-                                resformatString = resformatString + (resformatString.Length > 0 ? ";" : "") + "\"" + translatedText + "\"";
+                                resformatString = resformatString + (i > 0 ? ";" : "") + "\"" + translatedText + "\"";
+                            }
+                            else
+                            {
+                                resformatString = resformatString + (i > 0 ? ";" : "") + formatstrings[i];
                             }
                         }
-                        var newreverseFormatValue = Regex.Replace(fullMatchValue, formatMatch.Groups[0].ToString(), ">" + resformatString + "<");
+                        var newreverseFormatValue = fullMatchValue.Replace(formatMatch.Groups[0].ToString(), ">" + resformatString + "<");
                         dataToEdit = dataToEdit.Replace(fullMatchValue, newreverseFormatValue);
                     }
                     else if (Regex.Matches(formatString, @"[a-zA-Z]").Count > 0 && formatString.Substring(0, 1) == "\"" && formatString.Substring(formatString.Length - 1, 1) == "\"" && (formatString.Length - formatString.Replace("\"", "").Length) == 2)
                     {
                         formatString = formatString.Replace("\"", "");
                         var translatedText = Translator.TranslateVFS(formatString);
-                        var newreverseFormatValue = Regex.Replace(fullMatchValue, formatMatch.Groups[0].ToString(), ">\"" + translatedText + "\"<");
+                        var newreverseFormatValue = fullMatchValue.Replace(formatMatch.Groups[0].ToString(), ">\"" + translatedText + "\"<");
                         dataToEdit = dataToEdit.Replace(fullMatchValue, newreverseFormatValue);
                     }
                 }
