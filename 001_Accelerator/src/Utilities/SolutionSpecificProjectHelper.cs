@@ -316,7 +316,7 @@ namespace Accelerator.Utilities
                         databaseName = databaseNode.Attributes["name"].Value.ToString();
                         databaseServer = databaseNode.Attributes["servername"].Value.ToString();
 
-                        integratedSecurity = Convert.ToBoolean(databaseNode.Attributes["integratedsecurity"].Value.ToString());
+                        integratedSecurity = (databaseNode.Attributes["integratedsecurity"] != null) && Convert.ToBoolean(databaseNode.Attributes["integratedsecurity"].Value.ToString());
                         if (!integratedSecurity || (erpPlatform == ErpDatabasePlatform.Oracle))
                         {
                             username = databaseNode.Attributes["username"].Value.ToString();
