@@ -53,7 +53,7 @@ namespace Accelerator.Utilities
                     {
                         node.Attributes["measure"].Value = RenameMeasure(node.Attributes["cube"].Value, node.Attributes["measure"].Value);
                     }
-                    var formulaNodes = node.SelectNodes("//metadata");
+                    var formulaNodes = node.SelectNodes(".//metadata");
                     foreach (XmlNode formulaNode in formulaNodes)
                     {
                         if (formulaNode.Attributes["measure"] != null)
@@ -259,7 +259,11 @@ namespace Accelerator.Utilities
                         {
                             var tempFormat = formatstrings[i].Replace("\"", "");
                             tempFormat = Translator.TranslateVFS(tempFormat);
-                            temptickinfo = temptickinfo + (temptickinfo.Length > 0 ? ";" : "") + "\"" + tempFormat + "\"";
+                            temptickinfo = temptickinfo + (i > 0 ? ";" : "") + "\"" + tempFormat + "\"";
+                        }
+                        else
+                        {
+                            temptickinfo = temptickinfo + (i > 0 ? ";" : "") + formatstrings[i];
                         }
                     }
                     tickformat.InnerText = temptickinfo;
@@ -282,7 +286,7 @@ namespace Accelerator.Utilities
                 {
                     triggerfilesToRemove.Add(triggerFileOption);
                 }
-                else if (GlobalsRegistry.Instance.InstallSampleAnalysisInFolder)
+                else if (GlobalsRegistry.Instance.InstallSampleAnalysisInFolder && String.Compare(GlobalsRegistry.PlatformIndependentVersionName, "biacdk", true) != 0)
                 {
                     triggerFileOption.InnerText = triggerFileOption.InnerText.Replace("vfs://Global/", "vfs://Global/" + GlobalsRegistry.Instance.EMConnectionName + "/");
                 }
@@ -301,7 +305,7 @@ namespace Accelerator.Utilities
                 {
                     triggerfilesToRemove.Add(triggerFile);
                 }
-                else if (GlobalsRegistry.Instance.InstallSampleAnalysisInFolder)
+                else if (GlobalsRegistry.Instance.InstallSampleAnalysisInFolder && String.Compare(GlobalsRegistry.PlatformIndependentVersionName, "biacdk", true) != 0)
                 {
                     triggerFile.InnerText = triggerFile.InnerText.Replace("vfs://Global/", "vfs://Global/" + GlobalsRegistry.Instance.EMConnectionName + "/");
                 }
