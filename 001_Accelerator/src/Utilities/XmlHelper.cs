@@ -83,6 +83,8 @@ namespace Accelerator.Utilities
                         if (GlobalsRegistry.Instance.OverwriteExistingAnalysis && imp.Name.ToLower() == "file")
                         {
                             GlobalsRegistry.XmlLog.Log("Overwriting favorite: " + childRenderTree, LogType.Normal, false, false);
+                            XmlNode existing = targetNode.OwnerDocument.SelectSingleNode(childRenderTree);
+                            existing.ParentNode.ReplaceChild(imp, existing);
                         }
 
                     }
