@@ -52,16 +52,21 @@ namespace Accelerator.Utilities
             {
                 ManagementScope ms = new ManagementScope();
                 ObjectQuery oJQ = new ObjectQuery("SELECT Capacity FROM Win32_PhysicalMemory");
-                ManagementObjectSearcher mosJS = new ManagementObjectSearcher(ms, oJQ);
-                ManagementObjectCollection moJC = mosJS.Get();
-                long RAM = 0;
-                foreach (ManagementObject oJCMO in moJC)
+                using (ManagementObjectSearcher mosJS = new ManagementObjectSearcher(ms, oJQ))
+                using (ManagementObjectCollection moJC = mosJS.Get())
                 {
-                    string cap = oJCMO["Capacity"].ToString();
-                    RAM += Convert.ToInt64(cap);
-                }
+                    long RAM = 0;
+                    foreach (ManagementObject oJCMO in moJC)
+                    {
+                        using (oJCMO)
+                        {
+                            string cap = oJCMO["Capacity"].ToString();
+                            RAM += Convert.ToInt64(cap);
+                        }
+                    }
 
-                GlobalsRegistry.XmlLog.Log("OS Physical Memory=" + RAM.ToString(format), LogType.System, false, false);
+                    GlobalsRegistry.XmlLog.Log("OS Physical Memory=" + RAM.ToString(format), LogType.System, false, false);
+                }
             }
             catch
             {
@@ -227,7 +232,7 @@ namespace Accelerator.Utilities
         {
             try
             {
-                this.Log("Exception Logged, may span multiple lines", LogType.Error,false,false);
+                this.Log(text + ": Exception Logged, may span multiple lines", LogType.Error,false,false);
                 Log(ex.Message, LogType.Error, false, false);
                 Log("Stack Trace: " + ex.StackTrace, LogType.Error, false, false);
                 if (ex.InnerException != null)
