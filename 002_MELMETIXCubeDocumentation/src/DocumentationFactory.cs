@@ -306,6 +306,10 @@ namespace MELMETIX.CubeDocumentation
                                 {
                                     tempString = tempString.Remove(findComment, findCommentEnd - findComment + 2);
                                 }
+                                else
+                                {
+                                    break;
+                                }
                             }
                             startIndex = findComment;
                         }
@@ -468,7 +472,7 @@ namespace MELMETIX.CubeDocumentation
         {
             if (expression.ToLower().Contains("coalesce("))
             {
-                expression = expression.Replace("coalesce(", "");
+                expression = Regex.Replace(expression, @"coalesce\(", "", RegexOptions.IgnoreCase);
                 expression = expression.Replace(",0)", "");
             }
 
@@ -809,7 +813,7 @@ namespace MELMETIX.CubeDocumentation
         private List<DocumentationDimension> LoadRelationalModelMeasureGroupDimensions(XmlNode measureGroupsNode, DocumentationCube cube)
         {
             List<DocumentationDimension> retValue = new List<DocumentationDimension>();
-            XmlNode measureGroupNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name='" + measureGroupsNode.Attributes["name"].Value + "']");
+            XmlNode measureGroupNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name=" + XPathLiteral(measureGroupsNode.Attributes["name"].Value) + "]");
             if (measureGroupNode != null)
             {
                 XmlNodeList dimensionNodes = measureGroupNode.SelectNodes("dimension", nsmgr);
@@ -891,11 +895,11 @@ namespace MELMETIX.CubeDocumentation
                 string measureId = measureNode.Attributes["name"].Value;
                 string measureName = measureNode.Attributes["name"].Value;
                 string measureDesc = "";
-                XmlNode cubeNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name='" + measureGroupNode.Attributes["name"].Value + "']");
+                XmlNode cubeNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name=" + XPathLiteral(measureGroupNode.Attributes["name"].Value) + "]");
                 XmlNode cubeMeasureNode = null;
                 if (cubeNode != null)
                 {
-                    cubeMeasureNode = cubeNode.SelectSingleNode("measure[@name='" + measureName + "']");
+                    cubeMeasureNode = cubeNode.SelectSingleNode("measure[@name=" + XPathLiteral(measureName) + "]");
                 }
                 if (cubeMeasureNode != null)
                 {
@@ -985,7 +989,7 @@ namespace MELMETIX.CubeDocumentation
                 dimension.ID = dimensionName[0];
                 dimension.Name = dimensionName[0];
                 dimension.DisplayFolder = "";
-                XmlNode dimensionNode2 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name='" + dimensionNode.Attributes["name"].Value + "']");
+                XmlNode dimensionNode2 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name=" + XPathLiteral(dimensionNode.Attributes["name"].Value) + "]");
                 if (dimensionNode2 != null)
                 {
                     dimension.DisplayFolder = dimensionNode2.Attributes["displayfolder"] != null ? dimensionNode2.Attributes["displayfolder"].Value : "";
@@ -1008,7 +1012,7 @@ namespace MELMETIX.CubeDocumentation
                 dimensions.Add(dimension);
             }
 
-            XmlNode dimensionNode3 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name='" + dimensionNode.Attributes["name"].Value + "']");
+            XmlNode dimensionNode3 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name=" + XPathLiteral(dimensionNode.Attributes["name"].Value) + "]");
             if (dimensionNode3 != null)
             {
                 XmlNodeList hierachilevelNode = dimensionNode3.SelectNodes("level");
@@ -1204,8 +1208,9 @@ namespace MELMETIX.CubeDocumentation
                     string attributeName = attributeNode.SelectSingleNode("xmla:Name/text()", nsmgr).Value;
                     string attributeDesc = attributeNode.SelectSingleNode("xmla:Description/text()", nsmgr) != null ? attributeNode.SelectSingleNode("xmla:Description/text()", nsmgr).Value : "";
                     bool attributeVisible = attributeNode.SelectSingleNode("xmla:AttributeHierarchyVisible/text()", nsmgr) != null ? attributeNode.SelectSingleNode("xmla:AttributeHierarchyVisible/text()", nsmgr).Value.ToLower() == "true" : true;
-                    string attributeSourceColumn = attributeNode.SelectSingleNode("xmla:NameColumn/xmla:Source/xmla:ColumnID/text()", nsmgr).Value;
-                    string attributeSourceTable = attributeNode.SelectSingleNode("xmla:NameColumn/xmla:Source/xmla:TableID/text()", nsmgr).Value.Replace("dbo_", "");
+                    XmlNode attributeSourceNode = attributeNode.SelectSingleNode("xmla:NameColumn/xmla:Source", nsmgr) ?? attributeNode.SelectSingleNode("xmla:KeyColumns/xmla:KeyColumn/xmla:Source", nsmgr);
+                    string attributeSourceColumn = attributeSourceNode.SelectSingleNode("xmla:ColumnID/text()", nsmgr).Value;
+                    string attributeSourceTable = attributeSourceNode.SelectSingleNode("xmla:TableID/text()", nsmgr).Value.Replace("dbo_", "");
                     string attributeUsage = attributeNode.SelectSingleNode("xmla:Usage/text()", nsmgr) != null ? attributeNode.SelectSingleNode("xmla:Usage/text()", nsmgr).Value : "N/A";
 
                     DocumentationAttribute attribute = new DocumentationAttribute();
@@ -1262,6 +1267,15 @@ namespace MELMETIX.CubeDocumentation
             returnString = Regex.Replace(returnString, @"#\|(.*?)\|#", "");
 
             return returnString;
+        }
+
+        private static string XPathLiteral(string value)
+        {
+            if (!value.Contains("'"))
+                return "'" + value + "'";
+            if (!value.Contains("\""))
+                return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
     }
     #endregion
