@@ -160,6 +160,7 @@ namespace MELMETIX.CubeDocumentation
 
             XmlNode expressionNode = sourceNode.OwnerDocument.CreateElement("expression");
             expressionNode.InnerText = this.expression;
+            measureNode.AppendChild(expressionNode);
         }
     }
 }
