@@ -100,9 +100,15 @@ namespace MELMETIX.CubeDocumentation
                         setting.OmitXmlDeclaration = true;
                         this.xmlaFile = new FileInfo(System.IO.Path.GetTempPath() + "TmpXmla.xmla");
                         XmlWriter xmlw = XmlWriter.Create(this.xmlaFile.FullName, setting);
-                        s.ScriptCreate(objectsToScript, xmlw, true);
-                        xmlw.Flush();
-                        xmlw.Close();
+                        try
+                        {
+                            s.ScriptCreate(objectsToScript, xmlw, true);
+                            xmlw.Flush();
+                        }
+                        finally
+                        {
+                            xmlw.Close();
+                        }
                     }
                     else
                     {
