@@ -17,6 +17,7 @@ namespace MELMETIX.CubeDocumentation
     {
 
         public static XmlDocument metadataXml;
+        private static string loadedMetaDataFileName;
 
         public static string TranslateCubeMetaDataElement(string cube, MetaDataElementType translateItemType, DocumentationWriterInput input)
         {
@@ -148,10 +149,12 @@ namespace MELMETIX.CubeDocumentation
         {
             try
             {
-                if (metadataXml == null)
+                if (metadataXml == null || loadedMetaDataFileName != metaDataFileName)
                 {
+                    loadedMetaDataFileName = null;
                     metadataXml = new XmlDocument();
                     metadataXml.Load(metaDataFileName);
+                    loadedMetaDataFileName = metaDataFileName;
                 }
             }
             catch(Exception)
