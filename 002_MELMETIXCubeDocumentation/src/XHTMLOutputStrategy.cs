@@ -58,7 +58,7 @@ namespace MELMETIX.CubeDocumentation
         {
             string styles = MELMETIX.CubeDocumentation.Properties.Resources.BIAStyles.ToString();
             StringBuilder builder = new StringBuilder();
-            string documentTop = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"/><title>Documentation for " + this.OutputHeading + "</title><style>_STYLE_</style></head><body><div id='wrapper'><div id='bodycontainer'>";
+            string documentTop = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"/><title>Documentation for " + System.Security.SecurityElement.Escape(this.OutputHeading) + "</title><style>_STYLE_</style></head><body><div id='wrapper'><div id='bodycontainer'>";
             string documentBottom = "</div></div></body></html>";
 
             builder.Append(documentTop);
