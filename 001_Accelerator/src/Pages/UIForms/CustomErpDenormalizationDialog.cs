@@ -388,15 +388,15 @@ namespace Accelerator.Pages.UIForms
                 MessageBox.Show(message, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
-            // A row counts when its source or operator cell has a value. Operator cells are set to
-            // "=" when rows are built, so in practice any row present satisfies this test.
+            // A row counts when both its source and destination cells have a value, matching the
+            // rows that button2_Click keeps as key pairs.
             int i = 0;
             bool foundOne = false;
             while (i < this.keyPairsDataGridView.RowCount)
             {
                 DataGridViewComboBoxCell sourceCell = ((DataGridViewComboBoxCell)this.keyPairsDataGridView.Rows[i].Cells[0]);
-                DataGridViewComboBoxCell operatorCell = ((DataGridViewComboBoxCell)this.keyPairsDataGridView.Rows[i].Cells[1]);
-                if (sourceCell.Value != null || operatorCell.Value != null)
+                DataGridViewComboBoxCell destinationCell = ((DataGridViewComboBoxCell)this.keyPairsDataGridView.Rows[i].Cells[2]);
+                if (sourceCell.Value != null && destinationCell.Value != null)
                 {
                     foundOne = true;
                     break;
@@ -766,8 +766,14 @@ namespace Accelerator.Pages.UIForms
 
             if (keyPair != null)
             {
-                sourceCell.Value = sourceCell.Items[sourceIndex];
-                destinationCell.Value = destinationCell.Items[destinationIndex];
+                if (sourceIndex != -1)
+                {
+                    sourceCell.Value = sourceCell.Items[sourceIndex];
+                }
+                if (destinationIndex != -1)
+                {
+                    destinationCell.Value = destinationCell.Items[destinationIndex];
+                }
                 for (int i = 0; i < operatorCell.Items.Count; i++)
                 {
                     if (operatorCell.Items[i].ToString() == GetOperator(keyPair.JoinOperator))
