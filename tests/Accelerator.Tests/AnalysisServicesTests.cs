@@ -133,5 +133,24 @@ namespace Accelerator.Tests
             Assert.Contains("fSalesLine", html);
             Assert.Contains("Line Amount", html);
         }
+
+        [Fact]
+        public void DocumentationWriterTakesAnAmpersandInTheSolutionNameAndAnUnclosedCommentInTheScript()
+        {
+            string xmlaFile = Path.Combine(folder, "CubeDatabase.xmla");
+            File.WriteAllText(xmlaFile, Xmla.Replace("</MeasureGroups></Cube>", "</MeasureGroups><MdxScripts><MdxScript><ID>MdxScript</ID><Name>MdxScript</Name>" +
+                "<Commands><Command><Text>-- was /* Margin\nCREATE MEMBER CURRENTCUBE.[MEASURES].[Margin] AS [Measures].[Amount] * 2, VISIBLE = 1;</Text></Command></Commands>" +
+                "</MdxScript></MdxScripts></Cube>"));
+            DocumentationWriterInput input = new DocumentationWriterInput();
+            input.XMLAFileName = xmlaFile;
+            input.SolutionName = "Sales & Service";
+            input.OutputFileName = Path.Combine(folder, "Solution.html");
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => new DocumentationWriter(input).CreateOutput()).Wait(TimeSpan.FromMinutes(1)));
+
+            string html = File.ReadAllText(input.OutputFileName);
+            Assert.Contains("Sales &amp; Service", html);
+            Assert.Contains("Margin", html);
+        }
     }
 }

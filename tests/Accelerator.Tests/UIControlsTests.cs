@@ -395,6 +395,40 @@ namespace Accelerator.Tests
             Assert.Empty(cube.FactTables);
         }
 
+        /// <summary>A link via the fact table needs a fact column for every key column, not just the last.</summary>
+        [Fact]
+        public void AddTransactionTableRefusesALinkWithAnEmptyKeyPair()
+        {
+            EnsureModel();
+            ExtensionSharedDimension shared = ExtensionSharedDimension.CreateInstance();
+            shared.Name = "UITestCustomer";
+            ExtensionAttribute key = new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = FactTable("No") };
+            key.Columns.Add(new ExtensionColumn { Name = "No", ErpColumn = new ErpSourceColumn { Name = "No" } });
+            key.Columns.Add(new ExtensionColumn { Name = "Region", ErpColumn = new ErpSourceColumn { Name = "Region" } });
+            shared.Attributes.Add(key);
+            ExtensionCubeDimension cubeDimension = ExtensionCubeDimension.CreateInstance();
+            cubeDimension.Name = "UITestCustomer";
+            cubeDimension.DisplayName = "Customer";
+            cubeDimension.SharedDimension = shared;
+            ExtensionCube cube = ExtensionCube.CreateInstance();
+            cube.Name = "UITestSales";
+            cube.Dimensions.Add(cubeDimension);
+
+            DialogResult result;
+            List<string> shown = PressOkInAddTransactionTable(new RegionDatabase(), cube, form =>
+            {
+                TreeView tree = Find<TreeView>(form, "dimensionTreeView");
+                tree.SelectedNode = tree.Nodes[0];
+                Find<RadioButton>(form, "viaFactRadio").Checked = true;
+                // Only the second key column gets its fact column.
+                Find<DataGridView>(form, "dimensionGrid").Rows[1].Cells[0].Value = "Code";
+            }, out result);
+
+            Assert.Equal(Translator.TranslateUI("addTableErrorSelectTableAndKeys"), Assert.Single(shown));
+            Assert.NotEqual(DialogResult.OK, result);
+            Assert.Empty(cube.FactTables);
+        }
+
         /// <summary>OK on a table the source cannot read says so and keeps the dialog open.</summary>
         [Fact]
         public void AddTransactionTableOkOnAnUnreadableTableShowsAnError()
