@@ -813,7 +813,7 @@ namespace MELMETIX.CubeDocumentation
         private List<DocumentationDimension> LoadRelationalModelMeasureGroupDimensions(XmlNode measureGroupsNode, DocumentationCube cube)
         {
             List<DocumentationDimension> retValue = new List<DocumentationDimension>();
-            XmlNode measureGroupNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name=" + XPathLiteral(measureGroupsNode.Attributes["name"].Value) + "]");
+            XmlNode measureGroupNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name=" + Translator.XPathLiteral(measureGroupsNode.Attributes["name"].Value) + "]");
             if (measureGroupNode != null)
             {
                 XmlNodeList dimensionNodes = measureGroupNode.SelectNodes("dimension", nsmgr);
@@ -895,11 +895,11 @@ namespace MELMETIX.CubeDocumentation
                 string measureId = measureNode.Attributes["name"].Value;
                 string measureName = measureNode.Attributes["name"].Value;
                 string measureDesc = "";
-                XmlNode cubeNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name=" + XPathLiteral(measureGroupNode.Attributes["name"].Value) + "]");
+                XmlNode cubeNode = DataModelDocument.SelectSingleNode("analysisDatabase/cubes/cube[@name=" + Translator.XPathLiteral(measureGroupNode.Attributes["name"].Value) + "]");
                 XmlNode cubeMeasureNode = null;
                 if (cubeNode != null)
                 {
-                    cubeMeasureNode = cubeNode.SelectSingleNode("measure[@name=" + XPathLiteral(measureName) + "]");
+                    cubeMeasureNode = cubeNode.SelectSingleNode("measure[@name=" + Translator.XPathLiteral(measureName) + "]");
                 }
                 if (cubeMeasureNode != null)
                 {
@@ -989,7 +989,7 @@ namespace MELMETIX.CubeDocumentation
                 dimension.ID = dimensionName[0];
                 dimension.Name = dimensionName[0];
                 dimension.DisplayFolder = "";
-                XmlNode dimensionNode2 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name=" + XPathLiteral(dimensionNode.Attributes["name"].Value) + "]");
+                XmlNode dimensionNode2 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name=" + Translator.XPathLiteral(dimensionNode.Attributes["name"].Value) + "]");
                 if (dimensionNode2 != null)
                 {
                     dimension.DisplayFolder = dimensionNode2.Attributes["displayfolder"] != null ? dimensionNode2.Attributes["displayfolder"].Value : "";
@@ -1012,7 +1012,7 @@ namespace MELMETIX.CubeDocumentation
                 dimensions.Add(dimension);
             }
 
-            XmlNode dimensionNode3 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name=" + XPathLiteral(dimensionNode.Attributes["name"].Value) + "]");
+            XmlNode dimensionNode3 = DataModelDocument.SelectSingleNode("analysisDatabase/shareddimensions/dimension[@name=" + Translator.XPathLiteral(dimensionNode.Attributes["name"].Value) + "]");
             if (dimensionNode3 != null)
             {
                 XmlNodeList hierachilevelNode = dimensionNode3.SelectNodes("level");
@@ -1267,15 +1267,6 @@ namespace MELMETIX.CubeDocumentation
             returnString = Regex.Replace(returnString, @"#\|(.*?)\|#", "");
 
             return returnString;
-        }
-
-        private static string XPathLiteral(string value)
-        {
-            if (!value.Contains("'"))
-                return "'" + value + "'";
-            if (!value.Contains("\""))
-                return "\"" + value + "\"";
-            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
     }
     #endregion

@@ -168,7 +168,7 @@ namespace MELMETIX.CubeDocumentation
         /// </summary>
         /// <param name="value">The value.</param>
         /// <returns>The XPath literal.</returns>
-        private static string XPathLiteral(string value)
+        internal static string XPathLiteral(string value)
         {
             if (value == null)
                 return "''";
