@@ -335,6 +335,22 @@ namespace Accelerator.Tests
         /// Opens the add-transaction-table dialog for the cube over the company CRONUS on the source given, picks
         /// the first table, lets choose set the rest and presses OK; returns the message boxes shown.
         /// </summary>
+        /// <summary>A cube with one dimension, Customer, whose shared dimension has the given key attribute.</summary>
+        private static ExtensionCube CubeWithCustomerDimension(ExtensionAttribute key)
+        {
+            ExtensionSharedDimension shared = ExtensionSharedDimension.CreateInstance();
+            shared.Name = "UITestCustomer";
+            shared.Attributes.Add(key);
+            ExtensionCubeDimension cubeDimension = ExtensionCubeDimension.CreateInstance();
+            cubeDimension.Name = "UITestCustomer";
+            cubeDimension.DisplayName = "Customer";
+            cubeDimension.SharedDimension = shared;
+            ExtensionCube cube = ExtensionCube.CreateInstance();
+            cube.Name = "UITestSales";
+            cube.Dimensions.Add(cubeDimension);
+            return cube;
+        }
+
         private static List<string> PressOkInAddTransactionTable(ErpDatabase source, ExtensionCube cube, Action<AddTransactionTable> choose, out DialogResult result)
         {
             List<AcceleratorCompany> savedCompanies = CompanyRegistry.Instance.Companies;
@@ -370,16 +386,7 @@ namespace Accelerator.Tests
         public void AddTransactionTableRefusedByItsLinksLeavesTheCubeUnchanged()
         {
             EnsureModel();
-            ExtensionSharedDimension shared = ExtensionSharedDimension.CreateInstance();
-            shared.Name = "UITestCustomer";
-            shared.Attributes.Add(new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = FactTable("No") });
-            ExtensionCubeDimension cubeDimension = ExtensionCubeDimension.CreateInstance();
-            cubeDimension.Name = "UITestCustomer";
-            cubeDimension.DisplayName = "Customer";
-            cubeDimension.SharedDimension = shared;
-            ExtensionCube cube = ExtensionCube.CreateInstance();
-            cube.Name = "UITestSales";
-            cube.Dimensions.Add(cubeDimension);
+            ExtensionCube cube = CubeWithCustomerDimension(new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = FactTable("No") });
 
             DialogResult result;
             List<string> shown = PressOkInAddTransactionTable(new RegionDatabase(), cube, form =>
@@ -400,19 +407,10 @@ namespace Accelerator.Tests
         public void AddTransactionTableRefusesALinkWithAnEmptyKeyPair()
         {
             EnsureModel();
-            ExtensionSharedDimension shared = ExtensionSharedDimension.CreateInstance();
-            shared.Name = "UITestCustomer";
             ExtensionAttribute key = new ExtensionAttribute { Name = "Customer", UsageType = UsageType.Key, SpecificExtensionTable = FactTable("No") };
             key.Columns.Add(new ExtensionColumn { Name = "No", ErpColumn = new ErpSourceColumn { Name = "No" } });
             key.Columns.Add(new ExtensionColumn { Name = "Region", ErpColumn = new ErpSourceColumn { Name = "Region" } });
-            shared.Attributes.Add(key);
-            ExtensionCubeDimension cubeDimension = ExtensionCubeDimension.CreateInstance();
-            cubeDimension.Name = "UITestCustomer";
-            cubeDimension.DisplayName = "Customer";
-            cubeDimension.SharedDimension = shared;
-            ExtensionCube cube = ExtensionCube.CreateInstance();
-            cube.Name = "UITestSales";
-            cube.Dimensions.Add(cubeDimension);
+            ExtensionCube cube = CubeWithCustomerDimension(key);
 
             DialogResult result;
             List<string> shown = PressOkInAddTransactionTable(new RegionDatabase(), cube, form =>
