@@ -282,7 +282,7 @@ namespace Accelerator.Pages.UIForms
                     string erpTableTrimmed = erpTable;
                     if (!erpTable.StartsWith("$ndo$"))
                     {
-						if (GlobalsRegistry.Product.Generation >= 5)
+						if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
 						{
 							//strip off the application ID
 							if (erpTableTrimmed.EndsWith("$" + appId))

@@ -176,7 +176,7 @@ namespace Accelerator.Pages.UIForms
                     // Names beginning with "$ndo$" are skipped and never listed.
                     if (!tableFound.StartsWith("$ndo$"))
                     {
-                        if (GlobalsRegistry.Product.Generation >= 5)
+                        if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
                         {
                             // Workaround for BC. Remove the $Application from the table's name
                             if (tableNameToUse.EndsWith("$" + appId))

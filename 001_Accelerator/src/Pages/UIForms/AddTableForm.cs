@@ -197,7 +197,7 @@ namespace Accelerator.Pages.UIForms
 					// Tables whose names start with "$ndo$" are never listed.
 					if (!erpTable.StartsWith("$ndo$"))
 					{
-						if (GlobalsRegistry.Product.Generation >= 5)
+						if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
 						{
                             
 							// For product generation 5 or higher, an application-ID suffix is

@@ -323,7 +323,7 @@ namespace Accelerator.Pages.UIForms
                         // name with exactly two "$" loses its last segment. For example,
                         // "Co$Item${id}" becomes "Co$Item", and "Co$Item$ext" becomes "Co$Item"
                         // too, both then passed to StripCompanyName.
-                        if (GlobalsRegistry.Product.Generation >= 5)
+                        if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
                         {
 
                             if (sanitizeName.EndsWith("$" + baseAppId))

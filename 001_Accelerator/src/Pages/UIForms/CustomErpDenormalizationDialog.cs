@@ -146,7 +146,7 @@ namespace Accelerator.Pages.UIForms
                         // From generation 5 a trailing "$" plus the base application ID is
                         // removed. Otherwise, a name with exactly two '$' loses everything from
                         // the last one, so "Co$Item$x" becomes "Co$Item".
-                        if (GlobalsRegistry.Product.Generation >= 5)
+                        if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
                         {
                             if (name.EndsWith("$" + BaseApplicationID))
                             {
