@@ -67,7 +67,7 @@ namespace Accelerator.Pages.UIForms
             this.radioButton1.Text = Translator.TranslateUI("dataIsForSelectedCompany");
             this.radioButton2.Text = Translator.TranslateUI("thisColumnHasCompanyNames");
             this.radioButton3.Text = Translator.TranslateUI("addDataOnceForEachCompany");
-            PopulateErpTables2();
+            PopulateErpTables();
             // The menu is built once here and is not rebuilt while the dialog stays open.
             PopulateDataSources();
         }
@@ -84,13 +84,13 @@ namespace Accelerator.Pages.UIForms
 			this.tablesTreeView.Nodes.Clear();
 			List<string> tables = this.getTables();
 			tables.Sort();
-			foreach (string text in tables)
+			foreach (string table in tables)
 			{
 				TreeNode treeNode = new TreeNode();
-				treeNode.Tag = text;
-				treeNode.Text = text;
+				treeNode.Tag = table;
+				treeNode.Text = table;
 				this.tablesTreeView.Nodes.Add(treeNode);
-				this.sourceTableDropDown.Items.Add(text);
+				this.sourceTableDropDown.Items.Add(table);
 			}
 			this.sourceTableDropDown.SelectedIndex = -1;
 			this.sourceTableDropDown.Text = "";
@@ -166,15 +166,15 @@ namespace Accelerator.Pages.UIForms
 								dataTableName = companyName + "$" + dataTableName;
 							}
 
-							ErpTable erpTable2 = this.activeDataSource.ErpDatabase.ReadTable(dataTableName);
-							if (erpTable2 != null)
+							ErpTable erpTable = this.activeDataSource.ErpDatabase.ReadTable(dataTableName);
+							if (erpTable != null)
 							{
 								result.Add(new ExtensionTable
 								{
 									DSVTable = null,
-									ErpSourceTable = erpTable2,
+									ErpSourceTable = erpTable,
 									IsExtendable = true,
-									LogicalName = erpTable2.Name,
+									LogicalName = erpTable.Name,
 									TableState = ExternalTableState.External,
 									Type = ExtensionType.Extended,
 									Origin = ExtensionOrigin.UserCreated,
@@ -263,7 +263,7 @@ namespace Accelerator.Pages.UIForms
         /// keeps only names that still contain a dollar sign, passes them through StripCompanyName
         /// and drops repeats; names left without a dollar sign are not listed.
         /// </summary>
-        private void PopulateErpTables2()
+        private void PopulateErpTables()
         {
 			// The tooltip on the source button shows the active source's name.
 			this.dataSourceToolTip.SetToolTip(this.dataSourceButton, this.activeDataSource.Name);
@@ -518,7 +518,7 @@ namespace Accelerator.Pages.UIForms
             SetDataSourceUIOptions(false);
             this.tablesTreeView.Visible = this.activeDataSource == this.mainDataSource;
             this.sourceTableDropDown.Visible = !this.tablesTreeView.Visible;
-			this.PopulateErpTables2();
+			this.PopulateErpTables();
         }
 
         /// <summary>
