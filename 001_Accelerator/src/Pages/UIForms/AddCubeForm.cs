@@ -149,9 +149,8 @@ namespace Accelerator.Pages.UIForms
 				}
 				else
 				{
-					foreach (object obj in this.tablesTreeView.Nodes)
+					foreach (TreeNode treeNode in this.tablesTreeView.Nodes)
 					{
-						TreeNode treeNode = (TreeNode)obj;
 						if (treeNode.Checked)
 						{
 							// Tree nodes show names with the company part removed, so the company
