@@ -670,24 +670,24 @@ namespace Accelerator.Pages.UIForms
 
 
 			// Create relation from the source (Erp) table and new erp table
-            string erpStagingTableName = sourceTableComboBox.Text;
+            string erpSourceTableName = sourceTableComboBox.Text;
 
             if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData
                 && sourceDataSource.ErpDatabase is ErpNAVSQLServerDatabase)
             {
-                erpStagingTableName = companyName + "$" + erpStagingTableName;
+                erpSourceTableName = companyName + "$" + erpSourceTableName;
             }
 
-			ErpTable erpSourceTable = sourceDataSource.ErpDatabase.ReadTable(erpStagingTableName);
+			ErpTable erpSourceTable = sourceDataSource.ErpDatabase.ReadTable(erpSourceTableName);
 
-            string destTag = destinationTableComboBox.Text;
+            string erpDestinationTableName = destinationTableComboBox.Text;
             if (GlobalsRegistry.Data is DynamicsNAVAcceleratorData
                 && activeDataSource.ErpDatabase is ErpNAVSQLServerDatabase)
             {
-                destTag = companyName + "$" + destTag;
+                erpDestinationTableName = companyName + "$" + erpDestinationTableName;
             }
 
-            ErpTable erpDestinationTable = activeDataSource.ErpDatabase.ReadTable(destTag);
+            ErpTable erpDestinationTable = activeDataSource.ErpDatabase.ReadTable(erpDestinationTableName);
 			         
 			ExtensionJoin extensionJoin = ExtensionJoin.CreateInstance();
 
