@@ -22,11 +22,11 @@ namespace Accelerator.Pages.UIForms
     public partial class AddTransactionTable : Form
     {
         /// <summary>
-        /// Despite its name this is a list with one link control per linkable dimension, found by
+        /// One link control per linkable dimension, found by
         /// cube dimension name. It is cleared and rebuilt on each table selection. While it is
         /// empty, tree decoration and selection do nothing and OK has nothing to check.
         /// </summary>
-        private List<DimensionLinkControl> dimLinkDictionary = new List<DimensionLinkControl>();
+        private List<DimensionLinkControl> dimensionLinkControls = new List<DimensionLinkControl>();
         /// <summary>
         /// The cube's own dimensions plus temporary ones for shared dimensions the cube lacks. A
         /// temporary one joins the cube only when OK writes a usage for it.
@@ -139,11 +139,11 @@ namespace Accelerator.Pages.UIForms
 
             if (transactionTableCombo.SelectedItem != null)
             {
-                foreach (DimensionLinkControl oldControl in dimLinkDictionary)
+                foreach (DimensionLinkControl oldControl in dimensionLinkControls)
                 {
                     oldControl.Dispose();
                 }
-                dimLinkDictionary.Clear();
+                dimensionLinkControls.Clear();
 
                 foreach (ExtensionCubeDimension cubeDimension in workCubeDimensions)
                 {
@@ -189,7 +189,7 @@ namespace Accelerator.Pages.UIForms
                         }
 
 
-                        dimLinkDictionary.Add(new DimensionLinkControl(cubeDimension, selectedCube, true, true, extensionTable));
+                        dimensionLinkControls.Add(new DimensionLinkControl(cubeDimension, selectedCube, true, true, extensionTable));
                     }
                 }
             }
@@ -228,7 +228,7 @@ namespace Accelerator.Pages.UIForms
         private void DecorateDimensionDisplay()
         {
             string dontCare = "";
-            if (dimLinkDictionary.Count > 0)
+            if (dimensionLinkControls.Count > 0)
             {
                 dimensionTreeView.BeginUpdate();
                 foreach (TreeNode node in dimensionTreeView.Nodes)
@@ -413,7 +413,7 @@ namespace Accelerator.Pages.UIForms
                 // Every control is checked before the cube or any usage changes. On the first
                 // failure an error is shown and the dialog stays open; an empty message falls back
                 // to the general text.
-                foreach (DimensionLinkControl control in dimLinkDictionary)
+                foreach (DimensionLinkControl control in dimensionLinkControls)
                 {
                     string message = "";
                     if (!control.IsValid(out message))
@@ -465,7 +465,7 @@ namespace Accelerator.Pages.UIForms
                 }
 
                 // Controls that return no usage are skipped.
-                foreach (DimensionLinkControl control in dimLinkDictionary)
+                foreach (DimensionLinkControl control in dimensionLinkControls)
                 {
                     ExtensionCubeUsage cubeUsage = control.BuildAndReturnUsage();
                     if (cubeUsage != null)
@@ -561,7 +561,7 @@ namespace Accelerator.Pages.UIForms
         private void dimensionTreeView_AfterSelect(object sender, TreeViewEventArgs e)
         {
             string ignoreMessage = "";
-            if (dimLinkDictionary.Count > 0)
+            if (dimensionLinkControls.Count > 0)
             {
                 ExtensionCubeDimension selectedDimension = (ExtensionCubeDimension)e.Node.Tag;
                 if (selectedDimension != null)
@@ -574,7 +574,7 @@ namespace Accelerator.Pages.UIForms
                     List<ExtensionCubeDimension> cubeDims = new List<ExtensionCubeDimension>();
                     // build workdimensions here
 
-                    foreach (DimensionLinkControl c in dimLinkDictionary)
+                    foreach (DimensionLinkControl c in dimensionLinkControls)
                     {
                         ExtensionCubeDimension dim = c.GetCubeDimension();
                         if (c.ViaSelected() && c.IsValid(out ignoreMessage) && dim.Name != selectedDimension.Name)
@@ -597,7 +597,7 @@ namespace Accelerator.Pages.UIForms
         private DimensionLinkControl GetDimensionLinkControl(string cubeDimensionName)
         {
             DimensionLinkControl foundControl = null;
-            foreach (DimensionLinkControl control in dimLinkDictionary)
+            foreach (DimensionLinkControl control in dimensionLinkControls)
             {
                 if (control.GetCubeDimension().Name == cubeDimensionName)
                 {
