@@ -478,16 +478,16 @@ namespace Accelerator.Pages.UIForms
         /// </summary>
         private bool AnyCheckBoxesChecked()
         {
-            bool newState = false;
+            bool anyChecked = false;
             foreach (TreeNode node in keyColumnsTreeView.Nodes)
             {
                 if (node.Checked)
                 {
-                    newState = true;
+                    anyChecked = true;
                     break;
                 }
             }
-            return newState;
+            return anyChecked;
         }
 
         /// <summary>
