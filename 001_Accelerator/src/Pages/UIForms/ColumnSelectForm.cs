@@ -33,9 +33,9 @@ namespace Accelerator.Pages.UIForms
             sortOrderColumnLabel.Text = Translator.TranslateUI("OrderByColumn", new LangContext[1]);
             buttonOK.Text = Translator.TranslateUI("ok", new LangContext[1]);
             buttonCancel.Text = Translator.TranslateUI("cancel", new LangContext[1]);
-            foreach (ErpColumn column2 in table.ErpSourceTable.Columns)
+            foreach (ErpColumn tableColumn in table.ErpSourceTable.Columns)
             {
-                columnCombobox.Items.Add(column2);
+                columnCombobox.Items.Add(tableColumn);
             }
             // A column not in the list, or null, leaves SelectedIndex at -1, so nothing is
             // preselected.
