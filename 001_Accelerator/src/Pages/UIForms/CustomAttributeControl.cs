@@ -279,9 +279,9 @@ namespace Accelerator.Pages.UIForms
         /// </summary>
         private void deletePictureBox_Click(object sender, EventArgs e)
         {
-            string caption = Translator.TranslateUI("deleteCustomAttributeConfirm");
+            string message = Translator.TranslateUI("deleteCustomAttributeConfirm");
             string title = Translator.TranslateUI("delete");
-            if (MessageBox.Show(caption, title, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            if (MessageBox.Show(message, title, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 if (OnDeleteAttributeControl != null)
                 {
