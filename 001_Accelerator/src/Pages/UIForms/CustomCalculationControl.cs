@@ -110,15 +110,15 @@ namespace Accelerator.Pages.UIForms
                 nameTextBox.Text = calculation.Name;
                 displayNameTextBox.Text = calculation.DisplayName;
                 label1.Text = calculation.GetPreviewExpression();
-                bool handled = false;
+                bool found = false;
                 int i = 0;
                 // Linear search for a format whose Value equals the calculation's FormatString; if
                 // none matches, index 0 ("#,#") stays selected.
-                while(!handled && i < formatCombobox.Items.Count)
+                while(!found && i < formatCombobox.Items.Count)
                 {
                     if (((DropDownClass)formatCombobox.Items[i]).Value == calculation.FormatString)
                     { 
-                        handled = true; 
+                        found = true; 
                         formatCombobox.SelectedIndex = i;
                     }
                     i++;
@@ -126,21 +126,21 @@ namespace Accelerator.Pages.UIForms
 
                 if(calculation.DisplayFolder != null)
                 {
-                    handled = false;
+                    found = false;
                     // Starts at 2 to skip the two sentinel entries, so only real folders are
                     // matched by Name.
                     i = 2;
-                    while (!handled && i < folderComboBox.Items.Count)
+                    while (!found && i < folderComboBox.Items.Count)
                     {
                         if (((ExtensionDisplayFolder)folderComboBox.Items[i]).Name == calculation.DisplayFolder.Name)
                         {
-                            handled = true;
+                            found = true;
                             folderComboBox.SelectedIndex = i;
                         }
                         i++;
                     }
 
-                    if(!handled) { folderComboBox.SelectedIndex = 0; }
+                    if(!found) { folderComboBox.SelectedIndex = 0; }
                     
                 } else
                 {
@@ -351,19 +351,19 @@ namespace Accelerator.Pages.UIForms
             folderComboBox.Items.Add(DummyNoneFolder);
             folderComboBox.Items.Add(DummyNewFolder);
             folderComboBox.Items.AddRange(SDEModelRepository.Instance.DisplayFolders().ToArray());
-            bool handled = false;
+            bool found = false;
             int i = 2;
-            while (!handled && i < folderComboBox.Items.Count)
+            while (!found && i < folderComboBox.Items.Count)
             {
                 if (((ExtensionDisplayFolder)folderComboBox.Items[i]).Name == selectedItem)
                 {
-                    handled = true;
+                    found = true;
                     folderComboBox.SelectedIndex = i;
                 }
                 i++;
             }
 
-            if (!handled) { folderComboBox.SelectedIndex = 0; }
+            if (!found) { folderComboBox.SelectedIndex = 0; }
         }
 
         private void folderComboBox_DropDown(object sender, EventArgs e)
