@@ -186,7 +186,7 @@ namespace Accelerator.Pages.UIForms
         /// <summary>
         /// Holds the last computed top position between calls instead of being reset on each one.
         /// </summary>
-        private int result = 0;
+        private int comboboxTop = 0;
 
         /// <summary>
         /// Computes where a newly added combo box should go. The box is already in the panel when
@@ -197,16 +197,16 @@ namespace Accelerator.Pages.UIForms
         {
             if (comboboxPanel.Controls.Count == 1)
             {
-                result = 0;
+                comboboxTop = 0;
             }
             else
             {
                 foreach (Control a in comboboxPanel.Controls)
                 {
-                    result = (a.Bottom > result) ? a.Bottom + 2 : result;
+                    comboboxTop = (a.Bottom > comboboxTop) ? a.Bottom + 2 : comboboxTop;
                 }
             }
-            return result;
+            return comboboxTop;
         }
 
         private bool editMode = false;

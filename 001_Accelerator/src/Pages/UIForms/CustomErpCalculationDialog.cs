@@ -46,7 +46,7 @@ namespace Accelerator.Pages.UIForms
       /// Running bottom edge used by GetTopForDock; it restarts at 0 on each call, so each new
       /// combobox is placed below the lowest one in the panel.
       /// </summary>
-      private int result;
+      private int comboboxTop;
 
       private System.ComponentModel.IContainer components;
       private RichTextBox previewRichTextEditor;
@@ -194,25 +194,25 @@ namespace Accelerator.Pages.UIForms
       }
 
       /// <summary>
-      /// Returns the Top for the combobox just added. A lone combobox goes to 0. Otherwise result
-      /// starts at 0 and every control whose bottom lies below result moves result to that bottom
-      /// plus 2. The new combobox is already in the panel with Top 0, so it does not raise result. With 21-pixel
+      /// Returns the Top for the combobox just added. A lone combobox goes to 0. Otherwise comboboxTop
+      /// starts at 0 and every control whose bottom lies below comboboxTop moves comboboxTop to that bottom
+      /// plus 2. The new combobox is already in the panel with Top 0, so it does not raise comboboxTop. With 21-pixel
       /// comboboxes, the second call gives 23, and the third sees the second's bottom of 44 and
       /// gives 46.
       /// </summary>
       private int GetTopForDock()
       {
          if (comboboxPanel.Controls.Count == 1)
-            result = 0;
+            comboboxTop = 0;
          else
          {
-            result = 0;
+            comboboxTop = 0;
             foreach (Control c in comboboxPanel.Controls)
             {
-               result = c.Bottom > result ? c.Bottom + 2 : result;
+               comboboxTop = c.Bottom > comboboxTop ? c.Bottom + 2 : comboboxTop;
             }
          }
-         return result;
+         return comboboxTop;
       }
 
       public bool IsEdit
