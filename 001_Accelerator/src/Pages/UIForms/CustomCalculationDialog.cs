@@ -344,32 +344,32 @@ namespace Accelerator.Pages.UIForms
         /// </summary>
         private void CreatePreview()
         {
-            string text = inputRichTextEdit.Text;
-            int index = text.IndexOf(placeholderName);
+            string previewText = inputRichTextEdit.Text;
+            int index = previewText.IndexOf(placeholderName);
             int order = 0;
             while (index >= 0)
             {
-                text = text.Remove(index, placeholderName.Length);
+                previewText = previewText.Remove(index, placeholderName.Length);
 
                 ComboBox cb = (ComboBox)comboboxPanel.Controls[order];
 
                 if (cb.SelectedItem != null)
                 {
                     CustomUICalculationSource selectedMeasure = (CustomUICalculationSource)cb.SelectedItem;
-                    text = text.Insert(index, String.Format("[{0}]", selectedMeasure.DisplayName));
+                    previewText = previewText.Insert(index, String.Format("[{0}]", selectedMeasure.DisplayName));
                 }
                 else
                 {
-                    text = text.Insert(index, String.Format("{0}", placeholderName));
+                    previewText = previewText.Insert(index, String.Format("{0}", placeholderName));
                 }
 
                 order++;
                 // The search resumes one character after the insert point, so a "?" that was put
                 // back for an unselected row is not matched again.
-                index = text.IndexOf(placeholderName, index + 1);
+                index = previewText.IndexOf(placeholderName, index + 1);
             }
 
-            previewRichTextEditor.Text = text;
+            previewRichTextEditor.Text = previewText;
         }
 
         CustomUICalculationSource FindCalculationSource(string name)
