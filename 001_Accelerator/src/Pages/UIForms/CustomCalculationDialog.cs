@@ -243,8 +243,7 @@ namespace Accelerator.Pages.UIForms
                 throw new ArgumentException("Expression cannot be evaluated, please use a valid C# expression");
             }
             var ov = cr.CompiledAssembly.GetType("ns.class1").GetMethod("Evaluate");
-            var output = (double)ov.Invoke(null, null);
-            return output;
+            return (double)ov.Invoke(null, null);
         }
 
         /// <summary>
