@@ -312,12 +312,12 @@ namespace Accelerator.Pages.UIForms
       {
          string previewText = inputRichTextEdit.Text;
          int index = previewText.IndexOf(placeholderName);
-         int comboboxCount = 0;
+         int comboboxIndex = 0;
          while (index >= 0)
          {
             previewText = previewText.Remove(index, placeholderName.Length);
             int lengthWithoutPlaceholder = previewText.Length;
-            ComboBox selectedCombobox = (ComboBox)comboboxPanel.Controls[comboboxCount];
+            ComboBox selectedCombobox = (ComboBox)comboboxPanel.Controls[comboboxIndex];
             if (selectedCombobox.SelectedItem != null)
             {
                ErpColumn selectedErpColumn = (ErpColumn)selectedCombobox.SelectedItem;
@@ -325,7 +325,7 @@ namespace Accelerator.Pages.UIForms
             }
             else
                previewText = previewText.Insert(index, String.Format("{0}", placeholderName));
-            comboboxCount++;
+            comboboxIndex++;
             index = previewText.IndexOf(placeholderName, index + previewText.Length - lengthWithoutPlaceholder);
          }
          previewRichTextEditor.Text = previewText;
@@ -341,7 +341,7 @@ namespace Accelerator.Pages.UIForms
          try
          {
             dataType = null;
-            string tableSchema = String.Empty;
+            string qualifiedTableName = String.Empty;
             // Without a table data source, and with a SQL Server-type ERP database for the first
             // company, the expression is typed against the bracketed table name, qualified as
             // [schema].[Table] when a schema is set.
@@ -351,14 +351,14 @@ namespace Accelerator.Pages.UIForms
             {
                if (Registry.AcceleratorRegistry.Instance.DatabaseSchema != null)
                {
-                  tableSchema = "[" + Registry.AcceleratorRegistry.Instance.DatabaseSchema + "].[" + table.ErpSourceTable.Name + "]";
+                  qualifiedTableName = "[" + Registry.AcceleratorRegistry.Instance.DatabaseSchema + "].[" + table.ErpSourceTable.Name + "]";
                }
                else
                {
-                  tableSchema = "[" + table.ErpSourceTable.Name + "]";
+                  qualifiedTableName = "[" + table.ErpSourceTable.Name + "]";
                }
 
-               dataType = Registry.CompanyRegistry.Instance.Companies[0].ErpDatabase.ExpressionDataType(tableSchema, previewRichTextEditor.Text);
+               dataType = Registry.CompanyRegistry.Instance.Companies[0].ErpDatabase.ExpressionDataType(qualifiedTableName, previewRichTextEditor.Text);
 
                // When the first attempt gives no type, every [Name] is replaced by a null cast to
                // that column's type, so the expression is typed from the column types alone.
@@ -374,7 +374,7 @@ namespace Accelerator.Pages.UIForms
                      }
                   }
 
-                  dataType = Registry.CompanyRegistry.Instance.Companies[0].ErpDatabase.ExpressionDataType(tableSchema, query);
+                  dataType = Registry.CompanyRegistry.Instance.Companies[0].ErpDatabase.ExpressionDataType(qualifiedTableName, query);
                }
             }
             else if (table.DataSource != null && table.DataSource.ErpDatabase is ErpSqlServerDatabase)
