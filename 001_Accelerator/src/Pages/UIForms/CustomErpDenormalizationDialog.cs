@@ -846,8 +846,8 @@ namespace Accelerator.Pages.UIForms
             for (int i = 0; i < this.keyPairsDataGridView.RowCount & result; i++)
             {
                 DataGridViewComboBoxCell sourceField = ((DataGridViewComboBoxCell)this.keyPairsDataGridView.Rows[i].Cells[0]);
-                DataGridViewComboBoxCell destinationField = ((DataGridViewComboBoxCell)this.keyPairsDataGridView.Rows[i].Cells[1]);
-                if (sourceField.Value == null || destinationField.Value == null)
+                DataGridViewComboBoxCell operatorField = ((DataGridViewComboBoxCell)this.keyPairsDataGridView.Rows[i].Cells[1]);
+                if (sourceField.Value == null || operatorField.Value == null)
                 {
                     result = false;
                     break;
