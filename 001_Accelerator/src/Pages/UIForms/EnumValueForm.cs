@@ -47,12 +47,12 @@ namespace Accelerator.Pages.UIForms
             // constructor throws.
             if (row[0] != null && row[0] != DBNull.Value)
             {
-               int m = dataGridView1.Rows.Add(1);
-               dataGridView1[0, m].ReadOnly = true;
-               dataGridView1[0, m].Style.ApplyStyle(boldStyle);
-               dataGridView1.Rows[m].Cells[0].Value = row[0].ToString();
+               int rowIndex = dataGridView1.Rows.Add(1);
+               dataGridView1[0, rowIndex].ReadOnly = true;
+               dataGridView1[0, rowIndex].Style.ApplyStyle(boldStyle);
+               dataGridView1.Rows[rowIndex].Cells[0].Value = row[0].ToString();
                if (enums.Exists(Convert.ToInt32(row[0])))
-                  dataGridView1.Rows[m].Cells[1].Value = enums.GetValue(Convert.ToInt32(row[0]));
+                  dataGridView1.Rows[rowIndex].Cells[1].Value = enums.GetValue(Convert.ToInt32(row[0]));
             }
          }
 
@@ -62,9 +62,9 @@ namespace Accelerator.Pages.UIForms
             // appended rows stay editable and deletable.
             if (!ExistsEnumInGridView(item.id))
             {
-               int m = dataGridView1.Rows.Add(1);
-               dataGridView1.Rows[m].Cells[0].Value = item.id.ToString();
-               dataGridView1.Rows[m].Cells[1].Value = item.value;
+               int rowIndex = dataGridView1.Rows.Add(1);
+               dataGridView1.Rows[rowIndex].Cells[0].Value = item.id.ToString();
+               dataGridView1.Rows[rowIndex].Cells[1].Value = item.value;
             }
          }
       }
