@@ -85,11 +85,11 @@ namespace Accelerator.Pages.UIForms
                 browser.Visible = false;
                 // extract the code from the string
                 var authCode = browser.DocumentTitle.Replace("Success code=", "");
-                var text = ((WebBrowser)sender).DocumentText;
-                var start = text.IndexOf("id=\"code\"");
-                start = text.IndexOf(authCode, start);
-                var end = text.IndexOf('"', start);
-                authCode = text.Substring(start, end-start);
+                var documentText = ((WebBrowser)sender).DocumentText;
+                var start = documentText.IndexOf("id=\"code\"");
+                start = documentText.IndexOf(authCode, start);
+                var end = documentText.IndexOf('"', start);
+                authCode = documentText.Substring(start, end-start);
 
                 messageTextBox.Text = "User Authorized .. Processing";
                 GetAuth(authCode);
