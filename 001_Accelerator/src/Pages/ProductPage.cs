@@ -185,39 +185,39 @@ namespace Accelerator.Pages
 			this.lstBusinessAreas.DisplayMember = "Name";
 			this.lstBusinessAreas.CheckOnClick = true;
 			this.lstBusinessAreas.Items.Clear();
-			int num = this.lblProduct.Width + 15 + this.cbxProduct.Width;
-			int num2 = this.lblLanguage.Width + 15 + this.cbxLanguage.Width;
-			int num3 = this.lblPlatform.Width + 15 + this.cbxPlatform.Width;
-			int num4 = this.lblArchitecture.Width + 15 + this.cbxArchitecture.Width;
-			int num5 = this.lblBusinessAreas.Width + 15 + this.lstBusinessAreas.Width;
-			int num6 = (num > num2) ? num : num2;
-			num6 = ((num6 > num3) ? num6 : num3);
-			num6 = ((num6 > num4) ? num6 : num4);
-			num6 = ((num6 > num5) ? num6 : num5);
-			int num7 = this.form.Width / 2 - num6 / 2;
-			this.lblProduct.Left = num7 - 30;
-			this.lblLanguage.Left = num7 - 30;
-			this.lblPlatform.Left = num7 - 30;
-			this.lblArchitecture.Left = num7 - 30;
-			this.lblBusinessAreas.Left = num7 - 30;
-			int num8 = (this.lblProduct.Right > this.lblLanguage.Right) ? this.lblProduct.Right : this.lblLanguage.Right;
-			num8 = ((num8 > this.lblPlatform.Right) ? num8 : this.lblPlatform.Right);
-			num8 = ((num8 > this.lblArchitecture.Right) ? num8 : this.lblArchitecture.Right);
-			num8 = ((num8 > this.lblBusinessAreas.Right) ? num8 : this.lblBusinessAreas.Right);
-			this.cbxPlatform.Left = num8 + 15;
-			this.cbxLanguage.Left = num8 + 15;
-			this.cbxProduct.Left = num8 + 15;
-			this.cbxArchitecture.Left = num8 + 15;
-			this.lstBusinessAreas.Left = num8 + 15;
+			int productRowWidth = this.lblProduct.Width + 15 + this.cbxProduct.Width;
+			int languageRowWidth = this.lblLanguage.Width + 15 + this.cbxLanguage.Width;
+			int platformRowWidth = this.lblPlatform.Width + 15 + this.cbxPlatform.Width;
+			int architectureRowWidth = this.lblArchitecture.Width + 15 + this.cbxArchitecture.Width;
+			int businessAreasRowWidth = this.lblBusinessAreas.Width + 15 + this.lstBusinessAreas.Width;
+			int widestRowWidth = (productRowWidth > languageRowWidth) ? productRowWidth : languageRowWidth;
+			widestRowWidth = ((widestRowWidth > platformRowWidth) ? widestRowWidth : platformRowWidth);
+			widestRowWidth = ((widestRowWidth > architectureRowWidth) ? widestRowWidth : architectureRowWidth);
+			widestRowWidth = ((widestRowWidth > businessAreasRowWidth) ? widestRowWidth : businessAreasRowWidth);
+			int rowsLeft = this.form.Width / 2 - widestRowWidth / 2;
+			this.lblProduct.Left = rowsLeft - 30;
+			this.lblLanguage.Left = rowsLeft - 30;
+			this.lblPlatform.Left = rowsLeft - 30;
+			this.lblArchitecture.Left = rowsLeft - 30;
+			this.lblBusinessAreas.Left = rowsLeft - 30;
+			int labelsRight = (this.lblProduct.Right > this.lblLanguage.Right) ? this.lblProduct.Right : this.lblLanguage.Right;
+			labelsRight = ((labelsRight > this.lblPlatform.Right) ? labelsRight : this.lblPlatform.Right);
+			labelsRight = ((labelsRight > this.lblArchitecture.Right) ? labelsRight : this.lblArchitecture.Right);
+			labelsRight = ((labelsRight > this.lblBusinessAreas.Right) ? labelsRight : this.lblBusinessAreas.Right);
+			this.cbxPlatform.Left = labelsRight + 15;
+			this.cbxLanguage.Left = labelsRight + 15;
+			this.cbxProduct.Left = labelsRight + 15;
+			this.cbxArchitecture.Left = labelsRight + 15;
+			this.lstBusinessAreas.Left = labelsRight + 15;
 			this.cbxProduct.Items.Clear();
-			foreach (AccProduct item in GlobalsRegistry.Products)
+			foreach (AccProduct product in GlobalsRegistry.Products)
 			{
-				this.cbxProduct.Items.Add(item);
+				this.cbxProduct.Items.Add(product);
 			}
 			this.cbxLanguage.Items.Clear();
-			foreach (AccLanguage item2 in GlobalsRegistry.ProductLanguages)
+			foreach (AccLanguage language in GlobalsRegistry.ProductLanguages)
 			{
-				this.cbxLanguage.Items.Add(item2);
+				this.cbxLanguage.Items.Add(language);
 			}
 			this.cbxLanguage.SelectedIndex = 0;
 			this.cbxProduct.SelectedIndex = 0;
@@ -245,31 +245,31 @@ namespace Accelerator.Pages
 				this.cbxPlatform.Enabled = true;
 				if (GlobalsRegistry.Product.Id == "dynamicsax" || GlobalsRegistry.Product.Id == "axapta")
 				{
-					ProductPage.PlatformData item = new ProductPage.PlatformData
+					ProductPage.PlatformData sqlServer = new ProductPage.PlatformData
 					{
 						Platform = ErpDatabasePlatform.SqlServer,
 						FriendlyName = Translator.TranslateUI("BtnDynamicsAXSqlServer", new LangContext[1])
 					};
-					this.cbxPlatform.Items.Add(item);
+					this.cbxPlatform.Items.Add(sqlServer);
 
 					if (GlobalsRegistry.Product.Generation < 2)
 					{
-                        ProductPage.PlatformData item2 = new ProductPage.PlatformData
+                        ProductPage.PlatformData oracle = new ProductPage.PlatformData
                         {
                             Platform = ErpDatabasePlatform.Oracle,
                             FriendlyName = Translator.TranslateUI("BtnDynamicsAXOracle", new LangContext[1])
                         };
-                        this.cbxPlatform.Items.Add(item2);
+                        this.cbxPlatform.Items.Add(oracle);
                     }
 
                     if (GlobalsRegistry.Product.Generation > 3 && AcceleratorRegistry.Instance.PlatformVersion >= 2012)
 					{
-						ProductPage.PlatformData item3 = new ProductPage.PlatformData
+						ProductPage.PlatformData cloud = new ProductPage.PlatformData
 						{
 							Platform = ErpDatabasePlatform.D365FOCloud,
 							FriendlyName = "Cloud"
 						};
-						this.cbxPlatform.Items.Add(item3);
+						this.cbxPlatform.Items.Add(cloud);
 					}
 
 					this.cbxPlatform.SelectedIndex = 0;
@@ -280,15 +280,15 @@ namespace Accelerator.Pages
 				}
 				if (GlobalsRegistry.Product.Id == "dynamicsnav" || GlobalsRegistry.Product.Id == "navision" || GlobalsRegistry.Product.Id == "financials")
 				{
-					ProductPage.PlatformData item4 = new ProductPage.PlatformData
+					ProductPage.PlatformData sqlServer = new ProductPage.PlatformData
 					{
 						Platform = ErpDatabasePlatform.SqlServer,
 						FriendlyName = Translator.TranslateUI("BtnDynamicsNAVSqlServer", new LangContext[1])
 					};
-					this.cbxPlatform.Items.Add(item4);
+					this.cbxPlatform.Items.Add(sqlServer);
 					if (GlobalsRegistry.Product.Generation <= 2 && AcceleratorRegistry.Instance.PlatformName != "InMemory")
 					{
-						ProductPage.PlatformData item5 = new ProductPage.PlatformData
+						ProductPage.PlatformData native = new ProductPage.PlatformData
 						{
 							Platform = ErpDatabasePlatform.Cside,
 							FriendlyName = Translator.TranslateUI("BtnDynamicsNAVNative", new LangContext[1])
@@ -297,19 +297,19 @@ namespace Accelerator.Pages
 						{
 							if (AcceleratorRegistry.Instance.DodbcDetected)
 							{
-								this.cbxPlatform.Items.Add(item5);
+								this.cbxPlatform.Items.Add(native);
 							}
 						}
 						else if (GlobalsRegistry.Product.Version == "4.00")
 						{
 							if (AcceleratorRegistry.Instance.NodbcDetected)
 							{
-								this.cbxPlatform.Items.Add(item5);
+								this.cbxPlatform.Items.Add(native);
 							}
 						}
 						else if (AcceleratorRegistry.Instance.NodbcDetected || AcceleratorRegistry.Instance.CodbcDetected || AcceleratorRegistry.Instance.DodbcDetected)
 						{
-							this.cbxPlatform.Items.Add(item5);
+							this.cbxPlatform.Items.Add(native);
 						}
 					}
 
@@ -318,12 +318,12 @@ namespace Accelerator.Pages
                     {
 						if (AcceleratorRegistry.Instance.PlatformVersion >= 2012)
 						{
-							ProductPage.PlatformData item7 = new ProductPage.PlatformData
+							ProductPage.PlatformData cloud = new ProductPage.PlatformData
 							{
 								Platform = ErpDatabasePlatform.D365BCCloud,
 								FriendlyName = "Cloud"
 							};
-							this.cbxPlatform.Items.Add(item7);
+							this.cbxPlatform.Items.Add(cloud);
 						}
 					}
 
@@ -335,26 +335,26 @@ namespace Accelerator.Pages
 					this.cbxPlatform.Visible = true;
 					this.lblPlatform.Visible = true;
 					this.cbxArchitecture.Items.Clear();
-					ProductPage.ArchitectureData item8 = new ProductPage.ArchitectureData
+					ProductPage.ArchitectureData singleDatabase = new ProductPage.ArchitectureData
 					{
 						Architecture = ErpDatabaseArchitecture.SingleDatabase,
 						FriendlyName = Translator.TranslateUI("architectureSingleDatabase", new LangContext[1])
 					};
-					this.cbxArchitecture.Items.Add(item8);
-					ProductPage.ArchitectureData item9 = new ProductPage.ArchitectureData
+					this.cbxArchitecture.Items.Add(singleDatabase);
+					ProductPage.ArchitectureData multipleDatabases = new ProductPage.ArchitectureData
 					{
 						Architecture = ErpDatabaseArchitecture.MultipleDatabases,
 						FriendlyName = Translator.TranslateUI("architectureMultipleDatabases", new LangContext[1])
 					};
-					this.cbxArchitecture.Items.Add(item9);
+					this.cbxArchitecture.Items.Add(multipleDatabases);
 					if (GlobalsRegistry.Product.Generation > 3)
 					{
-						ProductPage.ArchitectureData item10 = new ProductPage.ArchitectureData
+						ProductPage.ArchitectureData multiTenant = new ProductPage.ArchitectureData
 						{
 							Architecture = ErpDatabaseArchitecture.MultiTenant,
 							FriendlyName = Translator.TranslateUI("architectureMultiTenant", new LangContext[1])
 						};
-						this.cbxArchitecture.Items.Add(item10);
+						this.cbxArchitecture.Items.Add(multiTenant);
 					}
 					this.cbxArchitecture.SelectedIndex = 0;
 					return;
@@ -385,12 +385,12 @@ namespace Accelerator.Pages
 				}
 				else if (GlobalsRegistry.Product.Id == "intellidealer")
 				{
-					ProductPage.PlatformData item11 = new ProductPage.PlatformData
+					ProductPage.PlatformData db2 = new ProductPage.PlatformData
 					{
 						Platform = ErpDatabasePlatform.DB2,
 						FriendlyName = "DB2"
 					};
-					this.cbxPlatform.Items.Add(item11);
+					this.cbxPlatform.Items.Add(db2);
 					this.cbxPlatform.Visible = false;
 					this.lblPlatform.Visible = false;
 					this.cbxArchitecture.Visible = false;
@@ -403,12 +403,12 @@ namespace Accelerator.Pages
 					this.lblPlatform.Visible = false;
 					this.cbxArchitecture.Visible = false;
 					this.lblArchitecture.Visible = false;
-					ProductPage.PlatformData item12 = new ProductPage.PlatformData
+					ProductPage.PlatformData google = new ProductPage.PlatformData
 					{
 						Platform = ErpDatabasePlatform.Google,
 						FriendlyName = Translator.TranslateUI("googlePlatformName", new LangContext[1])
 					};
-					this.cbxPlatform.Items.Add(item12);
+					this.cbxPlatform.Items.Add(google);
 					this.cbxPlatform.SelectedIndex = 0;
 					return;
 				}
@@ -425,24 +425,24 @@ namespace Accelerator.Pages
 						this.lblPlatform.Visible = true;
 						this.cbxArchitecture.Visible = false;
 						this.lblArchitecture.Visible = false;
-						ProductPage.PlatformData item13 = new ProductPage.PlatformData
+						ProductPage.PlatformData crmOnline365 = new ProductPage.PlatformData
 						{
 							Platform = ErpDatabasePlatform.CRMOnline,
 							FriendlyName = Translator.TranslateUI("CloudPlatformName", new LangContext[1]) + " (Office 365)"
 						};
-						ProductPage.PlatformData item14 = new ProductPage.PlatformData
+						ProductPage.PlatformData crmOnline = new ProductPage.PlatformData
 						{
 							Platform = ErpDatabasePlatform.CRMOnline,
 							FriendlyName = Translator.TranslateUI("CloudPlatformName", new LangContext[1])
 						};
-						ProductPage.PlatformData item15 = new ProductPage.PlatformData
+						ProductPage.PlatformData sqlServer = new ProductPage.PlatformData
 						{
 							Platform = ErpDatabasePlatform.SqlServer,
 							FriendlyName = Translator.TranslateUI("SqlServerPlatformName", new LangContext[1])
 						};
-						this.cbxPlatform.Items.Add(item15);
-						this.cbxPlatform.Items.Add(item14);
-						this.cbxPlatform.Items.Add(item13);
+						this.cbxPlatform.Items.Add(sqlServer);
+						this.cbxPlatform.Items.Add(crmOnline);
+						this.cbxPlatform.Items.Add(crmOnline365);
 						this.cbxPlatform.SelectedIndex = 0;
 						return;
 					}
