@@ -311,9 +311,9 @@ namespace Accelerator.Pages
         {
             if (lstCompanies.SelectedNode != null)
             {
-                AcceleratorCompany NavMultiCompany = (AcceleratorCompany)lstCompanies.SelectedNode.Tag;
+                AcceleratorCompany selectedCompany = (AcceleratorCompany)lstCompanies.SelectedNode.Tag;
 
-                CompanyRegistry.Instance.Companies.Remove(NavMultiCompany);
+                CompanyRegistry.Instance.Companies.Remove(selectedCompany);
 
                 if (CompanyRegistry.Instance.Companies.Count == 0)
                 {
@@ -372,9 +372,9 @@ namespace Accelerator.Pages
                             CompanyRegistry.Instance.Companies = new List<AcceleratorCompany>();
                         }
 
-                        AcceleratorCompany nm = new AcceleratorCompany(new ERP_Database.Specific.ErpD365BCDatabase(connectionDetails));
-                        nm.Name = GetCompanyName(txtCompany.Text);
-                        CompanyRegistry.Instance.Companies.Add(nm);
+                        AcceleratorCompany company = new AcceleratorCompany(new ERP_Database.Specific.ErpD365BCDatabase(connectionDetails));
+                        company.Name = GetCompanyName(txtCompany.Text);
+                        CompanyRegistry.Instance.Companies.Add(company);
 
                         txtCompany.Text = "";
 
@@ -413,9 +413,9 @@ namespace Accelerator.Pages
 
         bool CompanyNameExists(string name)
         {
-            foreach (AcceleratorCompany nm in CompanyRegistry.Instance.Companies)
+            foreach (AcceleratorCompany company in CompanyRegistry.Instance.Companies)
             {
-                if (name == nm.Name) return true;
+                if (name == company.Name) return true;
             }
 
             return false;
