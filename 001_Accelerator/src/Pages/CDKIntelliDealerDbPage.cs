@@ -295,15 +295,15 @@ namespace Accelerator.Pages
         {
             cbxDSN.Items.Clear();
 
-            RegistryKey driversRoot = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\ODBC Data Sources");
+            RegistryKey dataSourcesRoot = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\ODBC Data Sources");
 
-            if (driversRoot != null)
+            if (dataSourcesRoot != null)
             {
-                foreach (string valueName in driversRoot.GetValueNames())
+                foreach (string valueName in dataSourcesRoot.GetValueNames())
                 {
                     cbxDSN.Items.Add(valueName);
                 }
-                driversRoot.Close();
+                dataSourcesRoot.Close();
             }
         }
 
