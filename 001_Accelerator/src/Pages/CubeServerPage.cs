@@ -127,11 +127,11 @@ namespace Accelerator.Pages
 			try
 			{
 				//refresh the list of available servers
-				string text = asInstanceComboBox.Text;
+				string typedInstance = asInstanceComboBox.Text;
 				asInstanceComboBox.Items.Clear();
 				foreach (InstanceInfo instance in GlobalsRegistry.AnalysisServicesInstanceInfos)
 					 asInstanceComboBox.Items.Add(instance.Name);
-				asInstanceComboBox.Text = text;
+				asInstanceComboBox.Text = typedInstance;
 			}
 			finally
 			{

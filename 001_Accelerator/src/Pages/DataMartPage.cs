@@ -364,11 +364,11 @@ namespace Accelerator.Pages
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                string text = sqlInstanceComboBox.Text;
+                string typedInstance = sqlInstanceComboBox.Text;
                 sqlInstanceComboBox.Items.Clear();
                 foreach (InstanceInfo instanceInfo in GlobalsRegistry.SqlServerInstanceInfos)
                     sqlInstanceComboBox.Items.Add(instanceInfo.Name);
-                sqlInstanceComboBox.Text = text;
+                sqlInstanceComboBox.Text = typedInstance;
             }
             finally
             {
@@ -381,11 +381,11 @@ namespace Accelerator.Pages
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                string text = asInstanceComboBox.Text;
+                string typedInstance = asInstanceComboBox.Text;
                 asInstanceComboBox.Items.Clear();
                 foreach (InstanceInfo instanceInfo in GlobalsRegistry.AnalysisServicesInstanceInfos)
                     asInstanceComboBox.Items.Add(instanceInfo.Name);
-                asInstanceComboBox.Text = text;
+                asInstanceComboBox.Text = typedInstance;
             }
             finally
             {

@@ -348,7 +348,7 @@ namespace Accelerator.Pages
 
 			try
 			{
-				string text = cbxServer.Text;
+				string typedServer = cbxServer.Text;
 				cbxServer.Items.Clear();
 
 				if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
@@ -361,7 +361,7 @@ namespace Accelerator.Pages
 						cbxServer.Items.Add(sqlInstanceInfo.Name);
 					}
 				}
-				cbxServer.Text = text;
+				cbxServer.Text = typedServer;
 			}
 			finally
 			{
