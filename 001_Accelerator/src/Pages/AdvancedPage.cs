@@ -95,9 +95,9 @@ namespace Accelerator.Pages
             form.Controls.Add(advancedTabPanel);
         }
 
-        private void buttonPanel_OnLinkClicked(string obj)
+        private void buttonPanel_OnLinkClicked(string condition)
         {
-            Condition = obj;
+            Condition = condition;
             wizard.Next(true);
         }
 
