@@ -133,10 +133,10 @@ namespace Accelerator.Pages.Advanced
         /// </summary>
         public bool ValidatePage()
         {
-            // dummy carries the pass state; each later block runs only while it is still true.
-            var dummy = true;
+            // valid carries the pass state; each later block runs only while it is still true.
+            var valid = true;
             var message = "";
-            if (dummy)
+            if (valid)
             {
                 if (String.IsNullOrEmpty(databaseNameTextBox.Text) ||
                     GlobalsRegistry.ContainsIllegalChars(databaseNameTextBox.Text))
@@ -144,7 +144,7 @@ namespace Accelerator.Pages.Advanced
                     message = Translator.TranslateUI("illegalCharsInPath");
                     FormHelper.Instance.ShowMessage(message, "", MessageBoxIcon.Error);
 
-                    dummy = false;
+                    valid = false;
                     if (databaseNameTextBox.CanFocus)
                     {
                         databaseNameTextBox.Focus();
@@ -153,7 +153,7 @@ namespace Accelerator.Pages.Advanced
                 }
             }
 
-            if (dummy)
+            if (valid)
             {
                 if (String.IsNullOrEmpty(etlScriptTextBox.Text) ||
                     GlobalsRegistry.ContainsIllegalChars(etlScriptTextBox.Text))
@@ -161,7 +161,7 @@ namespace Accelerator.Pages.Advanced
                     message = Translator.TranslateUI("illegalCharsInPath");
                     FormHelper.Instance.ShowMessage(message, "", MessageBoxIcon.Error);
 
-                    dummy = false;
+                    valid = false;
                     if (etlScriptTextBox.CanFocus)
                     {
                         etlScriptTextBox.Focus();
@@ -170,7 +170,7 @@ namespace Accelerator.Pages.Advanced
                 }
             }
 
-            if (dummy)
+            if (valid)
             {
                 if (String.IsNullOrEmpty(scheduleNameTextBox.Text) ||
                     GlobalsRegistry.ContainsIllegalChars(scheduleNameTextBox.Text))
@@ -178,7 +178,7 @@ namespace Accelerator.Pages.Advanced
                     message = Translator.TranslateUI("illegalCharsInPath");
                     FormHelper.Instance.ShowMessage(message, "", MessageBoxIcon.Error);
 
-                    dummy = false;
+                    valid = false;
                     if (scheduleNameTextBox.CanFocus)
                     {
                         scheduleNameTextBox.Focus();
@@ -186,20 +186,20 @@ namespace Accelerator.Pages.Advanced
                     }
                 }
             }
-            if (dummy)
+            if (valid)
             {
                 // DateTime.Today is midnight of the current day, so any picker value on the
                 // current day, whatever its time, is rejected along with future dates.
                 if (tableLoadStartDate.Value >= DateTime.Today)
                 {
-                    dummy = false;
+                    valid = false;
                     FormHelper.Instance.ShowMessage("Start date must be earlier than today", "", MessageBoxIcon.Error);
                 }
             }
 
             // An empty box leaves the stored value unchanged. The folder boxes are disabled, so
             // they change only through the browse button or the initialize methods.
-            if (dummy)
+            if (valid)
             {
                 if (databaseNameTextBox.Text != "") GlobalsRegistry.Data.SsdeDatabaseName = databaseNameTextBox.Text;
                 if (etlFolderTextBox.Text != "") GlobalsRegistry.Data.InMemoryETLFolder = etlFolderTextBox.Text;
@@ -226,7 +226,7 @@ namespace Accelerator.Pages.Advanced
                     );
             }
 
-            return dummy;
+            return valid;
         }
 
         /// <summary>
