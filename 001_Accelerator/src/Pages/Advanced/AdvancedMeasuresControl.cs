@@ -418,8 +418,7 @@ namespace Accelerator.Pages.Advanced
                     // Takes the table name after its last '$'. For example, "A$B" gives "B", and a
                     // name with no '$' is kept whole because LastIndexOf returns -1 and the
                     // substring starts at 0. Measures without an ERP table get "N/A" here.
-                    string sourceColumn = measure.ErpTable == null ? "N/A" : measure.ErpTable.Name.Substring(measure.ErpTable.Name.LastIndexOf("$") + 1);
-                    string sourceTable = sourceColumn;
+                    string sourceTable = measure.ErpTable == null ? "N/A" : measure.ErpTable.Name.Substring(measure.ErpTable.Name.LastIndexOf("$") + 1);
                     if (measure.ErpTable != null)
                     {
                         // Finds the source column from the DSV table's database name and the
