@@ -282,11 +282,11 @@ namespace Accelerator.Pages.Advanced
         {
             foreach (TreeNode node in stateNode.Nodes)
             {
-                foreach (TreeNode node2 in genericDimensionsTree.Nodes)
+                foreach (TreeNode treeNode in genericDimensionsTree.Nodes)
                 {
-                    if (node.Tag == node2.Tag && node.Text == node2.Text)
+                    if (node.Tag == treeNode.Tag && node.Text == treeNode.Text)
                     {
-                        node2.Checked = node.Checked;
+                        treeNode.Checked = node.Checked;
                     }
                 }
             }
@@ -329,11 +329,11 @@ namespace Accelerator.Pages.Advanced
                 if (childNode.Tag != null)
                     ((ICheckable)childNode.Tag).Check(check);
 
-                foreach (TreeNode childNode1 in childNode.Nodes)
+                foreach (TreeNode grandchildNode in childNode.Nodes)
                 {
-                    childNode1.Checked = check;
-                    if (childNode1.Tag != null)
-                        ((ICheckable)childNode1.Tag).Check(check);
+                    grandchildNode.Checked = check;
+                    if (grandchildNode.Tag != null)
+                        ((ICheckable)grandchildNode.Tag).Check(check);
                 }
             }
         }
