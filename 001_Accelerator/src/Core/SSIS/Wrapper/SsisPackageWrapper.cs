@@ -557,7 +557,7 @@ namespace Accelerator.Core.SSIS.Wrapper
             VariableEnumerator variableEnumerator = package.Variables.GetEnumerator();
             while (variableEnumerator.MoveNext())
             {
-                Variable variable = (Variable)variableEnumerator.Current;
+                Variable variable = variableEnumerator.Current;
                 if (variable.Name == variableName)
                 {
                     return variable;
@@ -779,7 +779,7 @@ namespace Accelerator.Core.SSIS.Wrapper
                 if (TransferLoop != null){
                     ForEachVariableMappingEnumerator vmEnum = TransferLoop.VariableMappings.GetEnumerator();
                     while (vmEnum.MoveNext()){
-                        ForEachVariableMapping vm = (ForEachVariableMapping)vmEnum.Current;
+                        ForEachVariableMapping vm = vmEnum.Current;
                         SsisVariableMapping var = new SsisVariableMapping();
                         var.VariableName = vm.VariableName;
                         var.Index = vm.ValueIndex;
@@ -789,7 +789,7 @@ namespace Accelerator.Core.SSIS.Wrapper
 
                 VariableEnumerator variableEnum = package.Variables.GetEnumerator();
                 while (variableEnum.MoveNext()){
-                    Variable variable = (Variable)variableEnum.Current;
+                    Variable variable = variableEnum.Current;
                     if (variable.SystemVariable == false){
                         Accelerator.Core.SSIS.SsisWriter.SsisVariable v = new Core.SSIS.SsisWriter.SsisVariable();
                         v.Name = variable.Name;
