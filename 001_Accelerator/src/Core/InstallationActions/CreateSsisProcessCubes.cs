@@ -30,34 +30,34 @@ namespace Accelerator.Core.InstallationActions
                 Microsoft.SqlServer.Dts.Runtime.Application application = new Microsoft.SqlServer.Dts.Runtime.Application();
                 string sqlProvider = "MSOLAP90";
 
-                if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                 {
                     sqlProvider = "MSOLAP100";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                 {
                     sqlProvider = "MSOLAP100";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                 {
                     sqlProvider = "MSOLAP100";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                 {
                     sqlProvider = "MSOLAP100";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                 {
                     sqlProvider = "MSOLAP100";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                 {
                     sqlProvider = "MSOLAP100";
                 }
 
                 ConnectionManager connectionManager = SsisPackageWrapper.Instance.Package.Connections.Add(sqlProvider);
 
-                if ((AcceleratorRegistry.Instance.PlatformVersion == 2017) || (AcceleratorRegistry.Instance.PlatformVersion == 2019))
+                if ((AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017) || (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019))
                 {
                     connectionManager.ConnectionString = "Provider=MSOLAP.8;Data Source=" + GlobalsRegistry.Data.AnalysisServicesInstanceName + ";Integrated Security=SSPI;Initial Catalog=" + GlobalsRegistry.Data.SsasDatabaseName + ";Impersonation Level=Impersonate";
                 }
@@ -82,27 +82,27 @@ namespace Accelerator.Core.InstallationActions
 
 
                 string dotNetProgID = "Microsoft.DataTransformationServices.Tasks.DTSProcessingTask.DTSProcessingTask, Microsoft.SqlServer.ASTasks, Version=9.0.242.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
-                if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                 {
                     dotNetProgID = "Microsoft.DataTransformationServices.Tasks.DTSProcessingTask.DTSProcessingTask, Microsoft.SqlServer.ASTasks, Version=10.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                 {
                     dotNetProgID = "Microsoft.DataTransformationServices.Tasks.DTSProcessingTask.DTSProcessingTask, Microsoft.SqlServer.ASTasks, Version=11.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                 {
                     dotNetProgID = "Microsoft.DataTransformationServices.Tasks.DTSProcessingTask.DTSProcessingTask, Microsoft.SqlServer.ASTasks, Version=12.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                 {
                     dotNetProgID = "Microsoft.DataTransformationServices.Tasks.DTSProcessingTask.DTSProcessingTask, Microsoft.SqlServer.ASTasks, Version=13.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                 {
                     dotNetProgID = "Microsoft.DataTransformationServices.Tasks.DTSProcessingTask.DTSProcessingTask, Microsoft.SqlServer.ASTasks, Version=14.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                 {
                     dotNetProgID = "Microsoft.DataTransformationServices.Tasks.DTSProcessingTask.DTSProcessingTask, Microsoft.SqlServer.ASTasks, Version=15.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
                 }

@@ -142,27 +142,27 @@ namespace Accelerator.Core.InstallationActions
                 string key = @"Microsoft\Microsoft SQL Server\90\DTS\Setup";
 
 
-                if(AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                if(AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                 {
                     key = @"Microsoft\Microsoft SQL Server\100\DTS\Setup";
                 }
-                else if(AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                else if(AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                 {
                     key = @"Microsoft\Microsoft SQL Server\110\DTS\Setup";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                 {
                     key = @"Microsoft\Microsoft SQL Server\120\DTS\Setup";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                 {
                     key = @"Microsoft\Microsoft SQL Server\130\DTS\Setup";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                 {
                     key = @"Microsoft\Microsoft SQL Server\140\DTS\Setup";
                 }
-                else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                 {
                     key = @"Microsoft\Microsoft SQL Server\150\DTS\Setup";
                 }
@@ -213,22 +213,22 @@ namespace Accelerator.Core.InstallationActions
             int dbVersion = AcceleratorRegistry.Instance.PlatformVersion;
             switch (dbVersion)
             {
-                case 2008:
+                case SqlServerVersion.SqlServer2008:
                     versionNumber = "100";
                     break;
-                case 2012:
+                case SqlServerVersion.SqlServer2012:
                     versionNumber = "110";
                     break;
-                case 2014:
+                case SqlServerVersion.SqlServer2014:
                     versionNumber = "120";
                     break;
-                case 2016:
+                case SqlServerVersion.SqlServer2016:
                     versionNumber = "130";
                     break;
-                case 2017:
+                case SqlServerVersion.SqlServer2017:
                     versionNumber = "140";
                     break;
-                case 2019:
+                case SqlServerVersion.SqlServer2019:
                     versionNumber = "150";
                     break;
                 default:

@@ -581,31 +581,31 @@ namespace Accelerator.Core.SSIS.SsisWriter
                             if (mapping.Type == DataSourceTableMappingType.OneCompany || mapping.Type == DataSourceTableMappingType.AllCompanies)
                             {
                                 derivedColumn = ((IDTSPipeline90)mainPipe.InnerObject).ComponentMetaDataCollection.New();
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                                 {
                                     derivedColumn.ComponentClassID = "DTSTransform.DerivedColumn.1";
                                 }
-                                else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                                 {
                                     derivedColumn.ComponentClassID = "DTSTransform.DerivedColumn.2";
                                 }
-                                else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                                 {
                                     derivedColumn.ComponentClassID = "DTSTransform.DerivedColumn.3";
                                 }
-                                else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                                 {
                                     derivedColumn.ComponentClassID = "DTSTransform.DerivedColumn.4";
                                 }
-                                else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                 {
                                     derivedColumn.ComponentClassID = "DTSTransform.DerivedColumn.5";
                                 }
-                                else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                 {
                                     derivedColumn.ComponentClassID = "DTSTransform.DerivedColumn.6";
                                 }
-                                else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                 {
                                     derivedColumn.ComponentClassID = "DTSTransform.DerivedColumn.7";
                                 }
@@ -767,31 +767,31 @@ namespace Accelerator.Core.SSIS.SsisWriter
                         }
                         else if (datasource.ErpDatabase is ErpSqlServerDatabase)
                         {
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                             {
                                 dataSourceEmpty.ComponentClassID = "DTSAdapter.OLEDBSource.1";
                             }
-                            else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                             {
                                 dataSourceEmpty.ComponentClassID = "DTSAdapter.OLEDBSource.2";
                             }
-                            else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                             {
                                 dataSourceEmpty.ComponentClassID = "DTSAdapter.OLEDBSource.3";
                             }
-                            else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                             {
                                 dataSourceEmpty.ComponentClassID = "DTSAdapter.OLEDBSource.4";
                             }
-                            else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                             {
                                 dataSourceEmpty.ComponentClassID = "DTSAdapter.OLEDBSource.5";
                             }
-                            else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                             {
                                 dataSourceEmpty.ComponentClassID = "DTSAdapter.OLEDBSource.6";
                             }
-                            else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                             {
                                 dataSourceEmpty.ComponentClassID = "DTSAdapter.OLEDBSource.7";
                             }
@@ -833,31 +833,31 @@ namespace Accelerator.Core.SSIS.SsisWriter
                         //#4 create datatype converter
 
                         dataConvert = ((IDTSPipeline90)mainPipe.InnerObject).ComponentMetaDataCollection.New();
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                         {
                             dataConvert.ComponentClassID = "DTSTransform.DataConvert.1";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                         {
                             dataConvert.ComponentClassID = "DTSTransform.DataConvert.2";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                         {
                             dataConvert.ComponentClassID = "DTSTransform.DataConvert.3";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                         {
                             dataConvert.ComponentClassID = "DTSTransform.DataConvert.4";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                         {
                             dataConvert.ComponentClassID = "DTSTransform.DataConvert.5";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                         {
                             dataConvert.ComponentClassID = "DTSTransform.DataConvert.6";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                         {
                             dataConvert.ComponentClassID = "DTSTransform.DataConvert.7";
                         }
@@ -872,31 +872,31 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
                         ole_Destination = ((IDTSPipeline90)mainPipe.InnerObject).ComponentMetaDataCollection.New();
 
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                         {
                             ole_Destination.ComponentClassID = "DTSAdapter.OLEDBDestination.1";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                         {
                             ole_Destination.ComponentClassID = "DTSAdapter.OLEDBDestination.2";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                         {
                             ole_Destination.ComponentClassID = "DTSAdapter.OLEDBDestination.3";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                         {
                             ole_Destination.ComponentClassID = "DTSAdapter.OLEDBDestination.4";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                         {
                             ole_Destination.ComponentClassID = "DTSAdapter.OLEDBDestination.5";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                         {
                             ole_Destination.ComponentClassID = "DTSAdapter.OLEDBDestination.6";
                         }
-                        else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                        else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                         {
                             ole_Destination.ComponentClassID = "DTSAdapter.OLEDBDestination.7";
                         }

@@ -105,31 +105,31 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
             switch (AcceleratorRegistry.Instance.PlatformVersion)
             {
-                case 2005:
+                case SqlServerVersion.SqlServer2005:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.1";
                     _destination.ComponentClassID = "DTSAdapter.OLEDBDestination.1";
                     break;
-                case 2008:
+                case SqlServerVersion.SqlServer2008:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.2";
                     _destination.ComponentClassID = "DTSAdapter.OLEDBDestination.2";
                     break;
-                case 2012:
+                case SqlServerVersion.SqlServer2012:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.3";
                     _destination.ComponentClassID = "DTSAdapter.OLEDBDestination.3";
                     break;
-                case 2014:
+                case SqlServerVersion.SqlServer2014:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.4";
                     _destination.ComponentClassID = "DTSAdapter.OLEDBDestination.4";
                     break;
-                case 2016:
+                case SqlServerVersion.SqlServer2016:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.5";
                     _destination.ComponentClassID = "DTSAdapter.OLEDBDestination.5";
                     break;
-                case 2017:
+                case SqlServerVersion.SqlServer2017:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.6";
                     _destination.ComponentClassID = "DTSAdapter.OLEDBDestination.6";
                     break;
-                case 2019:
+                case SqlServerVersion.SqlServer2019:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.7";
                     _destination.ComponentClassID = "DTSAdapter.OLEDBDestination.7";
                     break;
@@ -238,31 +238,31 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
             switch (AcceleratorRegistry.Instance.PlatformVersion)
             {
-                case 2005:
+                case SqlServerVersion.SqlServer2005:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.1";
                     _recordset.ComponentClassID = "DTSAdapter.RecordsetDestination.1";
                     break;
-                case 2008:
+                case SqlServerVersion.SqlServer2008:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.2";
                     _recordset.ComponentClassID = "DTSAdapter.RecordsetDestination.2";
                     break;
-                case 2012:
+                case SqlServerVersion.SqlServer2012:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.3";
                     _recordset.ComponentClassID = "DTSAdapter.RecordsetDestination.3";
                     break;
-                case 2014:
+                case SqlServerVersion.SqlServer2014:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.4";
                     _recordset.ComponentClassID = "DTSAdapter.RecordsetDestination.4";
                     break;
-                case 2016:
+                case SqlServerVersion.SqlServer2016:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.5";
                     _recordset.ComponentClassID = "DTSAdapter.RecordsetDestination.5";
                     break;
-                case 2017:
+                case SqlServerVersion.SqlServer2017:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.6";
                     _recordset.ComponentClassID = "DTSAdapter.RecordsetDestination.6";
                     break;
-                case 2019:
+                case SqlServerVersion.SqlServer2019:
                     _source.ComponentClassID = "DTSAdapter.OLEDBSource.7";
                     _recordset.ComponentClassID = "DTSAdapter.RecordsetDestination.7";
                     break;

@@ -104,25 +104,25 @@ namespace Accelerator.Core.SSIS.SsisWriter
             IDTSComponentMetaData90 src = this.mainPipe.ComponentMetaDataCollection.New();
             if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer || PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.Oracle)
             {
-                if(AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                if(AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                     src.ComponentClassID = "DTSAdapter.OLEDBSource.1";
                 else
-                    if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                         src.ComponentClassID = "DTSAdapter.OLEDBSource.2";
                     else 
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                             src.ComponentClassID = "DTSAdapter.OLEDBSource.3";
                         else
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                                 src.ComponentClassID = "DTSAdapter.OLEDBSource.4";
                             else
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                     src.ComponentClassID = "DTSAdapter.OLEDBSource.5";
                                 else
-                                    if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                         src.ComponentClassID = "DTSAdapter.OLEDBSource.6";
                                     else
-                                        if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                             src.ComponentClassID = "DTSAdapter.OLEDBSource.7";
             }
             else if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.CRMOnline)
@@ -756,25 +756,25 @@ namespace Accelerator.Core.SSIS.SsisWriter
         {
             IDTSComponentMetaData90 derivedCompany = this.mainPipe.ComponentMetaDataCollection.New();
             
-            if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                     derivedCompany.ComponentClassID = "DTSTransform.DerivedColumn.1";
                 else
-                    if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                         derivedCompany.ComponentClassID = "DTSTransform.DerivedColumn.2";
                     else 
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                             derivedCompany.ComponentClassID = "DTSTransform.DerivedColumn.3";
                         else
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                                 derivedCompany.ComponentClassID = "DTSTransform.DerivedColumn.4";
                             else
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                     derivedCompany.ComponentClassID = "DTSTransform.DerivedColumn.5";
                                 else
-                                    if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                         derivedCompany.ComponentClassID = "DTSTransform.DerivedColumn.6";
                                     else
-                                        if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                             derivedCompany.ComponentClassID = "DTSTransform.DerivedColumn.7";
 
             derivedInstance = derivedCompany.Instantiate();
@@ -1032,25 +1032,25 @@ namespace Accelerator.Core.SSIS.SsisWriter
         {
             IDTSComponentMetaData90 convert = this.mainPipe.ComponentMetaDataCollection.New();
             
-            if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                     convert.ComponentClassID = "DTSTransform.DataConvert.1";
                 else
-                    if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                         convert.ComponentClassID = "DTSTransform.DataConvert.2";
                     else 
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                             convert.ComponentClassID = "DTSTransform.DataConvert.3";
                         else
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                                 convert.ComponentClassID = "DTSTransform.DataConvert.4";
                             else
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                     convert.ComponentClassID = "DTSTransform.DataConvert.5";
                                 else
-                                    if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                         convert.ComponentClassID = "DTSTransform.DataConvert.6";
                                     else
-                                        if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                             convert.ComponentClassID = "DTSTransform.DataConvert.7";
 
             convertComponent = convert.Instantiate();
@@ -1082,25 +1082,25 @@ namespace Accelerator.Core.SSIS.SsisWriter
         private IDTSComponentMetaData90 CreateDestinationTask(ModelTransformation transformation, out CManagedComponentWrapper destinationComponent)
         {
             IDTSComponentMetaData90 destination = this.mainPipe.ComponentMetaDataCollection.New();
-            if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                 destination.ComponentClassID = "DTSAdapter.OLEDBDestination.1";
             else
-                if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                     destination.ComponentClassID = "DTSAdapter.OLEDBDestination.2";
                 else
-                    if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                         destination.ComponentClassID = "DTSAdapter.OLEDBDestination.3";
                     else
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                             destination.ComponentClassID = "DTSAdapter.OLEDBDestination.4";
                         else
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                 destination.ComponentClassID = "DTSAdapter.OLEDBDestination.5";
                             else
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                     destination.ComponentClassID = "DTSAdapter.OLEDBDestination.6";
                                 else
-                                    if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                         destination.ComponentClassID = "DTSAdapter.OLEDBDestination.7";
 
             destinationComponent = destination.Instantiate();
@@ -1331,25 +1331,25 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
                     //Create Query Task
                     currentSource = this.mainPipe.ComponentMetaDataCollection.New();
-                    if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                         currentSource.ComponentClassID = "DTSAdapter.OLEDBSource.1";
                     else
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                             currentSource.ComponentClassID = "DTSAdapter.OLEDBSource.2";
                         else
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                                 currentSource.ComponentClassID = "DTSAdapter.OLEDBSource.3";
                             else
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                                     currentSource.ComponentClassID = "DTSAdapter.OLEDBSource.4";
                                 else
-                                    if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                         currentSource.ComponentClassID = "DTSAdapter.OLEDBSource.5";
                                     else
-                                        if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                             currentSource.ComponentClassID = "DTSAdapter.OLEDBSource.6";
                                         else
-                                            if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                                 currentSource.ComponentClassID = "DTSAdapter.OLEDBSource.7";
 
                     currentSourceInstance = currentSource.Instantiate();
@@ -1366,25 +1366,25 @@ namespace Accelerator.Core.SSIS.SsisWriter
                     currentSourceInstance.SetComponentProperty("SqlCommand", sql);
 
                     currentConvert = this.mainPipe.ComponentMetaDataCollection.New();
-                    if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                         currentConvert.ComponentClassID = "DTSTransform.DataConvert.1";
                     else
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                             currentConvert.ComponentClassID = "DTSTransform.DataConvert.2";
                         else
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                                 currentConvert.ComponentClassID = "DTSTransform.DataConvert.3";
                             else
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                                     currentConvert.ComponentClassID = "DTSTransform.DataConvert.4";
                                 else
-                                    if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                         currentConvert.ComponentClassID = "DTSTransform.DataConvert.5";
                                     else
-                                        if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                             currentConvert.ComponentClassID = "DTSTransform.DataConvert.6";
                                         else
-                                            if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                                 currentConvert.ComponentClassID = "DTSTransform.DataConvert.7";
                     currentConvertInstance = currentConvert.Instantiate();
                     currentConvertInstance.ProvideComponentProperties();
@@ -1392,25 +1392,25 @@ namespace Accelerator.Core.SSIS.SsisWriter
                     currentConvert.Description = "";
 
                     currentDestination = this.mainPipe.ComponentMetaDataCollection.New();
-                    if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
                         currentDestination.ComponentClassID = "DTSAdapter.OLEDBDestination.1";
                     else
-                        if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
                             currentDestination.ComponentClassID = "DTSAdapter.OLEDBDestination.2";
                         else
-                            if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
                                 currentDestination.ComponentClassID = "DTSAdapter.OLEDBDestination.3";
                             else
-                                if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+                                if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
                                     currentDestination.ComponentClassID = "DTSAdapter.OLEDBDestination.4";
                                 else
-                                    if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+                                    if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
                                         currentDestination.ComponentClassID = "DTSAdapter.OLEDBDestination.5";
                                     else
-                                        if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+                                        if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
                                             currentDestination.ComponentClassID = "DTSAdapter.OLEDBDestination.6";
                                         else
-                                            if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+                                            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
                                                 currentDestination.ComponentClassID = "DTSAdapter.OLEDBDestination.7";
 
                     currentDestinationInstance = currentDestination.Instantiate();

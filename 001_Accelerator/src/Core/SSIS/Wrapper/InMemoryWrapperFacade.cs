@@ -315,7 +315,7 @@ namespace Accelerator.Core.SSIS.Wrapper
 
 			foreach (System.Data.DataRow di in dt.Rows)
 			{
-                if (Registry.AcceleratorRegistry.Instance.PlatformVersion >= 2012)
+                if (Registry.AcceleratorRegistry.Instance.PlatformVersion >= Registry.SqlServerVersion.SqlServer2012)
                 {
                     break;
                 }

@@ -119,31 +119,31 @@ namespace Accelerator.Core.SSIS.Wrapper
             package.LoggingOptions.EventFilter = new[] { "OnError", "OnTaskFailed" };
 
             LogProvider logProvider = null;
-            if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005)
             {
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.1");
             }
-            else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
             {
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.2");
             }
-            else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
             {
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.3");
             }
-            else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
             {
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.4");
             }
-            else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016)
             {
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.5");
             }
-            else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017)
             {
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.6");
             }
-            else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
             {
                 logProvider = package.LogProviders.Add("DTS.LogProviderTextFile.7");
             }
@@ -239,7 +239,7 @@ namespace Accelerator.Core.SSIS.Wrapper
                     }
                     string retType = DbProviderFactories.GetFactory("System.Data.Odbc").CreateConnection().GetType().AssemblyQualifiedName;
 
-                    if (AcceleratorRegistry.Instance.PlatformVersion < 2012)
+                    if (AcceleratorRegistry.Instance.PlatformVersion < SqlServerVersion.SqlServer2012)
                     {
                         retType = retType.Replace("4.0.0.0", "2.0.0.0");
                     }
@@ -844,7 +844,7 @@ namespace Accelerator.Core.SSIS.Wrapper
 
             foreach (DataRow row in tbl.Rows)
             {
-                if (AcceleratorRegistry.Instance.PlatformVersion >= 2012)
+                if (AcceleratorRegistry.Instance.PlatformVersion >= SqlServerVersion.SqlServer2012)
                 {
                     break;//take first factory!
                 }
