@@ -211,7 +211,7 @@ namespace Accelerator.Core.InstallationActions
                     task.PeriodData.InputColumns.Remove(col);
                 }
 
-                ///BIA-368: Fix error with periodtable updates team picker column in worktask table_workitem (CRM in particular)
+                //Columns that relate to the period table's date column are period inputs too (e.g. the CRM work item's team picker column)
                 foreach (DSVRelationship relation in SDEModelRepository.Instance.DSVRelations)
                 {
                     if (relation.DestinationKeys.Count == 1 && relation.DestinationTable == task.PeriodData.PeriodTableName && relation.DestinationKeys[0] == task.PeriodData.DateColumn.Name)
@@ -522,7 +522,7 @@ namespace Accelerator.Core.InstallationActions
             bool RequirementForValueChecks = false;
             bool FullLoadForAll = true;
 
-            //BIA-1616 : Have to check if all table on the Datawarehouse area will be Full Load
+            //Have to check if all table on the Datawarehouse area will be Full Load
             //If at least there is one table with Update Mode then its consider as incremental
             foreach (QualityCheckTable table in task.Data.Tables)
             {
@@ -533,7 +533,7 @@ namespace Accelerator.Core.InstallationActions
                 }
             }
 
-            //BIA-1616/EDGE:Scenario 2
+            //Edge cases of the link direction
             //===============================
             //There's no issue with below scenario
             //1. Update mode Unambiguous and Ignore the Fail Condition
@@ -599,14 +599,14 @@ namespace Accelerator.Core.InstallationActions
                 {
                     if (!QCRelationExists(table, relation.SourceTable))
                     {
-                        //BIA-3045 Error while processing calendar week on SSAS > QC relation table (key column is not matching on source table).
+                        //A relation of a table to itself gets no QC relation table (its key column would not match on the source table).
                         if (relation.DestinationTable != relation.SourceTable)
                         {
                             //QCRelationTable
                             QualityCheckRelationTable relationTable = new QualityCheckRelationTable();
                             relationTable.Name = relation.SourceTable;
 
-                            //BIA-3079: Running CRM 2016: SSIS - Quality Check Tasks failing
+                            //A table without key columns takes the relation's destination keys
                             if (table.KeyColumns.Count == 0)
                             {
                                 for (int i = 0; i < relation.DestinationKeys.Count; i++)

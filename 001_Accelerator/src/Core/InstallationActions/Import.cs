@@ -457,7 +457,7 @@ namespace Accelerator.Core.InstallationActions
                     ec.NullKeyConvertedToUnknown = ErrorOption.ReportAndContinue;
                     ec.NullKeyNotAllowed = ErrorOption.ReportAndContinue;
                     if (GlobalsRegistry.VersionName.StartsWith("lsbi", true, System.Globalization.CultureInfo.InvariantCulture))
-                    {//es:1574338 SSAS 2017 LSBI
+                    {
                         sdb.Process(ProcessType.ProcessFull, ec);
 
                     }
