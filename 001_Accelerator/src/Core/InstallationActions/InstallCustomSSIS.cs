@@ -193,16 +193,14 @@ namespace Accelerator.Core.InstallationActions
                 else
                 {
                     result = ActionStatus.Error;
-                    string s = "Could not install Custom tasks. Could not locate SSIS instance";
-                    Message = s; return;
+                    Message = "Could not install Custom tasks. Could not locate SSIS instance"; return;
                 }
 
             }
             else
             {
                 result = ActionStatus.Error;
-                string s = "Could not install Custom tasks. Could not locate SSIS instance";
-                Message = s;
+                Message = "Could not install Custom tasks. Could not locate SSIS instance";
             }
         }
 

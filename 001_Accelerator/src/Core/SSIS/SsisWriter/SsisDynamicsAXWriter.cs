@@ -116,8 +116,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                 executeSqlTask.SqlStatementSource += string.Format("set @{0} = (select convert(nvarchar(10),dateadd(d,1,getdate()),120) + 'T00:00:00')", "ValidTimeStateEndDate");
 
                 // add variable to hold this value
-                string dateText = "1900-01-01T00:00:00";
-                Microsoft.SqlServer.Dts.Runtime.Variable package_ValidTimeStateEndDatevar = package.Variables.Add("ValidTimeStateEndDate", false, "User", System.Convert.ToString(dateText));
+                Microsoft.SqlServer.Dts.Runtime.Variable package_ValidTimeStateEndDatevar = package.Variables.Add("ValidTimeStateEndDate", false, "User", "1900-01-01T00:00:00");
 
                 // map it to outgoing connection.  One thing to remember.  variable will be defined in package, connection in container.  Must get data entered into both tiers
                 MapParameter(executeSqlTask, package_ValidTimeStateEndDatevar, Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ParameterDirections.Output);
@@ -195,8 +194,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
                         }
 
                         
-                        DateTime dateText = new DateTime(1753, 1, 1);                        
-                        Microsoft.SqlServer.Dts.Runtime.Variable package_deltaEnd_var = package.Variables.Add(VariableName, false, "User", System.Convert.ToDateTime(dateText));
+                        Microsoft.SqlServer.Dts.Runtime.Variable package_deltaEnd_var = package.Variables.Add(VariableName, false, "User", new DateTime(1753, 1, 1));
                         MapParameter(executeSqlTask, package_deltaEnd_var, Microsoft.SqlServer.Dts.Tasks.ExecuteSQLTask.ParameterDirections.Output);
 
                         if (deleteSqlTask == null)

@@ -333,8 +333,7 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
         public TaskHost CreateFileReadTask(Package package, DtsContainer container, string path, string message)
         {
-            TaskHost _t = null;
-            return _t;
+            return null;
         }
 
         public TaskHost CreateSQLTask(ForEachLoop parent, string title)
