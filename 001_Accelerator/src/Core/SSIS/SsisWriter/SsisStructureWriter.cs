@@ -47,16 +47,16 @@ namespace Accelerator.Core.SSIS.SsisWriter
 
         public ForEachLoop CreateForEachLoop(Sequence sequence, string title)
         {
-            ForEachLoop _sequence = (Microsoft.SqlServer.Dts.Runtime.ForEachLoop)sequence.Executables.Add("STOCK:FOREACHLOOP");
-            _sequence.Name = SsisPackageUtilities.MakeSafeSSISComponentName(title);
-            return _sequence;
+            ForEachLoop _loop = (Microsoft.SqlServer.Dts.Runtime.ForEachLoop)sequence.Executables.Add("STOCK:FOREACHLOOP");
+            _loop.Name = SsisPackageUtilities.MakeSafeSSISComponentName(title);
+            return _loop;
         }
 
         public ForEachLoop CreateForEachLoop(Package package, string title)
         {
-            ForEachLoop _sequence = (Microsoft.SqlServer.Dts.Runtime.ForEachLoop)package.Executables.Add("STOCK:FOREACHLOOP");
-            _sequence.Name = SsisPackageUtilities.MakeSafeSSISComponentName(title);
-            return _sequence;
+            ForEachLoop _loop = (Microsoft.SqlServer.Dts.Runtime.ForEachLoop)package.Executables.Add("STOCK:FOREACHLOOP");
+            _loop.Name = SsisPackageUtilities.MakeSafeSSISComponentName(title);
+            return _loop;
         }
 
         public void CreateD365FOCloudElements(Package package)

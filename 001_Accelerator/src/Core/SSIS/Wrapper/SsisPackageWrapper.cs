@@ -780,10 +780,10 @@ namespace Accelerator.Core.SSIS.Wrapper
                     ForEachVariableMappingEnumerator vmEnum = TransferLoop.VariableMappings.GetEnumerator();
                     while (vmEnum.MoveNext()){
                         ForEachVariableMapping vm = vmEnum.Current;
-                        SsisVariableMapping var = new SsisVariableMapping();
-                        var.VariableName = vm.VariableName;
-                        var.Index = vm.ValueIndex;
-                        SsisTransferLoopVariableService.Instance.AddVariable( var );
+                        SsisVariableMapping variableMapping = new SsisVariableMapping();
+                        variableMapping.VariableName = vm.VariableName;
+                        variableMapping.Index = vm.ValueIndex;
+                        SsisTransferLoopVariableService.Instance.AddVariable( variableMapping );
                     }
                 }
 
@@ -1207,7 +1207,7 @@ namespace Accelerator.Core.SSIS.Wrapper
             try{
                 package = ssisApplication.LoadFromDtsServer( "File System\\" + name, "localhost", null );
             }
-            catch (Exception local){
+            catch (Exception localHostException){
                 try {
                     package = ssisApplication.LoadFromDtsServer( "File System\\" + name, System.Environment.MachineName, null );
                 }
