@@ -109,7 +109,7 @@ namespace Accelerator.Core.InstallationActions
             if (MsiQueryProductState(productCode) == (uint)InstallState.Default)
             {
                 MsiSetInternalUI(2, ref x);
-                uint res = MsiConfigureProduct(productCode, 0, 2);
+                uint res = MsiConfigureProduct(productCode, 0, (int)InstallState.Absent);
             }
             x = IntPtr.Zero;
             MsiSetInternalUI(2, ref x);
@@ -120,7 +120,7 @@ namespace Accelerator.Core.InstallationActions
                 if (MsiQueryProductState("{40ABB36D-4478-4851-992A-ED944A2C647B}") == (uint)InstallState.Default)
                 {
                     MsiSetInternalUI(2, ref x);
-                    uint res = MsiConfigureProduct("{40ABB36D-4478-4851-992A-ED944A2C647B}", 0, 2);
+                    uint res = MsiConfigureProduct("{40ABB36D-4478-4851-992A-ED944A2C647B}", 0, (int)InstallState.Absent);
                 }
 
                 x = IntPtr.Zero;
