@@ -368,7 +368,7 @@ namespace Accelerator.Core.GenericDimensions
 
                         if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
                         {
-                            if (GlobalsRegistry.Product.Generation >= 5)
+                            if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
                             {
                                 dimensionEnumerationTableName = company.Name + dimensionEnumerationTableName.Substring(dimensionEnumerationTableName.IndexOf("$"));
                             }
@@ -487,7 +487,7 @@ namespace Accelerator.Core.GenericDimensions
                     {
                         if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
                         {
-                            if (GlobalsRegistry.Product.Generation >= 5)
+                            if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
                             {
                                 extendedItemVariantsTablename = company.Name + extendedItemVariantsTablename.Substring(extendedItemVariantsTablename.IndexOf("$"));
                             }

@@ -215,7 +215,7 @@ namespace Accelerator.Core.ProductRename.Service.Implementation
                         }
                         else
                         {
-							if (GlobalsRegistry.Product.Generation >= 5)
+							if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
 							{
 								if (tablename.Contains("$"))
 									tablename = company.Name + tablename.Substring(tablename.IndexOf("$"));
