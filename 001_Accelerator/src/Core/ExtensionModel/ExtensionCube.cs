@@ -222,7 +222,7 @@ namespace Accelerator.Core.ExtensionModel
         private Boolean checkGenericDimensions()
         {
             Boolean result = hasGenericDimensions;
-            if ((GlobalsRegistry.Product.Id == "dynamicsnav" && GlobalsRegistry.Product.Generation > 2 && ExtensionCubeOrigion == ExtensionCubeOrigin.UserCreated) ||
+            if ((GlobalsRegistry.Product.Id == "dynamicsnav" && GlobalsRegistry.Product.Generation > ERPGeneration.Nav5 && ExtensionCubeOrigion == ExtensionCubeOrigin.UserCreated) ||
                 (GlobalsRegistry.Product.Id == "dynamicsax" && ExtensionCubeOrigion == ExtensionCubeOrigin.UserCreated))
             {
                 foreach (ExtensionTable table in factTables)

@@ -34,7 +34,7 @@ namespace Accelerator.Core.ExtensionModel
 			{
 				ModelTransformation transformation = null;
 				AddCompanyModifier addCompanyModifier = new AddCompanyModifier();
-                if (GlobalsRegistry.Product.Generation > 2 && GlobalsRegistry.VersionName.StartsWith("lsbi", StringComparison.InvariantCultureIgnoreCase))
+                if (GlobalsRegistry.Product.Generation > ERPGeneration.Nav5 && GlobalsRegistry.VersionName.StartsWith("lsbi", StringComparison.InvariantCultureIgnoreCase))
                 {
                     //Ensure Dimension Set ID column in the fact tables
                     #region 
@@ -1617,7 +1617,7 @@ namespace Accelerator.Core.ExtensionModel
             List<ErpColumn> columns = new List<ErpColumn>();
             if (cube.HasGenericDimensions)
             {
-                if (GlobalsRegistry.Product.Id == "dynamicsnav" && GlobalsRegistry.Product.Generation > 2)
+                if (GlobalsRegistry.Product.Id == "dynamicsnav" && GlobalsRegistry.Product.Generation > ERPGeneration.Nav5)
                 {
                     foreach (ErpColumn column in table.Columns)
                     {

@@ -54,7 +54,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                     scriptBuilder.AppendLine("");
                 }
 
-                if (GlobalsRegistry.Product.Generation > 2 || GlobalsRegistry.VersionName.StartsWith("lsbi", true, CultureInfo.InvariantCulture))
+                if (GlobalsRegistry.Product.Generation > ERPGeneration.Nav5 || GlobalsRegistry.VersionName.StartsWith("lsbi", true, CultureInfo.InvariantCulture))
                 {
                     if(Registry.BusinessAreasRegistry.Instance.IsBusinessAreaActive("FINANCE"))
                     {

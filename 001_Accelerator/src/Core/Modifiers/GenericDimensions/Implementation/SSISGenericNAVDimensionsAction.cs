@@ -154,7 +154,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
             {
                 sql.Append("-- Created by the Accelerator\n");
 
-                if ((GlobalsRegistry.Product.Generation > 2) &&
+                if ((GlobalsRegistry.Product.Generation > ERPGeneration.Nav5) &&
                     GlobalsRegistry.VersionName.StartsWith("lsbi", true, System.Globalization.CultureInfo.InvariantCulture))
                 {
                     if (Accelerator.Registry.BusinessAreasRegistry.Instance.IsBusinessAreaActive("FINANCE"))
