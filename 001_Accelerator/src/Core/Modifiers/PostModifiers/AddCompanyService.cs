@@ -15,9 +15,9 @@ namespace Accelerator.Core.Modifiers.PostModifiers
 
             try
             {
-                AddCompanyModifier obj = new AddCompanyModifier();
+                AddCompanyModifier modifier = new AddCompanyModifier();
 
-                result = obj.Execute(models);
+                result = modifier.Execute(models);
             }
             catch (Exception ex)
             {

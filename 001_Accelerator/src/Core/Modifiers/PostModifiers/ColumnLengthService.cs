@@ -15,9 +15,9 @@ namespace Accelerator.Core.Modifiers.PostModifiers
 
             try
             {
-                ColumnLengthModifier obj = new ColumnLengthModifier();
+                ColumnLengthModifier modifier = new ColumnLengthModifier();
 
-                result = obj.Execute(models);
+                result = modifier.Execute(models);
             }
             catch (Exception ex)
             {
