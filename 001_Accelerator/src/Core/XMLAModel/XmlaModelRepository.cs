@@ -1155,7 +1155,7 @@ namespace Accelerator.Core.XMLAModel
                 if (attributeDisplayNode != null)
                     attributeDisplayName = attributeDisplayNode.InnerText;
 
-                string sattributeDescription = "";
+                string attributeDescription = "";
                 bool attributeVisible = attributeNode.SelectSingleNode("xmla:AttributeHierarchyVisible/text()", nsmgr) != null ? attributeNode.SelectSingleNode("xmla:AttributeHierarchyVisible/text()", nsmgr).Value.ToLower() == "true" : true;
                 string attributeUsage = attributeNode.SelectSingleNode("xmla:Usage/text()", nsmgr) != null ? attributeNode.SelectSingleNode("xmla:Usage/text()", nsmgr).Value : "N/A";
                 string attributeDisplayFolder = attributeNode.SelectSingleNode("xmla:AttributeHierarchyDisplayFolder/text()", nsmgr) != null ? attributeNode.SelectSingleNode("xmla:AttributeHierarchyDisplayFolder/text()", nsmgr).Value : "";
@@ -1163,7 +1163,7 @@ namespace Accelerator.Core.XMLAModel
                 attribute = XmlaAttribute.CreateInstance();
                 attribute.Name = attributeName;
                 attribute.DisplayName = attributeDisplayName;
-                attribute.Description = sattributeDescription;
+                attribute.Description = attributeDescription;
                 attribute.Visible = attributeVisible;
                 attribute.Usage = attributeUsage == "Key" ? Accelerator.Core.ExtensionModel.UsageType.Key : attributeUsage == "Parent" ? Accelerator.Core.ExtensionModel.UsageType.Parent : Accelerator.Core.ExtensionModel.UsageType.Regular;
                 attribute.Type = "unknown";
