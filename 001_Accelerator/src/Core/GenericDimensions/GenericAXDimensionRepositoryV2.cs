@@ -285,7 +285,7 @@ namespace Accelerator.Core.GenericDimensions
                         FilterCondition cond = new FilterCondition(false);
                         cond = FilterCondition.CreateConstFilterCondition("TYPE", "in", "(0,1)");
 
-                        D365Query querya = new D365Query()
+                        D365Query d365Query = new D365Query()
                         {
                             TableName = "DIMENSIONATTRIBUTE",
                             Columns = new List<TableColumn>() {new TableColumn("RECID"),   new TableColumn("NAME"),
@@ -294,7 +294,7 @@ namespace Accelerator.Core.GenericDimensions
                         };
                         D365DataProvider data = new D365DataProvider(((Accelerator.ERP_Database.Specific.ErpD365FODatabase)erpDatabase).ConnectionDetails);
 
-                        foreach (DataRow row in data.GetData(querya).Rows)
+                        foreach (DataRow row in data.GetData(d365Query).Rows)
                         {
                             GenericDimension gendim = new GenericDimension();
                             gendim.Code = row["RECID"].ToString();
