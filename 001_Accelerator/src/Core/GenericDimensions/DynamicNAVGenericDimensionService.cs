@@ -466,14 +466,14 @@ namespace Accelerator.Core.GenericDimensions
                                                 GlobalsRegistry.XmlLog.Log(@"Adding measure group dimension: " + measureGroup.Name + "." + cubeDimension.Name, LogType.Notify, true, false);
                                                 GlobalsRegistry.XmlLog.PopEntry();
 
-                                                var mea = measureGroup.Dimensions.Add(cubeDimension.ID).Attributes.Add(dimensionReference.KeyAttribute.ID);
-                                                mea.Type = MeasureGroupAttributeType.Granularity;
+                                                var measureGroupAttribute = measureGroup.Dimensions.Add(cubeDimension.ID).Attributes.Add(dimensionReference.KeyAttribute.ID);
+                                                measureGroupAttribute.Type = MeasureGroupAttributeType.Granularity;
                                                 var company = new DataItem(tableName, Registry.AcceleratorRegistry.Instance.CompanyIdColumnName, OleDbType.Integer);
                                                 company.DataSize = 0;
                                                 var factColumn = new DataItem(tableName, genericDimension.FactColumnName, OleDbType.WChar);
                                                 factColumn.DataSize = 100;
-                                                mea.KeyColumns.Add(company);
-                                                mea.KeyColumns.Add(factColumn);
+                                                measureGroupAttribute.KeyColumns.Add(company);
+                                                measureGroupAttribute.KeyColumns.Add(factColumn);
                                             }
                                         }
                                     }
@@ -534,17 +534,17 @@ namespace Accelerator.Core.GenericDimensions
                                     GlobalsRegistry.XmlLog.Log(@"Adding measure group dimension: " + measureGroup.Name + "." + cubeDimension.Name, LogType.Notify, true, false);
                                     GlobalsRegistry.XmlLog.PopEntry();
 
-                                    var mea = measureGroup.Dimensions.Add(cubeDimension.ID).Attributes.Add(dimensionReference.KeyAttribute.ID);
-                                    mea.Type = MeasureGroupAttributeType.Granularity;
+                                    var measureGroupAttribute = measureGroup.Dimensions.Add(cubeDimension.ID).Attributes.Add(dimensionReference.KeyAttribute.ID);
+                                    measureGroupAttribute.Type = MeasureGroupAttributeType.Granularity;
                                     var companyItem = new DataItem(tableName, Registry.AcceleratorRegistry.Instance.CompanyIdColumnName, OleDbType.Integer);
                                     companyItem.DataSize = 0;
-                                    mea.KeyColumns.Add(companyItem);
+                                    measureGroupAttribute.KeyColumns.Add(companyItem);
 
                                     foreach (LSBIVariantDimensionLinkKey key in linkInfo.Keys)
                                     {
                                         var dataItem = new DataItem(tableName, key.FactTableKey, OleDbType.WChar);
                                         dataItem.DataSize = 100;
-                                        mea.KeyColumns.Add(dataItem);
+                                        measureGroupAttribute.KeyColumns.Add(dataItem);
                                     }
                                 }
                             }
