@@ -962,14 +962,14 @@ namespace Accelerator.Core.ExtensionModel
                                 attribute.Table = attributeDatabase.ReadTable(qualifiedTablename);
                                 if (attribute.Table != null)
                                 {
-                                    foreach (ProjectAttributeColumn prowcoll in pa.Columns)
+                                    foreach (ProjectAttributeColumn attributeColumn in pa.Columns)
                                     {
                                         ExtensionColumn ec = new ExtensionColumn();
-                                        ec.Name = prowcoll.Name;
-                                        ec.ErpColumn = attribute.Table.FindColumn(prowcoll.Name);
+                                        ec.Name = attributeColumn.Name;
+                                        ec.ErpColumn = attribute.Table.FindColumn(attributeColumn.Name);
                                         if (ec.ErpColumn == null)
                                         {
-                                            return new Utilities.ErrorObject(Translator.TranslateUI("table") + ": " + qualifiedTablename + "\n" + Translator.TranslateUI("columnNotFound") + ": " + prowcoll.Name);
+                                            return new Utilities.ErrorObject(Translator.TranslateUI("table") + ": " + qualifiedTablename + "\n" + Translator.TranslateUI("columnNotFound") + ": " + attributeColumn.Name);
                                         }
                                         attribute.Columns.Add(ec);
                                     }
@@ -1122,9 +1122,9 @@ namespace Accelerator.Core.ExtensionModel
                             }
                             if (pTable != null)
                             {
-                                foreach (ProjectAttributeColumn prowcoll in pa.Columns)
+                                foreach (ProjectAttributeColumn attributeColumn in pa.Columns)
                                 {
-                                    ErpColumn c = pTable.ErpSourceTable.FindColumn(prowcoll.Name);
+                                    ErpColumn c = pTable.ErpSourceTable.FindColumn(attributeColumn.Name);
                                     if (c != null)
                                     {
                                         ExtensionColumn ec = new ExtensionColumn();
@@ -1134,7 +1134,7 @@ namespace Accelerator.Core.ExtensionModel
                                     }
                                     else
                                     {
-                                        return new Utilities.ErrorObject(Translator.TranslateUI("summaryHeading") + ": " + pd.Name + "\n" + Translator.TranslateUI("table") + ": " + pTable.ErpSourceTable.Name + "\n" + Translator.TranslateUI("columnNotFound") + ": " + prowcoll.Name);
+                                        return new Utilities.ErrorObject(Translator.TranslateUI("summaryHeading") + ": " + pd.Name + "\n" + Translator.TranslateUI("table") + ": " + pTable.ErpSourceTable.Name + "\n" + Translator.TranslateUI("columnNotFound") + ": " + attributeColumn.Name);
                                     }
                                 }
                                 ExtensionAttribute attribute = new ExtensionAttribute();
