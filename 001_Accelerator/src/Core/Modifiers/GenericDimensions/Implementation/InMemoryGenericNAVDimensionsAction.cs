@@ -103,7 +103,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
 
                 foreach (DynamicNAVGenericDimensionLinkInfo link in GenericNAVDimensionRepository.Instance.GenericNAVDimensionLinks)
                 {
-                    string mySET = "";
+                    string updates = "";
                     SsisTransformationRepository.Instance.FindViaTableName(link.FactTable);
                     string factName = link.FactTable;
 
@@ -164,17 +164,17 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                     {
                         if ((currDim.IsChecked) && (currDim.Facttables.Contains(link.FactTable)))
                         {
-                            if (mySET != "")
+                            if (updates != "")
                             {
-                                mySET += ",\n";
+                                updates += ",\n";
                             }
-                            mySET += string.Format(" [{0}]", currDim.FactColumnName);
-                            mySET += " = ";
-                            mySET += string.Format("isnull([{0}].[{1}],'n/a')", link.FactTable + "_DimensionsQuery", currDim.FactColumnName);
+                            updates += string.Format(" [{0}]", currDim.FactColumnName);
+                            updates += " = ";
+                            updates += string.Format("isnull([{0}].[{1}],'n/a')", link.FactTable + "_DimensionsQuery", currDim.FactColumnName);
                         }
                     }
 
-                    scriptBuilder.Append(mySET);
+                    scriptBuilder.Append(updates);
                     scriptBuilder.AppendLine("");
                     scriptBuilder.AppendLine("}");
                     scriptBuilder.AppendLine("");
