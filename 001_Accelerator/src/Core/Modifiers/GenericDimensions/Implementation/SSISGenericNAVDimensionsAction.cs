@@ -408,31 +408,31 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
             {
                 if (GenericNAVDimensionRepository.Instance.HasCheckedVariants())
                 {
-                    QualityCheckTask qtask = SsisPackageWrapper.Instance.GetQualityTask("Quality Check Field");
+                    QualityCheckTask fieldTask = SsisPackageWrapper.Instance.GetQualityTask("Quality Check Field");
                     QualityCheckTask task = SsisPackageWrapper.Instance.GetQualityTask("Quality Check Referential");
 
                     if (task != null)
                     {
-                        QualityCheckValue value1 = new QualityCheckValue();
-                        task.Data.Values.Add(value1);
-                        value1.Name = "ItemVariantDimensions";
-                        value1.NumericValue = -1;
-                        value1.ByteValue = "-";
-                        value1.ShortValue = "n/a";
-                        value1.LongValue = "n/a";
-                        value1.DateValue = new DateTime(1900, 1, 1);
+                        QualityCheckValue referentialValue = new QualityCheckValue();
+                        task.Data.Values.Add(referentialValue);
+                        referentialValue.Name = "ItemVariantDimensions";
+                        referentialValue.NumericValue = -1;
+                        referentialValue.ByteValue = "-";
+                        referentialValue.ShortValue = "n/a";
+                        referentialValue.LongValue = "n/a";
+                        referentialValue.DateValue = new DateTime(1900, 1, 1);
 
-                        QualityCheckValue value = new QualityCheckValue();
-                        if (qtask != null)
+                        QualityCheckValue fieldValue = new QualityCheckValue();
+                        if (fieldTask != null)
                         {
-                            qtask.Data.Values.Add(value);
+                            fieldTask.Data.Values.Add(fieldValue);
                         }
-                        value.Name = "ItemVariantDimensions";
-                        value.NumericValue = -1;
-                        value.ByteValue = "-";
-                        value.ShortValue = "n/a";
-                        value.LongValue = "n/a";
-                        value.DateValue = new DateTime(1900, 1, 1);
+                        fieldValue.Name = "ItemVariantDimensions";
+                        fieldValue.NumericValue = -1;
+                        fieldValue.ByteValue = "-";
+                        fieldValue.ShortValue = "n/a";
+                        fieldValue.LongValue = "n/a";
+                        fieldValue.DateValue = new DateTime(1900, 1, 1);
 
                         QualityCheckTable tableTask = new QualityCheckTable();
                         tableTask.ReferentialOnly = true;
@@ -444,13 +444,13 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
 
                         QualityCheckUpdateColumn column = new QualityCheckUpdateColumn();
                         column.Name = "Description";
-                        column.Value = value1;
+                        column.Value = referentialValue;
                         column.ValueType = QualityCheckValueType.AlwaysOverwrite;
                         tableTask.UpdateColumns.Add(column);
 
                         column = new QualityCheckUpdateColumn();
                         column.Name = "Description2";
-                        column.Value = value1;
+                        column.Value = referentialValue;
                         column.ValueType = QualityCheckValueType.AlwaysOverwrite;
                         tableTask.UpdateColumns.Add(column);
 
@@ -460,7 +460,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                             {
                                 column = new QualityCheckUpdateColumn();
                                 column.Name = itemVariant.ColumnName;
-                                column.Value = value1;
+                                column.Value = referentialValue;
                                 column.ValueType = QualityCheckValueType.AlwaysOverwrite;
                                 tableTask.UpdateColumns.Add(column);
                             }
@@ -499,7 +499,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                                 relationTable.KeyPairs.Add(pair2);
                             }
 
-                            if (qtask != null)
+                            if (fieldTask != null)
                             {
                                 // Update column
                                 string tableName = SsisTransformationRepository.Instance.FindViaTableName(dimensionLink.FactTable);
@@ -511,7 +511,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
 
                                 QualityCheckTable qualityTable = null;
 
-                                foreach (QualityCheckTable table in qtask.Data.Tables)
+                                foreach (QualityCheckTable table in fieldTask.Data.Tables)
                                 {
                                     if (table.Name == tableName)
                                     {
@@ -524,7 +524,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                                 {
                                     qualityTable = new QualityCheckTable();
                                     qualityTable.ReferentialOnly = false;
-                                    qtask.Data.Tables.Add(qualityTable);
+                                    fieldTask.Data.Tables.Add(qualityTable);
 
                                     qualityTable.Name = tableName;
                                 }
@@ -546,7 +546,7 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Implementation
                                     {
                                         QualityCheckUpdateColumn updateColumn = new QualityCheckUpdateColumn();
                                         updateColumn.Name = column1.FactTableKey;
-                                        updateColumn.Value = value;
+                                        updateColumn.Value = fieldValue;
                                         updateColumn.ValueType = QualityCheckValueType.OverwriteAllowEmpty;
                                         qualityTable.UpdateColumns.Add(updateColumn);
                                     }
