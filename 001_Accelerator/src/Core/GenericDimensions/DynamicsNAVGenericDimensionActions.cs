@@ -678,11 +678,11 @@ and
         {
             LSBIItemVariantCompanyDimensionsCount compObj = null;
 
-            foreach (LSBIItemVariantCompanyDimensionsCount obj in this.lsbiCompanyDimensionCounts)
+            foreach (LSBIItemVariantCompanyDimensionsCount companyDimensionCount in this.lsbiCompanyDimensionCounts)
             {
-                if (obj.Company.Id == company.Id)
+                if (companyDimensionCount.Company.Id == company.Id)
                 {
-                    compObj = obj;
+                    compObj = companyDimensionCount;
                     break;
                 }
             }
