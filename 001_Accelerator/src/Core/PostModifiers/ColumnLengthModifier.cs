@@ -42,9 +42,9 @@ namespace Accelerator.Core.PostModifiers
                                         && (ct.ToColumn.DataType == SSISVirtualRuntimeDataType.DT_WSTR)
                                         && (erpColumn.DataType.Length > ct.ToColumn.Length))
                                     {
-                                        int n = transferModel.Company.ErpDatabase.StringLength(erpColumn.DataType.Length);
-                                        ct.ToColumn.Length = n;
-                                        Datawarehouse.DatawarehouseFactory.Instance.Datawarehouse.UpdateColumnLength(transformation.TargetTable.Name, ct.ToColumn.Name, n);
+                                        int newLength = transferModel.Company.ErpDatabase.StringLength(erpColumn.DataType.Length);
+                                        ct.ToColumn.Length = newLength;
+                                        Datawarehouse.DatawarehouseFactory.Instance.Datawarehouse.UpdateColumnLength(transformation.TargetTable.Name, ct.ToColumn.Name, newLength);
                                         // Update IndetifyChanges if exists
                                         SSIS.Model.ModelTransformation mt = SSIS.Repository.SsisTransformationRepository.Instance.FindViaTransformationFromSourceName(transformation.TargetTable.Name);
                                         if(mt != null)
@@ -52,8 +52,8 @@ namespace Accelerator.Core.PostModifiers
                                             SSIS.Model.ModelDestinationColumn mdc = mt.GetDestinationColumn(ct.ToColumn.Name);
                                             if (mdc != null)
                                             {
-                                                mdc.Length = n;
-                                                Datawarehouse.DatawarehouseFactory.Instance.Datawarehouse.UpdateColumnLength(mt.TargetTable.Name, mdc.Name, n);
+                                                mdc.Length = newLength;
+                                                Datawarehouse.DatawarehouseFactory.Instance.Datawarehouse.UpdateColumnLength(mt.TargetTable.Name, mdc.Name, newLength);
                                             }
                                         }
                                     }
