@@ -197,15 +197,15 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                                 {
                                     continue;
                                 }
-                                DataTable dataTable1 = amoDatabase.DataSourceViews[0].Schema.Tables[tableBinding.TableID];
-                                string targetFactTableName = (string)dataTable1.ExtendedProperties["DbTableName"];
+                                DataTable factDataTable = amoDatabase.DataSourceViews[0].Schema.Tables[tableBinding.TableID];
+                                string targetFactTableName = (string)factDataTable.ExtendedProperties["DbTableName"];
 
                                 foreach (Core.GenericDimensions.DynamicsAXGenericDimensionInfo info in genericDimensionInfos)
                                 {
                                     if (string.Compare(info.TargetFactTableName, targetFactTableName, true) == 0)
                                     {
                                         string columnName = (i == 0 ? "Dimension" : "Dimension" + (i + 1).ToString());
-                                        if (dataTable1.Columns[columnName] != null)
+                                        if (factDataTable.Columns[columnName] != null)
                                         {
                                             CubeDimension cubeDimension = null;
                                             if (cube.Dimensions.Contains(dimension.ID))
@@ -613,11 +613,11 @@ namespace Accelerator.Core.Modifiers.GenericDimensions.Axapta.Implementation
                                         {
                                             if (checkTable.Name == link.FactTable)
                                             {
-                                                MELMETIX.SSIS.CustomTasks.QualityCheck.QualityCheckUpdateColumn updateColumn1 = new MELMETIX.SSIS.CustomTasks.QualityCheck.QualityCheckUpdateColumn();
-                                                updateColumn1.Name = dimension.FactColumnNameFromName;
-                                                updateColumn1.Value = checkValue;
-                                                updateColumn1.ValueType = MELMETIX.SSIS.CustomTasks.QualityCheck.QualityCheckValueType.NumericValue;
-                                                checkTable.UpdateColumns.Add(updateColumn1);
+                                                MELMETIX.SSIS.CustomTasks.QualityCheck.QualityCheckUpdateColumn factUpdateColumn = new MELMETIX.SSIS.CustomTasks.QualityCheck.QualityCheckUpdateColumn();
+                                                factUpdateColumn.Name = dimension.FactColumnNameFromName;
+                                                factUpdateColumn.Value = checkValue;
+                                                factUpdateColumn.ValueType = MELMETIX.SSIS.CustomTasks.QualityCheck.QualityCheckValueType.NumericValue;
+                                                checkTable.UpdateColumns.Add(factUpdateColumn);
                                             }
                                         }
 
