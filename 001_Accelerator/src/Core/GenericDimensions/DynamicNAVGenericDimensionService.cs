@@ -577,14 +577,14 @@ namespace Accelerator.Core.GenericDimensions
         private List<XmlNode> FindCubeNodes(string cubeName)
         {
             var nodeList = new List<XmlNode>();
-            var findNodeList1 = DataModel.SelectNodes("analysisDatabase/cubes/cube[@bia-cube='" + cubeName + "']");
-            var findNodeList2 = DataModel.SelectNodes("analysisDatabase/cubes/cube[@name='" + cubeName + "']");
+            var biaCubeNodes = DataModel.SelectNodes("analysisDatabase/cubes/cube[@bia-cube='" + cubeName + "']");
+            var namedCubeNodes = DataModel.SelectNodes("analysisDatabase/cubes/cube[@name='" + cubeName + "']");
 
-            foreach (XmlNode child in findNodeList1)
+            foreach (XmlNode child in biaCubeNodes)
             {
                 nodeList.Add(child);
             }
-            foreach (XmlNode child in findNodeList2)
+            foreach (XmlNode child in namedCubeNodes)
             {
                 nodeList.Add(child);
             }
@@ -593,16 +593,16 @@ namespace Accelerator.Core.GenericDimensions
 
         private MeasureGroup FindMeasureGroup(Cube cube, string name)
         {
-            MeasureGroup f = null;
+            MeasureGroup found = null;
             foreach (MeasureGroup measureGroup in cube.MeasureGroups)
             {
                 if (measureGroup.Name == name)
                 {
-                    f = measureGroup;
+                    found = measureGroup;
                     break;
                 }
             }
-            return f;
+            return found;
         }
 
         /// <summary>
