@@ -153,15 +153,15 @@ namespace Accelerator
 		{
 			try
 			{
-				string myLog = "MELMETIX BI Accelerator";
-				string source = "Application";
+				string sourceName = "MELMETIX BI Accelerator";
+				string logName = "Application";
 
-				if (!System.Diagnostics.EventLog.SourceExists(myLog))
+				if (!System.Diagnostics.EventLog.SourceExists(sourceName))
 				{
-					System.Diagnostics.EventLog.CreateEventSource(myLog, source);
+					System.Diagnostics.EventLog.CreateEventSource(sourceName, logName);
 				}
 
-				System.Diagnostics.EventLog.WriteEntry(myLog, message, System.Diagnostics.EventLogEntryType.Information);
+				System.Diagnostics.EventLog.WriteEntry(sourceName, message, System.Diagnostics.EventLogEntryType.Information);
 			}
 
 			catch

@@ -103,13 +103,13 @@ namespace Accelerator
         {
             try
             {
-                string logName = "Fabrikam BI Accelerator";
-                string myLog = "Application";
+                string sourceName = "Fabrikam BI Accelerator";
+                string logName = "Application";
 
-                if (!System.Diagnostics.EventLog.SourceExists(logName))
-                    System.Diagnostics.EventLog.CreateEventSource(logName, myLog);
+                if (!System.Diagnostics.EventLog.SourceExists(sourceName))
+                    System.Diagnostics.EventLog.CreateEventSource(sourceName, logName);
 
-                System.Diagnostics.EventLog.WriteEntry(logName, message, System.Diagnostics.EventLogEntryType.Information);
+                System.Diagnostics.EventLog.WriteEntry(sourceName, message, System.Diagnostics.EventLogEntryType.Information);
 
             }
             catch
