@@ -228,20 +228,20 @@ namespace Accelerator
 
                 erpDb.GetConnection().Open();
 
-                DbDataReader dataReader2 = dbCommand.ExecuteReader();
-                while (dataReader2.Read())
+                DbDataReader dataReaderCompanies = dbCommand.ExecuteReader();
+                while (dataReaderCompanies.Read())
                 {
                     AcceleratorCompany company = null;
 
                     company = new AcceleratorCompany(erpDb);
-                    company.Code = dataReader2[columnCompanyCode].ToString();
-                    company.Name = dataReader2[columnData].ToString().Substring(0, 15).Trim();
+                    company.Code = dataReaderCompanies[columnCompanyCode].ToString();
+                    company.Name = dataReaderCompanies[columnData].ToString().Substring(0, 15).Trim();
 
-                    company.intellidealerCompanyCode = dataReader2[columnCompanyName].ToString();
-                    company.intellidealerCompanyName = ReadName(dataReader2[columnCompanyName].ToString(), columnData, columnFileName, columnCompanyName, "COTAB", Schema, erpDb);
+                    company.intellidealerCompanyCode = dataReaderCompanies[columnCompanyName].ToString();
+                    company.intellidealerCompanyName = ReadName(dataReaderCompanies[columnCompanyName].ToString(), columnData, columnFileName, columnCompanyName, "COTAB", Schema, erpDb);
 
-                    company.intellidealerDivisionCode = dataReader2[columnDivisionCode].ToString();
-                    company.intellidealerDivisionName = ReadName(dataReader2[columnDivisionCode].ToString(), columnData, columnFileName, columnDivisionCode, "DIVTAB", Schema, erpDb);
+                    company.intellidealerDivisionCode = dataReaderCompanies[columnDivisionCode].ToString();
+                    company.intellidealerDivisionName = ReadName(dataReaderCompanies[columnDivisionCode].ToString(), columnData, columnFileName, columnDivisionCode, "DIVTAB", Schema, erpDb);
 
                     company.TenantName = ((ErpDB2Driver)erpDb.Driver).DSN;
                     if (string.IsNullOrEmpty(company.Name)) company.Name = company.Code;
@@ -249,7 +249,7 @@ namespace Accelerator
                     companyList.Add(company);
                 }
 
-                dataReader2.Close();
+                dataReaderCompanies.Close();
             }
 
             finally
@@ -287,10 +287,10 @@ namespace Accelerator
                 using (DbDataReader dataReader = dbCommand.ExecuteReader())
                 {
                     dataReader.Read();
-                    string columnName = dataReader[dataColumn].ToString().Substring(0, 20).Trim();
+                    string name = dataReader[dataColumn].ToString().Substring(0, 20).Trim();
                     dataReader.Close();
 
-                    return columnName;
+                    return name;
                 }
             }
 

@@ -23,22 +23,22 @@ namespace Accelerator
 
         public override bool CheckDatabase(string Server, string Database, bool IntegratedSecurity, string UserName, string Password)
         {
-            ErpDatabase Database2;
+            ErpDatabase erpDb;
             bool checkStatus = true;
             if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
             {
-                Database2 = new ErpSqlServerDatabase(Server, Database, IntegratedSecurity, UserName, Password);
+                erpDb = new ErpSqlServerDatabase(Server, Database, IntegratedSecurity, UserName, Password);
             }
             else
             {
-                Database2 = new ErpOracleDatabase(Server, Database, UserName, Password);
+                erpDb = new ErpOracleDatabase(Server, Database, UserName, Password);
             }
-            checkStatus = Database2.ReadTable("DATAAREA") != null;
-            if (checkStatus) checkStatus = Database2.ReadTable("USERINFO") != null;
+            checkStatus = erpDb.ReadTable("DATAAREA") != null;
+            if (checkStatus) checkStatus = erpDb.ReadTable("USERINFO") != null;
 
             if (checkStatus && GlobalsRegistry.Product.Generation > 2)
             {
-                checkStatus = Database2.ReadTable("PARTITIONS") != null;
+                checkStatus = erpDb.ReadTable("PARTITIONS") != null;
             }
 
             return checkStatus;
@@ -113,20 +113,20 @@ namespace Accelerator
         public override void ReadCompanies(string Server, string Database, bool IntegratedSecurity, string UserName, string Password)
         {
             CompanyRegistry.Instance.Companies.Clear();
-            ErpDatabase Database2;
+            ErpDatabase erpDb;
             if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
             {
-                Database2 = new ErpSqlServerDatabase(Server, Database, IntegratedSecurity, UserName, Password);
+                erpDb = new ErpSqlServerDatabase(Server, Database, IntegratedSecurity, UserName, Password);
             }
             else
             {
-                Database2 = new ErpOracleDatabase(Server, Database, UserName, Password);
+                erpDb = new ErpOracleDatabase(Server, Database, UserName, Password);
             }
             try
             {
-                Database2.GetConnection();
+                erpDb.GetConnection();
                 System.Data.Common.DbCommand dbCommand = new OleDbCommand();
-                dbCommand.Connection = Database2.GetConnection();
+                dbCommand.Connection = erpDb.GetConnection();
                 dbCommand.CommandTimeout = 0;
                 dbCommand.CommandType = CommandType.Text;
                 if (GlobalsRegistry.Product.Generation > 2)
@@ -135,37 +135,37 @@ namespace Accelerator
                         string.Format(
                             "select {0}, {6}," +
                             "{4}.{1}, {5}.{1} as PARTITIONNAME, {2} from {4} inner join {5} on {4}.{2} = {5}.{3}",
-                            Database2.ColumnAdoName("ID"), //0
-                            Database2.ColumnAdoName("NAME"), //1
-                            Database2.ColumnAdoName("PARTITION"), //2
-                            Database2.ColumnAdoName("RECID"), //3
+                            erpDb.ColumnAdoName("ID"), //0
+                            erpDb.ColumnAdoName("NAME"), //1
+                            erpDb.ColumnAdoName("PARTITION"), //2
+                            erpDb.ColumnAdoName("RECID"), //3
                             "[DATAAREA]", //4
                             "[PARTITIONS]", //5
-                            Database2.ColumnAdoName("ISVIRTUAL") //6
+                            erpDb.ColumnAdoName("ISVIRTUAL") //6
                     );
                 }
                 else
                 {
                     dbCommand.CommandText =
                         string.Format("select {0}, {1}, {2} from {3}",
-                                          Database2.ColumnAdoName("ID"), //0
-                                          Database2.ColumnAdoName("NAME"), //1
-                                          Database2.ColumnAdoName("ISVIRTUAL"), //2
-                                          Database2.TableAdoName("DATAAREA"));
+                                          erpDb.ColumnAdoName("ID"), //0
+                                          erpDb.ColumnAdoName("NAME"), //1
+                                          erpDb.ColumnAdoName("ISVIRTUAL"), //2
+                                          erpDb.TableAdoName("DATAAREA"));
                 }
 
-                Database2.GetConnection().Open();
+                erpDb.GetConnection().Open();
                 System.Data.Common.DbDataReader reader = dbCommand.ExecuteReader();
                 while (reader.Read())
                 {
                     AcceleratorCompany company = null;
                     if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.Oracle)
                     {
-                        company = new AcceleratorCompany(Database2);
+                        company = new AcceleratorCompany(erpDb);
                     }
                     else if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
                     {
-                        company = new AcceleratorCompany(Database2);
+                        company = new AcceleratorCompany(erpDb);
                     }
 
                     company.Code = reader["ID"].ToString().ToLower();
@@ -190,7 +190,7 @@ namespace Accelerator
             }
             finally
             {
-                Database2.GetConnection().Close();
+                erpDb.GetConnection().Close();
 
             }
         }

@@ -119,25 +119,25 @@ namespace Accelerator
 
         public override void ReadCompanies(string Server, string Database, bool IntegratedSecurity, string UserName, string Password)
         {
-            ErpDatabase Database2 = null;
+            ErpDatabase erpDb = null;
             try
             {
                 CompanyRegistry.Instance.Companies.Clear();
                 if (PlatformRegistry.Instance.DatabasePlatform == ErpDatabasePlatform.SqlServer)
                 {
-                    Database2 = new ErpNAVSQLServerDatabase(Server, Database, IntegratedSecurity, UserName, Password);
+                    erpDb = new ErpNAVSQLServerDatabase(Server, Database, IntegratedSecurity, UserName, Password);
                 }
                 else
                 {
-                    Database2 = new ErpNAVNativeDatabase(Server, Database, IntegratedSecurity, UserName, Password);
+                    erpDb = new ErpNAVNativeDatabase(Server, Database, IntegratedSecurity, UserName, Password);
                 }
 
                 System.Data.Common.DbCommand dbCommand = new OleDbCommand();
 
-                dbCommand.Connection = Database2.GetConnection();
+                dbCommand.Connection = erpDb.GetConnection();
                 dbCommand.CommandTimeout = 0;
                 dbCommand.CommandType = CommandType.Text;
-                string tableName = ((ErpNAVDatabase)Database2).TableAdoNameById(2000000006, null);
+                string tableName = ((ErpNAVDatabase)erpDb).TableAdoNameById(2000000006, null);
                 string columnName = "";
 
                 if (GlobalsRegistry.Product.Generation >= 5 && tableName == "")
@@ -147,16 +147,16 @@ namespace Accelerator
                 }
                 else
                 {
-                    columnName = ((ErpNAVDatabase)Database2).ColumnAdoNameById(2000000006, 2, null);
+                    columnName = ((ErpNAVDatabase)erpDb).ColumnAdoNameById(2000000006, 2, null);
                 }
-                DataTable companies = Database2.ExecuteSql(
+                DataTable companies = erpDb.ExecuteSql(
                     string.Format("select {0} from {1} order by {0}",
                                           columnName,//0
                                           tableName));//1
                 int id = 0;
                 foreach (DataRow companyReader in companies.Rows)
                 {
-                    AcceleratorCompany company = new AcceleratorCompany(Database2);
+                    AcceleratorCompany company = new AcceleratorCompany(erpDb);
                     company.Name = (string)companyReader.ItemArray[0];
                     company.Id = id;
                     CompanyRegistry.Instance.Companies.Add(company);
@@ -169,20 +169,20 @@ namespace Accelerator
             }
             finally
             {
-                if (Database2 != null && Database2.GetConnection() != null)
-                    Database2.GetConnection().Close();
+                if (erpDb != null && erpDb.GetConnection() != null)
+                    erpDb.GetConnection().Close();
             }
         }
         public List<AcceleratorCompany> ReadSqlServerCompanies(ErpSqlServerDatabase sourceDatabase, ErpSqlServerDatabase applicationDatabase)
         {
             List<AcceleratorCompany> companyList = new List<AcceleratorCompany>();
             ErpDatabase sqlDatabase = null;
-            ErpDatabase apparrelDatabase = null;
+            ErpDatabase appDatabase = null;
             try
             {
                 CompanyRegistry.Instance.Companies.Clear();
                 sqlDatabase = new ErpNAVSQLServerDatabase(sourceDatabase.ServerName, sourceDatabase.DatabaseName, sourceDatabase.WindowsSecurity, sourceDatabase.Username, sourceDatabase.Password);
-                apparrelDatabase = applicationDatabase == null
+                appDatabase = applicationDatabase == null
                     ? sqlDatabase 
                     : new ErpNAVSQLServerDatabase(applicationDatabase.ServerName, applicationDatabase.DatabaseName, applicationDatabase.WindowsSecurity, applicationDatabase.Username, applicationDatabase.Password);
 
@@ -190,7 +190,7 @@ namespace Accelerator
                 sqlDatabase.UniqueID = sourceDatabase.UniqueID;
                 if (applicationDatabase != null)
                 {
-                    apparrelDatabase.UniqueID = applicationDatabase.UniqueID;
+                    appDatabase.UniqueID = applicationDatabase.UniqueID;
                 }
 
                 System.Data.Common.DbCommand dbCommand = new OleDbCommand();
@@ -198,7 +198,7 @@ namespace Accelerator
                 dbCommand.Connection = sqlDatabase.GetConnection();
                 dbCommand.CommandTimeout = 0;
                 dbCommand.CommandType = CommandType.Text;
-                string tableName = ((ErpNAVDatabase)apparrelDatabase).TableAdoNameById(2000000006, null);
+                string tableName = ((ErpNAVDatabase)appDatabase).TableAdoNameById(2000000006, null);
                 string columnName = "";
 
                 if (GlobalsRegistry.Product.Generation >= 5 && tableName == "")

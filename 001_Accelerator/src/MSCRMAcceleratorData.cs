@@ -16,18 +16,18 @@ using Accelerator.Registry;
                 {
                     return true;
                 }
-                bool IsForce = false;
+                bool tableFound = false;
                 try
                 {
-                    IsForce = database.ExecuteSql("select [Name] from [OrganizationBase] where 1=0") != null;
+                    tableFound = database.ExecuteSql("select [Name] from [OrganizationBase] where 1=0") != null;
                 }
                 catch
                 {
-                    IsForce = false;
+                    tableFound = false;
                     
                 }
 
-                return IsForce;
+                return tableFound;
             }
 
             public override List<AcceleratorCompany> ReadCompanies(ErpDatabase database)
