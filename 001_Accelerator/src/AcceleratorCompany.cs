@@ -197,28 +197,28 @@ namespace Accelerator
         {
             get
             {
-                string name2 = name;
-                name2 = name2.Replace(@"\", "__");
-                name2 = name2.Replace("/", "_");
-                name2 = name2.Replace(":", "_");
-                name2 = name2.Replace("[", "_");
-                name2 = name2.Replace("]", "_");
-                name2 = name2.Replace(".", "_");
-                name2 = name2.Replace("=", "_");
-                name2 = name2.Replace("<", "_");
-                name2 = name2.Replace(">", "_");
-                name2 = name2.Replace("*", "_");
-                name2 = name2.Replace("?", "_");
-                name2 = name2.Replace("\"", "_");
-                name2 = name2.Replace("|", "_");
-                while (name2.Substring(name2.Length - 1, 1) == " ")
+                string safeName = name;
+                safeName = safeName.Replace(@"\", "__");
+                safeName = safeName.Replace("/", "_");
+                safeName = safeName.Replace(":", "_");
+                safeName = safeName.Replace("[", "_");
+                safeName = safeName.Replace("]", "_");
+                safeName = safeName.Replace(".", "_");
+                safeName = safeName.Replace("=", "_");
+                safeName = safeName.Replace("<", "_");
+                safeName = safeName.Replace(">", "_");
+                safeName = safeName.Replace("*", "_");
+                safeName = safeName.Replace("?", "_");
+                safeName = safeName.Replace("\"", "_");
+                safeName = safeName.Replace("|", "_");
+                while (safeName.Substring(safeName.Length - 1, 1) == " ")
                 {
-                    int length = (name2.Length) - 1;
-                    char[] temp = name2.ToCharArray();
+                    int length = (safeName.Length) - 1;
+                    char[] temp = safeName.ToCharArray();
                     temp[length] = Convert.ToChar("_");
-                    name2 = new string(temp);
+                    safeName = new string(temp);
                 }
-                return name2;
+                return safeName;
             }
         }
 
@@ -226,21 +226,21 @@ namespace Accelerator
         {
             get
             {
-                string name2 = tenantName;
-                name2 = name2.Replace(@"\", "__");
-                name2 = name2.Replace("/", "_");
-                name2 = name2.Replace(":", "_");
-                name2 = name2.Replace("[", "_");
-                name2 = name2.Replace("]", "_");
-                name2 = name2.Replace(".", "_");
-                name2 = name2.Replace("=", "_");
-                name2 = name2.Replace("<", "_");
-                name2 = name2.Replace(">", "_");
-                name2 = name2.Replace("*", "_");
-                name2 = name2.Replace("?", "_");
-                name2 = name2.Replace("\"", "_");
-                name2 = name2.Replace("|", "_");
-                return name2;
+                string safeName = tenantName;
+                safeName = safeName.Replace(@"\", "__");
+                safeName = safeName.Replace("/", "_");
+                safeName = safeName.Replace(":", "_");
+                safeName = safeName.Replace("[", "_");
+                safeName = safeName.Replace("]", "_");
+                safeName = safeName.Replace(".", "_");
+                safeName = safeName.Replace("=", "_");
+                safeName = safeName.Replace("<", "_");
+                safeName = safeName.Replace(">", "_");
+                safeName = safeName.Replace("*", "_");
+                safeName = safeName.Replace("?", "_");
+                safeName = safeName.Replace("\"", "_");
+                safeName = safeName.Replace("|", "_");
+                return safeName;
             }
         }
 

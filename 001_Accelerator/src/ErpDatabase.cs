@@ -171,10 +171,10 @@ namespace Accelerator
                 driver.DatabaseConnection.Open();
             }
 
-            catch (Exception webex)
+            catch (Exception ex)
             {
                 success = false;
-                message = webex.Message;
+                message = ex.Message;
             }
             finally
             {

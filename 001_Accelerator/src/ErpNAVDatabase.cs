@@ -62,15 +62,15 @@ namespace Accelerator
         /// <summary>
         /// return the ado.net pooler name of a table by it's id
         /// </summary>
-        /// <param name="TableInt">the table id</param>
+        /// <param name="tableId">the table id</param>
         /// <returns>the ado.net pooler name of the table</returns>
-        public virtual string TableAdoNameById(int TableInt, AcceleratorCompany company)
+        public virtual string TableAdoNameById(int tableId, AcceleratorCompany company)
         {
             string result = string.Empty;
-            string tableName = ReadTableNameById(TableInt, company);
+            string tableName = ReadTableNameById(tableId, company);
             if (tableName == null)
             {
-                GlobalsRegistry.XmlLog.Log("Could not locate table from id: " + TableInt.ToString(), Utilities.LogType.Error, false, false);
+                GlobalsRegistry.XmlLog.Log("Could not locate table from id: " + tableId.ToString(), Utilities.LogType.Error, false, false);
             }
             else
             {
@@ -79,7 +79,7 @@ namespace Accelerator
             return result;
         }
         public abstract override ErpTable ReadTable(string TableName);
-        public virtual string ColumnNameByName(int tableid, string tablename, AcceleratorCompany company)
+        public virtual string ColumnNameByName(int tableid, string name, AcceleratorCompany company)
         {
 
             ErpTable table = ReadTableById(tableid, company);
@@ -92,9 +92,9 @@ namespace Accelerator
             {
                 while (!columnFound && (iColumn < table.Columns.Count))
                 {
-                    if (table.Columns[iColumn].Name == tablename)
+                    if (table.Columns[iColumn].Name == name)
                     {
-                        columnname = tablename;
+                        columnname = name;
                     }
                     iColumn = iColumn + 1;
                 }
@@ -216,12 +216,12 @@ namespace Accelerator
         /// <summary>
         /// return the erp validated column name by id number
         /// </summary>
-        /// <param name="TableInt">the id of the table</param>
+        /// <param name="tableId">the id of the table</param>
         /// <param name="columnId">the id of the column</param>
         /// <returns>the actal column name from the database</returns>
-        public virtual string ColumnAdoNameById(int TableInt, int columnId, AcceleratorCompany company)
+        public virtual string ColumnAdoNameById(int tableId, int columnId, AcceleratorCompany company)
         {
-            return this.ColumnAdoName(this.ColumnNameById(TableInt, columnId, company));
+            return this.ColumnAdoName(this.ColumnNameById(tableId, columnId, company));
         }
         public virtual string ColumnAdoNameById(string tableName, int columnId, AcceleratorCompany company)
         {

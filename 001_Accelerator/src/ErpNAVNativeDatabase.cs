@@ -15,15 +15,15 @@ namespace Accelerator
         public ErpNAVNativeDatabase(string server, string database, bool integratedSecurity, string username, string password)
             : base(server, database, integratedSecurity, username, password)
         {
-            ErpNavisionNativeDriver dd = new ErpNavisionNativeDriver();
+            ErpNavisionNativeDriver nativeDriver = new ErpNavisionNativeDriver();
 
-            dd.Server = server;
-            dd.Database = database;
-            dd.IntegratedSecurity = integratedSecurity;
-            dd.UserName = username;
-            dd.Password = password;
+            nativeDriver.Server = server;
+            nativeDriver.Database = database;
+            nativeDriver.IntegratedSecurity = integratedSecurity;
+            nativeDriver.UserName = username;
+            nativeDriver.Password = password;
 
-            base.driver = dd;
+            base.driver = nativeDriver;
         }
 
         public ErpNAVNativeDatabase(ErpNavisionNativeDriver driver)

@@ -113,16 +113,16 @@ namespace Accelerator
                     else
                     {
                         //ugly union
-                        string q = "";
+                        string unionQuery = "";
                         foreach (var item in metadataTables)
                         {
-                            q += q != "" ? " union " : "";
-                            q += string.Format("select distinct [Object ID],[Object Type],[Object Name] from [{0}] where [Object Type]=1", item);
+                            unionQuery += unionQuery != "" ? " union " : "";
+                            unionQuery += string.Format("select distinct [Object ID],[Object Type],[Object Name] from [{0}] where [Object Type]=1", item);
                         }
-                        q = "(" + q + ") TMP";
-                        this.NavisionObjectTable.Name = q;
+                        unionQuery = "(" + unionQuery + ") TMP";
+                        this.NavisionObjectTable.Name = unionQuery;
                         this.NavisionObjectTable.IsQuery = true;
-                        ApplicationDatabase.NavisionObjectTable.Name = q;
+                        ApplicationDatabase.NavisionObjectTable.Name = unionQuery;
                         ApplicationDatabase.NavisionObjectTable.IsQuery = true;
                     }
                 }
@@ -711,8 +711,8 @@ namespace Accelerator
                 }
                 else
                 {
-                    string s = RenameHelper.MakeSafeName(CompanyRegistry.Instance.Companies[0], CompanyRegistry.Instance.Companies[0].Name, false);
-                    return tableName.Replace(s + "$", "");
+                    string safeCompanyName = RenameHelper.MakeSafeName(CompanyRegistry.Instance.Companies[0], CompanyRegistry.Instance.Companies[0].Name, false);
+                    return tableName.Replace(safeCompanyName + "$", "");
                 }
             }
             return "";

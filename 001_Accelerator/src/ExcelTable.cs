@@ -11,9 +11,9 @@ namespace Accelerator
             this.Id = erptable.Id;
             this.Name = erptable.Name;
             this.Schema = erptable.Schema;
-            foreach (ErpColumn cb in erptable.Columns)
+            foreach (ErpColumn column in erptable.Columns)
             {
-                this.Columns.Add(cb);
+                this.Columns.Add(column);
             }
         }
 
