@@ -277,7 +277,7 @@ namespace Accelerator
                 && (this.ErpDatabase is ErpNAVSQLServerDatabase))
             {
                 int i;
-                if (GlobalsRegistry.Product.Generation >= 5)
+                if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
                 {
                     //Find first occurrence of $!
                     i = tablename.IndexOf("$") + 1;

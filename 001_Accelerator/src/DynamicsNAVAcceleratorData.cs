@@ -25,7 +25,7 @@ namespace Accelerator
         public static string MakeSafeName(string oldname, ErpDatabase database, bool column)
         {
             string result = oldname;
-            if (GlobalsRegistry.Product.VersionName == "3.60" || GlobalsRegistry.Product.VersionName == "3.70" || GlobalsRegistry.Product.VersionName == "4.00"  || GlobalsRegistry.Product.VersionName == "5.00" || GlobalsRegistry.Product.VersionName == "2009" || GlobalsRegistry.Product.Generation > 2)
+            if (GlobalsRegistry.Product.VersionName == "3.60" || GlobalsRegistry.Product.VersionName == "3.70" || GlobalsRegistry.Product.VersionName == "4.00"  || GlobalsRegistry.Product.VersionName == "5.00" || GlobalsRegistry.Product.VersionName == "2009" || GlobalsRegistry.Product.Generation > ERPGeneration.Nav5)
             {
                 if (database is ErpNAVSQLServerDatabase)
                     result = ((ErpNAVSQLServerDatabase)database).ReplaceInvalidCharacters(oldname, column);
@@ -140,7 +140,7 @@ namespace Accelerator
                 string tableName = ((ErpNAVDatabase)erpDb).TableAdoNameById(2000000006, null);
                 string columnName = "";
 
-                if (GlobalsRegistry.Product.Generation >= 5 && tableName == "")
+                if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC && tableName == "")
                 {
                     tableName = "Company";
                     columnName = "Name";
@@ -201,7 +201,7 @@ namespace Accelerator
                 string tableName = ((ErpNAVDatabase)appDatabase).TableAdoNameById(2000000006, null);
                 string columnName = "";
 
-                if (GlobalsRegistry.Product.Generation >= 5 && tableName == "")
+                if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC && tableName == "")
                 {
                     tableName = "Company";
                     columnName = "Name";

@@ -100,7 +100,7 @@ namespace Accelerator.Registry
         {
             int start;
 
-            if (GlobalsRegistry.Product.Generation >= 5)
+            if (GlobalsRegistry.Product.Generation >= ERPGeneration.BC)
             {
                 start = tableName.IndexOf("$") + 1;
             }
