@@ -501,9 +501,9 @@ namespace Accelerator.MELMETIX_Settings
 
 				var serverProperties = server.ServerProperties;
 
-				string sver = server.Version;
+				string serverVersion = server.Version;
 
-				Match match = Regex.Match(sver, @"(.+?)\.(.+?)\.(?<version>.+?)\.(.+?)", RegexOptions.Singleline);
+				Match match = Regex.Match(serverVersion, @"(.+?)\.(.+?)\.(?<version>.+?)\.(.+?)", RegexOptions.Singleline);
 
 				int sp = Convert.ToInt32(match.Groups["version"].Value);
 				if (sp >= 3042)

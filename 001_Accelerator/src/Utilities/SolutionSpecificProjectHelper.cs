@@ -453,8 +453,8 @@ namespace Accelerator.Utilities
                         string aosUri = databaseNode.Attributes["aosuri"].Value.ToString();
                         string tenant = databaseNode.Attributes["tenant"].Value.ToString();
                         string company = databaseNode.Attributes["company"].Value.ToString();
-                        string username2 = databaseNode.Attributes["username"].Value.ToString();
-                        string password2 = GlobalsRegistry.DecryptString(databaseNode.Attributes["password"].Value.ToString());
+                        string bcUserName = databaseNode.Attributes["username"].Value.ToString();
+                        string bcPassword = GlobalsRegistry.DecryptString(databaseNode.Attributes["password"].Value.ToString());
                         string melmetixServer = databaseNode.Attributes["targitserver"].Value.ToString();
 
                         MELMETIX.SSIS.CustomTasks.CoreDynamics365BC.Core.Models.D365BCConnectionDetails connectionDetails = new MELMETIX.SSIS.CustomTasks.CoreDynamics365BC.Core.Models.D365BCConnectionDetails
@@ -462,8 +462,8 @@ namespace Accelerator.Utilities
                             AosUri = aosUri,
                             Tenant = tenant,
                             Company = company,
-                            Username = username2,
-                            Password = password2,
+                            Username = bcUserName,
+                            Password = bcPassword,
                             RecIdBatchSize = (30000).ToString(),
                             MELMETIXServer = melmetixServer
                         };
