@@ -178,14 +178,12 @@ namespace Accelerator
 			{
 				return string.Format("{0}.{1}", ((ErpDB2Driver)this.Driver).Schema, TableName);
 			}
-			string tableName = string.Format("{0}.{1}", erpTable.Schema, erpTable.Name);
-			return tableName;
+			return string.Format("{0}.{1}", erpTable.Schema, erpTable.Name);
 		}
 
 		public override string ColumnAdoName(string ColumnName)
 		{
-			string columnName = ColumnName;
-			return columnName;
+			return ColumnName;
 		}
 	}
 }

@@ -93,8 +93,6 @@ namespace Accelerator
         /// </summary>
         public override List<string> GetTables(bool includeViews)
         {
-            List<string> tables = new List<string>();
-
             return ExecuteFieldTableQuery();
 
         }
@@ -124,8 +122,6 @@ namespace Accelerator
         /// <returns>the table object</returns>
         public override ErpTable ReadTable(string TableName)
         {
-            DateTime start = DateTime.Now;
-
             ErpTable returnTable = null;
             //Check exsisting tables list
             foreach (ErpTable existingTable in this.Tables)

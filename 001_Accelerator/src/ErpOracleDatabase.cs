@@ -14,7 +14,6 @@ namespace Accelerator
             : base()
         {
             ErpOracleDriver erpDataDriver = new ErpOracleDriver();
-            erpDataDriver = new ErpOracleDriver();
             erpDataDriver.Server = Server;
             erpDataDriver.Database = Database;
             erpDataDriver.UserName = UserName;

@@ -201,11 +201,10 @@ namespace Accelerator.Breadcrumb
                 // AutoSize is turned on before Width is read, so the centring uses the width that
                 // fits the label's text.
                 label.AutoSize = true;
-                int left1 = left;
                 // Centres the label on its image: a 40-pixel-wide label at step 1 gets 80 + 45 -
                 // 20 = 105. For step 0, left is 0, so both branches give the same value.
                 int labelOffset = imageWidth / 2 - label.Width / 2;
-                label.Left = i == 0 ? imageWidth / 2 - label.Width / 2 : left1 + labelOffset;
+                label.Left = i == 0 ? imageWidth / 2 - label.Width / 2 : left + labelOffset;
                 label.Top = 8;
                 label.Visible = true;
                 // White text sits on the active image and black on the others, replacing the dark

@@ -148,7 +148,7 @@ namespace Accelerator
 
         public static string MainProductName
         {
-            get { return ((XmlElement)AcceleratorCommonXml.DocumentElement).GetAttribute("mainproductname"); }
+            get { return AcceleratorCommonXml.DocumentElement.GetAttribute("mainproductname"); }
         }
 
         /// <summary>

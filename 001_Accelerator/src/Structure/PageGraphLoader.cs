@@ -162,7 +162,7 @@ namespace Accelerator.Structure
             {
                 if (page.ToString() == pagename)
                 {
-                    found = (AcceleratorWizardPage)(object)page;
+                    found = (AcceleratorWizardPage)page;
                     break;
                 }
             }

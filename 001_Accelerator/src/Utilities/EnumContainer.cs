@@ -21,7 +21,7 @@ namespace Accelerator.Utilities
         {
             EnumContainer enumerator = new EnumContainer();
             enumerator.list = list;
-            return (IEnumerator)enumerator;
+            return enumerator;
         }
 
         public bool MoveNext()
