@@ -93,11 +93,11 @@ namespace Accelerator.Drivers
                 if (schema.Rows.Count == 1)
                 {
                     DataRow row = schema.Rows[0];
-                    Type _systemtype = (Type)row["DataType"];
+                    Type systemType = (Type)row["DataType"];
                     int precision = (row["NumericPrecision"] is DBNull ? 0 : Convert.ToInt32(row["NumericPrecision"].ToString()));
                     int scale = (row["NumericScale"] is DBNull ? 0 : Convert.ToInt32(row["NumericScale"].ToString()));
                     int length = (row["ColumnSize"] is DBNull ? 0 : Convert.ToInt32(row["ColumnSize"].ToString()));
-                    return ErpDatabase.ConvertOdbcDbType(_systemtype, precision, scale, length);
+                    return ErpDatabase.ConvertOdbcDbType(systemType, precision, scale, length);
                 }
                 else
                 {
@@ -134,11 +134,11 @@ namespace Accelerator.Drivers
                 if (schema.Rows.Count == 1)
                 {
                     DataRow row = schema.Rows[0];
-                    Type _systemtype = (Type)row["DataType"];
+                    Type systemType = (Type)row["DataType"];
                     int precision = (row["NumericPrecision"] is DBNull ? 0 : Convert.ToInt32(row["NumericPrecision"].ToString()));
                     int scale = (row["NumericScale"] is DBNull ? 0 : Convert.ToInt32(row["NumericScale"].ToString()));
                     int length = (row["ColumnSize"] is DBNull ? 0 : Convert.ToInt32(row["ColumnSize"].ToString()));
-                    return ErpDatabase.ConvertOdbcDbType(_systemtype, precision, scale, length);
+                    return ErpDatabase.ConvertOdbcDbType(systemType, precision, scale, length);
                 }
                 else
                 {

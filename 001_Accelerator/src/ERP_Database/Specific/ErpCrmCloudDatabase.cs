@@ -119,15 +119,15 @@ namespace Accelerator.ERP_Database.Specific
 
         private InternalDBDatatype GetDataType(string dbType, int inlength)
         {
-            System.Type _systemtype = ResolveDataType(dbType);
-            if (_systemtype == null)
+            System.Type systemType = ResolveDataType(dbType);
+            if (systemType == null)
             {
                 return null;
             }
             int precision = 0;
             int scale = 0;
             int length = inlength;
-            return ErpDatabase.ConvertOdbcDbType(_systemtype, precision, scale, length);
+            return ErpDatabase.ConvertOdbcDbType(systemType, precision, scale, length);
         }
 
         private System.Type ResolveDataType(string name)
@@ -229,10 +229,10 @@ namespace Accelerator.ERP_Database.Specific
         public List<AcceleratorCompany> ReadOrganizations()
         {
             var result = new List<AcceleratorCompany>();
-            using (var _serviceProxy = new DiscoveryServiceProxy(DiscoveryUri, null, Credentials, DeviceCredentials))
+            using (var discoveryProxy = new DiscoveryServiceProxy(DiscoveryUri, null, Credentials, DeviceCredentials))
             {
                 //Use the discover organizations method to retrieve a list of the available instances.
-                OrganizationDetailCollection orgs = DiscoverOrganizations(_serviceProxy);
+                OrganizationDetailCollection orgs = DiscoverOrganizations(discoveryProxy);
                 var count = 0;
                 foreach (var org in orgs)
                 {

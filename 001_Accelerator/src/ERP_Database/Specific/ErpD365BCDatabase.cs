@@ -30,10 +30,10 @@ namespace Accelerator.ERP_Database.Specific
                 d365BCProvider = new D365BCDataProvider(ConnectionDetails);
             try
             {
-                D365BCTableInfo[] axTables = this.d365BCProvider.GetAllTables();
-                if (axTables.Length > 0)
+                D365BCTableInfo[] bcTables = this.d365BCProvider.GetAllTables();
+                if (bcTables.Length > 0)
                 {
-                    foreach (D365BCTableInfo row in axTables)
+                    foreach (D365BCTableInfo row in bcTables)
                     {
                         tables.Add(row.Name);
                     }
@@ -125,10 +125,10 @@ namespace Accelerator.ERP_Database.Specific
                 d365BCProvider = new D365BCDataProvider(ConnectionDetails);
             try
             {
-                D365BCTableInfo[] axTables = d365BCProvider.GetAllTables();
-                if (axTables.Length > 0)
+                D365BCTableInfo[] bcTables = d365BCProvider.GetAllTables();
+                if (bcTables.Length > 0)
                 {
-                    foreach (D365BCTableInfo row in axTables)
+                    foreach (D365BCTableInfo row in bcTables)
                     {
                         ErpTable newTable = new ErpTable();
                         newTable.Name = row.Name;
@@ -191,8 +191,8 @@ namespace Accelerator.ERP_Database.Specific
                 }
                 else
                 {
-                    var axTable = ReadTable(tableName);
-                    foreach (var col in axTable.Columns)
+                    var bcTable = ReadTable(tableName);
+                    foreach (var col in bcTable.Columns)
                     {
                         columns.Add(new TableColumn(col.Name));
                     }

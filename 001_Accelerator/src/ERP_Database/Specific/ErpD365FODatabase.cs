@@ -90,7 +90,7 @@ namespace Accelerator.ERP_Database.Specific
 
         public bool DataAreaSpecificTable(string TableName)
         {
-            bool da_specific = false;
+            bool dataAreaSpecific = false;
 
             d365Provider = new D365DataProvider(ConnectionDetails);
             FilterCondition f1 = new FilterCondition(false);
@@ -138,11 +138,11 @@ namespace Accelerator.ERP_Database.Specific
                 ds = d365Provider.GetData(query);
                 if (ds.Rows.Count == 1)
                 {
-                    da_specific = true;
+                    dataAreaSpecific = true;
                 }
             }
 
-            return da_specific;
+            return dataAreaSpecific;
         }
         public override DataTable PreviewTable(string tableName, string columnName)
         {

@@ -240,9 +240,9 @@ namespace Accelerator.ERP_Database.Specific
 
             if (excelDataSet != null && excelDataSet.Tables.Count>0)
             {
-                foreach (DataTable row in excelDataSet.Tables)
+                foreach (DataTable sheet in excelDataSet.Tables)
                 {
-                    tables.Add(row.TableName);
+                    tables.Add(sheet.TableName);
                 }
             }
             return tables;
@@ -290,22 +290,22 @@ namespace Accelerator.ERP_Database.Specific
                 ErpTable table = this.Tables[Tables.IndexOf(erpTable)];
                 if (table.Columns == null || (table.Columns != null && table.Columns.Count == 0))
                 {
-                    DataColumn[] dt = GetTableColumns(table.Name);
-                    if (dt != null)
+                    DataColumn[] columns = GetTableColumns(table.Name);
+                    if (columns != null)
                     {
-                        for (int i = 0; i < dt.Length; i++)
+                        for (int i = 0; i < columns.Length; i++)
                         {
                             try
                             {
-                                DataColumn row = dt[i];
+                                DataColumn column = columns[i];
 
                                 ErpSourceColumn newColumn = new ErpSourceColumn();
                                 newColumn.Id = i + 1;
-                                newColumn.Name = row.ColumnName;
+                                newColumn.Name = column.ColumnName;
                                 newColumn.BaseName = newColumn.Name;
-                                if (row.DataType.FullName != "System.DBNull" && row.DataType.FullName != "System.Object")
+                                if (column.DataType.FullName != "System.DBNull" && column.DataType.FullName != "System.Object")
                                 {
-                                    newColumn.DataType = ErpDatabase.ConvertOdbcDbType(row.DataType, row.MaxLength, 0, row.MaxLength);
+                                    newColumn.DataType = ErpDatabase.ConvertOdbcDbType(column.DataType, column.MaxLength, 0, column.MaxLength);
                                     erpTable.Columns.Add(newColumn);
                                     continue;
                                 }
