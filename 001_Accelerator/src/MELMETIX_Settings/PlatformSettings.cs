@@ -52,19 +52,19 @@ namespace Accelerator.MELMETIX_Settings
 				else
 				{
 					connName = "cubeas";
-					if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+					if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2005)
 						connName += "2005";
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2008)
 						connName += "2008";
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2012)
 						connName += "2012";
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2014)
 						connName += "2014";
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2016)
 						connName += "2016";
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2017)
 						connName += "2017";
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2019)
 						connName += "2017";
 				}
 			}
@@ -113,31 +113,31 @@ namespace Accelerator.MELMETIX_Settings
 				   new System.Version(server.Information.VersionString);
 				if (AcceleratorRegistry.Instance.PlatformName == "SqlServer")
 				{
-					if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+					if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2005)
 					{
 						isValid = version.Major == 9;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2008)
 					{
 						isValid = version.Major == 10;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2012)
 					{
 						isValid = version.Major == 11;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2014)
 					{
 						isValid = version.Major == 12;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2016)
 					{
 						isValid = version.Major == 13;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2017)
 					{
 						isValid = version.Major == 14;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2019)
 					{
 						isValid = version.Major == 15;
 					}
@@ -219,31 +219,31 @@ namespace Accelerator.MELMETIX_Settings
 				if (AcceleratorRegistry.Instance.PlatformName == "SqlServer")
 				{
 
-					if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+					if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2005)
 					{
 						isValid = version.Major == 9;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2008)
 					{
 						isValid = version.Major == 10;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2012)
 					{
 						isValid = version.Major == 11;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2014)
 					{
 						isValid = version.Major == 12;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2016)
 					{
 						isValid = version.Major == 13;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2017)
 					{
 						isValid = version.Major == 14;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2019)
 					{
 						isValid = version.Major == 15;
 					}
@@ -314,31 +314,31 @@ namespace Accelerator.MELMETIX_Settings
 				if (AcceleratorRegistry.Instance.PlatformName == "SqlServer")
 				{
 					System.Version version = new System.Version(instance.Version);
-					if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+					if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2005)
 					{
 						isValid = version.Major == 9;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2008)
 					{
 						isValid = version.Major == 10;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2012)
 					{
 						isValid = version.Major == 11;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2014)
 					{
 						isValid = version.Major == 12;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2016)
 					{
 						isValid = version.Major == 13;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2017)
 					{
 						isValid = version.Major == 14;
 					}
-					else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+					else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2019)
 					{
 						isValid = version.Major == 15;
 					}
@@ -354,31 +354,31 @@ namespace Accelerator.MELMETIX_Settings
 			if (instance != null && AcceleratorRegistry.Instance.PlatformName == "SqlServer")
 			{
 				System.Version version = new System.Version(instance.Version);
-				if (AcceleratorRegistry.Instance.PlatformVersion == 2005)
+				if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2005)
 				{
 					isValid = version.Major == 9;
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2008)
 				{
 					isValid = version.Major == 10;
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2012)
 				{
 					isValid = version.Major == 11;
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2014)
 				{
 					isValid = version.Major == 12;
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2016)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2016)
 				{
 					isValid = version.Major == 13;
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2017)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2017)
 				{
 					isValid = version.Major == 14;
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2019)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == Registry.SqlServerVersion.SqlServer2019)
 				{
 					isValid = version.Major == 15;
 				}

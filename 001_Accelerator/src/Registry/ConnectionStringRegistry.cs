@@ -61,19 +61,19 @@ namespace Accelerator.Registry
 			{
 				string result = "Provider=SQLNCLI";
 
-				if (AcceleratorRegistry.Instance.PlatformVersion == 2008)
+				if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2008)
 				{
 					result += "10";
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2012)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2012)
 				{
 					result += "11";
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
 				{
 					result += "11";
 				}
-				else if (AcceleratorRegistry.Instance.PlatformVersion == 2016 || AcceleratorRegistry.Instance.PlatformVersion == 2017 || AcceleratorRegistry.Instance.PlatformVersion == 2019)
+				else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2016 || AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017 || AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
 				{
 					result += "11";
 				}

@@ -464,17 +464,17 @@ namespace Accelerator
         {
             switch (Registry.AcceleratorRegistry.Instance.PlatformVersion)
             {
-                case 2008:
+                case Registry.SqlServerVersion.SqlServer2008:
                     return "100";
-                case 2012:
+                case Registry.SqlServerVersion.SqlServer2012:
                     return "110";
-                case 2014:
+                case Registry.SqlServerVersion.SqlServer2014:
                     return "120";
-                case 2016:
+                case Registry.SqlServerVersion.SqlServer2016:
                     return "130";
-                case 2017:
+                case Registry.SqlServerVersion.SqlServer2017:
                     return "140";
-                case 2019:
+                case Registry.SqlServerVersion.SqlServer2019:
                     return "150";
                 default:
                     return "90";

@@ -34,22 +34,22 @@ namespace Accelerator.Utilities
 
             switch (AcceleratorRegistry.Instance.PlatformVersion)
             {
-                case 2005: visualStudioVersionString = "8.0"; break;
-                case 2008: visualStudioVersionString = "9.0"; break;
-                case 2012: visualStudioVersionString = "10.0"; break;
-                case 2014: visualStudioVersionString = "11.0"; break;
-                case 2016: visualStudioVersionString = "14.0"; break;
-                case 2017: visualStudioVersionString = @"SxS\VS7"; break;
-                case 2019: visualStudioVersionString = @"SxS\VS7"; break;
+                case SqlServerVersion.SqlServer2005: visualStudioVersionString = "8.0"; break;
+                case SqlServerVersion.SqlServer2008: visualStudioVersionString = "9.0"; break;
+                case SqlServerVersion.SqlServer2012: visualStudioVersionString = "10.0"; break;
+                case SqlServerVersion.SqlServer2014: visualStudioVersionString = "11.0"; break;
+                case SqlServerVersion.SqlServer2016: visualStudioVersionString = "14.0"; break;
+                case SqlServerVersion.SqlServer2017: visualStudioVersionString = @"SxS\VS7"; break;
+                case SqlServerVersion.SqlServer2019: visualStudioVersionString = @"SxS\VS7"; break;
             }
 
             #endregion
 
             #region Setup of Visual Studio versions for different BIDS (Integration Services) versions
-            if (AcceleratorRegistry.Instance.PlatformVersion == 2017 | AcceleratorRegistry.Instance.PlatformVersion == 2019)
+            if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2017 | AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019)
             {
                 RegistryKey VS7 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Microsoft\VisualStudio\" + visualStudioVersionString);
-                string vsReleaseValue = AcceleratorRegistry.Instance.PlatformVersion == 2019 ? "16.0" : "15.0";
+                string vsReleaseValue = AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2019 ? "16.0" : "15.0";
 
                 if (VS7 != null)
                 {
@@ -66,7 +66,7 @@ namespace Accelerator.Utilities
                     }
                 }
             }
-            else if (AcceleratorRegistry.Instance.PlatformVersion == 2014)
+            else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2014)
             {
                 RegistryKey vsRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Microsoft\VisualStudio\" + visualStudioVersionString);
 
@@ -235,27 +235,27 @@ namespace Accelerator.Utilities
 
             switch (AcceleratorRegistry.Instance.PlatformVersion)
             {
-                case 2008:
+                case SqlServerVersion.SqlServer2008:
                     solution = solution.Replace("Format Version 9.00", "Format Version 10.00");
                     solution = solution.Replace("Visual Studio 2005", "Visual Studio 2008");
                     break;
-                case 2012:
+                case SqlServerVersion.SqlServer2012:
                     solution = solution.Replace("Format Version 9.00", "Format Version 11.00");
                     solution = solution.Replace("Visual Studio 2005", "Visual Studio 2010");
                     break;
-                case 2014:
+                case SqlServerVersion.SqlServer2014:
                     solution = solution.Replace("Format Version 9.00", "Format Version 12.00");
                     solution = solution.Replace("Visual Studio 2005", "Visual Studio 2012");
                     break;
-                case 2016:
+                case SqlServerVersion.SqlServer2016:
                     solution = solution.Replace("Format Version 9.00", "Format Version 14.00");
                     solution = solution.Replace("Visual Studio 2005", "Visual Studio 2015");
                     break;
-                case 2017:
+                case SqlServerVersion.SqlServer2017:
                     solution = solution.Replace("Format Version 9.00", "Format Version 12.00");
                     solution = solution.Replace("Visual Studio 2005", "Visual Studio 15");
                     break;
-                case 2019:
+                case SqlServerVersion.SqlServer2019:
                     solution = solution.Replace("Format Version 9.00", "Format Version 12.00");
                     solution = solution.Replace("Visual Studio 2005", "Visual Studio 15");
                     break;

@@ -218,7 +218,7 @@ namespace Accelerator.Utilities
                     {
                         return new ErrorObject(Translator.TranslateUI("ReqSqlServerWrongPlatform", new LangContext[1]) + ": " + sqlInstance);
                     }
-                    else if (AcceleratorRegistry.Instance.PlatformVersion == 2005 && !PlatformSettings.Instance.ValidateSql2005ServicePack(sqlInstance, sqlIntegratedSecurity, sqlUserName, sqlPassword))
+                    else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005 && !PlatformSettings.Instance.ValidateSql2005ServicePack(sqlInstance, sqlIntegratedSecurity, sqlUserName, sqlPassword))
                     {
                         return new ErrorObject(Translator.TranslateUI("ReqSqlWrongSP", new LangContext[1]) + ": " + sqlInstance);
                     }
@@ -230,7 +230,7 @@ namespace Accelerator.Utilities
                     {
                         return new ErrorObject(Translator.TranslateUI("ReqASWrongPlatform", new LangContext[1]));
                     }
-                    else if (AcceleratorRegistry.Instance.PlatformVersion == 2005 && !PlatformSettings.Instance.ValidateAS2005ServicePack(asInstance))
+                    else if (AcceleratorRegistry.Instance.PlatformVersion == SqlServerVersion.SqlServer2005 && !PlatformSettings.Instance.ValidateAS2005ServicePack(asInstance))
                     {
                         return new ErrorObject(Translator.TranslateUI("ReqAsWrongSP", new LangContext[1]) + ": " + asInstance);
                     }
