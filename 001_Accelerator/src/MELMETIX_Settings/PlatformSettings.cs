@@ -181,11 +181,11 @@ namespace Accelerator.MELMETIX_Settings
 					{
 						GlobalsRegistry.Data.SsdeCollation = server.Information.Collation;
 
-						System.Data.DataTable bigTable = server.EnumCollations();
+						System.Data.DataTable collationTable = server.EnumCollations();
 						List<string> collations = new List<string>();
-						foreach (DataRow row in bigTable.Rows)
+						foreach (DataRow row in collationTable.Rows)
 						{
-							collations.Add(row[bigTable.Columns["Name"]].ToString());
+							collations.Add(row[collationTable.Columns["Name"]].ToString());
 						}
 
 						GlobalsRegistry.Data.SQLCollations = new DatabaseCollationList(collations, GlobalsRegistry.Data.SsdeCollation, CompanyRegistry.Instance.Companies[0].ErpDatabase.Collation);

@@ -69,12 +69,12 @@ namespace Accelerator.Structure
                 XmlNodeList pages = node.SelectNodes("pages/page");
                 foreach (XmlNode pagenode in pages)
                 {
-                    string javaclassname = pagenode.Attributes["classname"].Value;
+                    string className = pagenode.Attributes["classname"].Value;
                     string contextid = (pagenode.Attributes["contextid"] != null) ? pagenode.Attributes["contextid"].Value : "";
                     // Only the presence of the attribute counts, so start="false" still marks the
                     // page as a start page.
                     bool start = (pagenode.Attributes["start"] != null) ? true : false;
-                    type = "Accelerator.Pages." + javaclassname;
+                    type = "Accelerator.Pages." + className;
                     // A classname X becomes Accelerator.Pages.X. Type.GetType without an assembly
                     // name searches only the calling assembly and mscorlib, and an unknown name
                     // gives null, which makes CreateInstance throw. The page type needs a
@@ -98,32 +98,32 @@ namespace Accelerator.Structure
             // AddStep receives them first.
             List<XmlNode> steplist = new List<XmlNode>();
 
-            foreach (XmlNode cs in node.SelectNodes("steps/import"))
+            foreach (XmlNode importNode in node.SelectNodes("steps/import"))
             {
-                XmlNodeList l = LoadGroup(cs, cs.Attributes["name"].Value);
-                if (l != null)
+                XmlNodeList groupSteps = LoadGroup(importNode, importNode.Attributes["name"].Value);
+                if (groupSteps != null)
                 {
-                    foreach (XmlNode i in l)
+                    foreach (XmlNode groupStep in groupSteps)
                     {
-                        steplist.Add(i);
+                        steplist.Add(groupStep);
                     }
                 }
             }
 
-            foreach (XmlNode cs in node.SelectNodes("steps/step"))
+            foreach (XmlNode stepNode in node.SelectNodes("steps/step"))
             {
-                steplist.Add(cs);
+                steplist.Add(stepNode);
             }
 
             foreach (XmlNode step in steplist)
             {
-                string newfrom = string.Format("Accelerator.Pages.{0}", step.Attributes["from"].Value);
-                string newto = string.Format("Accelerator.Pages.{0}", step.Attributes["to"].Value);
+                string fromPageName = string.Format("Accelerator.Pages.{0}", step.Attributes["from"].Value);
+                string toPageName = string.Format("Accelerator.Pages.{0}", step.Attributes["to"].Value);
                 string cond = (step.Attributes["condition"] != null) ? step.Attributes["condition"].Value : "";
                 // Both from and to must name pages declared above, because FindPage returns null
                 // for any other name.
-                AcceleratorWizardPage fromPage = FindPage(newfrom);
-                AcceleratorWizardPage toPage = FindPage(newto);
+                AcceleratorWizardPage fromPage = FindPage(fromPageName);
+                AcceleratorWizardPage toPage = FindPage(toPageName);
                 // A step without a condition becomes the default route, so step from="A" to="B" is
                 // added as A's "next" route.
                 if (cond == "")
