@@ -717,7 +717,7 @@ namespace Accelerator.Utilities
 
         public bool Validate(string path)
         {
-            bool flag = true;
+            bool isValid = true;
 
             try
             {
@@ -730,15 +730,15 @@ namespace Accelerator.Utilities
 
                 if(GetAttributeValue<string>("platform", root) != AcceleratorRegistry.Instance.PlatformName.ToString() || GetAttributeValue<string>("verticalid", root) != GlobalsRegistry.Instance.BusinessAreasProductId.ToString() || GetAttributeValue<string>("productid", root) != GlobalsRegistry.Product.Id.ToString())
                 {
-                    flag = false;
+                    isValid = false;
                 }
             }
             catch
             {
-                flag = false;
+                isValid = false;
             }
 
-            return flag;
+            return isValid;
         }
 
         public ErrorObject Load(string path)

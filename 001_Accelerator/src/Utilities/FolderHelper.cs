@@ -33,7 +33,7 @@ namespace Accelerator.Utilities
 		{
 			XmlDocument xdoc = new XmlDocument();
 			xdoc.Load(CascadingFolder.Instance.GetFile("Accelerator.xml").FullName);
-			XmlNodeList xNl = xdoc.SelectNodes("accelerator/databases/database");
+			XmlNodeList databaseNodes = xdoc.SelectNodes("accelerator/databases/database");
 			bool addBright = MELMETIXSuiteSettings.Instance.IsBrightNavBarSkin();
 			DirectoryInfo brightDir = null;
 			if (addBright)
@@ -53,15 +53,15 @@ namespace Accelerator.Utilities
 			}
 			else
 			{
-				foreach (FileInfo fiParent in target.GetFiles())
+				foreach (FileInfo existingFile in target.GetFiles())
 				{
 					try
 					{
-						fiParent.Delete();
+						existingFile.Delete();
 					}
 					catch (Exception ex)
 					{
-						GlobalsRegistry.XmlLog.LogException("Error deleting file" + fiParent.FullName, ex);
+						GlobalsRegistry.XmlLog.LogException("Error deleting file" + existingFile.FullName, ex);
 					}
 				}
 			}
@@ -98,7 +98,7 @@ namespace Accelerator.Utilities
 		{
 			XmlDocument xdoc = new XmlDocument();
 			xdoc.Load(CascadingFolder.Instance.GetFile("Accelerator.xml").FullName);
-			XmlNodeList xNl = xdoc.SelectNodes("accelerator/databases/database");
+			XmlNodeList databaseNodes = xdoc.SelectNodes("accelerator/databases/database");
 			if (!Directory.Exists(target.FullName))
 			{
 				Directory.CreateDirectory(target.FullName);
@@ -118,7 +118,7 @@ namespace Accelerator.Utilities
 							fi.CopyTo(targetFile, true);
 							MELMETIXViewAndAnalysisHandler tHandler = null;
 							if (!GlobalsRegistry.VersionName.StartsWith("melrivikdemo",
-								true, System.Globalization.CultureInfo.InvariantCulture) && xNl.Count == 0)
+								true, System.Globalization.CultureInfo.InvariantCulture) && databaseNodes.Count == 0)
 							{
 								if (Path.GetExtension(targetFile) == ".xview")
 								{
@@ -162,7 +162,7 @@ namespace Accelerator.Utilities
 						fi.CopyTo(targetFile, true);
 						MELMETIXViewAndAnalysisHandler tHandler = null;
 						if (!GlobalsRegistry.VersionName.StartsWith("melrivikdemo",
-							true, System.Globalization.CultureInfo.InvariantCulture) && xNl.Count == 0)
+							true, System.Globalization.CultureInfo.InvariantCulture) && databaseNodes.Count == 0)
 						{
 							if (Path.GetExtension(targetFile) == ".xview")
 							{

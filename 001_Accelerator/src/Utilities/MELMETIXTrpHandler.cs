@@ -162,9 +162,9 @@ namespace Accelerator.Utilities
                         {
                             if (node.Attributes["dimension"] != null && node.Attributes["hierarchy"] != null)
                             {
-                                string el = node.Attributes["dimension"].Value+"."+ node.Attributes["hierarchy"].Value;
-                                node.Attributes["dimension"].Value = el;
-                                node.Attributes["hierarchy"].Value = el;
+                                string fulldim = node.Attributes["dimension"].Value+"."+ node.Attributes["hierarchy"].Value;
+                                node.Attributes["dimension"].Value = fulldim;
+                                node.Attributes["hierarchy"].Value = fulldim;
                                 dataChanged = true;
                             }
                         }

@@ -9,23 +9,23 @@ namespace Accelerator.Utilities
     {
         private string GetXPath(XmlNode node)
         {
-            string rslt = "";
+            string xpath = "";
             while (node.NodeType == XmlNodeType.Element)
             {
                 if (node.Name.ToLower() == "folder" || node.Name.ToLower() == "file")
                 {
-                    rslt = rslt.Insert(0, String.Format("{0}/", (node.Name + "[@name='" + node.Attributes["name"].Value + "']")));
+                    xpath = xpath.Insert(0, String.Format("{0}/", (node.Name + "[@name='" + node.Attributes["name"].Value + "']")));
                 }
                 else
                 {
-                    rslt = rslt.Insert(0, node.Name + "/");
+                    xpath = xpath.Insert(0, node.Name + "/");
                 }
                 node = node.ParentNode;
             }
-            if (!rslt.Contains("/"))
-                return rslt;
+            if (!xpath.Contains("/"))
+                return xpath;
 
-            return rslt.Remove(rslt.LastIndexOf("/"));
+            return xpath.Remove(xpath.LastIndexOf("/"));
         }
 
         /// <summary>

@@ -50,22 +50,22 @@ namespace Accelerator.Utilities
             string format = "###,###,###,###,###,###,###,###,###,###,###";
             try
             {
-                ManagementScope ms = new ManagementScope();
-                ObjectQuery oJQ = new ObjectQuery("SELECT Capacity FROM Win32_PhysicalMemory");
-                using (ManagementObjectSearcher mosJS = new ManagementObjectSearcher(ms, oJQ))
-                using (ManagementObjectCollection moJC = mosJS.Get())
+                ManagementScope scope = new ManagementScope();
+                ObjectQuery query = new ObjectQuery("SELECT Capacity FROM Win32_PhysicalMemory");
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+                using (ManagementObjectCollection memoryModules = searcher.Get())
                 {
-                    long RAM = 0;
-                    foreach (ManagementObject oJCMO in moJC)
+                    long totalMemory = 0;
+                    foreach (ManagementObject memoryModule in memoryModules)
                     {
-                        using (oJCMO)
+                        using (memoryModule)
                         {
-                            string cap = oJCMO["Capacity"].ToString();
-                            RAM += Convert.ToInt64(cap);
+                            string capacity = memoryModule["Capacity"].ToString();
+                            totalMemory += Convert.ToInt64(capacity);
                         }
                     }
 
-                    GlobalsRegistry.XmlLog.Log("OS Physical Memory=" + RAM.ToString(format), LogType.System, false, false);
+                    GlobalsRegistry.XmlLog.Log("OS Physical Memory=" + totalMemory.ToString(format), LogType.System, false, false);
                 }
             }
             catch
