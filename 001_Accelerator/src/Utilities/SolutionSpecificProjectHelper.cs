@@ -647,19 +647,19 @@ namespace Accelerator.Utilities
 
             if (string.Compare(GlobalsRegistry.PlatformIndependentVersionName, "biagp", true) == 0)
             {
-                List<AcceleratorCompany> companyList1 = new List<AcceleratorCompany>();
+                List<AcceleratorCompany> sourceCompanies = new List<AcceleratorCompany>();
                 GlobalsRegistry.Data.SourceSystemDatabase = gpSystemDatabase;
 
                 // GP companies specifics
                 Accelerator.Registry.CompanyRegistry.Instance.DynamicCompanies = dynamicCompanies;
-                companyList1 = GlobalsRegistry.Data.ReadCompanies(GlobalsRegistry.Data.SourceSystemDatabase);
-                if (companyList1.Count < 1)
+                sourceCompanies = GlobalsRegistry.Data.ReadCompanies(GlobalsRegistry.Data.SourceSystemDatabase);
+                if (sourceCompanies.Count < 1)
                 {
                     return new ErrorObject(Translator.TranslateUI("companyMissingGeneral", new LangContext[1]));
                 }
                 else if (dynamicCompanies)
                 {
-                    companyList = companyList1;
+                    companyList = sourceCompanies;
                 }
                 else
                 {
@@ -668,7 +668,7 @@ namespace Accelerator.Utilities
                         string uniqueID = companyNode.Attributes["databaseid"].Value.ToString();
                         string companyname = companyNode.Attributes["name"].Value.ToString();
                         ErpDatabase erpDatabase = GetDatabaseFromList(uniqueID);
-                        AcceleratorCompany accCompany = GetCompanyFromListByDatabaseName(companyList1, companyname, ((ErpSqlServerDatabase)erpDatabase).DatabaseName, ((ErpSqlServerDatabase)erpDatabase).ServerName);
+                        AcceleratorCompany accCompany = GetCompanyFromListByDatabaseName(sourceCompanies, companyname, ((ErpSqlServerDatabase)erpDatabase).DatabaseName, ((ErpSqlServerDatabase)erpDatabase).ServerName);
 
                         if (accCompany == null)
                         {
@@ -692,25 +692,25 @@ namespace Accelerator.Utilities
                     return new ErrorObject("File " + excelFileName + " was not found");
                 }
 
-                List<AcceleratorCompany> companyList1 = new List<AcceleratorCompany>();
+                List<AcceleratorCompany> sourceCompanies = new List<AcceleratorCompany>();
 
                 // CDK companies specifics
                 Accelerator.Drivers.ErpDB2Driver cdkDriver = (Drivers.ErpDB2Driver)Databases[0].Driver;
-                companyList1 = ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).ReadCompaniesList(cdkDriver.DSN, cdkDriver.UserName, cdkDriver.Password, cdkDriver.Schema);
-                if (companyList1.Count < 1)
+                sourceCompanies = ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).ReadCompaniesList(cdkDriver.DSN, cdkDriver.UserName, cdkDriver.Password, cdkDriver.Schema);
+                if (sourceCompanies.Count < 1)
                 {
                     return new ErrorObject(Translator.TranslateUI("companyMissingGeneral", new LangContext[1]));
                 }
                 else
                 {
-                    companyList = companyList1;
+                    companyList = sourceCompanies;
                 }
 
                 // read GM company names and codes, fill OrganizationalStructure                
                 XmlNodeList organizationNodes = project.SelectNodes("biaproject/source/sourcesystem/organizationunits/organizationunit");
                 if (organizationNodes.Count > 0)
                 {
-                    Accelerator.Data.CDK.CDKOrganizationStructure TempCDK = new Data.CDK.CDKOrganizationStructure(companyList1);
+                    Accelerator.Data.CDK.CDKOrganizationStructure organizationStructure = new Data.CDK.CDKOrganizationStructure(sourceCompanies);
                     List<object> listOfselectedUnits = new List<object>();
 
                     foreach (XmlNode organizationNode in organizationNodes)
@@ -718,7 +718,7 @@ namespace Accelerator.Utilities
                         string type = organizationNode.Attributes["type"].Value.ToString();
                         if (type == "company")
                         {
-                            Accelerator.Data.CDK.CDKCompany intCompany = TempCDK.FindCDKCompany(organizationNode.Attributes["company"].Value.ToString());
+                            Accelerator.Data.CDK.CDKCompany intCompany = organizationStructure.FindCDKCompany(organizationNode.Attributes["company"].Value.ToString());
                             if (intCompany != null)
                             {
                                 listOfselectedUnits.Add(intCompany);
@@ -730,7 +730,7 @@ namespace Accelerator.Utilities
                         }
                         else if (type == "division")
                         {
-                            Accelerator.Data.CDK.CDKDivision intDivision = TempCDK.FindCDKDivision(organizationNode.Attributes["company"].Value.ToString(), organizationNode.Attributes["division"].Value.ToString());
+                            Accelerator.Data.CDK.CDKDivision intDivision = organizationStructure.FindCDKDivision(organizationNode.Attributes["company"].Value.ToString(), organizationNode.Attributes["division"].Value.ToString());
                             if (intDivision != null)
                             {
                                 listOfselectedUnits.Add(intDivision);
@@ -742,7 +742,7 @@ namespace Accelerator.Utilities
                         }
                         else if (type == "branch")
                         {
-                            AcceleratorCompany intBranch = TempCDK.FindAcceleratorCompany(organizationNode.Attributes["company"].Value.ToString(), organizationNode.Attributes["division"].Value.ToString(), organizationNode.Attributes["branch"].Value.ToString());
+                            AcceleratorCompany intBranch = organizationStructure.FindAcceleratorCompany(organizationNode.Attributes["company"].Value.ToString(), organizationNode.Attributes["division"].Value.ToString(), organizationNode.Attributes["branch"].Value.ToString());
                             if (intBranch != null)
                             {
                                 listOfselectedUnits.Add(intBranch);
@@ -758,7 +758,7 @@ namespace Accelerator.Utilities
                         }
                     }
 
-                    ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).oranizationalStructure = TempCDK;
+                    ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).oranizationalStructure = organizationStructure;
                     ((CDKIntelliDealerAcceleratorData)GlobalsRegistry.Data).selectedOrganizationalUnits = listOfselectedUnits;
                 }
 
@@ -769,10 +769,10 @@ namespace Accelerator.Utilities
             else if (erpPlatform == ErpDatabasePlatform.D365FOCloud)
             {
                 ErpD365FODatabase erpDatabase = (Databases[0] as ErpD365FODatabase);
-                List<AcceleratorCompany> companyList1 = new List<AcceleratorCompany>();
+                List<AcceleratorCompany> sourceCompanies = new List<AcceleratorCompany>();
                 if (GlobalsRegistry.AxaptaData.CheckDatabase(erpDatabase.ConnectionDetails))
                 {
-                    companyList1 = GlobalsRegistry.AxaptaData.ReadCompaniesList(erpDatabase.ConnectionDetails);
+                    sourceCompanies = GlobalsRegistry.AxaptaData.ReadCompaniesList(erpDatabase.ConnectionDetails);
                 }
                 else
                 {
@@ -790,7 +790,7 @@ namespace Accelerator.Utilities
                         companyPartition = companyNode.Attributes["partitionid"].Value.ToString();
                     }
 
-                    AcceleratorCompany accCompany = GetAXCompanyFromList(companyList1, companyDataArea, companyPartition);
+                    AcceleratorCompany accCompany = GetAXCompanyFromList(sourceCompanies, companyDataArea, companyPartition);
 
                     if (accCompany == null)
                     {
@@ -816,7 +816,7 @@ namespace Accelerator.Utilities
 
                     ErpDatabase erpDatabase = GetDatabaseFromList(uniqueID);
                     ErpSqlServerDatabase sourceSystemDatabase;
-                    List<AcceleratorCompany> companyList1 = new List<AcceleratorCompany>();
+                    List<AcceleratorCompany> sourceCompanies = new List<AcceleratorCompany>();
 
                     // read versions 
                     if ((string.Compare(GlobalsRegistry.PlatformIndependentVersionName, "bianav", true) == 0) || (string.Compare(GlobalsRegistry.PlatformIndependentVersionName, "lsbi", true) == 0))
@@ -840,18 +840,18 @@ namespace Accelerator.Utilities
                             if ((erpArchitecture == Pages.ErpDatabaseArchitecture.MultipleDatabases) || (erpArchitecture == Pages.ErpDatabaseArchitecture.SingleDatabase))
                             {
                                 // read the normal case
-                                companyList1 = ((DynamicsNAVAcceleratorData)GlobalsRegistry.Data).ReadSqlServerCompanies(dbNAV, null);
+                                sourceCompanies = ((DynamicsNAVAcceleratorData)GlobalsRegistry.Data).ReadSqlServerCompanies(dbNAV, null);
                             }
                             else
                             {
                                 // read the single database case
                                 string applicationDatabaseID = project.SelectSingleNode("biaproject/source/sourcesystem/databases/database[@databaseid=\"" + dbNAV.UniqueID + "\"]").Attributes["applicationdatabaseid"].Value.ToString();
                                 sourceSystemDatabase = GetDatabaseFromList(applicationDatabaseID) as ErpSqlServerDatabase;
-                                companyList1 = ((DynamicsNAVAcceleratorData)GlobalsRegistry.Data).ReadSqlServerCompanies(dbNAV, sourceSystemDatabase);
+                                sourceCompanies = ((DynamicsNAVAcceleratorData)GlobalsRegistry.Data).ReadSqlServerCompanies(dbNAV, sourceSystemDatabase);
                             }
 
                             AcceleratorCompany accCompany;
-                            accCompany = GetCompanyFromListByDatabase(companyList1, companyname, uniqueID);
+                            accCompany = GetCompanyFromListByDatabase(sourceCompanies, companyname, uniqueID);
 
                             if (accCompany == null)
                             {
@@ -936,9 +936,9 @@ namespace Accelerator.Utilities
                         }
                         ErpSqlServerDatabase dbAX = erpDatabase as ErpSqlServerDatabase;
 
-                        companyList1 = GlobalsRegistry.AxaptaData.ReadCompaniesList(dbAX);
+                        sourceCompanies = GlobalsRegistry.AxaptaData.ReadCompaniesList(dbAX);
 
-                        AcceleratorCompany accCompany = GetAXCompanyFromList(companyList1, companyDataArea, companyPartition);
+                        AcceleratorCompany accCompany = GetAXCompanyFromList(sourceCompanies, companyDataArea, companyPartition);
 
                         if (accCompany == null)
                         {
@@ -966,9 +966,9 @@ namespace Accelerator.Utilities
                         {
                             ErpCrmCloudDatabase dbCRM = (erpDatabase as ErpCrmCloudDatabase);
 
-                            companyList1 = new MSCRMAcceleratorData().ReadCompanies(dbCRM);
+                            sourceCompanies = new MSCRMAcceleratorData().ReadCompanies(dbCRM);
 
-                            AcceleratorCompany accCompany = GetCompanyFromListByDatabase(companyList1, companyname, uniqueID);
+                            AcceleratorCompany accCompany = GetCompanyFromListByDatabase(sourceCompanies, companyname, uniqueID);
 
                             if (accCompany == null)
                             {
