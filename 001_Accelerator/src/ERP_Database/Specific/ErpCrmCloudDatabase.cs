@@ -72,7 +72,7 @@ namespace Accelerator.ERP_Database.Specific
                 System.Uri webapplicationUri = new System.Uri(organization.Endpoints[EndpointType.OrganizationService]);
                 serviceProxy = new OrganizationServiceProxy(webapplicationUri, null, Credentials, DeviceCredentials);
                 serviceProxy.EnableProxyTypes();
-                service = (IOrganizationService)serviceProxy;
+                service = serviceProxy;
             }
         }
 
