@@ -411,20 +411,20 @@ namespace Accelerator.Utilities
                 // Setup project object:
                 XmlDocument projectDoc = new XmlDocument();
                 XmlNode root = projectDoc.AppendChild(projectDoc.CreateElement("Project"));
-                XmlNode analysisServices2 = root.AppendChild(projectDoc.CreateElement("Database"));
-                XmlNode analysisServicesCubes2 = root.AppendChild(projectDoc.CreateElement("Cubes"));
-                XmlNode analysisServicesDimensions2 = root.AppendChild(projectDoc.CreateElement("Dimensions"));
-                XmlNode analysisServicesDataSources2 = root.AppendChild(projectDoc.CreateElement("DataSources"));
-                XmlNode analysisServicesDataSourceViews2 = root.AppendChild(projectDoc.CreateElement("DataSourceViews"));
+                XmlNode databaseElement = root.AppendChild(projectDoc.CreateElement("Database"));
+                XmlNode cubesElement = root.AppendChild(projectDoc.CreateElement("Cubes"));
+                XmlNode dimensionsElement = root.AppendChild(projectDoc.CreateElement("Dimensions"));
+                XmlNode dataSourcesElement = root.AppendChild(projectDoc.CreateElement("DataSources"));
+                XmlNode dataSourceViewsElement = root.AppendChild(projectDoc.CreateElement("DataSourceViews"));
                 root.AppendChild(projectDoc.CreateElement("Configurations"));
-                XmlNode analysisServicesRoles2 = root.AppendChild(projectDoc.CreateElement("Roles"));
+                XmlNode rolesElement = root.AppendChild(projectDoc.CreateElement("Roles"));
 
 
                 // Build dimension files:
                 foreach (XmlNode dimension in xmlaDoc.SelectNodes("/xmla:Create/xmla:ObjectDefinition/xmla:Database/xmla:Dimensions/xmla:Dimension", namespaceManager))
                 {
                     string filename = dimension.SelectSingleNode("xmla:Name/text()", namespaceManager).Value + ".dim";
-                    XmlNode node = analysisServicesDimensions2.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
+                    XmlNode node = dimensionsElement.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
 
                     node.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "Name", "")).InnerText = filename;
                     node.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "FullPath", "")).InnerText = filename;
@@ -438,7 +438,7 @@ namespace Accelerator.Utilities
                 foreach (XmlNode role in xmlaDoc.SelectNodes("/xmla:Create/xmla:ObjectDefinition/xmla:Database/xmla:Roles/xmla:Role", namespaceManager))
                 {
                     string filename = role.SelectSingleNode("xmla:Name/text()", namespaceManager).Value + ".role";
-                    XmlNode node = analysisServicesRoles2.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
+                    XmlNode node = rolesElement.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
 
                     node.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "Name", "")).InnerText = filename;
                     node.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "FullPath", "")).InnerText = filename;
@@ -453,7 +453,7 @@ namespace Accelerator.Utilities
                 {
                     string cubeName = itemCube.SelectSingleNode("xmla:Name/text()", namespaceManager).Value;
                     string filename = cubeName + ".cube";
-                    XmlNode project = analysisServicesCubes2.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
+                    XmlNode project = cubesElement.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
 
                     project.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "Name", "")).InnerText = filename;
                     project.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "FullPath", "")).InnerText = filename;
@@ -485,7 +485,7 @@ namespace Accelerator.Utilities
 
                 XmlNode dataSourceView = xmlaDoc.SelectSingleNode("/xmla:Create/xmla:ObjectDefinition/xmla:Database/xmla:DataSourceViews/xmla:DataSourceView", namespaceManager);
                 string dsvFilename = dataSourceView.SelectSingleNode("xmla:Name/text()", namespaceManager).Value + ".dsv";
-                XmlNode projectDataSourceView = analysisServicesDataSourceViews2.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
+                XmlNode projectDataSourceView = dataSourceViewsElement.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
 
                 projectDataSourceView.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "Name", "")).InnerText = dsvFilename;
                 projectDataSourceView.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "FullPath", "")).InnerText = dsvFilename;
@@ -496,7 +496,7 @@ namespace Accelerator.Utilities
 
                 XmlNode dataSource = xmlaDoc.SelectSingleNode("/xmla:Create/xmla:ObjectDefinition/xmla:Database/xmla:DataSources/xmla:DataSource", namespaceManager);
                 string dataSourceFilename = dataSource.SelectSingleNode("xmla:Name/text()", namespaceManager).Value + ".ds";
-                XmlNode projectDataSource = analysisServicesDataSources2.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
+                XmlNode projectDataSource = dataSourcesElement.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "ProjectItem", ""));
 
                 projectDataSource.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "Name", "")).InnerText = dataSourceFilename;
                 projectDataSource.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "FullPath", "")).InnerText = dataSourceFilename;
@@ -509,8 +509,8 @@ namespace Accelerator.Utilities
                 string dbfilename = this.SSASProjectName + ".database";
                 string projectName = this.SSASProjectName + ".dwproj";
 
-                analysisServices2.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "Name", "")).InnerText = dbfilename;
-                analysisServices2.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "FullPath", "")).InnerText = dbfilename;
+                databaseElement.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "Name", "")).InnerText = dbfilename;
+                databaseElement.AppendChild(projectDoc.CreateNode(XmlNodeType.Element, "FullPath", "")).InnerText = dbfilename;
 
                 // Save database object to file:
                 this.SaveNodeToFile(Path.Combine(srcDirectory.FullName, dbfilename), databaseNode, true);

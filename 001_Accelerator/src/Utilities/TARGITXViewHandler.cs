@@ -124,11 +124,11 @@ namespace Accelerator.Utilities
 
                 if (GlobalsRegistry.Instance.MergeCubes && !GlobalsRegistry.Instance.MergeCubesKeepBase)
                 {
-                    foreach (XmlNode hierarc in node.SelectNodes("hierarchy"))
+                    foreach (XmlNode hierarchyNode in node.SelectNodes("hierarchy"))
                     {
-                        if (hierarc.Attributes["cubeorigin"] != null)
+                        if (hierarchyNode.Attributes["cubeorigin"] != null)
                         {
-                            hierarc.Attributes["cubeorigin"].Value = "Master";
+                            hierarchyNode.Attributes["cubeorigin"].Value = "Master";
                         }
                     }
                 }
@@ -143,11 +143,11 @@ namespace Accelerator.Utilities
 
                 if (GlobalsRegistry.Instance.MergeCubes && !GlobalsRegistry.Instance.MergeCubesKeepBase)
                 {
-                    foreach (XmlNode hierarc in node.SelectNodes("hierarchy"))
+                    foreach (XmlNode hierarchyNode in node.SelectNodes("hierarchy"))
                     {
-                        if (hierarc.Attributes["cubeorigin"] != null)
+                        if (hierarchyNode.Attributes["cubeorigin"] != null)
                         {
-                            hierarc.Attributes["cubeorigin"].Value = "Master";
+                            hierarchyNode.Attributes["cubeorigin"].Value = "Master";
                         }
                     }
                 }
@@ -163,11 +163,11 @@ namespace Accelerator.Utilities
 
                 if (GlobalsRegistry.Instance.MergeCubes && !GlobalsRegistry.Instance.MergeCubesKeepBase)
                 {
-                    foreach (XmlNode hierarc in node.SelectNodes("hierarchy"))
+                    foreach (XmlNode hierarchyNode in node.SelectNodes("hierarchy"))
                     {
-                        if (hierarc.Attributes["cubeorigin"] != null)
+                        if (hierarchyNode.Attributes["cubeorigin"] != null)
                         {
-                            hierarc.Attributes["cubeorigin"].Value = "Master";
+                            hierarchyNode.Attributes["cubeorigin"].Value = "Master";
                         }
                     }
                 }
