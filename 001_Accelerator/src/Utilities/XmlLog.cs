@@ -176,11 +176,11 @@ namespace Accelerator.Utilities
         }
         public XmlLog(INotifyLog notifyLog)
         {
-            DirectoryInfo ant = new DirectoryInfo(MELMETIX_Settings.MELMETIXSuiteSettings.Instance.ANTServerDataDirectory.Parent.FullName + "\\BIA");
-            DirectoryInfo logs = new DirectoryInfo(ant.FullName + "\\Logs");
-            if (!ant.Exists)
+            DirectoryInfo biaFolder = new DirectoryInfo(MELMETIX_Settings.MELMETIXSuiteSettings.Instance.ANTServerDataDirectory.Parent.FullName + "\\BIA");
+            DirectoryInfo logs = new DirectoryInfo(biaFolder.FullName + "\\Logs");
+            if (!biaFolder.Exists)
             {
-                ant.Create();
+                biaFolder.Create();
             }
             if (!logs.Exists)
             {
