@@ -126,8 +126,8 @@ namespace MELMETIX.CubeDocumentation
 
 
 
-                    XmlNode noTransformations = document.SelectSingleNode("//transformations");
-                    if (noTransformations != null)
+                    XmlNode transformationsNode = document.SelectSingleNode("//transformations");
+                    if (transformationsNode != null)
                     {
 
                         s = new StringWriter();
