@@ -663,8 +663,7 @@ namespace MELMETIX.CubeDocumentation
             if (expression.Contains("Union(Filter(Ascendants(strtomember("))
             {
                 func = "End Balance";
-                string s = Regex.Match(expression, @"\[Measures\]\.\[(.+?)\]", RegexOptions.IgnoreCase | RegexOptions.Singleline).Value; ;
-                expression = s;
+                expression = Regex.Match(expression, @"\[Measures\]\.\[(.+?)\]", RegexOptions.IgnoreCase | RegexOptions.Singleline).Value;
 
             }
             if (expression.ToLower().Contains("iif("))
