@@ -817,16 +817,16 @@ namespace MELMETIX.CubeDocumentation
             {
                 XmlNodeList dimensionNodes = measureGroupNode.SelectNodes("dimension", nsmgr);
 
-                List<String> s = new List<string>();
+                List<String> dimensionNames = new List<string>();
                 foreach (XmlNode dimensionNode in dimensionNodes)
                 {
                     string[] dimensionName = dimensionNode.Attributes["name"].Value.Split(new string[] { "." }, StringSplitOptions.RemoveEmptyEntries);
-                    if (!s.Contains(dimensionName[0]))
-                        s.Add(dimensionName[0]);
+                    if (!dimensionNames.Contains(dimensionName[0]))
+                        dimensionNames.Add(dimensionName[0]);
 
                 }
 
-                foreach (String dimensionName in s)
+                foreach (String dimensionName in dimensionNames)
                 {
                     DocumentationDimension dimension = cube.FindDimensionByID(dimensionName);
                     if (dimension != null)
