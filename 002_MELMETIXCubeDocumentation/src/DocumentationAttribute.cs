@@ -79,13 +79,13 @@ namespace MELMETIX.CubeDocumentation
             columnsource.Value = this.sourceColumn;
             newchildnode.Attributes.Append(columnsource);           
 
-            XmlAttribute selected = sourceNode.OwnerDocument.CreateAttribute("type");
-            selected.Value = this.type;
-            newchildnode.Attributes.Append(selected);
+            XmlAttribute typeAttribute = sourceNode.OwnerDocument.CreateAttribute("type");
+            typeAttribute.Value = this.type;
+            newchildnode.Attributes.Append(typeAttribute);
 
-            XmlAttribute used = sourceNode.OwnerDocument.CreateAttribute("usage");
-            used.Value = this.usage;
-            newchildnode.Attributes.Append(used);
+            XmlAttribute usageAttribute = sourceNode.OwnerDocument.CreateAttribute("usage");
+            usageAttribute.Value = this.usage;
+            newchildnode.Attributes.Append(usageAttribute);
 
             XmlAttribute pumpedValue = sourceNode.OwnerDocument.CreateAttribute("pumped");
             pumpedValue.Value = this.pumped.ToString().ToLower();
