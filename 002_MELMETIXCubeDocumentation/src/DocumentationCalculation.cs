@@ -79,9 +79,9 @@ namespace MELMETIX.CubeDocumentation
             exp.Value = this.expression;
             newchildnode.Attributes.Append(exp);
 
-            XmlAttribute exp2 = sourceNode.OwnerDocument.CreateAttribute("modifiedexpression");
-            exp2.Value = this.modifiedExpression;
-            newchildnode.Attributes.Append(exp2);
+            XmlAttribute modifiedExp = sourceNode.OwnerDocument.CreateAttribute("modifiedexpression");
+            modifiedExp.Value = this.modifiedExpression;
+            newchildnode.Attributes.Append(modifiedExp);
 
             XmlAttribute fun = sourceNode.OwnerDocument.CreateAttribute("function");
             fun.Value = this.function;
