@@ -22,7 +22,7 @@ using Xunit;
 namespace Accelerator.Tests
 {
     /// <summary>
-    /// The shipped product content (001_Accelerator/app/Versions, copied next to the program) read through the
+    /// The shipped product content (Accelerator/app/Versions, copied next to the program) read through the
     /// program's own readers. The readers keep their state in singletons, so the tests share one class.
     /// </summary>
     public class ContentTests
