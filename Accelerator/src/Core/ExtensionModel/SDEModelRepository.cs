@@ -1411,7 +1411,7 @@ namespace Accelerator.Core.ExtensionModel
                             {
                                 if (GlobalsRegistry.Product.Id == "dynamicsax")
                                 {
-                                    // DAT-11753 Include DATAAREAID on joins in the CUBE
+                                    // Include DATAAREAID (and PARTITION) on joins in the CUBE
                                     if (columnJoin.SourceErpColumn.ToUpper() == "DATAAREAID" || (GlobalsRegistry.Product.Generation > 2 &&
                                                                                                  columnJoin.SourceErpColumn.ToUpper() == "PARTITION"))
                                     {
