@@ -128,8 +128,8 @@ namespace Accelerator.Pages.Advanced
 
         /// <summary>
         /// The checks run in a fixed order, and each is guarded by isValid, so at most one error
-        /// message appears per call. A failed check shows the message, moves focus to the box and
-        /// selects its text.
+        /// message appears per call. A failed check shows the message and fails the page; when the
+        /// box can take focus, it also moves focus to the box and selects its text.
         /// </summary>
         public bool ValidatePage()
         {
@@ -143,11 +143,11 @@ namespace Accelerator.Pages.Advanced
                 {
                     strMsg = Translator.TranslateUI("illegalCharsInPath", new LangContext[1]);
                     FormHelper.Instance.ShowMessage(strMsg, "", MessageBoxIcon.Error);
+                    isValid = false;
                     if (cubeDatabaseTextbox.CanFocus)
                     {
                         cubeDatabaseTextbox.Focus();
                         cubeDatabaseTextbox.SelectAll();
-                        isValid = false;
                     }
                 }
             }
@@ -159,11 +159,11 @@ namespace Accelerator.Pages.Advanced
                 {
                     strMsg = Translator.TranslateUI("illegalCharsInPath", new LangContext[1]);
                     FormHelper.Instance.ShowMessage(strMsg, "", MessageBoxIcon.Error);
+                    isValid = false;
                     if (relationalDatabaseTextBox.CanFocus)
                     {
                         this.relationalDatabaseTextBox.Focus();
                         relationalDatabaseTextBox.SelectAll();
-                        isValid = false;
                     }
                 }
             }
@@ -177,11 +177,11 @@ namespace Accelerator.Pages.Advanced
                     strMsg = Translator.TranslateUI("illegalCharsInPath", new LangContext[1]);
                     FormHelper.Instance.ShowMessage(strMsg, "", MessageBoxIcon.Error);
                     
+                    isValid = false;
                     if (ssisPackageTextBox.CanFocus)
                     {
                         ssisPackageTextBox.Focus();
                         ssisPackageTextBox.SelectAll();
-                        isValid = false;
                     }
                 }
             }
@@ -195,11 +195,11 @@ namespace Accelerator.Pages.Advanced
                 string strMsg = "";
                 strMsg = Translator.TranslateUI("concurrentTransfersMustBePositiveInteger", new LangContext[1]);
                 FormHelper.Instance.ShowMessage(strMsg, "", MessageBoxIcon.Error);
+                isValid = false;
                 if (concurrentTransfersTextbox.CanFocus)
                 {
                     concurrentTransfersTextbox.Focus();
                     concurrentTransfersTextbox.SelectAll();
-                    isValid = false;
                 }
             }
 
@@ -216,11 +216,11 @@ namespace Accelerator.Pages.Advanced
                     string strMsg = "";
                     strMsg = Translator.TranslateUI("concurrentTransfersMustBePositiveInteger", new LangContext[1]);
                     FormHelper.Instance.ShowMessage(strMsg, "", MessageBoxIcon.Error);
+                    isValid = false;
                     if (concurrentTransfersTextbox.CanFocus)
                     {
                         concurrentTransfersTextbox.Focus();
                         concurrentTransfersTextbox.SelectAll();
-                        isValid = false;
                     }
                 }
             }
@@ -232,11 +232,11 @@ namespace Accelerator.Pages.Advanced
                 string strMsg = "";
                 strMsg = Translator.TranslateUI("concurrentTransfersMustBePositiveInteger", new LangContext[1]);
                 FormHelper.Instance.ShowMessage(strMsg, "", MessageBoxIcon.Error);
+                isValid = false;
                 if (concurrentTransfersTextbox.CanFocus)
                 {
                     concurrentTransfersTextbox.Focus();
                     concurrentTransfersTextbox.SelectAll();
-                    isValid = false;
                 }
             }
 
@@ -248,11 +248,11 @@ namespace Accelerator.Pages.Advanced
                     strMsg = Translator.TranslateUI("illegalCharsInPath", new LangContext[1]);
                     FormHelper.Instance.ShowMessage(strMsg, "", MessageBoxIcon.Error);
                     
+                    isValid = false;
                     if (sqlAgentJobTextBox.CanFocus)
                     {
                         sqlAgentJobTextBox.Focus();
                         sqlAgentJobTextBox.SelectAll();
-                        isValid = false;
                     }
                 }
             }
