@@ -119,13 +119,13 @@ namespace Accelerator.Pages.UIForms
             string errorCaption = Translator.TranslateUI("error");
             if (string.IsNullOrEmpty(displayNameTextbox.Text))
             {
-                errorMsg = Translator.TranslateUI("userDefinedCalculationNoName");
+                errorMsg = Translator.TranslateUI("userDefinedCalculationNoDisplayName");
                 MessageBox.Show(errorMsg, errorCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
             if (string.IsNullOrEmpty(nameTextbox.Text))
             {
-                errorMsg = Translator.TranslateUI("userDefinedCalculationNoDisplayName");
+                errorMsg = Translator.TranslateUI("userDefinedCalculationNoName");
                 MessageBox.Show(errorMsg, errorCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
@@ -157,10 +157,10 @@ namespace Accelerator.Pages.UIForms
                 return false;
             }
 
-            // The duplicate check runs only for new calculations. It compares the entered display
-            // name against each measure's Name and ignores case, so "sales" clashes with an
-            // existing "Sales".
-            if (!editMode && measures.Where(x => x.Name.Equals(displayNameTextbox.Text, StringComparison.InvariantCultureIgnoreCase)).Any())
+            // The duplicate check runs only for new calculations. It compares the entered name
+            // against each measure's Name and ignores case, so "sales" clashes with an existing
+            // "Sales".
+            if (!editMode && measures.Where(x => x.Name.Equals(nameTextbox.Text, StringComparison.InvariantCultureIgnoreCase)).Any())
             {
                 errorMsg = Translator.TranslateUI("userDefinedCalculationNameExists");
                 errorCaption = Translator.TranslateUI("error");
