@@ -396,11 +396,11 @@ namespace Accelerator.Pages.UIForms
 
       /// <summary>
       /// Marks a keystroke as handled, which keeps it out of the text, when its character is
-      /// outside validChars.
+      /// outside validChars and is no control key such as Backspace.
       /// </summary>
       private void inputRichTextEdit_KeyPress(object sender, KeyPressEventArgs e)
       {
-         if(!validChars.Contains(e.KeyChar))
+         if(!validChars.Contains(e.KeyChar) && !char.IsControl(e.KeyChar))
             e.Handled = true;
       }
 
@@ -516,6 +516,7 @@ namespace Accelerator.Pages.UIForms
          this.inputRichTextEdit.TabIndex = 4;
          this.inputRichTextEdit.Text = "";
          this.inputRichTextEdit.TextChanged += new EventHandler(this.inputRichTextEdit_TextChanged);
+         this.inputRichTextEdit.KeyPress += new KeyPressEventHandler(this.inputRichTextEdit_KeyPress);
          // 
          // inputLabel
          // 
