@@ -97,7 +97,10 @@ namespace Accelerator.Pages.UIForms
             attributeControls.Remove(cac);
             this.Controls.Remove(cac);
             AddControls();
-            
+            if (onCustomHierarchyOrAttributeDeleted != null)
+            {
+                onCustomHierarchyOrAttributeDeleted(cac.GetName());
+            }
         }
 
         private void AddControls()
