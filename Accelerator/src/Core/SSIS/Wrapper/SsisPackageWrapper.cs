@@ -800,8 +800,8 @@ namespace Accelerator.Core.SSIS.Wrapper
                 LoadPumps();
                 LoadInternalPumps();
             }
-            catch (Exception ex){
-                Console.WriteLine( ex.Message );
+            catch (Exception){
+                throw;
             }
         }
         public void LoadInternalPumps()
