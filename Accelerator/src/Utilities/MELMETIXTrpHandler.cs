@@ -95,7 +95,7 @@ namespace Accelerator.Utilities
             }
             catch (Exception)
             {
-                Console.WriteLine("test");
+                throw;
             }
         }
 
