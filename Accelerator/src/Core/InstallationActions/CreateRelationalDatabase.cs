@@ -269,8 +269,9 @@ namespace Accelerator.Core.InstallationActions
                     smoDatabase.Roles["db_datareader"].AddMember(login.Name);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GlobalsRegistry.XmlLog.LogException("Error", ex);
             }
         }
 
