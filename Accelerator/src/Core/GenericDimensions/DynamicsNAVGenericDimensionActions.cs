@@ -442,7 +442,7 @@ namespace Accelerator.Core.GenericDimensions
                         }
                         catch (Exception)
                         {
-                            throw;
+                            // A company whose dimensions cannot be read is skipped; the other companies are still read.
                         }
                         finally
                         {
