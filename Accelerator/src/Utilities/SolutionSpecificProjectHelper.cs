@@ -982,6 +982,15 @@ namespace Accelerator.Utilities
                             }
                         }
                     }
+                    // the other products keep each company on its own saved database
+                    else
+                    {
+                        AcceleratorCompany accCompany = new AcceleratorCompany(erpDatabase);
+                        accCompany.Name = companyname;
+                        UpdateCompany(accCompany, companyNode);
+
+                        companyList.Add(accCompany);
+                    }
                 }
             }
 
