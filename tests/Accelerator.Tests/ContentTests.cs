@@ -252,6 +252,26 @@ namespace Accelerator.Tests
             Assert.NotNull(wrapper.TransferModifiersXml);
         }
 
+        /// <summary>A report that cannot be rewritten, here one held open by another program, fails the rewrite.</summary>
+        [Fact]
+        public void ReportRewriteOfAFileHeldOpenFails()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "report-" + Guid.NewGuid().ToString("N") + ".trp");
+            File.WriteAllText(file, "line\r\n");
+            try
+            {
+                MELMETIXTrpHandler handler = new MELMETIXTrpHandler(file);
+                using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    Assert.ThrowsAny<IOException>(() => handler.RewriteFile("Sales"));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void DesignerTabsAreWrittenForADimensionWithAnApostrophe()
         {

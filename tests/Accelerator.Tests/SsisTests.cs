@@ -85,6 +85,37 @@ namespace Accelerator.Tests
             }
         }
 
+        /// <summary>A package the wrapper cannot read, here one whose Initialize sequence holds a loop, fails the load.</summary>
+        [Fact]
+        public void LoadingAPackageItCannotReadFails()
+        {
+            string store = Path.Combine(Path.GetTempPath(), "SsisStoreTest" + Guid.NewGuid().ToString("N"));
+            string saved = Environment.GetEnvironmentVariable(Application.StorePathVariable);
+            Environment.SetEnvironmentVariable(Application.StorePathVariable, store);
+            AccProduct savedProduct = GlobalsRegistry.Product;
+            System.Xml.XmlDocument savedModifiers = SsisPackageWrapper.Instance.TransferModifiersXml;
+            try
+            {
+                GlobalsRegistry.Product = GlobalsRegistry.Products[0];
+                Package package = new Package();
+                package.Name = "Unreadable";
+                SsisStructureWriter.Instance.CreateForEachLoop(SsisStructureWriter.Instance.CreateSequence("Initialize", package), "Transfer");
+                Application app = new Application();
+                app.SaveToDtsServer(package, null, "File System\\Unreadable", "localhost");
+                SsisPackageWrapper.Instance.InitializeWrapper(app, Path.Combine(store, "Packages", "Unreadable.dtsx"));
+
+                Assert.Throws<InvalidCastException>(() => SsisPackageWrapper.Instance.Load());
+            }
+            finally
+            {
+                SsisPackageWrapper.Instance.TransferModifiersXml = savedModifiers;
+                GlobalsRegistry.Product = savedProduct;
+                Environment.SetEnvironmentVariable(Application.StorePathVariable, saved);
+                if (Directory.Exists(store))
+                    Directory.Delete(store, true);
+            }
+        }
+
         [Fact]
         public void RemovingAnExecutableLinksItsNeighbours()
         {

@@ -331,6 +331,110 @@ namespace Accelerator.Tests
             Assert.Equal(Translator.TranslateUI("illegalCharsInPath"), Assert.Single(shown));
         }
 
+        /// <summary>On the database tab not yet shown, an illegal name or a transfer count that is no number fails and says why.</summary>
+        [Fact]
+        public void DatabaseTabNotYetShownRefusesAnIllegalNameOrATransferCountThatIsNoNumber()
+        {
+            foreach (string[] entry in new[] { new[] { "cubeDatabaseTextbox", "Sales*", "illegalCharsInPath" }, new[] { "concurrentTransfersTextbox", "abc", "concurrentTransfersMustBePositiveInteger" } })
+            {
+                bool valid = true;
+                List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+                {
+                    using (Form host = new Form())
+                    {
+                        // The form is never shown, so the boxes cannot take the focus, as on a tab not selected.
+                        AdvancedDatabaseControl control = new AdvancedDatabaseControl();
+                        host.Controls.Add(control);
+                        foreach (string box in new[] { "cubeDatabaseTextbox", "relationalDatabaseTextBox", "ssisPackageTextBox", "sqlAgentJobTextBox" })
+                        {
+                            Find<TextBox>(control, box).Text = "Sales";
+                        }
+                        Find<TextBox>(control, entry[0]).Text = entry[1];
+
+                        valid = control.ValidatePage();
+                    }
+                });
+
+                Assert.False(valid);
+                Assert.Equal(Translator.TranslateUI(entry[2]), Assert.Single(shown));
+            }
+        }
+
+        /// <summary>The new-calculation dialog names the empty box it asks for and refuses the name of a measure.</summary>
+        [Fact]
+        public void NewCalculationDialogNamesTheEmptyBoxAndRefusesAMeasuresName()
+        {
+            List<CustomUICalculationSource> measures = new List<CustomUICalculationSource> { new CustomUICalculationSource { Name = "Sales", DisplayName = "Sales" } };
+            DialogResult result = DialogResult.None;
+            List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+            {
+                using (CustomCalculationDialog dialog = new CustomCalculationDialog(measures, null, ExtensionCube.CreateInstance(), false))
+                {
+                    dialog.Show();
+                    Find<RichTextBox>(dialog, "inputRichTextEdit").Text = "? * 2";
+                    Find<Panel>(dialog, "comboboxPanel").Controls.OfType<ComboBox>().Single().SelectedIndex = 0;
+                    Find<TextBox>(dialog, "nameTextbox").Text = "";
+                    Find<Button>(dialog, "buttonOK").PerformClick();
+                    Find<TextBox>(dialog, "nameTextbox").Text = "Sales";
+                    Find<TextBox>(dialog, "displayNameTextbox").Text = "Revenue";
+                    Find<Button>(dialog, "buttonOK").PerformClick();
+                    result = dialog.DialogResult;
+                }
+            });
+
+            Assert.Equal(new[] { Translator.TranslateUI("userDefinedCalculationNoName"), Translator.TranslateUI("userDefinedCalculationNameExists") }, shown);
+            Assert.NotEqual(DialogResult.OK, result);
+        }
+
+        /// <summary>The expression box of a new calculated column keeps out letters but lets Backspace through.</summary>
+        [Fact]
+        public void CalculatedColumnExpressionBoxKeepsOutLetters()
+        {
+            using (CustomErpCalculationDialog dialog = new CustomErpCalculationDialog(null, FactTable("Amount")))
+            {
+                RichTextBox box = Find<RichTextBox>(dialog, "inputRichTextEdit");
+                System.Reflection.MethodInfo keyPress = typeof(Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                KeyPressEventArgs letter = new KeyPressEventArgs('x');
+                KeyPressEventArgs backspace = new KeyPressEventArgs('\b');
+
+                keyPress.Invoke(box, new object[] { letter });
+                keyPress.Invoke(box, new object[] { backspace });
+
+                Assert.True(letter.Handled);
+                Assert.False(backspace.Handled);
+            }
+        }
+
+        /// <summary>Deleting an attribute card, confirmed with Yes, tells the container's listeners its name.</summary>
+        [Fact]
+        public void DeletingAnAttributeCardRaisesTheDeletionEvent()
+        {
+            EnsureModel();
+            ExtensionTable table = FactTable("Region");
+            List<string> deleted = new List<string>();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    Button yes = box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes");
+                    if (yes != null) yes.PerformClick(); else box.Close();
+                }
+            };
+            using (CustomFieldTransferContainer container = new CustomFieldTransferContainer())
+            {
+                container.AddAttributeControl(new CustomAttributeControl(table, table.ErpSourceTable.Columns[0], true));
+                container.onCustomHierarchyOrAttributeDeleted += name => deleted.Add(name);
+                timer.Start();
+                typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(Find<PictureBox>(container, "deletePictureBox"), new object[] { EventArgs.Empty });
+                timer.Dispose();
+
+                Assert.Empty(container.GetCustomAttributeControls());
+            }
+            Assert.Equal(new[] { "Region" }, deleted);
+        }
+
         /// <summary>
         /// Opens the add-transaction-table dialog for the cube over the company CRONUS on the source given, picks
         /// the first table, lets choose set the rest and presses OK; returns the message boxes shown.
