@@ -386,6 +386,23 @@ namespace Accelerator.Tests
             Assert.NotEqual(DialogResult.OK, result);
         }
 
+        /// <summary>The new-hierarchy dialog names the empty box it asks for.</summary>
+        [Fact]
+        public void NewHierarchyDialogNamesTheEmptyBox()
+        {
+            List<string> shown = WebServiceTests.RunClosingMessageBoxes(() =>
+            {
+                using (CustomHierarchyDialog dialog = new CustomHierarchyDialog(new List<InProgressUIElement>(), new List<InProgressUIElement>(), null, ExtensionSharedDimension.CreateInstance(), false))
+                {
+                    dialog.Show();
+                    Find<TextBox>(dialog, "nameTextbox").Text = "";
+                    Find<Button>(dialog, "okButton").PerformClick();
+                }
+            });
+
+            Assert.Equal(Translator.TranslateUI("userDefinedHierarchyNoName"), Assert.Single(shown));
+        }
+
         /// <summary>The expression box of a new calculated column keeps out letters but lets Backspace through.</summary>
         [Fact]
         public void CalculatedColumnExpressionBoxKeepsOutLetters()

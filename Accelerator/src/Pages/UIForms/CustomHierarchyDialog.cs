@@ -165,14 +165,14 @@ namespace Accelerator.Pages.UIForms
             if (String.IsNullOrEmpty(displayNameTextbox.Text))
             {
                 {
-                    ErrMsg = Translator.TranslateUI("userDefinedHierarchyNoName");
+                    ErrMsg = Translator.TranslateUI("userDefinedHierarchyNoDisplayName");
                     System.Windows.Forms.MessageBox.Show(ErrMsg, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return false;
                 }
             }
             if (String.IsNullOrEmpty(nameTextbox.Text))
             {
-                ErrMsg = Translator.TranslateUI("userDefinedHierarchyNoDisplayName");
+                ErrMsg = Translator.TranslateUI("userDefinedHierarchyNoName");
                 System.Windows.Forms.MessageBox.Show(ErrMsg, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
