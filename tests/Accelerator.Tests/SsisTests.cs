@@ -89,20 +89,18 @@ namespace Accelerator.Tests
         [Fact]
         public void LoadingAPackageItCannotReadFails()
         {
-            string store = Path.Combine(Path.GetTempPath(), "SsisStoreTest" + Guid.NewGuid().ToString("N"));
-            string saved = Environment.GetEnvironmentVariable(Application.StorePathVariable);
-            Environment.SetEnvironmentVariable(Application.StorePathVariable, store);
+            string file = Path.Combine(Path.GetTempPath(), "unreadable-" + Guid.NewGuid().ToString("N") + ".dtsx");
             AccProduct savedProduct = GlobalsRegistry.Product;
             System.Xml.XmlDocument savedModifiers = SsisPackageWrapper.Instance.TransferModifiersXml;
             try
             {
                 GlobalsRegistry.Product = GlobalsRegistry.Products[0];
                 Package package = new Package();
-                package.Name = "Unreadable";
                 SsisStructureWriter.Instance.CreateForEachLoop(SsisStructureWriter.Instance.CreateSequence("Initialize", package), "Transfer");
-                Application app = new Application();
-                app.SaveToDtsServer(package, null, "File System\\Unreadable", "localhost");
-                SsisPackageWrapper.Instance.InitializeWrapper(app, Path.Combine(store, "Packages", "Unreadable.dtsx"));
+                string packageXml;
+                package.SaveToXML(out packageXml, null);
+                File.WriteAllText(file, packageXml);
+                SsisPackageWrapper.Instance.InitializeWrapper(new Application(), file);
 
                 Assert.Throws<InvalidCastException>(() => SsisPackageWrapper.Instance.Load());
             }
@@ -110,9 +108,7 @@ namespace Accelerator.Tests
             {
                 SsisPackageWrapper.Instance.TransferModifiersXml = savedModifiers;
                 GlobalsRegistry.Product = savedProduct;
-                Environment.SetEnvironmentVariable(Application.StorePathVariable, saved);
-                if (Directory.Exists(store))
-                    Directory.Delete(store, true);
+                File.Delete(file);
             }
         }
 

@@ -429,26 +429,19 @@ namespace Accelerator.Tests
             EnsureModel();
             ExtensionTable table = FactTable("Region");
             List<string> deleted = new List<string>();
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
+            WebServiceTests.RunClosingMessageBoxes(() =>
             {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                using (CustomFieldTransferContainer container = new CustomFieldTransferContainer())
                 {
-                    Button yes = box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes");
-                    if (yes != null) yes.PerformClick(); else box.Close();
-                }
-            };
-            using (CustomFieldTransferContainer container = new CustomFieldTransferContainer())
-            {
-                container.AddAttributeControl(new CustomAttributeControl(table, table.ErpSourceTable.Columns[0], true));
-                container.onCustomHierarchyOrAttributeDeleted += name => deleted.Add(name);
-                timer.Start();
-                typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(Find<PictureBox>(container, "deletePictureBox"), new object[] { EventArgs.Empty });
-                timer.Dispose();
+                    container.AddAttributeControl(new CustomAttributeControl(table, table.ErpSourceTable.Columns[0], true));
+                    container.onCustomHierarchyOrAttributeDeleted += name => deleted.Add(name);
+                    typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(Find<PictureBox>(container, "deletePictureBox"), new object[] { EventArgs.Empty });
 
-                Assert.Empty(container.GetCustomAttributeControls());
-            }
+                    Assert.Empty(container.GetCustomAttributeControls());
+                }
+            }, "Yes");
+
             Assert.Equal(new[] { "Region" }, deleted);
         }
 

@@ -176,8 +176,11 @@ namespace Accelerator.Tests
             }
         }
 
-        /// <summary>Runs the action on its own thread; each message box it opens is read and closed.</summary>
-        internal static List<string> RunClosingMessageBoxes(Action action)
+        /// <summary>
+        /// Runs the action on its own thread; each message box it opens is read and closed, or answered with the
+        /// button named answer when one is given.
+        /// </summary>
+        internal static List<string> RunClosingMessageBoxes(Action action, string answer = null)
         {
             List<string> shown = new List<string>();
             Exception error = null;
@@ -192,7 +195,15 @@ namespace Accelerator.Tests
                         // Mono's message box keeps its text in a private field.
                         FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                         shown.Add(text == null ? box.Text : (string)text.GetValue(box));
-                        box.Close();
+                        Button button = box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
+                        if (button != null)
+                        {
+                            button.PerformClick();
+                        }
+                        else
+                        {
+                            box.Close();
+                        }
                     }
                 };
                 timer.Start();
